@@ -1,0 +1,7 @@
+/// <summary>
+/// Updated player data after the charge.
+/// </summary>
+public class ChargeSCResponse
+{
+	public PlayerData playerData;
+}

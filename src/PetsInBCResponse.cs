@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The pets currently entered in beauty contests.
+/// </summary>
+public class PetsInBCResponse
+{
+	public List<Contestant> pets;
+
+	public class Contestant
+	{
+		public string pet;
+		public int contestId;
+		public int timeLeft;
+
+		public Contestant (string pet, int contestId, int timeLeft)
+		{
+			this.pet = pet;
+			this.contestId = contestId;
+			this.timeLeft = timeLeft;
+		}
+
+		public Contestant()
+		{
+		}
+	}
+
+	public List<string> GetPetsNames()
+	{
+		var retVal = new List<string>();
+		foreach(var c in pets)
+		{
+			retVal.Add(c.pet);
+		}
+		return retVal;
+	}
+
+	/// <summary>
+	/// Returns int.MaxValue when pets is empty; a null pets list throws here.
+	/// </summary>
+	public int GetLowestTime()
+	{
+		var retVal = int.MaxValue;
+		foreach(var c in pets)
+		{
+			if(c.timeLeft < retVal)
+				retVal = c.timeLeft;
+		}
+		return retVal;
+	}
+	/// <summary>
+	/// Returns null when no pet has that name.
+	/// </summary>
+	public Contestant GetContest(string name)
+	{
+		foreach(var c in pets)
+		{
+			if(c.pet == name)
+				return c;
+		}
+		return null;
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Player data refreshed by the server.
+/// </summary>
+public class ResourcesResponse
+{
+	public PlayerData playerData;
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Every method here returns at once without doing anything.
+/// </summary>
+public class SwiftBridge
+{
+	public SwiftBridge ()
+	{
+	}
+
+	public static void CallSwiftMethod(){
+	}
+
+	public static void CallStopMethod(){
+	}
+}
