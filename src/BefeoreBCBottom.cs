@@ -17,7 +17,7 @@ public class BefeoreBCBottom : MonoBehaviour {
     /// </summary>
     public void SetForUnlock(bool active)
     {
-        button.SetText(Globals.lockit.Get("closet_pet_unlock"));
+        button.SetText(_.lockit.Get("closet_pet_unlock"));
         button.SetDisabled(!active);
         bigStar.SetActive(false);
         textBalloon.SetActive(!active);
@@ -26,7 +26,7 @@ public class BefeoreBCBottom : MonoBehaviour {
         // selected pet is read at click time, not when this is set up.
         button.OnClicked.Set((click) =>
         {
-            Closet closet = Globals.windowManager.GetOpenedWindow(Globals.WindowsCatalogue.closetWindow).GetComponent<Closet>();
+            Closet closet = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.closetWindow).GetComponent<Closet>();
             ItemScrollElement currentPet = closet.getSelectedElement();
             if (currentPet != null)
                 currentPet.OnPetUnlock();
@@ -41,7 +41,7 @@ public class BefeoreBCBottom : MonoBehaviour {
         this.backButton.SetActive(false);
         this.textBalloon.SetActive(false);
         this.button.SetDisabled(false);
-        this.button.SetText(Globals.lockit.Get("send"));
+        this.button.SetText(_.lockit.Get("send"));
     }
 
     /// <summary>
@@ -53,16 +53,16 @@ public class BefeoreBCBottom : MonoBehaviour {
         this.button.gameObject.SetActive(false);
         this.textBalloon.SetActive(false);
         this.backButton.SetActive(true);
-        this.backButton.GetComponentInChildren<PetTextContent>().text = Globals.lockit.Get("wardrobe_back_button");
+        this.backButton.GetComponentInChildren<PetTextContent>().text = _.lockit.Get("wardrobe_back_button");
         // Going back restores the bottom bar and, if another pet was being previewed, switches the
         // closet back to the player's own pet.
         this.backButton.GetEventHandlers().onClicked.Set((click) => {
-            Closet closet = Globals.windowManager.GetOpenedWindow(Globals.WindowsCatalogue.closetWindow).GetComponent<Closet>();
+            Closet closet = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.closetWindow).GetComponent<Closet>();
             closet.SwitchBottoms(true, false);
             
             //set the pet back to it's original state
-            if (closet.getCurrentPetName() != Globals.player.Pet)
-                closet.SetPet(Globals.player.Pet, false);
+            if (closet.getCurrentPetName() != _.player.Pet)
+                closet.SetPet(_.player.Pet, false);
 
             return true;
         });

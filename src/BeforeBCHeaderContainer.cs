@@ -41,9 +41,9 @@ public class BeforeBCHeaderContainer : MonoBehaviour
     /// </summary>
     public void Init(int modelId)
     {
-        BeautyContestModel.Contest bc = Globals.gameModel.beautycontest.GetContestByModelId(modelId);
+        BeautyContestModel.Contest bc = _.gameModel.beautycontest.GetContestByModelId(modelId);
         nameToRequierment = new Dictionary<string, GameObject>();
-        bcTitle.text = Globals.lockit.Get(bc.topic);
+        bcTitle.text = _.lockit.Get(bc.topic);
 
         //set requierments
         fillReqList(bc.getRequirements());
@@ -197,12 +197,12 @@ public class BeforeBCHeaderContainer : MonoBehaviour
     void openBCContestList()
     {
 
-        JoinBeautyContestWindow joinBCW = Globals.windowManager.OpenWindow(Globals.WindowsCatalogue.joinBeautyContestWindow).GetComponent<JoinBeautyContestWindow>();
-        Closet closet = Globals.windowManager.GetOpenedWindow(Globals.WindowsCatalogue.closetWindow).GetComponent<Closet>();
+        JoinBeautyContestWindow joinBCW = _.windowManager.OpenWindow(_.WindowsCatalogue.joinBeautyContestWindow).GetComponent<JoinBeautyContestWindow>();
+        Closet closet = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.closetWindow).GetComponent<Closet>();
         // The closet GUI is hidden while the contest list is open and shown again on both the pick
         // and close callbacks.
         closet.SetGUI(false);
-        joinBCW.Init(closet.getCurrentPetName(), Globals.player.playerData.getClothesOfPet(closet.getCurrentPetName()), (res) =>
+        joinBCW.Init(closet.getCurrentPetName(), _.player.playerData.getClothesOfPet(closet.getCurrentPetName()), (res) =>
         {
             if (res.joined)
             {

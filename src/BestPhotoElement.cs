@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Chui;
-using Chui.Api;
 
 /// <summary>
 /// Profile section listing a player's photos by score (best) or by timestamp (new), paged by

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 
 public class BuyTransaction {
 
@@ -41,7 +40,7 @@ public class BuyTransaction {
 		//Check to see if we have the main window open if we do update that front end
 		GameObject mainWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.miniGameWindow);
 		if(mainWindow != null){
-			mainWindow.GetComponent<MiniGameWindow>().enqueueSoftCurrency(_.player.SoftCurrency,  valueToUpdate);
+			mainWindow.GetComponent<MiniGameWindow>().enqueueSoftCurrency(_.player.SoftCurrency,  valueToUpdate, 0f, 0.5f);
 		}
 	}
 

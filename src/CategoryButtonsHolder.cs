@@ -93,7 +93,7 @@ public class CategoryButtonsHolder : MonoBehaviour
     public void SetCategoriesNotficationsActive()
     {
         List<Closet.ClosetCategories> catTempList = new List<Closet.ClosetCategories>();
-        GameObject closetWindow = Globals.windowManager.GetOpenedWindow(Globals.WindowsCatalogue.closetWindow);
+        GameObject closetWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.closetWindow);
         Closet closet = null;
 
         if (closetWindow != null)
@@ -111,8 +111,8 @@ public class CategoryButtonsHolder : MonoBehaviour
             else
             {
                 if (CheckForShareItemOfCategory(closet, Closet.ClosetCategories.Skins) || 
-                    (Globals.player.isCurrentPetMaxedOut() &&
-                        !string.IsNullOrEmpty(Globals.gameModel.content.getNextPetID(Globals.player.Pet))))
+                    (_.player.isCurrentPetMaxedOut() &&
+                        !string.IsNullOrEmpty(_.gameModel.content.getNextPetID(_.player.Pet))))
                     catTempList.Add(cat);
             }
         }
@@ -126,10 +126,10 @@ public class CategoryButtonsHolder : MonoBehaviour
     private bool CheckForShareItemOfCategory(Closet closet, Closet.ClosetCategories category)
     {
         bool shouldShowNotification = false;
-        SharedItemsCollection.SharedItem[] clothesItems = SharedItemsCollection.Instance.getAllItemsByCategoryThatPLayerHave(Closet.categoryToUpgrade(category), Globals.player.playerData);
+        SharedItemsCollection.SharedItem[] clothesItems = SharedItemsCollection.Instance.getAllItemsByCategoryThatPLayerHave(Closet.categoryToUpgrade(category), _.player.playerData);
         foreach (SharedItemsCollection.SharedItem item in clothesItems)
         {
-            if (Globals.player.isItemNew(item.uniqueID) && closet != null && !closet.itemsClicked.Contains(item.uniqueID.ToString()))
+            if (_.player.isItemNew(item.uniqueID) && closet != null && !closet.itemsClicked.Contains(item.uniqueID.ToString()))
             {
                 shouldShowNotification = true;
                 break;

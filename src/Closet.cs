@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Chui;
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 using System.Linq;
 
@@ -153,7 +152,7 @@ public class Closet : MonoBehaviour
           if (_.player.playerData.getAllPetsEver().ContainsKey(currentPetName))
           {
             this.gui.SetActive(false);
-            _.windowManager.OpenWindow(_.WindowsCatalogue.levelUpPopup).GetComponent<LevelUpWindow>().Init(cat: this.currentCategory, petName: this.getCurrentPetName(), cardId: this.currentCardId, closeCallback: () =>
+            _.windowManager.OpenWindow(_.WindowsCatalogue.levelUpPopup).GetComponent<LevelUpWindow>().Init(category: this.currentCategory, pet: this.getCurrentPetName(), itemId: this.currentCardId, onClose: () =>
                {
                  this.gui.SetActive(true);
                  // After the popup closes, the card, glamour value and visible scroll items are

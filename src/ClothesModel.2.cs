@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// One item id per outfit slot; 0 means the slot is empty.
 /// </summary>
-public class ClothesModel
+public partial class ClothesModel
 {
 	public int head;
 	public int body;

@@ -272,7 +272,7 @@ public class GameWheel : MonoBehaviour {
                                                                    null,
                                                                    delegate() {
                     _.windowManager.DisposeThrobberAndEnableInput();
-                    var win = _.windowManager.OpenWindow(_.WindowsCatalogue.newBeautyContestWindow).GetComponent<NewBeautyContestWindow>();
+                    var win = _.windowManager.OpenWindow(_.WindowsCatalogue.newBeautyContestWindow).GetComponent<BeautyContestWindow>();
                     _.audioManager.playTrack("pet_beauty_contest_poprawka_music_applause", 1f);
                     win.Init(response.contestants);
                 });

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MovementEffects;
 
 /// <summary>
 /// Tells the open gift window when the fall state ends; does nothing if no gift window is open.

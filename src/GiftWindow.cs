@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using AssemblyCSharp;
-using UnityEngine.Purchasing;
 using System.Collections.Generic;
 using System;
 using Chui;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.Purchasing;
-using Store;
 
 /// <summary>
 /// Premium gift card. If a bought gift is waiting it shows "open" and opens that gift; otherwise it

@@ -1,9 +1,7 @@
-using Facebook.Unity;
 using Heyzap;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Drives startup: platform init, sign-in by device or social account, then game data, plugins and

@@ -1,8 +1,6 @@
 using UnityEngine;
-using AssemblyCSharp;
 using System;
 using System.Collections.Generic;
-using FacebookWrapper;
 
 public class InvitePopup : MonoBehaviour {
 	public PetButton quitButton;
@@ -35,7 +33,7 @@ public class InvitePopup : MonoBehaviour {
 				else
 				{
 					FbConnectPopup fbPopup = _.windowManager.OpenWindow(_.WindowsCatalogue.fbConnectPopup).GetComponent<FbConnectPopup>();
-					fbPopup.Init();
+					fbPopup.Init(null);
 				}
 				return true;
 			});

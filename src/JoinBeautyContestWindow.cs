@@ -1,5 +1,4 @@
 using System;
-using C2;
 using Chui;
 using UnityEngine;
 using System.Collections.Generic;

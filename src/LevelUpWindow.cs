@@ -115,7 +115,7 @@ public class LevelUpWindow : MonoBehaviour {
 
 	public void CloseMe() {
 		// Player data is applied before onClose runs, so the callback sees the updated values.
-		if (playerDataToSet != null) _.UpdatePlayerData(playerDataToSet, canAddCreditsToPetActivity : true);
+		if (playerDataToSet != null) _.UpdatePlayerData(playerDataToSet, showTrails : true);
 
 		// Unity's overloaded null check: CloseMe can run from a delayed Invoke after the object
 		// was destroyed.

@@ -1,9 +1,7 @@
 using UnityEngine;
-using AssemblyCSharp;
 using System.Collections.Generic;
 using System;
 using Chui;
-using Boomlagoon.JSON;
 
 public class LikeList : MonoBehaviour
 {

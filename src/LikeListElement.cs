@@ -1,8 +1,6 @@
 using UnityEngine;
 using Chui;
-using AssemblyCSharp;
 using System;
-using Boomlagoon.JSON;
 
 public class LikeListElement : MonoBehaviour 
 {

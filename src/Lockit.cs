@@ -8,7 +8,7 @@ public class Lockit
 {
 	public Dictionary<string, textModel> entries;
 
-	public string Get(string entry, string lang = "none", object[] parameters = null)
+	public string Get(string entry, string lang = "none", params object[] parameters)
 	{
 		if (entries == null)
 			//in case of parsing error -> avoid exception. just show some junk

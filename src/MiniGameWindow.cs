@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Tweener;
+using static Tweener;
 using Chui;
 
 public class MiniGameWindow : MonoBehaviour
@@ -1166,7 +1166,7 @@ public class MiniGameWindow : MonoBehaviour
                     || @_.player.PlayUpdate <= 0.0f
                     || @_.player.EnergyUpdate <= 0.0f)
                 {
-                    @_.endpoints.GetPlayerData(this.updatePlayerData);
+                    @_.endpoints.GetPlayerData(pd => this.updatePlayerData(pd));
                     isPlayerDataAcknowledged = false;
                 }
 
@@ -1174,7 +1174,7 @@ public class MiniGameWindow : MonoBehaviour
                     && @_.player.SoftCurrency > 0
                     && @_.player.SoftCurrencyUpdate <= 0)
                 {
-                    @_.endpoints.GetPlayerData(this.updatePlayerData);
+                    @_.endpoints.GetPlayerData(pd => this.updatePlayerData(pd));
                     isPlayerDataAcknowledged = false;
                 }
             }

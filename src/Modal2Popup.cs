@@ -1,10 +1,6 @@
 using Chui;
 using System;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityStandardAssets.ImageEffects;
-using Newtonsoft.Json;
-using Facebook.MiniJSON;
 
 public class Modal2Popup: MonoBehaviour
 {

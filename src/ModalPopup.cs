@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Chui;
 
 public class ModalPopup : MonoBehaviour {

@@ -238,7 +238,7 @@ public class MusicMiniGame : MonoBehaviour
         if(getPerfectRange().isInside(value)) {
             currentScore += @_.gameModel.minigame.music_game_perfect_hit_value;
             lanesModels[laneIndex].GetComponent<Animator>().SetTrigger("hitPerfect");
-            @_.audioManager.playAudio("good", false, 1f);
+            @_.audioManager.playAudio("perfect", false, 1f);
         } else if(getGreatRange().isInside(value)) {
             lanesModels[laneIndex].GetComponent<Animator>().SetTrigger("hitGreat");
             currentScore += @_.gameModel.minigame.music_game_great_hit_value;
@@ -246,7 +246,7 @@ public class MusicMiniGame : MonoBehaviour
         } else {
             lanesModels[laneIndex].GetComponent<Animator>().SetTrigger("hitGood");
             currentScore += @_.gameModel.minigame.music_game_good_hit_value;
-            @_.audioManager.playAudio("perfect", false, 1f);
+            @_.audioManager.playAudio("good", false, 1f);
         }
     }
 

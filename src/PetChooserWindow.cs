@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Collections.Generic;
 using Chui;
 
@@ -249,9 +248,7 @@ public class PetChooserWindow : MonoBehaviour {
 		instance = Instantiate(originPetObject) as GameObject;
 		instance.transform.SetParent(pet.transform, false);
 
-		// This rotation is read from @_.pets by position, unlike the prefab above, which is looked
-		// up by name.
-		instance.transform.localRotation = @_.pets[current].prefab.transform.rotation;
+		instance.transform.localRotation = originPetObject.transform.rotation;
 		@_.petInstance = instance;
 		PetInfo petInfo = instance.GetComponent<PetInfo>();
 		ClothesModel model = @_.player.playerData.getClothesOfPet(petsToChange[current].animalID);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Chui;
-using UnityEngine.Events;
 
 /// <summary>
 /// Shows one pet dressed in a given outfit on its island; Init must run once before the window is

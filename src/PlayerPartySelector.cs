@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.UI;
 using Chui;
 
 /// <summary>
@@ -46,7 +45,7 @@ public class PlayerPartySelector : MonoBehaviour
 		if (selectedPlayerId != -1) {
 			CheckAchievement ();
 			@_.windowManager.CloseWindow (this);
-			@_.petInstance.GetComponent<Animator> ().SetBool ("BalloonseReady", false);
+			@_.petInstance.GetComponent<Animator> ().SetBool ("BalloonsReady", false);
 			@_.petInstance.GetComponent<Animator> ().SetTrigger ("Balloons");
 			@_.audioManager.playAudio ("Baloon_fly_away", false, 1);
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using MovementEffects;
 
 /// <summary>
 /// Coin gift card. Its price is that of the coin gift for the player's current level, read once in

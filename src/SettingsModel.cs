@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.fastFood;
 
 /// <summary>
 /// Settings root: global tuning, wheel, packages and shop packs.

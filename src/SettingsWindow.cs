@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
-using Stores;
 using Chui;
 
 /// <summary>

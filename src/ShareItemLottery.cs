@@ -1,6 +1,5 @@
 using System;
 using Chui;
-using Chui.Button;
 using UnityEngine;
 
 public class ShareItemLottery : MonoBehaviour

@@ -381,6 +381,17 @@ public class SharedItemsCollection : MonoBehaviour
         return allSharedItems.Find(x => x.uniqueID == uniqueID);
     }
 
+    /// <summary>
+    /// The pet whose item levels count when a pet has none of its own.
+    /// </summary>
+    public static string defaultPetName = "cat";
+
+    public UpgradeShop.PetUpgrades getitemKind(int uniqueId)
+    {
+        SharedItem item = getItemByUniqueID(uniqueId);
+        return item != null ? item.type : UpgradeShop.PetUpgrades.None;
+    }
+
     public List<SharedItem.Badge> getitemsBadgees(int uniqueId)
     {
         SharedItem item = getItemByUniqueID(uniqueId);

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.Purchasing;
-using Store;
 
 /// <summary>
 /// Store pack card for coins or energy, bought through the in-app purchase flow.

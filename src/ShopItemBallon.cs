@@ -28,7 +28,7 @@ public class ShopItemBallon : MonoBehaviour
     /// Items get 1-based indices, matching the player's upgrade path values. When invisible is true
     /// the lottery button starts at alpha 0, so FadeIcon can bring it in.
     /// </summary>
-    public void Init(Closet closet, string currentPet, bool invisible)  
+    public void Init(Closet closet, string currentPet, bool invisible = false)  
     {
         this.closet = closet;
         this.currentPet = currentPet;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Chui.ComponentGroup;
-using Holoville.HOTween.Core.Easing;
-using UnityEngine.UI;
 
 public class ShopPackItem : MonoBehaviour
 {

@@ -1,8 +1,5 @@
 using Chui;
 using UnityEngine;
-using UnityEngine.Assertions;
-using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using System;
 
 public class SnapScroll : Content {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Chui;
-using UnityEngine.UI;
 
 public class TryAgainPopup : MonoBehaviour
 {

@@ -1,8 +1,5 @@
 using UnityEngine;
 using Chui;
-using Chui.ComponentGroup;
-using Chui.Scroll;
-using UnityEngine.UI;
 
 public class TutorialWindow : MonoBehaviour
 {

@@ -341,7 +341,7 @@ public class UpgradeItem : MonoBehaviour {
 				{
 					// The mini-game gets the old and new balances before the deduction below, so
 					// it can animate the drop, e.g. 500 with price 120 gives 500 to 380.
-					go.GetComponent<MiniGameWindow>().enqueueSoftCurrency(@_.player.SoftCurrency, @_.player.playerData.SoftCurrency - priceOfItem);
+					go.GetComponent<MiniGameWindow>().enqueueSoftCurrency(@_.player.SoftCurrency, @_.player.playerData.SoftCurrency - priceOfItem, 0f, 0.5f);
 
 				}
 				@_.player.playerData.SoftCurrency -= priceOfItem;

@@ -1,6 +1,5 @@
 using Chui;
 using UnityEngine;
-using UnityEngine.Events;
 
 public class VisitFriendWindow : MonoBehaviour
 {

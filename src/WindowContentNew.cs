@@ -1,6 +1,4 @@
 using System;
-using C2;
-using C2.UI;
 using Chui;
 using UnityEngine;
 using System.Collections.Generic;

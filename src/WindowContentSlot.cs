@@ -1,4 +1,3 @@
-using C2.UI;
 using Chui;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Chui;
-using Holoville.HOTween;
 using System;
 using System.Collections;
 using System.Collections.Generic;

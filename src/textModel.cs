@@ -14,7 +14,7 @@ public class textModel{
 			return "parsing error";
 
 		if (entries.ContainsKey(lang)){
-			if (parameters != null){
+			if (parameters != null && parameters.Length > 0){
 				// Clones the invariant format so numbers group with spaces, 1234567 as "1 234 567"
 				// with an N0 placeholder, without changing the shared culture.
 				NumberFormatInfo numberFormat = (NumberFormatInfo)System.Globalization.CultureInfo.InvariantCulture.NumberFormat.Clone();
