@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/// <summary>
+/// One ranking row. A placeholder row (fake) shows only the dots that mark a gap in the list, or
+/// nothing when its balls are off.
+/// </summary>
+public class RankingElement : MonoBehaviour
+{
+    public PetTextContent rankText;
+    public PetTextContent nameText;
+    public PetTextContent scoreText;
+    public Avatar avatar;
+    public Texture defaultAvatar;
+    public GameObject content;
+    public GameObject balls;
+    public GameObject meHighlight;
+    public GameObject friendIcon;
+
+    public void Init(RankingData data)
+    {
+        content.SetActive(!data.fake);
+        balls.SetActive(data.fake && data.ballsVisible);
+        meHighlight.SetActive(!data.fake && data.isItMe);
+        friendIcon.SetActive(!data.fake && data.isAFriend);
+        if (data.fake)
+        {
+            return;
+        }
+        rankText.text = data.rankingNumber.ToString();
+        nameText.text = string.IsNullOrEmpty(data.name) ? string.Empty : data.name;
+        // A missing score is kept as -1 and shown as a dash.
+        scoreText.text = data.score < 0 ? "-" : data.score.ToString();
+        if (string.IsNullOrEmpty(data.facebookId))
+        {
+            avatar.SetIcon(defaultAvatar);
+        }
+        else
+        {
+            avatar.Init(data.facebookId);
+        }
+    }
+}

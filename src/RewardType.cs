@@ -1,0 +1,10 @@
+/// <summary>
+/// What a reward in the reward popup grants.
+/// </summary>
+public enum RewardType
+{
+    SC,
+    Energy,
+    ShareItem,
+    PartyScore
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of the server replies that carry a result object.
+/// </summary>
+public class ServerResponse
+{
+}
