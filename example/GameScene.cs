@@ -13,7 +13,7 @@ public static class GameScene
 	static readonly (string slot, Type[] scripts)[] windows = {
 		("loginWindow", new[] { typeof(WindowLogin) }),
 		("modalPopup", new[] { typeof(ModalPopup) }),
-		("miniGameWindow", new[] { typeof(MiniGameWindow), typeof(MiniGameTutorial), typeof(TutorialGui), typeof(Animator) }),
+		("miniGameWindow", new[] { typeof(MiniGameWindow), typeof(MiniGameTutorial), typeof(TutorialGui), typeof(Animator), typeof(SendPetTutorial) }),
 		("choosePetWindow", new[] { typeof(ChoosePetWindow) }),
 		("softCurrencyShopWindow", new[] { typeof(SoftCurrencyShop) }),
 		("chooseClothesWindow", new[] { typeof(ChooseClothesWindow) }),
@@ -31,8 +31,8 @@ public static class GameScene
 		("invitePopup", new[] { typeof(InvitePopup) }),
 		("visitFriendWindow", new[] { typeof(VisitFriendWindow) }),
 		("fbConnectSuccess", new[] { typeof(FbConnectSuccess) }),
-		("petChooserWindow", new[] { typeof(PetChooserWindow), typeof(UnlockPetTutorial) }),
-		("beautyContestWindow", new[] { typeof(BeautyContestWindow) }),
+		("petChooserWindow", new[] { typeof(PetChooserWindow) }),
+		("beautyContestWindow", new[] { typeof(BeautyContestWindow), typeof(Animator) }),
 		("joinBeautyContestWindow", new[] { typeof(JoinBeautyContestWindow) }),
 		("playerPartySelector", new[] { typeof(PlayerPartySelector), typeof(TutorialGui) }),
 		("partyWindow", new[] { typeof(PartyWindow), typeof(TutorialGui) }),
@@ -43,7 +43,7 @@ public static class GameScene
 		("tutorialWindow2", new[] { typeof(TutorialWindow) }),
 		("languageWindow", new[] { typeof(Language) }),
 		("RewardModalPopup", new[] { typeof(RewardModalPopup) }),
-		("newBeautyContestWindow", new[] { typeof(BeautyContestWindow) }),
+		("newBeautyContestWindow", new[] { typeof(BeautyContestWindow), typeof(Animator) }),
 		("beautyContestTutorial", new[] { typeof(BeautyContestTutorial) }),
 		("petViewWindow", new[] { typeof(PetViewWindow) }),
 		("inviteOtherWaysPopup", new[] { typeof(InviteOtherWaysPopup) }),
@@ -51,9 +51,9 @@ public static class GameScene
 		("fbInviteFriendsPopup", new[] { typeof(FbInviteFriendsPopup) }),
 		("rankingMenu", new[] { typeof(RankingMenu) }),
 		("levelUpPopup", new[] { typeof(LevelUpWindow) }),
-		("closetWindow", new[] { typeof(Closet) }),
+		("closetWindow", new[] { typeof(Closet), typeof(Animator) }),
 		("giftShop", new[] { typeof(GiftShop) }),
-		("giftWindow", new[] { typeof(GiftWindow) }),
+		("giftWindow", new[] { typeof(GiftWindow), typeof(Animator) }),
 		("assetBundlePopup", new[] { typeof(AssetBundlePopup) }),
 		("assetBundleSmall", new[] { typeof(AssetBundlePopup) }),
 		("userProfile", new[] { typeof(UserProfile) }),
@@ -63,6 +63,8 @@ public static class GameScene
 		("cardShopWindow", new[] { typeof(CardShopWindow) }),
 		("likersList", new[] { typeof(LikeList) }),
 	};
+
+	public static bool IsWindow(string name) { return windows.Any(w => w.scripts[0].Name == name); }
 
 	/// <summary>The pets of the server's model, each a prefab with the pet's scripts.</summary>
 	static readonly string[] petNames = { "cat", "dog", "bunny" };
@@ -82,7 +84,8 @@ public static class GameScene
 	{
 		_.HttpsBackendUrl = backendUrl;
 		Engine.SceneLoader = name => { Engine.Reset(); Build(backendUrl); };
-		foreach (var w in windows) Engine.RegisterPrefab(WindowPath(w.slot), w.scripts);
+		// Every window is a Chui widget besides its scripts.
+		foreach (var w in windows) Engine.RegisterPrefab(WindowPath(w.slot), w.scripts.Append(typeof(AnchoredWidget)).ToArray());
 		Engine.RegisterPrefab("GoogleAnalytics/GAv3release", typeof(GoogleAnalyticsV3));
 		foreach (var pet in petNames) {
 			Engine.RegisterPrefab("Pets/" + pet, typeof(PetInfo), typeof(Animator), typeof(PetBehaviour), typeof(PetMaterialsContainer));
@@ -100,6 +103,77 @@ public static class GameScene
 		welcome.AddBehaviour(new WelcomeWindowBehaviour());
 		welcome.AddTransition("Close", "Closed");
 
+		// The mini-game window's tutorial points at the window's own parts; the pet catcher (the tutorial's glasku catcher) takes the taps on the pet.
+		var miniPrefab = Resources.Load<GameObject>(WindowPath("miniGameWindow"));
+		var miniWindow = miniPrefab.GetComponent<MiniGameWindow>();
+		var miniTutorial = miniPrefab.GetComponent<MiniGameTutorial>();
+		miniTutorial.spinButton = miniWindow.spinButton.gameObject;
+		miniTutorial.gameWheel = miniWindow.wheel.gameObject;
+		miniTutorial.shopButton = miniWindow.shopButton.gameObject;
+		miniTutorial.giftsButton = miniWindow.gifts;
+		miniTutorial.petAndIsland = miniWindow.petIslandContainer.gameObject;
+		miniTutorial.pet = miniWindow.petIslandContainer.pet;
+		miniTutorial.glaskuCatcher.AddComponent<PetPetterCatcher>();
+		// The contest tutorial points at the window's energy bar (its spin background) and shop button.
+		var sendPet = miniPrefab.GetComponent<SendPetTutorial>();
+		sendPet.energyBar = miniWindow.energyBarObj;
+		Engine.AddPart(sendPet.energyBar, "bg_spin");
+		sendPet.shopButton = miniWindow.shopButton.gameObject;
+
+		// The wheel: its disc (Wheel with one ending, and the disc's animator), its eight slots in order, the four
+		// coin bursts, and its links to the window, the spin button and the pet's holder.
+		var gameWheel = miniWindow.wheel;
+		gameWheel.miniGame = miniPrefab;
+		gameWheel.spin = miniWindow.spinButton.gameObject;
+		gameWheel.animal = miniWindow.petIslandContainer.pet;
+		gameWheel.actions = new[] { "sc1", "sc2", "sc3", "sc4", "food", "energy", "party", "bc" };
+		gameWheel.particles = Enumerable.Range(1, 4).Select(i => Engine.AddPart(gameWheel.gameObject, "coins" + i, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).ToArray();
+		// The coin bursts play once, from Play.
+		foreach (var coins in gameWheel.particles) { coins.loop = false; coins.playOnAwake = false; }
+		var disc = Engine.AddPart(gameWheel.wheel, "disc", typeof(Wheel), typeof(Animator)).GetComponent<Wheel>();
+		disc.endings = new System.Collections.Generic.List<Wheel.EndAnimation> { new Wheel.EndAnimation { clip = disc.startClip, trigger = "End", weight = 1f } };
+
+		// The shops' pack templates (the gift shop's cards, the soft-currency shop's items) hold an icon per pack size (no art here).
+		var packIcons = Enumerable.Range(0, 4).Select(i => (Texture)new Texture2D(4, 4)).ToArray();
+		var giftShop = Resources.Load<GameObject>(WindowPath("giftShop")).GetComponent<GiftShop>();
+		foreach (var card in new[] { giftShop.coinsCard, giftShop.energyCard }) {
+			var shopCard = card.GetComponent<ShopCard>();
+			shopCard.softCurrencyTextures = shopCard.energyTextures = packIcons;
+		}
+		var packItem = Resources.Load<GameObject>(WindowPath("softCurrencyShopWindow")).GetComponent<SoftCurrencyShop>().packPrefab.GetComponent<ShopPackItem>();
+		packItem.softCurrencyTextures = packItem.energyTextures = packIcons;
+
+		// The SC bar (stars, coins, the "+" add button) is the one sub-prefab that the mini-game window's and the gift shop's injectors hold.
+		Engine.RegisterPrefab("UI/SCBar", typeof(SCBarContainer));
+		var scBar = Resources.Load<GameObject>("UI/SCBar");
+		scBar.GetComponent<SCBarContainer>().addButton.gameObject.AddComponent<AddButton>();
+		foreach (var injector in new[] { miniWindow.scBarInjector, giftShop.scBarInjector }) {
+			UnityEngine.Object.DestroyImmediate(injector.prefab.transform.parent.gameObject);
+			injector.prefab = scBar;
+		}
+
+		// The gift window: three badge slots, the level bar its injector holds, and the gift boxes, whose
+		// controller falls on "Open", ejects a card on "Eject" and hides on "Hide", telling the window at each state's end.
+		var giftWindow = Resources.Load<GameObject>(WindowPath("giftWindow")).GetComponent<GiftWindow>();
+		giftWindow.badges = Enumerable.Range(0, 3).Select(i => Engine.AddPart(giftWindow.gameObject, "badge" + i, typeof(BadgeItem))).ToArray();
+		Engine.AddPart(giftWindow.levelUpBarInjector, "levelUpBar", typeof(LevelUpBar), typeof(Animator));
+		foreach (var box in new[] { "gift_timed", "gift_sc", "gift_gold" }) {
+			Engine.RegisterPrefab("UI/GiftShop/prefabs/" + box, typeof(Animator));
+			var boxAnimator = Resources.Load<GameObject>("UI/GiftShop/prefabs/" + box).GetComponent<Animator>();
+			boxAnimator.AddBehaviour(new GiftBoxFallen(), "Fall");
+			boxAnimator.AddBehaviour(new GiftBoxBehaviour(), "Eject");
+			boxAnimator.AddBehaviour(new GiftBoxHideBehaviour(), "Hide");
+			boxAnimator.AddBehaviour(new GiftBoxSoundBehaviour());
+			foreach (var state in new[] { "Open", "Eject", "Hide" }) boxAnimator.AddTransition(state, state == "Open" ? "Fall" : state);
+		}
+		var cardShop = Resources.Load<GameObject>(WindowPath("cardShopWindow")).GetComponent<CardShopWindow>();
+		cardShop.badges = Enumerable.Range(0, 3).Select(i => Engine.AddPart(cardShop.gameObject, "badge" + i, typeof(BadgeItem))).ToArray();
+		foreach (var badge in cardShop.badges) badge.SetActive(false);
+
+		SocialPrefabs();
+		ContestPrefabs();
+		ClosetPrefabs();
+
 		var scene = new GameObject("Game");
 		scene.SetActive(false);
 
@@ -111,7 +185,6 @@ public static class GameScene
 		game._service = game.gameObject.AddComponent<Service>();
 		game._windowsCatalogue = catalogue.gameObject;
 		game._windowManager = Add<WindowManager>(scene, "WindowManager");
-		game._windowManager.cloudTransition = Add<CloudTransition>(game._windowManager.gameObject, "CloudTransition");
 		game._audioManager = Add<AudioManager>(scene, "AudioManager");
 		game._audioManager.musicManager = Add<MusicManager>(game._audioManager.gameObject, "MusicManager");
 		game._pets = Add<Pets>(scene, "Pets");
@@ -121,6 +194,8 @@ public static class GameScene
 		game.root = Add<Root>(scene, "Root").gameObject;
 		game._perspectiveCamera = Add<Camera>(scene, "PerspectiveCamera");
 		game.root.GetComponent<Root>().slaveCameras.Add(Add<Camera>(game.root, "UICamera"));
+		// The cloud transition sits on the UI root, whose cameras it reads.
+		game._windowManager.cloudTransition = game.root.AddComponent<CloudTransition>();
 		game.fpsCounter = Add<FpsCounter>(scene, "FpsCounter").gameObject;
 		Add<SharedItemsCollection>(scene, "SharedItems");
 		Add<BezierCurve>(scene, "cardStatsContainer");
@@ -128,6 +203,132 @@ public static class GameScene
 
 		scene.SetActive(true);
 		return game;
+	}
+
+	/// <summary>What the party, profile, list and ranking prefabs hold that blanks cannot stand for.</summary>
+	static void SocialPrefabs()
+	{
+		// The party window's rhythm game (its own prefab): four lanes, each a straight curve one unit up, with
+		// its lane model, tap button, bubble and pop burst.
+		Engine.RegisterPrefab("Party/MusicMiniGame", typeof(MusicMiniGame));
+		var music = Resources.Load<GameObject>("Party/MusicMiniGame");
+		var game = music.GetComponent<MusicMiniGame>();
+		Func<string, GameObject[]> four = part => Enumerable.Range(0, 4).Select(i => Engine.AddPart(music, part + i)).ToArray();
+		game.lanes = four("lane").ToList();
+		foreach (var lane in game.lanes) lane.AddComponent<BezierCurve>().points = new[] { Vector3.zero, new Vector3(0, 1, 0) };
+		game.lanesModels = four("laneModel").ToList();
+		game.buttons = four("laneButton").ToList();
+		game.musicObjectGenerator.musicDots = four("bubble");
+		game.musicObjectGenerator.poppingParticles = four("burst");
+		Resources.Load<GameObject>(WindowPath("partyWindow")).GetComponent<PartyWindow>().minigameToCreate = music;
+
+		// The lists' scrolls move their rows with a vertical row manager, four rows of 270 high.
+		foreach (var scroll in new[] {
+			Resources.Load<GameObject>(WindowPath("rankingMenu")).GetComponent<RankingMenu>().masterScroll,
+			Resources.Load<GameObject>(WindowPath("friendsList")).GetComponent<FriendsList>().masterScroll,
+			Resources.Load<GameObject>(WindowPath("likersList")).GetComponent<LikeList>().masterScroll,
+			Resources.Load<GameObject>(WindowPath("multiFriendSelector")).GetComponent<MultiFriendSelector>().masterScroll }) {
+			scroll.manager = Engine.AddPart(scroll.gameObject, "rows", typeof(AxisYItemManager), typeof(AnchoredWidget), typeof(BoxCollider)).GetComponent<AxisYItemManager>();
+			FixedSize(scroll.manager.GetComponent<AnchoredWidget>(), 1000, 4 * 270);
+		}
+
+		// The profile: the header's five stat tiles (pets, friends, ranking, items, contests) with their icons, and
+		// each section injected from its own prefab: photo pages of two, item pages of two, ranking history of three.
+		var profile = Resources.Load<GameObject>(WindowPath("userProfile")).GetComponent<UserProfile>();
+		profile.profileHeader.statsItemsInjectors = Enumerable.Range(0, 5).Select(i => Engine.AddPart(profile.profileHeader.gameObject, "stat" + i)).ToArray();
+		profile.profileHeader.statsItemTextures = Enumerable.Range(0, 5).Select(i => (Texture)new Texture2D(64, 64)).ToArray();
+		foreach (var (slot, type, width, height) in new[] {
+			(profile.bestPhotosElement, typeof(BestPhotoElement), 2 * 420f, 520f), (profile.newPhotosElement, typeof(BestPhotoElement), 2 * 420f, 520f),
+			(profile.bestItemsElement, typeof(BestItemsElement), 2 * 638f, 800f), (profile.rankingElement, typeof(RankingRankElement), 1200f, 3 * 200f) }) {
+			Engine.RegisterPrefab("Profile/" + slot.name, type);
+			var section = Resources.Load<GameObject>("Profile/" + slot.name);
+			FixedSize(((ProfileElement)section.GetComponent(type)).slotsManager.itemManager.gameObject.AddComponent<AnchoredWidget>(), width, height);
+			slot.AddComponent<Injector>().prefab = section;
+		}
+		// The best items' card: its three badge slots inject a badge.
+		Engine.RegisterPrefab("Profile/Badge", typeof(BadgeItem));
+		Engine.RegisterPrefab("Profile/ItemCard", typeof(CardElement), typeof(AnchoredWidget));
+		var card = Resources.Load<GameObject>("Profile/ItemCard").GetComponent<CardElement>();
+		foreach (var badge in new[] { card.slotIBadge, card.slotIIBadge, card.slotIIIBadge }) badge.AddComponent<Injector>().prefab = Resources.Load<GameObject>("Profile/Badge");
+		Resources.Load<GameObject>("Profile/bestItemsElement").GetComponent<BestItemsElement>().slotsManager.itemManager.contentPrefab = card.gameObject;
+
+		// The mini-game window's slide-out menu, with its inbox count.
+		Engine.AddPart(Resources.Load<GameObject>(WindowPath("miniGameWindow")).GetComponent<MiniGameWindow>().menuHolder, "menu", typeof(MenuMenu), typeof(Animator));
+
+		// The photo window's comments page: its first row is the "write a comment" area, the comments follow it.
+		var photo = Resources.Load<GameObject>(WindowPath("photoDetails")).GetComponent<PhotoWindow>();
+		photo.commentsContainer.AddComponent<PetPackLayout>().itemsToPack.Add(photo.sendCommentClickableArea);
+	}
+
+	/// <summary>What the contest prefabs hold that blanks cannot stand for.</summary>
+	static void ContestPrefabs()
+	{
+		// Each pet prefab names its pet.
+		foreach (var pet in petNames) Resources.Load<GameObject>("Pets/" + pet).GetComponent<PetInfo>().petName = pet;
+
+		// The pet chooser's contest and must-unlock panels start hidden.
+		var chooser = Resources.Load<GameObject>(WindowPath("petChooserWindow")).GetComponent<PetChooserWindow>();
+		chooser.isInContestWindow.SetActive(false);
+		chooser.mustUnlockMiniWindow.SetActive(false);
+
+		// The contest stages (a bundle prefab per contest theme): the stage with the pet's and the gadget's spots.
+		foreach (var theme in new[] { "cute", "elegant", "party", "sporty" }) {
+			Engine.RegisterPrefab(theme, typeof(ChangeBcStage));
+			var stage = Resources.Load<GameObject>(theme);
+			Engine.AddPart(stage, "petCenter_pos");
+			Engine.AddPart(stage, "petGadget_pos");
+		}
+
+		// The closet's contest header: three requirement rows (each a widget holding the row with its blink animator)
+		// and the spots for one, two or three rows.
+		var closet = Resources.Load<GameObject>(WindowPath("closetWindow")).GetComponent<Closet>();
+		var header = closet.beforeBCHeader.GetComponent<BeforeBCHeaderContainer>();
+		header.requirements = Enumerable.Range(0, 3).Select(i => {
+			var row = Engine.AddPart(header.gameObject, "requirement" + i, typeof(AnchoredWidget));
+			Engine.AddPart(row, "row", typeof(BCRequierment), typeof(Animator), typeof(AnchoredWidget));
+			return row;
+		}).ToArray();
+		header.slotII = Enumerable.Range(0, 2).Select(i => Engine.AddPart(header.gameObject, "slotII" + i)).ToArray();
+		header.slotIII = Enumerable.Range(0, 3).Select(i => Engine.AddPart(header.gameObject, "slotIII" + i)).ToArray();
+		// The closet's pet camera renders the contest photo into its texture.
+		closet.petCamera.targetTexture = new RenderTexture(256, 256, 24);
+	}
+
+	static void ClosetPrefabs()
+	{
+		var closet = Resources.Load<GameObject>(WindowPath("closetWindow")).GetComponent<Closet>();
+		// The category buttons, Heads to Skins, each in a slot of its column, each with a notification dot.
+		var holder = closet.categoryHolder;
+		holder.categoryButtons = Enumerable.Range(0, 7).Select(i => Engine.AddPart(Engine.AddPart(holder.gameObject, "slot" + i), "categoryButton" + i, typeof(AnchoredWidget))).ToArray();
+		holder.categoryNotfications = Enumerable.Range(0, 7).Select(i => Engine.AddPart(holder.gameObject, "notification" + i)).ToArray();
+		// The shop bottom: the balloon's four upgrade items, the chooser's category buttons (five parts and the pet avatar), the five sashes.
+		var bottom = closet.shopBottom.GetComponent<ShopBottomCloset>();
+		bottom.ballon.items = Enumerable.Range(1, 4).Select(i => Engine.AddPart(bottom.ballon.gameObject, "item" + i, typeof(ShopItemCloset))).ToArray();
+		bottom.chooser.categoryButtons = Enumerable.Range(0, 6).Select(i => Engine.AddPart(bottom.chooser.gameObject, "categoryButton" + i, typeof(InsideColoringController), typeof(Animator)).GetComponent<InsideColoringController>()).ToArray();
+		var sashes = Engine.AddPart(bottom.chooser.backgroundSash, "sashes", typeof(SashKeeper)).GetComponent<SashKeeper>();
+		sashes.sashes = Enumerable.Range(0, 5).Select(i => Engine.AddPart(sashes.gameObject, "sash" + i, typeof(Animator))).ToArray();
+		// The item scroll, four tiles wide: a horizontal manager pooling item tiles.
+		Engine.RegisterPrefab("Closet/DynamicItem", typeof(DynamicItem), typeof(AnchoredWidget), typeof(BoxCollider));
+		Engine.RegisterPrefab("Closet/ItemScrollElement", typeof(ItemScrollElement), typeof(AnchoredWidget), typeof(MeshRenderer));
+		var manager = Engine.AddPart(closet.masterScroll.gameObject, "manager", typeof(AxisXitemManager), typeof(AnchoredWidget), typeof(BoxCollider)).GetComponent<AxisXitemManager>();
+		manager.emptyDynamic = Resources.Load<GameObject>("Closet/DynamicItem").GetComponent<DynamicItem>();
+		manager.contentPrefab = Resources.Load<GameObject>("Closet/ItemScrollElement");
+		closet.masterScroll.manager = manager;
+		closet.masterScroll.GetComponent<AnchoredWidget>().Width = manager.GetComponent<AnchoredWidget>().Width = 4 * 315f;
+		// The unlock balloon the closet's injector holds.
+		closet.ballonWithUnlock.prefab.GetComponent<SimpleBallon>();
+		// The item card window: the big card its injector holds.
+		var levelUp = Resources.Load<GameObject>(WindowPath("levelUpPopup")).GetComponent<LevelUpWindow>();
+		Engine.AddPart(levelUp.cardInjector, "card", typeof(CardContentContainer));
+	}
+
+	/// <summary>A widget of a fixed size, whatever its parent's: its anchors at the parent's centre.</summary>
+	static void FixedSize(AnchoredWidget widget, float width, float height)
+	{
+		widget.leftAnchor = new Anchor(0.5f) { offset = -width / 2 };
+		widget.rightAnchor = new Anchor(0.5f) { offset = width / 2 };
+		widget.bottomAnchor = new Anchor(0.5f) { offset = -height / 2 };
+		widget.topAnchor = new Anchor(0.5f) { offset = height / 2 };
 	}
 
 	static T Add<T>(GameObject parent, string name) where T : Component

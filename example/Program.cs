@@ -22,7 +22,7 @@ public static class Program
 			Engine.Frame(1f / 30f);
 			// No screen here: say which windows are open whenever that changes.
 			var open = string.Join(", ", _.windowManager.transform.Cast<Transform>().Select(t => t.gameObject)
-				.Where(g => g.activeSelf && g != _.windowManager.cloudTransition.gameObject && g != _.windowManager.blendePrefab).Select(g => g.name));
+				.Where(g => g.activeSelf && GameScene.IsWindow(g.name)).Select(g => g.name));
 			if (open != shown) Console.WriteLine("[screen] " + (shown = open));
 			Thread.Sleep(33);
 		}

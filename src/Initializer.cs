@@ -185,6 +185,7 @@ public class Initializer
 
 
 		_.cookies = new Cookies (res.authId);
+		_.gameId = res.gameId;
 		_.endpoints.GetGameModel ((GameModel gm) => {
 			_.endpoints.RegisterInitStep ("GameModel");
 

@@ -64,7 +64,7 @@ public class PartyStarter
             }
             else
             {
-                var invitePopup = @_.windowManager.OpenWindow(@_.WindowsCatalogue.fbConnectPopup).GetComponent<FbInviteFriendsPopup>();
+                var invitePopup = @_.windowManager.OpenWindow(@_.WindowsCatalogue.fbInviteFriendsPopup).GetComponent<FbInviteFriendsPopup>();
                 invitePopup.Init(checkAndOpen);
             }
         });

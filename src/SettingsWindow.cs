@@ -189,7 +189,7 @@ public class SettingsWindow : MonoBehaviour
 		// the icon is drawn.
 		googlePlayIcon.GetComponent<Renderer>().material.SetVector("_Params", new Vector4(1,1,1,1));
 		googlePlayLogin.normal = logoutButtonStyle;
-		googlePlayLogin.SetText(_.lockit.Get("settings_btn_log_in", _.language));
+		googlePlayLogin.SetText(_.lockit.Get("settings_btn_log_out", _.language));
 		googlePlayLogin.OnClicked.Set((ti) => {
 			SocialServisesHelper.Logout();
 			PlayerPrefs.SetInt("ask_for_social_login_rejected", 1);

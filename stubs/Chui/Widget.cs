@@ -22,8 +22,9 @@ namespace Chui
         [NonSerialized] bool changed;
         [NonSerialized] int changeAge;
 
-        public float Width { get { return width; } set { Resize(value, float.NaN); } }
-        public float Height { get { return height; } set { Resize(float.NaN, value); } }
+        // A prefab's widget has its size from the start (laid out in the editor), so a read before its first layout lays it out.
+        public float Width { get { Settle(); return width; } set { Resize(value, float.NaN); } }
+        public float Height { get { Settle(); return height; } set { Resize(float.NaN, value); } }
         public float Depth { get { return depth; } set { depth = value; MarkChanged(); } }
 
         /// <summary>Multiplies the colour of the contents.</summary>
@@ -94,6 +95,7 @@ namespace Chui
         }
 
         protected virtual void Layout() { }
+        internal virtual void Settle() { }
 
         protected virtual void Changed()
         {
@@ -174,6 +176,8 @@ namespace Chui
             FitAnchors(transform.localPosition, w, h);
             base.Resize(w, h);
         }
+
+        internal override void Settle() { EnsureLaidOut(); }
 
         void EnsureLaidOut()
         {

@@ -39,7 +39,8 @@ namespace GameServer
             Add("ChoosePet", (p, a) =>
             {
                 string pet = Animal(Str(a, 1, "pet"))["animal_id"].GetValue<string>();
-                p.Data["name"] = Str(a, 0, "playerName");
+                // No name given (the name popup sent its own ChooseName) keeps the player's name.
+                if (Str(a, 0, "playerName") != null) p.Data["name"] = Str(a, 0, "playerName");
                 // A player with only the starting pet swaps it for the chosen one; others choose among their own pets.
                 if (p.Clothes(pet) == null)
                 {
@@ -97,6 +98,8 @@ namespace GameServer
                 Pay(p, price);
                 string key = part + "Level";
                 p.Data["upgrades"][key] = Math.Max((int)Num(p.Data["upgrades"][key]), level);
+                // The bought item (levels 1-4 are the items themselves) is put on the player's pet, as the game shows it at once.
+                if (level < 5 && p.Clothes(p.Pet) != null) p.Clothes(p.Pet)[part] = level;
                 JsonObject item = RollItem(x => (string)x["type"] == part);
                 var ids = new JsonArray();
                 if (item != null) { p.AddItem(ItemId(item)); ids.Add(ItemId(item)); }
@@ -155,21 +158,30 @@ namespace GameServer
                     sc = price != null ? Num(price) : value;
                     p.Coins += sc;
                 }
-                else if (action == "food") { food = value; p.Food = Math.Min(100, p.Food + value); }
+                else if (action == "food") { food = Math.Min(100, p.Food + value) - p.Food; p.Food += food; }
                 else if (action == "play") { p.Play = Math.Min(100, p.Play + value); }
                 else if (action == "energy") { energy = value; p.Energy += value; }
                 else if (action == "bc") contestants = Contest(p);
+                // The game adds foodDiffrence to the reply's food meter (GameWheel.cs:242), as the tutorial's replies
+                // report food: the reply's meter is the one before the gain.
+                JsonObject data = p.Snapshot();
+                data["meters"]["food"]["value"] = p.Food - food;
+                bool bcTutorial = StartBcTutorial;
+                StartBcTutorial = false;
                 return new JsonObject
                 {
-                    ["action"] = action, ["playerData"] = p.Snapshot(), ["contestants"] = contestants, ["startBcTutorial"] = false,
+                    ["action"] = action, ["playerData"] = data, ["contestants"] = contestants, ["startBcTutorial"] = bcTutorial,
                     ["scDiffrence"] = (int)sc, ["foodDiffrence"] = food, ["energyDiffrence"] = energy
                 };
             });
             Add("PetThePet", (p, a) =>
             {
-                double gain = Num(Global[Str(a, 0, "how") == "play" ? "play_fun" : "stroke_fun"]);
-                p.Play = Math.Min(100, p.Play + gain);
-                return new JsonObject { ["playerData"] = p.Snapshot(), ["playDiffrence"] = gain };
+                double gain = Math.Min(100, p.Play + Num(Global[Str(a, 0, "how") == "play" ? "play_fun" : "stroke_fun"])) - p.Play;
+                p.Play += gain;
+                // The game adds playDiffrence to the reply's play meter (PetPetterCatcher.cs:50): the meter before the gain.
+                JsonObject data = p.Snapshot();
+                data["meters"]["play"]["value"] = p.Play - gain;
+                return new JsonObject { ["playerData"] = data, ["playDiffrence"] = gain };
             });
             Add("CheckIfAbleToUnlockPet", (p, a) =>
             {
@@ -335,7 +347,9 @@ namespace GameServer
             Add("GetMultipleBasicInfo", (p, a) =>
             {
                 var ids = (Arg(a, 0, "playerIds") as JsonArray ?? new JsonArray()).Select(n => (int)Num(n)).ToList();
-                return new JsonObject { ["friends"] = new JsonArray(Friends(null).Where(f => ids.Contains((int)Num(f["id"]))).ToArray()) };
+                var all = Friends(null).ToList();
+                // In the order asked (the game pairs them with its comments by position).
+                return new JsonObject { ["friends"] = new JsonArray(ids.Select(id => all.FirstOrDefault(f => (int)Num(f["id"]) == id)).Where(f => f != null).Select(f => (JsonNode)f.DeepClone()).ToArray()) };
             });
             Add("GetFriend", (p, a) =>
             {
@@ -346,7 +360,9 @@ namespace GameServer
             Add("GetPartyFriendsFacebook", (p, a) => PartyFriends(p));
             Add("PartyHard", (p, a) =>
             {
-                FriendData(Int(a, 0, "friendId"));
+                // 0 is the game's own party animal (no friend picked, PartyWindow.CreateInstance).
+                int friend = Int(a, 0, "friendId");
+                if (friend != 0) FriendData(friend);
                 Int(a, 1, "score");
                 p.Coins += PartyReward(p);
                 return p.Snapshot();
@@ -356,13 +372,14 @@ namespace GameServer
                 Player who = Players.Values.FirstOrDefault(x => x.Id == Int(a, 0, "playerId")) ?? throw new RpcError(GameRule, "unknown player");
                 return new JsonObject
                 {
-                    ["profileLikes"] = new JsonArray(who.ProfileLikers.Select(l => (JsonNode)(Players.Values.FirstOrDefault(x => x.Id == l.playerId)?.Name ?? "")).ToArray()),
+                    ["profileLikes"] = new JsonArray(who.ProfileLikers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
                     ["name"] = who.Name, ["paws"] = who.Stars.ToString(), ["fbId"] = "", ["friendsCount"] = (Players.Count - 1).ToString(),
                     ["bcCounter"] = who.Creations.Count.ToString(), ["playerRank"] = "0", ["rankingHistory"] = new JsonArray(),
                     ["creationHistory"] = new JsonArray(who.Creations.Select(c => (JsonNode)new JsonObject
                     {
                         ["id"] = c.Id, ["timestamp"] = c.Timestamp, ["photoUrl"] = "", ["totalScore"] = 0,
-                        ["likers"] = new JsonArray(c.Likers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()), ["comments"] = new JsonArray()
+                        ["likers"] = new JsonArray(c.Likers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
+                        ["comments"] = new JsonArray(c.Comments.Select(m => (JsonNode)new JsonObject { ["player"] = m.playerId.ToString(), ["comment"] = m.text, ["timestamp"] = m.at.ToString(), ["creationId"] = c.Id }).ToArray())
                     }).ToArray()),
                     ["playerData"] = who.Snapshot()
                 };
@@ -425,6 +442,7 @@ namespace GameServer
             p.Os = a.Count > 3 ? Str(a, 3, "os") : null;
             p.Platform = a.Count > 4 ? Str(a, 4, "platform") : null;
             Current = p;
+            Superseded = false;
             Tick(p);
             return new JsonObject { ["authId"] = p.AuthId, ["player"] = p.Snapshot(), ["newAccount"] = created, ["gameId"] = "1" };
         }
@@ -613,17 +631,17 @@ namespace GameServer
 
         // ---- contests ----
 
-        /// <summary>Seconds to the end of the contest's current period: a day, or a week for "week".</summary>
+        /// <summary>Seconds to the end of the contest's current period: a day, or a week for a "long" contest.</summary>
         static int SecondsLeft(JsonObject contest)
         {
-            long period = (string)contest["duration"] == "week" ? 7 * 86400 : 86400;
+            long period = (string)contest["duration"] == "long" ? 7 * 86400 : 86400;
             return (int)(period - DateTimeOffset.UtcNow.ToUnixTimeSeconds() % period);
         }
 
         static void JoinContest(Player p, string pet, int contestId, int seconds)
         {
             p.InContest.Add((pet, contestId, DateTime.UtcNow.AddSeconds(seconds)));
-            p.Creations.Add(new Player.Creation { Id = p.Id + "-" + (p.Creations.Count + 1), Pet = pet, ContestId = contestId, Timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+            p.Creations.Add(new Player.Creation { Id = p.Id + "." + (p.Creations.Count + 1), Pet = pet, ContestId = contestId, Timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
         }
 
         /// <summary>A BeautyContestResponse: three pairs from the other players and the model's fake pets.</summary>

@@ -35,6 +35,8 @@ namespace GameServer
             public int ContestId;
             public long Timestamp;
             public List<(int playerId, DateTime at)> Likers = new List<(int, DateTime)>();
+            /// <summary>Comments on the photo: who wrote what, when (unix seconds).</summary>
+            public List<(int playerId, string text, long at)> Comments = new List<(int, string, long)>();
         }
 
         public class Payment

@@ -42,11 +42,17 @@ namespace GameServer
         public Player Current;
         /// <summary>Rewarded-ad views not yet reported; a test sets it, the next PaymentPoke credits them to the current player.</summary>
         public int PendingAdViews;
+        /// <summary>The backend's choice of when the contest tutorial starts: the next spin's reply asks for it (a test sets it).</summary>
+        public bool StartBcTutorial;
         public Random Rng = new Random();
         /// <summary>Seconds from opening the timed gift to the next one, and between card-shop refills.</summary>
         public int TimedGiftSeconds = 4 * 3600, CardsSeconds = 24 * 3600;
         /// <summary>Print each call to the console.</summary>
         public bool Verbose;
+        /// <summary>The asset bundles the locale call lists (name, version), each served at /bundles/{name}; none by default.</summary>
+        public readonly Dictionary<string, int> Bundles = new Dictionary<string, int>();
+        /// <summary>Set when the current player's account signs in on another device: the session's calls are refused with "session superceded" until it logs in again.</summary>
+        public bool Superseded;
 
         public int Port { get; private set; }
         public string Url => "http://127.0.0.1:" + Port;
@@ -142,7 +148,15 @@ namespace GameServer
                 lock (Sync)
                 {
                     Calls.Add(("GetLocaleAndBundles", new List<object> { parts[3] }));
-                    reply = new JsonObject { ["bundles"] = new JsonArray(), ["locale"] = Locale.DeepClone() };
+                    reply = new JsonObject { ["bundles"] = new JsonArray(Bundles.Select(b => (JsonNode)new JsonObject { ["name"] = b.Key, ["version"] = b.Value, ["url"] = Url + "/bundles/" + b.Key }).ToArray()), ["locale"] = Locale.DeepClone() };
+                }
+            }
+            else if (ctx.Request.HttpMethod == "GET" && parts.Length == 2 && parts[0] == "bundles" && Bundles.ContainsKey(parts[1]))
+            {
+                lock (Sync)
+                {
+                    Calls.Add(("GetBundle", new List<object> { parts[1] }));
+                    reply = new JsonObject { ["bundle"] = parts[1], ["version"] = Bundles[parts[1]] };
                 }
             }
             else if (ctx.Request.HttpMethod == "POST" && parts.Length == 4 && parts[0] == "game" && parts[1] == "index" && parts[2] == "apiVersion")
@@ -181,6 +195,8 @@ namespace GameServer
             Func<Player, JsonArray, JsonNode> handler;
             if (!methods.TryGetValue(method, out handler))
                 return Error(id, MethodNotFound, "method not found");
+            if (Superseded && method != "Login" && method != "FacebookLogin")
+                return Error(id, GameRule, "session superceded");
             try
             {
                 if (Current == null && !noSession.Contains(method))

@@ -12,6 +12,7 @@ namespace UnityEngine
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
         HashSet<string> triggers = new HashSet<string>();
         List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        List<string> behaviourStates = new List<string>();
         string state = "";
         float stateEnterTime;
 
@@ -54,20 +55,22 @@ namespace UnityEngine
         /// <summary>Host: a transition of the controller (not here): the trigger moves the animator to the state on the next frame.</summary>
         public void AddTransition(string trigger, string stateName) { transitions[trigger] = stateName; }
         internal void TakeTransition(string trigger, string stateName) { triggers.Remove(trigger); MoveToState(stateName); }
-        /// <summary>Host: adds a StateMachineBehaviour, as the controller would carry.</summary>
-        public void AddBehaviour(StateMachineBehaviour b) { behaviours.Add(b); }
+        /// <summary>Host: adds a StateMachineBehaviour, as the controller would carry: on the named state only, or on every state (null).</summary>
+        public void AddBehaviour(StateMachineBehaviour b, string onState = null) { behaviours.Add(b); behaviourStates.Add(onState); }
+        bool On(int i, string s) { return behaviourStates[i] == null || behaviourStates[i] == s; }
 
         /// <summary>Leaves the current state (OnStateExit) and enters the named one (OnStateEnter).</summary>
         internal void MoveToState(string stateName)
         {
             var old = Info();
-            foreach (var b in behaviours.ToArray())
-                try { b.OnStateExit(this, old, 0); } catch (Exception e) { Engine.ReportException(e); }
+            string from = state;
+            foreach (var i in Enumerable.Range(0, behaviours.Count).Where(i => On(i, from)).ToArray())
+                try { behaviours[i].OnStateExit(this, old, 0); } catch (Exception e) { Engine.ReportException(e); }
             state = stateName ?? "";
             stateEnterTime = Time.time;
             var info = Info();
-            foreach (var b in behaviours.ToArray())
-                try { b.OnStateEnter(this, info, 0); } catch (Exception e) { Engine.ReportException(e); }
+            foreach (var i in Enumerable.Range(0, behaviours.Count).Where(i => On(i, state)).ToArray())
+                try { behaviours[i].OnStateEnter(this, info, 0); } catch (Exception e) { Engine.ReportException(e); }
         }
 
         internal override void AfterClone()
@@ -117,7 +120,7 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        List<Keyframe> k = new List<Keyframe>();
+        [SerializeField] List<Keyframe> k = new List<Keyframe>(); // serialized, as Unity keeps a curve's keys in a copy
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public Keyframe[] keys { get { return k.ToArray(); } set { k = (value ?? new Keyframe[0]).OrderBy(x => x.time).ToList(); } }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -159,6 +160,14 @@ namespace UnityEngine
             return t.IsAbstract ? null : t;
         }
 
+        static Component Enclosing(GameObject owner, Type type)
+        {
+            if (!typeof(MonoBehaviour).IsAssignableFrom(type) || type.Assembly == typeof(Cloner).Assembly || !Engine.prefabs.Values.Any(p => !p.destroyed && p.Get(type, false) != null)) return null;
+            for (var t = owner.transform; t != null; t = t.parent)
+                if (t.gameObject.Get(type, false) is Component c) return c;
+            return null;
+        }
+
         /// <summary>A placeholder part, inside a holder of its own as prefab parts sit inside their containers.</summary>
         static GameObject Part(GameObject owner, string name)
         {
@@ -184,6 +193,8 @@ namespace UnityEngine
                 {
                     var ct = Concrete(ft);
                     if (ct == null) continue;
+                    // A part's reference to the script of the window (an enclosing registered prefab) points at that window's own.
+                    if (Enclosing(owner, ct) is Component up) { f.SetValue(target, up); continue; }
                     var child = Part(owner, f.Name);
                     var comp = child.AddComponent(ct);
                     if (comp is MonoBehaviour && depth < 3 && path.Add(ct))

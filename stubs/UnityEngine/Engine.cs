@@ -60,6 +60,9 @@ namespace UnityEngine
             }
             foreach (var mb in list)
                 if (mb.live && mb.started && !mb.destroyed) Send(mb, "LateUpdate");
+            // Rendering draws nothing; the scripts on each active camera still get OnPostRender.
+            foreach (var mb in list)
+                if (mb.live && mb.started && !mb.destroyed && mb.go.Get(typeof(Camera), false) is Camera cam && cam.enabled) Send(mb, "OnPostRender");
             RunDestroys();
         }
 

@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The closet, the upgrade and item shops, item cards and pets.</summary>
+public class ClosetTests
+{
+	/// <summary>A player past the first-play tutorial, owning the given items, reaches the mini-game.</summary>
+	static MiniGameWindow PlayPastTutorial(GameHost game, params int[] items)
+	{
+		lock (game.Server.Sync) {
+			game.Server.NewPlayer["tutorialFinished"] = true;
+			foreach (var id in items) game.Server.NewPlayer["sharedItems"][id.ToString()] ??= 1;
+		}
+		return game.PlayAsNewPlayer();
+	}
+
+	/// <summary>Sets a field (dotted path) of a new player's data on the server before login.</summary>
+	static void Set(GameHost game, string path, object value)
+	{
+		lock (game.Server.Sync) {
+			System.Text.Json.Nodes.JsonNode n = game.Server.NewPlayer;
+			var keys = path.Split('.');
+			foreach (var k in keys.Take(keys.Length - 1)) n = n[k];
+			n[keys.Last()] = System.Text.Json.Nodes.JsonValue.Create(value);
+		}
+	}
+
+	static ShopItemCloset[] ShopItems(Closet closet) { return closet.shopBottom.GetComponent<ShopBottomCloset>().ballon.items.Select(i => i.GetComponentInChildren<ShopItemCloset>(true)).ToArray(); }
+
+	/// <summary>A player past the tutorial with the head path at 1 and coins for one more item opens the shop.</summary>
+	static Closet OpenShop(GameHost game, int coins, params int[] items)
+	{
+		Set(game, "upgrades.headLevel", 1);
+		Set(game, "clothes.cat.head", 1);
+		Set(game, "meters.softCurrency.value", coins);
+		game.Tap(PlayPastTutorial(game, items).shopButton);
+		var closet = game.WaitFor<Closet>(c => c.closetWindow);
+		Assert.True(game.RunUntil(() => game.Sent("GetPetsInBC") && closet.petsInBc != null));
+		return closet;
+	}
+
+	[Fact]
+	public void ClosetShopBuysTheNextItemOffersTheGiftShopAndSavesOnLeaving()
+	{
+		using var game = new GameHost();
+		var closet = OpenShop(game, 250, 24, 60);
+		var items = ShopItems(closet);
+		Assert.Equal(Closet.ClosetCategories.Heads, closet.getCurrentCategory());
+		Assert.Equal(new[] { ShopItemCloset.State.ActiveAndWearing, ShopItemCloset.State.CanBuy, ShopItemCloset.State.CantBuy, ShopItemCloset.State.CantBuy }, items.Select(i => i.currentState));
+		Assert.Equal("200 [icon:coin]", items[1].priceText.text);
+		Assert.Equal(new[] { 24, 60 }, closet.masterScroll.manager.managedItems.Select(d => ((ItemScrollData)d.currentData).shareItemId).Where(id => id > 0).OrderBy(id => id));
+
+		game.Tap(items[1]);
+		Assert.True(game.RunUntil(() => game.Sent("BuyItemUpgrade")));
+		Assert.Equal(new List<object> { "head", 2L, 200L }, game.Calls("BuyItemUpgrade").Single());
+		Assert.True(game.RunUntil(() => game.Server.Current.Coins == 50 && _.player.SoftCurrency == 50));
+		Assert.Equal(ShopItemCloset.State.ActiveAndWearing, items[1].currentState);
+		Assert.Equal(ShopItemCloset.State.CanBuy, items[2].currentState);
+
+		// 300 coins for the third with 50 left: the gift shop is offered.
+		game.Tap(items[2]);
+		var modal = game.WaitFor<Modal2Popup>(c => c.modal2Popup);
+		Assert.Equal(_.lockit.Get("closet_not_enought_monies"), modal.content.GetComponent<Chui.TextContent>().text);
+		game.Tap(modal.actionButton);
+		game.WaitFor<GiftShop>(c => c.giftShop);
+		Assert.Equal(1, game.Calls("BuyItemUpgrade").Count);
+
+		game.Tap(closet.quitButton);
+		game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
+		Assert.True(game.Sent("UpdateNewShareItems"));
+		Assert.Equal(2, (int)GameServer.Server.Num(game.Server.Current.Clothes("cat")["head"]));
+		Assert.Equal("cat", (string)game.Calls("SaveClothes").Single()[0]);
+		Assert.Null(game.Window(c => c.closetWindow));
+		Assert.Empty(game.Exceptions);
+	}
+
+	[Fact]
+	public void LotteryDrawBuysLevelFiveShowsTheWonItemAndReturnsToTheCategory()
+	{
+		using var game = new GameHost();
+		Set(game, "upgrades.legsLevel", 4);
+		Set(game, "clothes.cat.legs", 4);
+		Set(game, "meters.softCurrency.value", 600);
+		game.Tap(PlayPastTutorial(game).shopButton);
+		var closet = game.WaitFor<Closet>(c => c.closetWindow);
+		Assert.True(game.RunUntil(() => closet.petsInBc != null));
+		var bottom = closet.shopBottom.GetComponent<ShopBottomCloset>();
+		game.Tap(bottom.chooser.categoryButtons[(int)Closet.ClosetCategories.Shoes]);
+		Assert.Equal("500 [icon:coin]", bottom.ballon.lotteryfakeButton.GetComponent<PetButton>().text);
+		game.Tap(bottom.ballon.lotteryButton);
+		var lottery = game.WaitFor<ShareItemLottery>(c => c.shareItemLottery);
+		Assert.Equal(new List<object> { "legs", 5L, 500L }, game.Calls("BuyItemUpgrade").Single());
+		Assert.Equal(100, game.Server.Current.Coins);
+		game.Tap(lottery.openBallButton);
+		// The machine's animation ends with its event: the ball is out.
+		lottery.machineContainer.GetComponentInChildren<BallsContainer>().SignalEnd();
+		var reward = game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup);
+		string won = (string)game.Server.Current.Data["newSharedItems"].AsArray().Single();
+		string icon = (string)game.Server.Model["content"]["global_upgrades"].AsArray().Single(x => x["unique_id"].ToString() == won)["iconname"];
+		Assert.Equal(icon, reward.rewardRow.GetComponentInChildren<Chui.QuadContent>(true).material.mainTexture.name);
+		game.Tap(reward.claimButton);
+		var back = game.WaitFor<Closet>(c => c.closetWindow);
+		Assert.Equal(Closet.ClosetCategories.Shoes, back.getCurrentCategory());
+		Assert.Null(game.Window(c => c.shareItemLottery));
+		Assert.Empty(game.Exceptions);
+	}
+
+	static ItemScrollElement Tile(Closet closet, int itemId, string pet = "")
+	{
+		return closet.masterScroll.manager.managedItems.Select(d => d.content.GetComponent<ItemScrollElement>()).Single(e => e.data.shareItemId == itemId && e.data.petName == pet);
+	}
+
+	[Fact]
+	public void ClosetTilesPutOnHeadIslandAndPetAndClearTheNewBadge()
+	{
+		using var game = new GameHost();
+		Set(game, "newSharedItems", new[] { "24" });
+		var closet = OpenShop(game, 500, 24, 60, 9);
+		var tile = Tile(closet, 24);
+		Assert.True(tile.newBadge.activeSelf);
+		game.Tap(tile);
+		Assert.False(tile.newBadge.activeSelf);
+		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Island]);
+		game.Tap(Tile(closet, 9));
+		// The pets: the locked dog is shown dark, then the cat is chosen again.
+		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Pet]);
+		Assert.Equal(new[] { "bunny:False", "dog:False", "cat:True" }, closet.masterScroll.manager.managedItems.Select(d => (ItemScrollData)d.currentData).Where(d => d.petName != "doge").Select(d => d.petName + ":" + d.iconActive));
+		game.Tap(Tile(closet, 0, "dog"));
+		Assert.True(game.RunUntil(() => _.petInstance != null && _.petInstance.GetComponent<PetInfo>().petName == "dog"));
+		game.Tap(Tile(closet, 0, "cat"));
+		game.Tap(closet.quitButton);
+		game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
+		var clothes = game.Server.Current.Clothes("cat");
+		Assert.Equal(new[] { 24, 9 }, new[] { "head", "island" }.Select(p => (int)GameServer.Server.Num(clothes[p])));
+		Assert.Empty((List<object>)game.Calls("UpdateNewShareItems").Single()[0]);
+		Assert.Empty(game.Exceptions);
+	}
+
+	/// <summary>The card of the selected tile, opened from the closet's card frame.</summary>
+	static LevelUpWindow OpenCard(GameHost game, Closet closet, int itemId)
+	{
+		game.Tap(Tile(closet, itemId));
+		game.Tap(closet.cardFrame);
+		return game.WaitFor<LevelUpWindow>(c => c.levelUpPopup);
+	}
+
+	[Fact]
+	public void ItemCardLevelsUpWashesAndOffersTheGiftShop()
+	{
+		using var game = new GameHost();
+		Set(game, "sharedItems.60", 3);
+		Set(game, "cleannessItemState.60", 0);
+		Set(game, "cleannessItemState.24", 0);
+		var closet = OpenShop(game, 125, 24, 60);
+		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Heads]);
+		var tile = Tile(closet, 60);
+		Assert.True(tile.levelUp.activeSelf);
+		game.Tap(tile.levelUp);
+		var card = game.WaitFor<LevelUpWindow>(c => c.levelUpPopup);
+		Assert.Equal("[icon:coin] 100", card.levelUpButton.text);
+		game.Tap(card.levelUpButton);
+		Assert.True(game.RunUntil(() => card.levelUpButton.text == _.lockit.Get("done")), "the bar animation did not end");
+		Assert.Equal(new List<object> { 60L }, game.Calls("LevelUpItem").Single());
+		Assert.Equal(25, game.Server.Current.Coins);
+		game.Tap(card.closeButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.levelUpPopup) == null));
+		Assert.Equal(1, _.player.getLevelOfItem(60));
+
+		card = OpenCard(game, closet, 24);
+		Assert.False(card.levelUpButton.gameObject.activeSelf);
+		Assert.Equal("[icon:coin] 10", card.washUpButton.text);
+		game.Tap(card.washUpButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.levelUpPopup) == null));
+		Assert.Equal(new List<object> { 24L }, game.Calls("WashUpItem").Single());
+		Assert.False(_.player.canItemBeWashed(24));
+		Assert.Equal(15, game.Server.Current.Coins);
+
+		// Washing the hat at its new level costs 20: the gift shop is offered instead.
+		card = OpenCard(game, closet, 60);
+		Assert.Equal("[icon:coin] 20", card.washUpButton.text);
+		game.Tap(card.washUpButton);
+		game.Tap(game.WaitFor<Modal2Popup>(c => c.modal2Popup).actionButton);
+		game.WaitFor<GiftShop>(c => c.giftShop);
+		Assert.Single(game.Calls("WashUpItem"));
+		Assert.Empty(game.Exceptions);
+	}
+
+	static float Black(string pet) { return _.petInstance.GetComponent<PetMaterialsContainer>().materials[0].bodyMat.GetFloat("_Black"); }
+
+	[Fact]
+	public void MyPetsListsOwnedAndLockedPetsTheLockedDarkBehindACurtain()
+	{
+		using var game = new GameHost();
+		Set(game, "clothes.dog", new Dictionary<string, int> { ["head"] = 0, ["body"] = 0, ["legs"] = 0, ["thingy"] = 0, ["island"] = 0, ["skin"] = 2 });
+		Set(game, "ownedPets", 1);
+		var mini = PlayPastTutorial(game, 2);
+		mini.GoToMyPets();
+		var closet = game.WaitFor<Closet>(c => c.closetWindow);
+		Assert.Equal(Closet.ClosetType.ClosetMyPets, closet.currentState);
+		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Pet]);
+		Assert.Equal(new[] { "bunny:False", "dog:True", "cat:True" }, closet.masterScroll.manager.managedItems.Select(d => (ItemScrollData)d.currentData).Where(d => d.petName != "doge").Select(d => d.petName + ":" + d.iconActive));
+		game.Tap(Tile(closet, 0, "bunny"));
+		Assert.True(game.RunUntil(() => _.petInstance.GetComponent<PetInfo>().petName == "bunny"));
+		Assert.Equal(1f, Black("bunny"));
+		var curtain = UnityEngine.Object.FindObjectOfType<CurtainScirpt>();
+		Assert.True(curtain != null && curtain.gameObject.activeInHierarchy);
+		game.Tap(Tile(closet, 0, "dog"));
+		Assert.True(game.RunUntil(() => _.petInstance.GetComponent<PetInfo>().petName == "dog"));
+		Assert.Equal(0f, Black("dog"));
+		Assert.False(curtain.gameObject.activeInHierarchy);
+		Assert.Empty(game.Exceptions);
+	}
+
+	/// <summary>A player whose cat has every category full opens the shop.</summary>
+	static Closet OpenMaxedShop(GameHost game)
+	{
+		foreach (var part in new[] { "head", "body", "legs", "thingy", "island" }) Set(game, "upgrades." + part + "Level", 5);
+		game.Tap(PlayPastTutorial(game).shopButton);
+		var closet = game.WaitFor<Closet>(c => c.closetWindow);
+		Assert.True(game.RunUntil(() => closet.petsInBc != null));
+		return closet;
+	}
+
+	[Fact]
+	public void FullCategoriesUnlockTheNextPetFromTheChooser()
+	{
+		using var game = new GameHost();
+		var closet = OpenMaxedShop(game);
+		var bottom = closet.shopBottom.GetComponent<ShopBottomCloset>();
+		Assert.True(bottom.ballon.upgradeButton.gameObject.activeSelf);
+		game.Tap(bottom.chooser.categoryButtons[5]);
+		Assert.True(game.RunUntil(() => game.Sent("UnlockPet")));
+		Assert.Equal(new List<object> { "dog" }, game.Calls("UnlockPet").Single());
+		Assert.True(game.RunUntil(() => _.petInstance != null && _.petInstance.GetComponent<PetInfo>().petName == "dog" && _.player.Pet == "dog"));
+		Assert.Equal("dog", game.Server.Current.Pet);
+		Assert.NotNull(game.Server.Current.Clothes("dog"));
+		Assert.Equal(Closet.ClosetCategories.Heads, closet.getCurrentCategory());
+		Assert.Empty(game.Exceptions);
+	}
+
+	[Fact]
+	public void TheUnlockBalloonOverTheNextPetUnlocksIt()
+	{
+		using var game = new GameHost();
+		var closet = OpenMaxedShop(game);
+		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Pet]);
+		game.Tap(Tile(closet, 0, "bunny"));
+		Assert.False(closet.ballonWithUnlock.gameObject.activeSelf);
+		game.Tap(Tile(closet, 0, "dog"));
+		Assert.True(closet.ballonWithUnlock.gameObject.activeSelf);
+		var balloon = closet.ballonWithUnlock.Instance.GetComponent<SimpleBallon>();
+		Assert.Equal(_.lockit.Get("unlock_me_bubble"), balloon.textWhenButton.text);
+		game.Tap(balloon.button);
+		Assert.True(game.RunUntil(() => game.Sent("UnlockPet") && _.player.playerData.clothes.ContainsKey("dog")));
+		Assert.Equal(new List<object> { "dog" }, game.Calls("UnlockPet").Single());
+		Assert.Equal("dog", game.Server.Current.Pet);
+		Assert.False(closet.ballonWithUnlock.gameObject.activeSelf);
+		Assert.Equal(Closet.ClosetCategories.Heads, closet.getCurrentCategory());
+		Assert.Empty(game.Exceptions);
+	}
+
+
+	[Fact]
+	public void ChoosingTheFirstPetAndItsNameSendsBothAndOpensTheMiniGame()
+	{
+		using var game = new GameHost();
+		PlayPastTutorial(game);
+		// No screen of the game opens the pet chooser: it is opened as the window manager opens any window.
+		_.windowManager.OpenWindow(_.WindowsCatalogue.choosePetWindow);
+		var choose = game.WaitFor<ChoosePetWindow>(c => c.choosePetWindow);
+		var popup = game.WaitFor<ChooseNamePopup>(c => c.chooseNamePopup);
+		Assert.Equal("Player", popup.label.text);
+		popup.label.text = "Mia";
+		game.Tap(popup.acceptButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.chooseNamePopup) == null));
+		game.Tap(choose.rightArrow);
+		game.Tap(choose.rightArrow);
+		game.Tap(choose.leftArrow);
+		game.Tap(choose.chooseButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.choosePetWindow) == null));
+		game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
+		Assert.Equal(new List<object> { "Mia" }, game.Calls("ChooseName").Single());
+		Assert.Equal("dog", (string)game.Calls("ChoosePet").Single()[1]);
+		Assert.Equal(("dog", "Mia"), (game.Server.Current.Pet, game.Server.Current.Name));
+		Assert.Empty(game.Exceptions);
+	}
+
+	[Fact]
+	public void OutfitPreviewCyclesEachPartAndCancelReturnsToTheMiniGame()
+	{
+		using var game = new GameHost();
+		var mini = PlayPastTutorial(game);
+		game.Tap(mini.customize);
+		var preview = game.WaitFor<ChooseClothesWindow>(c => c.chooseClothesWindow);
+		Assert.Null(game.Window(c => c.miniGameWindow));
+		Assert.Equal("cat", preview.pet.GetComponentInChildren<PetInfo>().petName);
+		foreach (var arrow in new[] { preview.headLeft, preview.headRight, preview.headRight, preview.bodyLeft, preview.legsRight, preview.thingyLeft, preview.islandRight, preview.islandLeft })
+			game.Tap(arrow);
+		game.Tap(preview.cancel);
+		game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
+		Assert.Null(game.Window(c => c.chooseClothesWindow));
+		Assert.False(game.Sent("SaveClothes"));
+		Assert.Empty(game.Exceptions);
+	}
+}

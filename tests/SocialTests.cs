@@ -1,0 +1,425 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Parties and the rhythm game, profiles, photos, friends, invites, ranking and the inbox.</summary>
+public class SocialTests
+{
+	/// <summary>A player past the first-play tutorial taps Play (or signs in with Facebook) and waits for the mini-game window.</summary>
+	static MiniGameWindow PlayPastTutorial(GameHost game, Action<JsonObject> data = null, bool facebook = false)
+	{
+		lock (game.Server.Sync) {
+			game.Server.NewPlayer["tutorialFinished"] = true;
+			data?.Invoke(game.Server.NewPlayer);
+		}
+		if (!facebook) return game.PlayAsNewPlayer();
+		game.Tap(game.WaitFor<WelcomeWindow>(c => c.welcomeWindow).fbButton);
+		return game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
+	}
+
+	/// <summary>The rows a list's scroll shows, top first.</summary>
+	static List<T> Rows<T>(DynamicScroll scroll) where T : Component =>
+		scroll.manager.managedItems.OrderByDescending(i => i.getLocalY()).Select(i => i.content.GetComponent<T>()).ToList();
+
+	/// <summary>
+	/// Items of the shops (ids 5 up) only: a profile's best items show the pets' own common ones (ids below 5) only
+	/// while the closet is open (CardElement.SetCardTexture).
+	/// </summary>
+	static JsonObject ShopItems() => new JsonObject { ["24"] = 1 };
+
+	/// <summary>Another player of the server (a friend), with a name and paws.</summary>
+	static GameServer.Player AddPlayer(GameHost game, int id, string name, int paws)
+	{
+		lock (game.Server.Sync) {
+			var p = new GameServer.Player { Id = id, Login = "device:friend" + id, AuthId = "auth" + id, Data = game.Server.NewPlayer.DeepClone().AsObject() };
+			p.Data["id"] = id;
+			p.Data["name"] = name;
+			p.Data["stars"] = paws;
+			p.Data["tutorialFinished"] = true;
+			p.Data["sharedItems"] = ShopItems();
+			game.Server.Players[p.Login] = p;
+			return p;
+		}
+	}
+
+	/// <summary>The wheel's party: the connect offer declined, the first friend picked; waits for the party window.</summary>
+	static PartyWindow GoToParty(GameHost game)
+	{
+		new PartyStarter().StartParty();
+		game.Tap(game.WaitFor<FbInviteFriendsPopup>(c => c.fbInviteFriendsPopup).cancelButton);
+		game.Tap(game.WaitFor<PlayerPartySelector>(c => c.playerPartySelector).playerToParty[0].sendForPartyButton);
+		return game.WaitFor<PartyWindow>(c => c.partyWindow);
+	}
+
+	/// <summary>How far along its lane (0..1) a bubble is, from where it is drawn on the lane's straight curve.</summary>
+	static float Progress(GameObject lane, GameObject bubble)
+	{
+		var curve = lane.GetComponent<BezierCurve>();
+		float start = curve.GetPointAt(0).y, end = curve.GetPointAt(1).y;
+		return (bubble.transform.localPosition.y / 0.2f - start) / (end - start);
+	}
+
+	/// <summary>A player's photo on the server: a creation from a contest, liked by the given players, taken `age` seconds ago.</summary>
+	static GameServer.Player.Creation AddPhoto(GameHost game, GameServer.Player owner, long age, params int[] likers)
+	{
+		lock (game.Server.Sync) {
+			var c = new GameServer.Player.Creation { Id = owner.Id + "." + (owner.Creations.Count + 1), Pet = owner.Pet, ContestId = 1, Timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - age };
+			foreach (var id in likers) c.Likers.Add((id, DateTime.UtcNow));
+			owner.Creations.Add(c);
+			return c;
+		}
+	}
+
+	/// <summary>Opens a player's profile as a friends-list or likers-list row does.</summary>
+	static UserProfile OpenProfile(GameHost game, int playerId)
+	{
+		_.windowManager.OpenWindow(_.WindowsCatalogue.userProfile).GetComponent<UserProfile>().Init(playerId, string.Empty, CommentScrollElement.Type.ProfileLike);
+		var profile = game.WaitFor<UserProfile>(c => c.userProfile);
+		// The header shows dashes until the profile's informations arrive.
+		Assert.True(game.RunUntil(() => profile.profileHeader.playerName.text != "-"));
+		game.Frames(1);
+		return profile;
+	}
+
+	static List<SinglePhotoElement> Photos(UserProfile profile, GameObject section) =>
+		section.GetComponent<Chui.Injector>().Instance.GetComponentsInChildren<SinglePhotoElement>().ToList();
+
+	[Fact]
+	public void PartyListsFriendsAfterTheConnectOfferAndGoesToThePickedOnesParty()
+	{
+		using var game = new GameHost();
+		AddPlayer(game, 100, "Zoe", 12);
+		PlayPastTutorial(game);
+		// The wheel's party action (GameWheel) starts the party.
+		new PartyStarter().StartParty();
+		var offer = game.WaitFor<FbInviteFriendsPopup>(c => c.fbInviteFriendsPopup);
+		Assert.Single(game.Calls("GetPartyFriends"));
+		game.Tap(offer.cancelButton);
+
+		var selector = game.WaitFor<PlayerPartySelector>(c => c.playerPartySelector);
+		// At most five friends: the server's player first, then the model's pets.
+		Assert.Equal(new[] { "Zoe", "Sophie", "Jimmy", "Kate", "Bruce" }, selector.playerToParty.Select(r => r.nameText.text));
+		Assert.Equal("12", selector.playerToParty[0].starsText.text);
+		game.Tap(selector.playerToParty[0].sendForPartyButton);
+
+		var party = game.WaitFor<PartyWindow>(c => c.partyWindow);
+		Assert.True(game.RunUntil(() => game.Sent("GetFriend")));
+		Assert.Equal(100L, game.Calls("GetFriend").Single()[0]);
+		Assert.Null(game.Window(c => c.playerPartySelector));
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void RhythmGameScoresHitsByTheirWindowsAndThePartyPaysWithTheScore()
+	{
+		using var game = new GameHost();
+		AddPlayer(game, 100, "Zoe", 12);
+		PlayPastTutorial(game);
+		double coins = game.Server.Current.Coins;
+		var music = GoToParty(game).GetComponentInChildren<MusicMiniGame>();
+		Func<float> bar = () => music.scoreProgress.progressBar.topAnchor.relative;
+
+		// The player taps each bubble as it passes: the first early (good), the second a little later (great), the rest
+		// on the hit spot (perfect); once, a lane with no bubble near the spot (a miss).
+		var hits = new List<string>();
+		float sum = 0, barBeforeMiss = 0, barAfterMiss = 0;
+		bool missed = false;
+		Assert.True(game.RunUntil(() => {
+			for (int i = 0; i < music.lanes.Count; i++)
+				foreach (Transform t in music.lanes[i].transform) {
+					if (!t.gameObject.activeSelf) continue;
+					float target = hits.Count == 0 ? 0.58f : hits.Count == 1 ? 0.62f : 0.68f;
+					if (Progress(music.lanes[i], t.gameObject) < target) continue;
+					game.Tap(music.buttons[i]);
+					hits.Add(music.lanesModels[i].GetComponent<Animator>().triggerHistory.Last());
+					sum += hits.Count == 1 ? 0.5f : hits.Count == 2 ? 0.75f : 1f;
+				}
+			if (hits.Count == 2 && !missed) {
+				int empty = Enumerable.Range(0, 4).First(i => music.lanes[i].transform.Cast<Transform>().All(t => !t.gameObject.activeSelf || Progress(music.lanes[i], t.gameObject) < 0.5f));
+				barBeforeMiss = bar();
+				game.Tap(music.buttons[empty]);
+				barAfterMiss = bar();
+				sum -= 0.25f;
+				missed = true;
+			}
+			return game.Sent("PartyHard");
+		}, 2400), "the party did not end; game exceptions: " + string.Join("\n", game.Exceptions));
+
+		int bubbles = music.lanesModels.Sum(m => m.GetComponent<Animator>().triggerHistory.Count(x => x == "spawn"));
+		Assert.Equal(bubbles, hits.Count);
+		Assert.Equal(new[] { "hitGood", "hitGreat", "hitPerfect" }, hits.Take(3));
+		Assert.All(hits.Skip(3), h => Assert.Equal("hitPerfect", h));
+		Assert.True(barAfterMiss < barBeforeMiss);
+		// Five hits in a row raise the combo a level, up to perfect.
+		foreach (var combo in new[] { "good", "great", "perfect" })
+			Assert.Contains("Upgrade", music.transform.Find(combo + "ComboTextPrefab(Clone)").GetComponent<Animator>().triggerHistory);
+
+		int score = Mathf.FloorToInt(Mathf.Clamp01(sum / bubbles) * 100);
+		Assert.Equal(new List<object> { 100L, (long)score }, game.Calls("PartyHard").Single());
+		var reward = game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup);
+		Assert.Equal(score.ToString(), reward.scoreLabel.text);
+		Assert.Equal("30", reward.rewardRow.GetComponentInChildren<PetTextContent>(true).text);
+		Assert.False(reward.shareButton.gameObject.activeSelf);
+		Assert.Equal(coins + 30, game.Server.Current.Coins);
+		game.Tap(reward.claimButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.partyWindow) == null && game.Window(c => c.miniGameWindow) != null));
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void ProfileShowsHeaderPhotosItemsAndRankingAndTakesALike()
+	{
+		using var game = new GameHost();
+		var zoe = AddPlayer(game, 100, "Zoe", 12);
+		var ben = AddPlayer(game, 101, "Ben", 3);
+		lock (game.Server.Sync) {
+			zoe.ProfileLikers.Add((101, DateTime.UtcNow));
+			zoe.Data["sharedItems"]["24"] = 2;
+			zoe.Data["sharedItems"]["62"] = 1;
+		}
+		AddPhoto(game, zoe, 100, 101);
+		AddPhoto(game, zoe, 5000);
+		PlayPastTutorial(game);
+		var profile = OpenProfile(game, 100);
+
+		Assert.Equal(new List<object> { 100L }, game.Calls("SendUserProfileClicked").Single());
+		Assert.Equal(new List<object> { 100L }, game.Calls("GetProfileInformations").Single());
+		var header = profile.profileHeader;
+		Assert.Equal("Zoe", header.playerName.text);
+		Assert.Equal("[icon:paw] 12", header.playerScoreText.text);
+		Assert.Equal("1", header.petLikesCounter.text);
+		// Stats: pets, friends, rank, items, contests.
+		Assert.Equal(new[] { "1", "2", "0", "2", "2" }, header.statsItemsInjectors.Select(s => s.GetComponentInChildren<ProfilStatItem>().valueText.text));
+		// New photos oldest first; each shows its likes.
+		Assert.Equal(new[] { "[icon:hearth] 0", "[icon:hearth] 1" }, Photos(profile, profile.newPhotosElement).Select(p => p.likesCounter.text));
+		Assert.Equal(2, Photos(profile, profile.bestPhotosElement).Count);
+		Assert.Equal(2, profile.bestItemsElement.GetComponent<Chui.Injector>().Instance.GetComponentsInChildren<CardElement>().Length);
+		Assert.Equal("No ranking yet", profile.rankingElement.GetComponent<Chui.Injector>().GetInstanceComponent<RankingRankElement>().blankText.text);
+
+		Assert.True(header.likeButton.activeSelf);
+		game.Tap(header.likeButton);
+		Assert.True(game.RunUntil(() => game.Sent("LikeProfile")));
+		Assert.Equal(new List<object> { "100" }, game.Calls("LikeProfile").Single());
+		Assert.Equal("2", header.petLikesCounter.text);
+		Assert.False(header.likeButton.activeSelf);
+		Assert.Equal(2, zoe.ProfileLikers.Count);
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void PhotoShowsLikesAndNamedCommentsTakesALikeAndOpensCommentsAndLikers()
+	{
+		using var game = new GameHost();
+		var zoe = AddPlayer(game, 100, "Zoe", 12);
+		AddPlayer(game, 101, "Ben", 3);
+		var photo = AddPhoto(game, zoe, 1000, 101);
+		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		photo.Comments.Add((101, "Nice hat", now - 300));
+		photo.Comments.Add((100, "Thanks!", now - 100));
+		PlayPastTutorial(game);
+		var profile = OpenProfile(game, 100);
+		game.Tap(Photos(profile, profile.newPhotosElement).Single());
+
+		var window = game.WaitFor<PhotoWindow>(c => c.photoDetails);
+		Assert.Equal("1", window.likesCounter.text);
+		Assert.Equal("2", window.commentCounter.text);
+		// Newest first; the names come from the players' basic info.
+		var comments = window.commentsContainer.GetComponent<PetPackLayout>().itemsToPack.Skip(1).Select(r => r.GetComponent<CommentScrollElement>()).ToList();
+		Assert.True(game.RunUntil(() => comments.All(c => c.nameText.text != "")));
+		Assert.Equal(new List<object> { new List<object> { 100L, 101L } }, game.Calls("GetMultipleBasicInfo").Single());
+		Assert.Equal(new[] { "Thanks!", "Nice hat" }, comments.Select(c => c.commentText.text));
+		Assert.Equal(new[] { "Zoe", "Ben" }, comments.Select(c => c.nameText.text));
+
+		game.Tap(window.likeButtonButton);
+		Assert.True(game.RunUntil(() => game.Sent("LikeCreation")));
+		Assert.Equal(new List<object> { photo.Id }, game.Calls("LikeCreation").Single());
+		Assert.Equal("2", window.likesCounter.text);
+		Assert.False(window.likeButtonButton.activeSelf);
+
+		game.Tap(window.commentField);
+		Assert.Equal("Photo", window.underPhotoText.text);
+		game.Tap(window.sendCommentClickableArea);
+		game.WaitFor<CommentInput>(c => c.commentInput);
+		game.Tap(window.likeslistShower);
+		game.WaitFor<LikeList>(c => c.likersList);
+		Assert.True(game.RunUntil(() => game.Sent("GetCreationLikes")));
+		Assert.Equal(new List<object> { photo.Id }, game.Calls("GetCreationLikes").Single());
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void LikersListSortsByPawsWithTheCountAndARowOpensThatProfile()
+	{
+		using var game = new GameHost();
+		var zoe = AddPlayer(game, 100, "Zoe", 12);
+		AddPlayer(game, 101, "Ben", 3);
+		AddPlayer(game, 102, "Amy", 20);
+		lock (game.Server.Sync) {
+			zoe.ProfileLikers.Add((101, DateTime.UtcNow));
+			zoe.ProfileLikers.Add((102, DateTime.UtcNow));
+		}
+		PlayPastTutorial(game);
+		var profile = OpenProfile(game, 100);
+		game.Tap(profile.profileHeader.openLikeListButton);
+
+		var list = game.WaitFor<LikeList>(c => c.likersList);
+		Assert.True(game.RunUntil(() => list.counter.text != ""));
+		Assert.Equal(new List<object> { "100" }, game.Calls("GetProfileLikes").Single());
+		Assert.Equal("2", list.counter.text);
+		var rows = Rows<LikeListElement>(list.masterScroll);
+		Assert.Equal(new[] { "Amy", "Ben" }, rows.Select(r => r.nameText.text));
+		Assert.Equal(new[] { "20", "3" }, rows.Select(r => r.pawValueText.text));
+
+		game.Tap(rows[0]);
+		Assert.True(game.RunUntil(() => game.Calls("SendUserProfileClicked").Count == 2));
+		Assert.Equal(new List<object> { 102L }, game.Calls("SendUserProfileClicked").Last());
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void FriendsListSortsByPawsARowOpensAProfileAndInviteOffersFacebook()
+	{
+		using var game = new GameHost();
+		AddPlayer(game, 100, "Zoe", 500);
+		AddPlayer(game, 101, "Ben", 300);
+		PlayPastTutorial(game, d => d["sharedItems"] = ShopItems());
+		var profile = OpenProfile(game, game.Server.Current.Id);
+		// The friends tile of one's own profile opens the list.
+		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
+
+		var list = game.WaitFor<FriendsList>(c => c.friendsList);
+		Assert.True(game.RunUntil(() => game.Sent("GetFriends") && list.masterScroll.manager.managedItems?.Count > 0));
+		Assert.Equal(new[] { "Zoe", "Ben", "Nick", "Jimmy" }, Rows<FriendListElement>(list.masterScroll).Select(r => r.nameText.text));
+		game.Tap(Rows<FriendListElement>(list.masterScroll)[1]);
+		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Ben"));
+		Assert.Equal(new List<object> { 101L }, game.Calls("GetProfileInformations").Last());
+
+		// Not logged in to Facebook: the invite button offers the Facebook connect popup.
+		_.windowManager.CloseAllWindows();
+		var again = OpenProfile(game, game.Server.Current.Id);
+		game.Tap(again.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
+		game.Tap(game.WaitFor<FriendsList>(c => c.friendsList).inviteFriends);
+		game.WaitFor<FbInviteFriendsPopup>(c => c.fbInviteFriendsPopup);
+		Assert.Equal(1, PlayerPrefs.GetInt("facebookPopupShownCounter", 0));
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void InvitePopupSendsAFacebookRequestReportsItAndThenListsThePartyFriend()
+	{
+		using var game = new GameHost();
+		lock (game.Server.Sync) game.Server.Model["fakepets"] = new JsonArray();
+		PlayPastTutorial(game, facebook: true);
+		// A logged-in player without friends is asked to invite some before the party.
+		new PartyStarter().StartParty();
+		var invite = game.WaitFor<InvitePopup>(c => c.invitePopup);
+		Assert.Single(game.Calls("GetPartyFriendsFacebook"));
+		game.Tap(invite.inviteFacebook);
+
+		var info = game.WaitFor<InfoPopup>(c => c.infoPopup);
+		Assert.True(game.RunUntil(() => game.Sent("InvitationSent")));
+		Assert.Equal(new List<object> { 3L }, game.Calls("InvitationSent").Single());
+		game.Tap(info.actionButton);
+		var selector = game.WaitFor<PlayerPartySelector>(c => c.playerPartySelector);
+		Assert.Equal(new[] { "Maggie" }, selector.playerToParty.Select(r => r.nameText.text));
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void RankingFromThePetButtonListsPlayersByPaws()
+	{
+		using var game = new GameHost();
+		AddPlayer(game, 100, "Zoe", 500);
+		var mini = PlayPastTutorial(game, d => { d["name"] = "Me"; d["stars"] = 160; });
+		game.Tap(mini.petButton);
+
+		var ranking = game.WaitFor<RankingMenu>(c => c.rankingMenu);
+		Assert.True(game.RunUntil(() => ranking.masterScroll.manager.managedItems?.Count > 0));
+		var rows = Rows<RankingElement>(ranking.masterScroll);
+		Assert.Equal(new[] { "Zoe", "Nick", "Me", "Jimmy" }, rows.Select(r => r.nameText.text));
+		Assert.Equal(new[] { "1", "2", "3", "4" }, rows.Select(r => r.rankText.text));
+		Assert.Equal(new[] { "500", "177", "160", "156" }, rows.Select(r => r.scoreText.text));
+		Assert.True(rows[2].meHighlight.activeSelf);
+		Assert.False(rows[0].meHighlight.activeSelf);
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void UnreadMessagesOpenTheNotificationsSlotAndTheMenuCountsThem()
+	{
+		using var game = new GameHost();
+		var mini = PlayPastTutorial(game, d => d["inbox"] = new JsonArray(
+			new JsonObject { ["id"] = 1, ["type"] = "like", ["read"] = false },
+			new JsonObject { ["id"] = 2, ["type"] = "like", ["read"] = true },
+			new JsonObject { ["id"] = 3, ["type"] = "comment", ["read"] = false }));
+		Assert.True(game.RunUntil(() => game.Window(c => c.notificationsWindow) != null));
+		Assert.True(game.RunUntil(() => game.Sent("GetInboxSize") && mini.menu.notifications.text != ""));
+		Assert.Equal("2", mini.menu.notifications.text);
+		Assert.True(mini.menu.notifications.gameObject.activeSelf);
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void MultiFriendSelectorSearchesSelectsAllAndInvitesInBatchesForTheReward()
+	{
+		using var game = new GameHost();
+		Facebook.Unity.FB.StandInInvitableFriends = Enumerable.Range(1, 60).Select(i => new KeyValuePair<string, string>("inv-" + i, "Friend " + i)).ToList();
+		PlayPastTutorial(game, d => d["sharedItems"] = ShopItems(), facebook: true);
+		double energy = game.Server.Current.Energy;
+		var profile = OpenProfile(game, game.Server.Current.Id);
+		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
+		// Logged in to Facebook: the friends list's invite button opens the selector.
+		game.Tap(game.WaitFor<FriendsList>(c => c.friendsList).inviteFriends);
+		var mfs = game.WaitFor<MultiFriendSelector>(c => c.multiFriendSelector);
+		Assert.True(game.RunUntil(() => game.Sent("GetInvitedFriends") && mfs.allFriends?.Length == 60));
+		Assert.Equal("Friend 1", Rows<FriendGameObject>(mfs.masterScroll)[0].nameText.text);
+
+		var search = mfs.textSearchText.GetComponent<PetKeyboardInput>();
+		search.Text = "friend 5";
+		// Case-insensitive matches, sorted by name with the id ("Friend 50inv-50" before "Friend 5inv-5").
+		Assert.Equal(11, mfs.masterScroll.manager.countOfItems);
+		Assert.Equal(new[] { "Friend 50", "Friend 51", "Friend 52", "Friend 53" }, Rows<FriendGameObject>(mfs.masterScroll).Take(4).Select(r => r.nameText.text));
+		search.Text = "";
+
+		// Unticking "select all" leaves nobody to invite: the invite button sends nothing.
+		var selectAll = mfs.selectAllCheckBox.GetComponentInChildren<FakeSliderButton>();
+		game.Tap(selectAll);
+		game.Tap(mfs.inviteButton);
+		game.Frames(5);
+		Assert.False(game.Sent("UpdateMultifriendselector"));
+		game.Tap(selectAll);
+		game.Tap(mfs.inviteButton);
+
+		var reward = game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup);
+		var sent = game.Calls("UpdateMultifriendselector").Single();
+		Assert.Equal(new object[] { 60L, 60L }, sent.Take(2));
+		Assert.Equal(60, ((List<object>)sent[2]).Count);
+		Assert.Equal("120", reward.rewardRow.GetComponentInChildren<PetTextContent>(true).text);
+		Assert.Equal(energy + 120, game.Server.Current.Energy);
+		game.Tap(reward.claimButton);
+		Assert.True(game.RunUntil(() => mfs.textNoFriendsToInvite.activeSelf));
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
+	public void AfterFiveFacebookOffersTheFriendsListInvitesOtherWaysBySms()
+	{
+		using var game = new GameHost();
+		PlayPastTutorial(game, d => d["sharedItems"] = ShopItems());
+		PlayerPrefs.SetInt("facebookPopupShownCounter", 5);
+		var profile = OpenProfile(game, game.Server.Current.Id);
+		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
+		game.Tap(game.WaitFor<FriendsList>(c => c.friendsList).inviteFriends);
+
+		var other = game.WaitFor<InviteOtherWaysPopup>(c => c.inviteOtherWaysPopup);
+		Assert.Null(game.Window(c => c.fbInviteFriendsPopup));
+		game.Tap(other.inviteButton);
+		Assert.StartsWith("sms:?body=", Engine.LastOpenedURL);
+		Assert.True(game.RunUntil(() => game.Calls("SendStat").Any(c => (string)c[0] == "inviteOtherFbConnectPopup")));
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+}
