@@ -10,11 +10,7 @@ public class ContestTests
 	/// <summary>A player past the first-play tutorial, owning the given items, reaches the mini-game.</summary>
 	static MiniGameWindow PlayPastTutorial(GameHost game, params int[] items)
 	{
-		lock (game.Server.Sync) {
-			game.Server.NewPlayer["tutorialFinished"] = true;
-			foreach (var id in items) game.Server.NewPlayer["sharedItems"][id.ToString()] = 1;
-		}
-		return game.PlayAsNewPlayer();
+		return game.PlayPastTutorial(p => { foreach (var id in items) p["sharedItems"][id.ToString()] = 1; });
 	}
 
 	/// <summary>The wheel stops on the contest.</summary>

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -86,6 +87,18 @@ public sealed class GameHost : IDisposable
 	public MiniGameWindow PlayAsNewPlayer()
 	{
 		Tap(WaitFor<WelcomeWindow>(c => c.welcomeWindow).playButton);
+		return WaitFor<MiniGameWindow>(c => c.miniGameWindow);
+	}
+
+	/// <summary>A player past the first-play tutorial (the server's new player, with `data` changed first) signs in with Play, or with Facebook, and reaches the mini-game window.</summary>
+	public MiniGameWindow PlayPastTutorial(Action<JsonObject> data = null, bool facebook = false)
+	{
+		lock (Server.Sync) {
+			Server.NewPlayer["tutorialFinished"] = true;
+			data?.Invoke(Server.NewPlayer);
+		}
+		if (!facebook) return PlayAsNewPlayer();
+		Tap(WaitFor<WelcomeWindow>(c => c.welcomeWindow).fbButton);
 		return WaitFor<MiniGameWindow>(c => c.miniGameWindow);
 	}
 

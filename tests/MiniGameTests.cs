@@ -7,18 +7,6 @@ using Xunit;
 
 public class MiniGameTests
 {
-	/// <summary>A player past the first-play tutorial (the server's new player has it finished) taps Play and waits for the mini-game window.</summary>
-	static MiniGameWindow PlayPastTutorial(GameHost game, Action<JsonObject> data = null, bool facebook = false)
-	{
-		lock (game.Server.Sync) {
-			game.Server.NewPlayer["tutorialFinished"] = true;
-			data?.Invoke(game.Server.NewPlayer);
-		}
-		if (!facebook) return game.PlayAsNewPlayer();
-		game.Tap(game.WaitFor<WelcomeWindow>(c => c.welcomeWindow).fbButton);
-		return game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
-	}
-
 	static void NoErrors(GameHost game) { Assert.True(game.Exceptions.Count == 0, string.Join("\n\n", game.Exceptions)); }
 
 	/// <summary>Changes the logged-in player's data on the server.</summary>
@@ -40,7 +28,7 @@ public class MiniGameTests
 	public void TheWindowShowsThePlayersMetersAndMovesThemWithNewData()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game, d => d["meters"]["softCurrency"]["value"] = 120);
+		var mini = game.PlayPastTutorial(d => d["meters"]["softCurrency"]["value"] = 120);
 		Assert.Equal("80%", mini.food.label.text);
 		Assert.Equal("80%", mini.play.label.text);
 		Assert.Equal("20/20", mini.energyLabel.text);
@@ -83,7 +71,7 @@ public class MiniGameTests
 	public void TheWheelStopsOnTheServersActionAndMovesCoinsAndFood()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game, d => d["meters"]["food"]["value"] = 50);
+		var mini = game.PlayPastTutorial(d => d["meters"]["food"]["value"] = 50);
 
 		NextSpinLandsOn(game, "sc2");
 		Spin(game, mini);
@@ -104,7 +92,7 @@ public class MiniGameTests
 	public void APartySpinStartsThePartyAndAContestSpinOpensTheContestWithTheReplysContestants()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 
 		NextSpinLandsOn(game, "party");
 		Spin(game, mini);
@@ -127,7 +115,7 @@ public class MiniGameTests
 	public void AFailedSpinShowsTheServerErrorModal()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 		OnServer(game, p => p.Energy = 0); // the server refuses the spin that the game still allows
 
 		game.Tap(mini.spinButton);
@@ -141,7 +129,7 @@ public class MiniGameTests
 	public void WithoutEnergyTheWheelOpensTheGiftShopAndAfterItTheFacebookUpsell()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game, d => d["meters"]["energy"]["value"] = 0);
+		var mini = game.PlayPastTutorial(d => d["meters"]["energy"]["value"] = 0);
 
 		for (int time = 1; time <= 2; time++) {
 			game.Tap(mini.spinButton);
@@ -165,7 +153,7 @@ public class MiniGameTests
 	public void ALoggedInPlayerWithoutEnergyIsOfferedTheFriendSelectorAfterTheGiftShop()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game, d => d["meters"]["energy"]["value"] = 0, facebook: true);
+		var mini = game.PlayPastTutorial(d => d["meters"]["energy"]["value"] = 0, facebook: true);
 
 		game.Tap(mini.spinButton);
 		var shop = game.WaitFor<GiftShop>(c => c.giftShop);
@@ -180,7 +168,7 @@ public class MiniGameTests
 	public void PettingThePetSendsPlayForATapAndSwipeForAStrokeAndMovesThePlayMeter()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 		var catcher = mini.GetComponentInChildren<PetPetterCatcher>(true).gameObject;
 
 		game.Tap(catcher);
@@ -204,7 +192,7 @@ public class MiniGameTests
 	public void AHungryPetIsDirtyShowsItsSadCountdownAndAsksForFoodThenPlay()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game, d => d["meters"]["food"]["value"] = 20); // at the model's sad threshold
+		var mini = game.PlayPastTutorial(d => d["meters"]["food"]["value"] = 20); // at the model's sad threshold
 		var pet = _.petInstance;
 		var mood = pet.GetComponent<PetBehaviour>();
 		var dirt = pet.GetComponent<PetMaterialsContainer>().materials[0].bodyMat;
@@ -237,7 +225,7 @@ public class MiniGameTests
 	public void TheMainScreensButtonsOpenTheGiftShopTheRankingAndTheOutfitPreview()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 
 		game.Tap(mini.addEnergyButton);
 		var shop = game.WaitFor<GiftShop>(c => c.giftShop);
@@ -261,7 +249,7 @@ public class MiniGameTests
 	public void TheShopButtonOpensTheClosetOnTheFirstCategoryWithAnAffordableUpgradeOnce()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game, d => d["upgrades"]["headLevel"] = 5); // heads are at the top level
+		var mini = game.PlayPastTutorial(d => d["upgrades"]["headLevel"] = 5); // heads are at the top level
 		game.Tap(mini.shopButton);
 		game.Tap(mini.shopButton); // a second tap while the first waits for the server
 		var closet = game.WaitFor<Closet>(c => c.closetWindow);
@@ -277,7 +265,7 @@ public class MiniGameTests
 	public void ThePetAnswersWhatItHearsInItsTalkCloudAndTellsTheServer()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 
 		mini.OnSpoken("What a lovely day"); // no word the pet knows
 		game.Frames(5);
@@ -297,7 +285,7 @@ public class MiniGameTests
 	public void TheRateUsPromptComesAfterTheFourthBoughtItemOnly()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game, d => { d["upgrades"]["headLevel"] = 2; d["upgrades"]["bodyLevel"] = 1; });
+		var mini = game.PlayPastTutorial(d => { d["upgrades"]["headLevel"] = 2; d["upgrades"]["bodyLevel"] = 1; });
 
 		mini.AnimatePetAfterPurchase(); // the third item: no prompt
 		Assert.True(game.RunUntil(() => _.petInstance.GetComponent<Animator>().triggerHistory.Contains("Happy"), 60));
@@ -314,7 +302,7 @@ public class MiniGameTests
 	public void AfterAPartyTheRewardPopupShowsTheCoinsAndItsClaimClosesIt()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 
 		mini.AnimateTransitionFromParty(40f);
 		Assert.False(mini.gui.activeSelf); // hidden until the popup is up

@@ -75,18 +75,11 @@ public class SessionTests
 		Assert.Equal(AccountType.DEVICE, _.GetAccountType());
 	}
 
-	/// <summary>A player past the first-play tutorial taps Play and waits for the mini-game window.</summary>
-	static MiniGameWindow PlayPastTutorial(GameHost game)
-	{
-		lock (game.Server.Sync) game.Server.NewPlayer["tutorialFinished"] = true;
-		return game.PlayAsNewPlayer();
-	}
-
 	[Fact]
 	public void ServerErrorShowsTheErrorModalWhoseOkReloadsTheGame()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 		lock (game.Server.Sync) game.Server.Current = null; // the server lost the session
 		Engine.ApplicationPause(false); // the resume asks for the player's data, a call with no error handler of its own
 
@@ -105,7 +98,7 @@ public class SessionTests
 	public void SupersededSessionSaysTheAccountIsLoggedInElsewhere()
 	{
 		using var game = new GameHost();
-		PlayPastTutorial(game);
+		game.PlayPastTutorial();
 		lock (game.Server.Sync) game.Server.Superseded = true;
 		Engine.ApplicationPause(false);
 
@@ -118,7 +111,7 @@ public class SessionTests
 	public void LostConnectionDuringASpinGoesThroughTheSpinsOwnErrorPath()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 		int calls = -1, quiet = 0; // the start's calls all answered: no new call for 60 frames
 		Assert.True(game.RunUntil(() => { int n = game.Server.GetCalls().Count; quiet = n == calls ? quiet + 1 : 0; calls = n; return quiet >= 60; }));
 		game.Server.Stop();
@@ -138,7 +131,7 @@ public class SessionTests
 	public void ResumeSendsActivityTimeActivatesFacebookAndRefreshesTheMiniGame()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial();
 		var log = new List<string>();
 		System.Action<string, LogType> onLog = (m, t) => log.Add(m);
 		Engine.OnLog += onLog;
@@ -156,7 +149,7 @@ public class SessionTests
 	public void PushIdsReachTheServerAndOpenedNotificationsAreCounted()
 	{
 		using var game = new GameHost();
-		PlayPastTutorial(game);
+		game.PlayPastTutorial();
 		Assert.True(game.RunUntil(() => game.Sent("UpdatePushNotification")));
 		var methods = game.Server.GetCalls().Select(c => c.method).ToList();
 		Assert.True(methods.IndexOf("SetPushNotificationId") < methods.IndexOf("UpdatePushNotification"));
@@ -210,7 +203,7 @@ public class SessionTests
 	{
 		using var game = new GameHost();
 		lock (game.Server.Sync) game.Server.NewPlayer["timedGift"] = new System.Text.Json.Nodes.JsonObject { ["hasGift"] = false, ["secondsLeft"] = 5 };
-		var label = PlayPastTutorial(game).gifts.GetComponentInChildren<PetTextContent>();
+		var label = game.PlayPastTutorial().gifts.GetComponentInChildren<PetTextContent>();
 		Assert.Matches("^[1-5]s$", label.text);
 
 		lock (game.Server.Sync) { // the server is slow to answer: the replies wait until the lock is left
@@ -236,7 +229,7 @@ public class SessionTests
 	{
 		string prefs;
 		using (var game = new GameHost()) {
-			PlayPastTutorial(game);
+			game.PlayPastTutorial();
 			var settings = OpenSettings(game);
 			Assert.Equal("Player ID: " + game.Server.Current.Id, settings.playerId.text);
 			Assert.True(_.audioManager.musicManager.audioSource.enabled);
@@ -266,7 +259,7 @@ public class SessionTests
 	public void SettingsConnectAndDisconnectFacebook()
 	{
 		using var game = new GameHost();
-		PlayPastTutorial(game);
+		game.PlayPastTutorial();
 		var settings = OpenSettings(game);
 		Assert.Equal(_.lockit.Get("fb_connect_info", _.language), settings.fbConnnectContent.text);
 		game.Tap(settings.connectToFbButton);
@@ -298,7 +291,7 @@ public class SessionTests
 	public void SettingsPlatformLoginSignsOutAndInAgain()
 	{
 		using var game = new GameHost();
-		PlayPastTutorial(game); // signed in to the platform at the start
+		game.PlayPastTutorial(); // signed in to the platform at the start
 		var settings = OpenSettings(game);
 		var button = settings.googlePlayLogin;
 		Assert.Equal(_.lockit.Get("settings_google_play", _.language), settings.gameCenterHeader.text);
@@ -326,7 +319,7 @@ public class SessionTests
 	{
 		string prefs;
 		using (var game = new GameHost()) {
-			PlayPastTutorial(game);
+			game.PlayPastTutorial();
 			var settings = OpenSettings(game);
 			game.Tap(settings.languageButton);
 			var language = game.WaitFor<Language>(c => c.languageWindow);

@@ -14,9 +14,7 @@ public class ShopTests
 	/// <summary>A player past the first-play tutorial (with the server's new-player data changed first) on the mini-game window.</summary>
 	static MiniGameWindow Start(GameHost game, Action<JsonObject> player = null)
 	{
-		game.Server.NewPlayer["tutorialFinished"] = true;
-		player?.Invoke(game.Server.NewPlayer);
-		return game.PlayAsNewPlayer();
+		return game.PlayPastTutorial(player);
 	}
 
 	static void Coins(JsonObject player, int coins) { player["meters"]["softCurrency"]["value"] = coins; }

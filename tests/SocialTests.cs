@@ -9,18 +9,6 @@ using Xunit;
 /// <summary>Parties and the rhythm game, profiles, photos, friends, invites, ranking and the inbox.</summary>
 public class SocialTests
 {
-	/// <summary>A player past the first-play tutorial taps Play (or signs in with Facebook) and waits for the mini-game window.</summary>
-	static MiniGameWindow PlayPastTutorial(GameHost game, Action<JsonObject> data = null, bool facebook = false)
-	{
-		lock (game.Server.Sync) {
-			game.Server.NewPlayer["tutorialFinished"] = true;
-			data?.Invoke(game.Server.NewPlayer);
-		}
-		if (!facebook) return game.PlayAsNewPlayer();
-		game.Tap(game.WaitFor<WelcomeWindow>(c => c.welcomeWindow).fbButton);
-		return game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
-	}
-
 	/// <summary>The rows a list's scroll shows, top first.</summary>
 	static List<T> Rows<T>(DynamicScroll scroll) where T : Component =>
 		scroll.manager.managedItems.OrderByDescending(i => i.getLocalY()).Select(i => i.content.GetComponent<T>()).ToList();
@@ -93,7 +81,7 @@ public class SocialTests
 	{
 		using var game = new GameHost();
 		AddPlayer(game, 100, "Zoe", 12);
-		PlayPastTutorial(game);
+		game.PlayPastTutorial();
 		// The wheel's party action (GameWheel) starts the party.
 		new PartyStarter().StartParty();
 		var offer = game.WaitFor<FbInviteFriendsPopup>(c => c.fbInviteFriendsPopup);
@@ -118,7 +106,7 @@ public class SocialTests
 	{
 		using var game = new GameHost();
 		AddPlayer(game, 100, "Zoe", 12);
-		PlayPastTutorial(game);
+		game.PlayPastTutorial();
 		double coins = game.Server.Current.Coins;
 		var music = GoToParty(game).GetComponentInChildren<MusicMiniGame>();
 		Func<float> bar = () => music.scoreProgress.progressBar.topAnchor.relative;
@@ -183,7 +171,7 @@ public class SocialTests
 		}
 		AddPhoto(game, zoe, 100, 101);
 		AddPhoto(game, zoe, 5000);
-		PlayPastTutorial(game);
+		game.PlayPastTutorial();
 		var profile = OpenProfile(game, 100);
 
 		Assert.Equal(new List<object> { 100L }, game.Calls("SendUserProfileClicked").Single());
@@ -220,7 +208,7 @@ public class SocialTests
 		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		photo.Comments.Add((101, "Nice hat", now - 300));
 		photo.Comments.Add((100, "Thanks!", now - 100));
-		PlayPastTutorial(game);
+		game.PlayPastTutorial();
 		var profile = OpenProfile(game, 100);
 		game.Tap(Photos(profile, profile.newPhotosElement).Single());
 
@@ -262,7 +250,7 @@ public class SocialTests
 			zoe.ProfileLikers.Add((101, DateTime.UtcNow));
 			zoe.ProfileLikers.Add((102, DateTime.UtcNow));
 		}
-		PlayPastTutorial(game);
+		game.PlayPastTutorial();
 		var profile = OpenProfile(game, 100);
 		game.Tap(profile.profileHeader.openLikeListButton);
 
@@ -286,7 +274,7 @@ public class SocialTests
 		using var game = new GameHost();
 		AddPlayer(game, 100, "Zoe", 500);
 		AddPlayer(game, 101, "Ben", 300);
-		PlayPastTutorial(game, d => d["sharedItems"] = ShopItems());
+		game.PlayPastTutorial(d => d["sharedItems"] = ShopItems());
 		var profile = OpenProfile(game, game.Server.Current.Id);
 		// The friends tile of one's own profile opens the list.
 		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
@@ -313,7 +301,7 @@ public class SocialTests
 	{
 		using var game = new GameHost();
 		lock (game.Server.Sync) game.Server.Model["fakepets"] = new JsonArray();
-		PlayPastTutorial(game, facebook: true);
+		game.PlayPastTutorial(facebook: true);
 		// A logged-in player without friends is asked to invite some before the party.
 		new PartyStarter().StartParty();
 		var invite = game.WaitFor<InvitePopup>(c => c.invitePopup);
@@ -334,7 +322,7 @@ public class SocialTests
 	{
 		using var game = new GameHost();
 		AddPlayer(game, 100, "Zoe", 500);
-		var mini = PlayPastTutorial(game, d => { d["name"] = "Me"; d["stars"] = 160; });
+		var mini = game.PlayPastTutorial(d => { d["name"] = "Me"; d["stars"] = 160; });
 		game.Tap(mini.petButton);
 
 		var ranking = game.WaitFor<RankingMenu>(c => c.rankingMenu);
@@ -352,7 +340,7 @@ public class SocialTests
 	public void UnreadMessagesOpenTheNotificationsSlotAndTheMenuCountsThem()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game, d => d["inbox"] = new JsonArray(
+		var mini = game.PlayPastTutorial(d => d["inbox"] = new JsonArray(
 			new JsonObject { ["id"] = 1, ["type"] = "like", ["read"] = false },
 			new JsonObject { ["id"] = 2, ["type"] = "like", ["read"] = true },
 			new JsonObject { ["id"] = 3, ["type"] = "comment", ["read"] = false }));
@@ -368,7 +356,7 @@ public class SocialTests
 	{
 		using var game = new GameHost();
 		Facebook.Unity.FB.StandInInvitableFriends = Enumerable.Range(1, 60).Select(i => new KeyValuePair<string, string>("inv-" + i, "Friend " + i)).ToList();
-		PlayPastTutorial(game, d => d["sharedItems"] = ShopItems(), facebook: true);
+		game.PlayPastTutorial(d => d["sharedItems"] = ShopItems(), facebook: true);
 		double energy = game.Server.Current.Energy;
 		var profile = OpenProfile(game, game.Server.Current.Id);
 		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
@@ -409,7 +397,7 @@ public class SocialTests
 	public void AfterFiveFacebookOffersTheFriendsListInvitesOtherWaysBySms()
 	{
 		using var game = new GameHost();
-		PlayPastTutorial(game, d => d["sharedItems"] = ShopItems());
+		game.PlayPastTutorial(d => d["sharedItems"] = ShopItems());
 		PlayerPrefs.SetInt("facebookPopupShownCounter", 5);
 		var profile = OpenProfile(game, game.Server.Current.Id);
 		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
