@@ -24,7 +24,7 @@ public static class GameScene
 		("modal2Popup", new[] { typeof(Modal2Popup) }),
 		("upgradeShopWindow", new[] { typeof(UpgradeShop), typeof(TutorialGui), typeof(Animator) }),
 		("shareItemLottery", new[] { typeof(ShareItemLottery) }),
-		("shareItemChooser", new[] { typeof(ShareItemChooser) }),
+		("shareItemChooser", new[] { typeof(ShareItemChooser), typeof(Animator) }),
 		("infoPopup", new[] { typeof(InfoPopup) }),
 		("tryAgainPopup", new[] { typeof(TryAgainPopup) }),
 		("chooseNamePopup", new[] { typeof(ChooseNamePopup) }),
@@ -33,7 +33,7 @@ public static class GameScene
 		("fbConnectSuccess", new[] { typeof(FbConnectSuccess) }),
 		("petChooserWindow", new[] { typeof(PetChooserWindow) }),
 		("beautyContestWindow", new[] { typeof(BeautyContestWindow), typeof(Animator) }),
-		("joinBeautyContestWindow", new[] { typeof(JoinBeautyContestWindow) }),
+		("joinBeautyContestWindow", new[] { typeof(JoinBeautyContestWindow), typeof(TutorialGui) }),
 		("playerPartySelector", new[] { typeof(PlayerPartySelector), typeof(TutorialGui) }),
 		("partyWindow", new[] { typeof(PartyWindow), typeof(TutorialGui) }),
 		("modalPopupText", new[] { typeof(ModalPopupText) }),
@@ -51,7 +51,7 @@ public static class GameScene
 		("fbInviteFriendsPopup", new[] { typeof(FbInviteFriendsPopup) }),
 		("rankingMenu", new[] { typeof(RankingMenu) }),
 		("levelUpPopup", new[] { typeof(LevelUpWindow) }),
-		("closetWindow", new[] { typeof(Closet), typeof(Animator) }),
+		("closetWindow", new[] { typeof(Closet), typeof(Animator), typeof(TutorialGui) }),
 		("giftShop", new[] { typeof(GiftShop) }),
 		("giftWindow", new[] { typeof(GiftWindow), typeof(Animator) }),
 		("assetBundlePopup", new[] { typeof(AssetBundlePopup) }),
@@ -86,6 +86,9 @@ public static class GameScene
 		Engine.SceneLoader = name => { Engine.Reset(); Build(backendUrl); };
 		// Every window is a Chui widget besides its scripts.
 		foreach (var w in windows) Engine.RegisterPrefab(WindowPath(w.slot), w.scripts.Append(typeof(AnchoredWidget)).ToArray());
+		// A window's tutorial hands are hidden until its TutorialGui shows one.
+		foreach (var gui in windows.Where(w => w.scripts.Contains(typeof(TutorialGui))).Select(w => Resources.Load<GameObject>(WindowPath(w.slot)).GetComponent<TutorialGui>()))
+			foreach (var hand in new[] { gui.handRightPoint, gui.handLeftPoint, gui.handTopRight, gui.handTap, gui.spinHand }) hand.SetActive(false);
 		Engine.RegisterPrefab("GoogleAnalytics/GAv3release", typeof(GoogleAnalyticsV3));
 		foreach (var pet in petNames) {
 			Engine.RegisterPrefab("Pets/" + pet, typeof(PetInfo), typeof(Animator), typeof(PetBehaviour), typeof(PetMaterialsContainer));
@@ -173,6 +176,7 @@ public static class GameScene
 		SocialPrefabs();
 		ContestPrefabs();
 		ClosetPrefabs();
+		UpgradeShopPrefabs();
 
 		var scene = new GameObject("Game");
 		scene.SetActive(false);
@@ -320,6 +324,37 @@ public static class GameScene
 		// The item card window: the big card its injector holds.
 		var levelUp = Resources.Load<GameObject>(WindowPath("levelUpPopup")).GetComponent<LevelUpWindow>();
 		Engine.AddPart(levelUp.cardInjector, "card", typeof(CardContentContainer));
+	}
+
+	/// <summary>What the upgrade shop and the share-item chooser prefabs hold that blanks cannot stand for.</summary>
+	static void UpgradeShopPrefabs()
+	{
+		// The upgrade shop: a row per body part in PetUpgrades order (Head, Body, Legs, Thingy, Island) inside its
+		// snap scroll, which covers the window; each row holds the slots of levels 1 to 4 and the shared item's slot,
+		// each slot a 200-wide button holding the item with its icon, price label and bought sign.
+		var shop = Resources.Load<GameObject>(WindowPath("upgradeShopWindow")).GetComponent<UpgradeShop>();
+		shop.scroll.gameObject.AddComponent<AnchoredWidget>();
+		shop.upgradeRows = Enumerable.Range(0, 5).Select(r => {
+			var row = Engine.AddPart(shop.scroll.gameObject, "row" + r, typeof(UpgradeRow), typeof(AnchoredWidget)).GetComponent<UpgradeRow>();
+			Func<string, GameObject> slot = name => {
+				var s = Engine.AddPart(row.gameObject, name, typeof(AnchoredWidget));
+				FixedSize(s.GetComponent<AnchoredWidget>(), 200, 200);
+				Engine.AddPart(Engine.AddPart(s, "item", typeof(UpgradeItem)), "container", typeof(UpgradeItemContainer));
+				return s;
+			};
+			row.upgradesParents = Enumerable.Range(1, 4).Select(i => slot("level" + i)).ToArray();
+			row.shareItemParent = slot("shared");
+			return row;
+		}).ToArray();
+
+		// The share-item chooser: its cell prefab (300 wide), the snap scroll covering the window, and the equipped
+		// label's icon.
+		var chooser = Resources.Load<GameObject>(WindowPath("shareItemChooser")).GetComponent<ShareItemChooser>();
+		Engine.RegisterPrefab("UpgradeShop/ShareItem", typeof(ShareItemRep), typeof(AnchoredWidget), typeof(BoxCollider));
+		chooser.shareItemPrefab = Resources.Load<GameObject>("UpgradeShop/ShareItem");
+		FixedSize(chooser.shareItemPrefab.GetComponent<AnchoredWidget>(), 300, 300);
+		chooser.scrollStep.gameObject.AddComponent<AnchoredWidget>();
+		Engine.AddPart(Engine.AddPart(chooser.equippedLabel, "label"), "Icon", typeof(AnchoredWidget));
 	}
 
 	/// <summary>A widget of a fixed size, whatever its parent's: its anchors at the parent's centre.</summary>

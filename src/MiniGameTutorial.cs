@@ -107,6 +107,7 @@ public class MiniGameTutorial : MonoBehaviour
             Destroy(this);
             return;
         }
+        skipTutorial.OnClicked.Set((TouchInfo ti) => { StartCoroutine(OnSkipTutorial()); return true; });
         // tutorial
         if (_.tutorialStep == TutorialEnum.Start)
         {

@@ -59,9 +59,9 @@ public class ShareItemRep : MonoBehaviour
 
 		isActionEnabled = false;
 		
-		// When isUnlocked is true the cell is greyed and not clickable; otherwise it is enabled
+		// An item the player does not own is greyed and not clickable; an owned one is enabled
 		// and clickable.
-		if(itemQuantity.isUnlocked)
+		if(!itemQuantity.isUnlocked)
 		{
 			SetItemEnabled(false);
 		}

@@ -134,10 +134,13 @@ public class TutorialFakeServer : ServerActions
 
 	// Local effects of the tutorial's party, gift, contest and closet.
 
-	/// <summary> The party with the tutorial's party animal pays its cash reward. </summary>
+	/// <summary>
+	/// The party with the tutorial's party animal pays its cash reward into the local data: the party
+	/// window drops the reply, and the mini-game window it reopens reads the player data anew.
+	/// </summary>
 	public override void PartyHard(int friendId, int score, Action<PlayerData> callback)
 	{
-		Reply(callback, TutorialRespones.ApplyChangesToPlayerData(Copy(Local), "party"));
+		Reply(callback, Copy(TutorialRespones.ApplyChangesToPlayerData(Local, "party")));
 	}
 
 	/// <summary> Grants the gift the gift shop put in the timed gift (the tutorial's gift). </summary>

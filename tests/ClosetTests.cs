@@ -301,4 +301,115 @@ public class ClosetTests
 		Assert.False(game.Sent("SaveClothes"));
 		Assert.Empty(game.Exceptions);
 	}
+	/// <summary>The pet chooser (no screen of the game opens it: it is opened as the window manager opens any window), once it shows its first pet.</summary>
+	static PetChooserWindow OpenPetChooser(GameHost game)
+	{
+		_.windowManager.OpenWindow(_.WindowsCatalogue.petChooserWindow);
+		var chooser = game.WaitFor<PetChooserWindow>(c => c.petChooserWindow);
+		Assert.True(game.RunUntil(() => _.petInstance != null && _.petInstance.transform.parent == chooser.pet.transform, 300));
+		return chooser;
+	}
+
+	/// <summary>The pet chooser's shop button opens the upgrade shop for the pet shown; its rows are drawn again once the player's data arrives.</summary>
+	static UpgradeShop OpenUpgradeShop(GameHost game, PetChooserWindow chooser)
+	{
+		int asked = game.Calls("GetPlayerData").Count;
+		game.Tap(chooser.shopButton);
+		var shop = game.WaitFor<UpgradeShop>(c => c.upgradeShopWindow);
+		Assert.True(game.RunUntil(() => game.Calls("GetPlayerData").Count > asked, 300));
+		game.Frames(2);
+		return shop;
+	}
+
+	static UpgradeItem Upgrade(UpgradeShop shop, UpgradeShop.PetUpgrades part, int level)
+	{
+		var row = shop.upgradeRows[(int)part];
+		return (level == 5 ? row.shareItemParent : row.upgradesParents[level - 1]).GetComponentInChildren<UpgradeItem>();
+	}
+
+	static UpgradeItem.UpgradeState[] RowStates(UpgradeShop shop, UpgradeShop.PetUpgrades part)
+	{
+		return Enumerable.Range(1, 5).Select(level => Upgrade(shop, part, level).currentState).ToArray();
+	}
+
+	[Fact]
+	public void UpgradeShopBuysRecoversAndEquipsAndSavesAnotherPetsOutfit()
+	{
+		using var game = new GameHost();
+		game.PlayPastTutorial(p => {
+			p["upgrades"]["headLevel"] = 2;
+			p["upgrades"]["bodyLevel"] = 1;
+			p["clothes"]["cat"]["head"] = 1;
+			// The cat's first shirt was destroyed; it can be recovered for 50 coins.
+			p["destroyedItems"] = new System.Text.Json.Nodes.JsonArray(new System.Text.Json.Nodes.JsonObject { ["i"] = "body", ["l"] = 1, ["p"] = 50 });
+			p["clothes"]["dog"] = p["clothes"]["cat"].DeepClone();
+			p["clothes"]["dog"]["head"] = 2;
+			p["ownedPets"] = 1;
+			p["meters"]["softCurrency"]["value"] = 1000;
+		});
+		var chooser = OpenPetChooser(game);
+		var shop = OpenUpgradeShop(game, chooser);
+		const UpgradeShop.PetUpgrades head = UpgradeShop.PetUpgrades.Head, body = UpgradeShop.PetUpgrades.Body;
+		Assert.Equal(new[] { UpgradeItem.UpgradeState.BoughtAndEquipped, UpgradeItem.UpgradeState.Bought, UpgradeItem.UpgradeState.AvailableToPurchase, UpgradeItem.UpgradeState.Inacitve, UpgradeItem.UpgradeState.ShareItemUnavailble }, RowStates(shop, head));
+		Assert.Equal(UpgradeItem.UpgradeState.AvailableToPurchase, RowStates(shop, body)[0]);
+		Assert.Equal(new[] { "600", "800" }, new[] { 3, 4 }.Select(l => Upgrade(shop, head, l).label.GetComponent<PetTextContent>().text));
+		Assert.Equal("600", shop.upgradeRows[0].buyButton.GetComponentInChildren<PetTextContent>().text);
+
+		// The fourth hat is not for sale yet: the tap is refused.
+		game.Tap(Upgrade(shop, head, 4).transform.parent);
+		game.Tap(Upgrade(shop, head, 3).transform.parent);
+		Assert.True(game.RunUntil(() => game.Sent("BuyItemUpgrade") && game.Server.Current.Coins == 400));
+		Assert.Equal(new List<object> { "head", 3L, 600L }, game.Calls("BuyItemUpgrade").Single());
+		Assert.Equal(UpgradeItem.UpgradeState.BoughtAndEquipped, RowStates(shop, head)[2]);
+
+		// The first hat, owned, is put on again; the destroyed shirt is recovered.
+		game.Tap(Upgrade(shop, head, 1).transform.parent);
+		Assert.True(game.RunUntil(() => game.Sent("SaveClothes")));
+		Assert.Equal(1, (int)GameServer.Server.Num(game.Server.Current.Clothes("cat")["head"]));
+		game.Tap(Upgrade(shop, body, 1).transform.parent);
+		Assert.True(game.RunUntil(() => game.Sent("RecoverDestroyedItems") && game.Server.Current.Data["destroyedItems"].AsArray().Count == 0));
+		Assert.Equal(new List<object> { 1L, "body" }, game.Calls("RecoverDestroyedItems").Single());
+		Assert.Equal(350, game.Server.Current.Coins);
+		Assert.True(game.RunUntil(() => RowStates(shop, body)[0] == UpgradeItem.UpgradeState.BoughtAndEquipped));
+
+		// The dog's shop shows its outfit; a hat put on is saved as the dog's.
+		game.Tap(chooser.rightArrow);
+		Assert.Equal("dog", _.petInstance.GetComponent<PetInfo>().petName);
+		shop = OpenUpgradeShop(game, chooser);
+		Assert.Equal(UpgradeItem.UpgradeState.BoughtAndEquipped, RowStates(shop, head)[1]);
+		game.Tap(Upgrade(shop, head, 1).transform.parent);
+		Assert.True(game.RunUntil(() => game.Sent("SaveHistoricClothes")));
+		Assert.Equal(new List<object> { "dog", 1L, 0L, 0L, 0L, 0L }, game.Calls("SaveHistoricClothes").Single());
+		Assert.Equal(1, (int)GameServer.Server.Num(game.Server.Current.Clothes("dog")["head"]));
+		Assert.All(game.Calls("SaveClothes"), c => Assert.Equal("cat", (string)c[0]));
+		Assert.Empty(game.Exceptions);
+	}
+	[Fact]
+	public void ShareItemChooserMarksTheWornItemAndPutsOnAnOwnedOne()
+	{
+		using var game = new GameHost();
+		Set(game, "clothes.cat.legs", 38);
+		var mini = PlayPastTutorial(game, 26, 38);
+		// The chooser stands over the mini-game: its tap dresses the pet shown there and gives the mini-game its shop
+		// button back. The game opens it only from the lottery's CloseMe (an animation event), after the lottery has
+		// closed every other window; here it is opened over the mini-game with the call CloseMe makes.
+		_.windowManager.OpenWindow(_.WindowsCatalogue.shareItemChooser).GetComponent<ShareItemChooser>().InitWithCategory(_.player.playerData.pet, UpgradeShop.PetUpgrades.Legs);
+		var chooser = game.WaitFor<ShareItemChooser>(c => c.shareItemChooser);
+		var cells = chooser.itemsGrid.GetComponentsInChildren<ShareItemRep>();
+		Assert.Equal(new[] { "0_26", "0_38", "0_62", "0_66", "0_74", "0_86", "0_102" }, cells.Select(c => c.notificationNumber.text));
+		game.Frames(20);
+		Assert.True(chooser.equippedLabel.activeSelf);
+		Assert.Equal(cells[1].transform.localPosition.x, chooser.equippedLabel.transform.localPosition.x);
+
+		// A shoe the player does not own does nothing; an owned one is put on and saved.
+		game.Tap(cells[2]);
+		Assert.NotNull(game.Window(c => c.shareItemChooser));
+		game.Tap(cells[0]);
+		Assert.True(game.RunUntil(() => game.Sent("SaveClothes") && game.Window(c => c.shareItemChooser) == null));
+		Assert.Equal("cat", (string)game.Calls("SaveClothes").Single()[0]);
+		Assert.Equal(26, (int)GameServer.Server.Num(game.Server.Current.Clothes("cat")["legs"]));
+		Assert.Equal(26, _.player.CurrentClothes.legs);
+		Assert.True(mini.shopButton.gameObject.activeSelf);
+		Assert.Empty(game.Exceptions);
+	}
 }

@@ -296,6 +296,72 @@ public class ContestTests
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 
+	/// <summary>The steps of the contest tutorial the server got, as "step name".</summary>
+	static string[] BcSteps(GameHost game)
+	{
+		return game.Calls("SendTutorialStep").Where(p => (string)p[2] == "SendPetTutorial").Select(p => p[0] + " " + p[1]).ToArray();
+	}
+
+	[Fact]
+	public void ContestTutorialFromTheSpinLeadsThroughTheClosetToSendingThePetInTheTutorialContest()
+	{
+		using var game = new GameHost();
+		var mini = PlayPastTutorial(game);
+		lock (game.Server.Sync) {
+			game.Server.StartBcTutorial = true;
+			// The wheel stops on small coins (the model gives every other part no chance).
+			foreach (JsonObject part in game.Server.Model["settings"]["wheel_parts"].AsArray())
+				part["probability"] = (string)part["action_id"] == "sc1" ? 1 : 0;
+		}
+		// With energy left the tutorial goes straight to the shop button.
+		game.Tap(mini.spinButton);
+		Assert.True(game.RunUntil(() => BcSteps(game).Length == 1));
+		Assert.Null(game.Window(c => c.tutorialWindow2));
+		var blende = game.Window(c => c.blende).GetComponent<TutorialGui>();
+		Assert.True(blende.handRightPoint.activeSelf);
+
+		// In the closet the hand moves to the contest button; the tutorial contest heads the list and alone can be sent.
+		game.Tap(mini.shopButton);
+		var closet = game.WaitFor<Closet>(c => c.closetWindow);
+		Assert.True(game.RunUntil(() => BcSteps(game).Length == 2));
+		Assert.True(blende.handRightPoint.activeSelf);
+		game.Tap(closet.joinBcButton.GetComponentInChildren<PetButton>());
+		var join = game.WaitFor<JoinBeautyContestWindow>(c => c.joinBeautyContestWindow);
+		Assert.True(game.RunUntil(() => join.content.transform.childCount == 4));
+		Assert.Null(game.Window(c => c.blende));
+		var contests = Contests(join);
+		Assert.Equal(new[] { "Party look", "Cutest pet", "Gala night", "Sporty pet" }, contests.Select(c => c.topic.text));
+		Assert.Equal(new[] { false, true, true, true }, contests.Select(c => c.sendButton.isDisabled));
+		Assert.True(join.quitButton.isDisabled);
+		// A disabled entry does nothing (enabled, its unmet requirements would open a popup).
+		game.Tap(contests[1].sendButton);
+		game.Frames(3);
+		Assert.Null(game.Window(c => c.modalPopup));
+		game.Tap(contests[0].sendButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.joinBeautyContestWindow) == null, 30));
+		game.Frames(3);
+		Assert.Equal(Closet.ClosetType.ClosetBeforeBc, closet.currentState);
+		Assert.Equal("party", closet.GetComponentInChildren<ChangeBcStage>().name.Replace("(Clone)", ""));
+		Assert.True(closet.GetComponent<TutorialGui>().handTopRight.activeSelf);
+
+		// Sent: the server gets the pet and its photo, and the tutorial window tells when the results come.
+		game.Tap(closet.bigBottomRightButton);
+		var tw = game.WaitFor<TutorialWindow>(c => c.tutorialWindow2);
+		int waitSeconds;
+		lock (game.Server.Sync) waitSeconds = (int)game.Server.Model["settings"]["global_settings"]["bc_time_between"];
+		var sent = game.Calls("JoinTutorialContest").Single();
+		Assert.Equal("cat", (string)sent[0]);
+		Assert.NotEmpty(Convert.FromBase64String((string)sent[1]));
+		Assert.False(game.Sent("JoinBeautyContest"));
+		Assert.Equal(new[] { "Contest joined", "Results in " + Utilities.SecondsToCuteDate(waitSeconds), "OK" }, new[] { tw.title.text, tw.description.text, tw.button.text });
+		lock (game.Server.Sync) Assert.Contains(game.Server.Current.InContest, x => x.pet == "cat" && x.contestId == 6);
+		game.Tap(tw.button);
+		game.WaitFor<JoinBeautyContestWindow>(c => c.joinBeautyContestWindow);
+		Assert.True(game.RunUntil(() => BcSteps(game).Length == 4));
+		Assert.Equal(new[] { "2 ShowShop", "3 ShowBcButton", "4 ChooseContest", "5 ShowSendButton" }, BcSteps(game));
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
 	[Fact]
 	public void SendingTheLastFreePetReturnsToTheMiniGame()
 	{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Chui;
 using UnityEngine;
@@ -113,7 +114,10 @@ public class TutorialTests
 
 	/// <summary>
 	/// A new player plays the first-play tutorial from its start as far as the game's code leads it: the fun bar,
-	/// petting, six scripted spins with the food helper, the shop helper, the first purchase and back to the wheel.
+	/// petting, six scripted spins with the food helper, the shop helper, the first purchase and back to the wheel,
+	/// the party spin and the party, the gift shop and its gift, and the contest spin and contest. The tutorial goes
+	/// no further (nothing sets its contest-helper steps), so the player skips it: the finish goes to the server,
+	/// and the next spin too.
 	/// </summary>
 	[Fact]
 	public void FirstPlayTutorialRunsOnTheTutorialServerAndReportsEachStep()
@@ -159,12 +163,118 @@ public class TutorialTests
 		game.Tap(closet.quitButton);
 		Assert.True(game.RunUntil(() => _.tutorialStep == MiniGameTutorial.TutorialEnum.StartSpin7 && game.Window(c => c.miniGameWindow) != null, 300));
 
-		// The tutorial server answered the spins, the petting and the purchase; the server got every step.
-		var expected = Enumerable.Range(1, (int)MiniGameTutorial.TutorialEnum.ShopClosed).Select(i => i + " " + (MiniGameTutorial.TutorialEnum)i).Append("26 StartSpin7").ToArray();
+		// The seventh spin; the player waits and the hand shows on the spin button. The eighth brings the party.
+		mini = game.Window(c => c.miniGameWindow).GetComponent<MiniGameWindow>();
+		game.Tap(mini.spinButton);
+		Assert.True(game.RunUntil(() => _.tutorialStep == MiniGameTutorial.TutorialEnum.EndSpin7, 900));
+		var gui = mini.GetComponent<TutorialGui>();
+		Assert.False(gui.spinHand.activeSelf);
+		Assert.True(game.RunUntil(() => gui.spinHand.activeSelf, 300));
+		game.Tap(mini.spinButton);
+		Assert.False(gui.spinHand.activeSelf);
+		tw = game.WaitFor<TutorialWindow>(c => c.tutorialWindow2);
+		Assert.Equal(new[] { "Party time", "Throw a party with a friend.", "Go" }, new[] { tw.title.text, tw.description.text, tw.button.text });
+		Assert.Equal(MiniGameTutorial.TutorialEnum.PartyHelperPopup, _.tutorialStep);
+		game.Tap(tw.button);
+
+		// No friends: the tutorial's party animal is the one row, with the hand on its party button.
+		var selector = game.WaitFor<PlayerPartySelector>(c => c.playerPartySelector);
+		var row = selector.playerToParty.Single();
+		Assert.Equal(new[] { "Maggie", "[icon:coin] 50" }, new[] { row.nameText.text, row.rewardText.text });
+		Assert.True(selector.GetComponent<TutorialGui>().handLeftPoint.activeSelf);
+		float coins = _.player.SoftCurrency;
+		game.Tap(selector.getFirstButtonToParty());
+		Assert.Equal(MiniGameTutorial.TutorialEnum.PartyStarted, _.tutorialStep);
+		game.WaitFor<PartyWindow>(c => c.partyWindow);
+		// The party's music game plays out; its reward is claimed and the hand moves to the gifts button.
+		var reward = game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup);
+		Assert.Equal(coins + 50, _.player.SoftCurrency);
+		game.Tap(reward.claimButton);
+		mini = game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
+		Assert.Equal(MiniGameTutorial.TutorialEnum.ShowGift, _.tutorialStep);
+		Assert.True(game.Window(c => c.blende).GetComponent<TutorialGui>().handRightPoint.activeSelf);
+
+		// The gift shop: the tutorial's gift in the timed card, opened card by card, then back to the wheel.
+		game.Tap(mini.gifts);
+		var shop = game.WaitFor<GiftShop>(c => c.giftShop);
+		Assert.Equal(MiniGameTutorial.TutorialEnum.GiftShopOpened, _.tutorialStep);
+		game.Tap(shop.giftsContainer.GetComponentsInChildren<TimedCard>().Single());
+		var gift = game.WaitFor<GiftWindow>(c => c.giftWindow);
+		Assert.Equal(MiniGameTutorial.TutorialEnum.GiftOpened, _.tutorialStep);
+		Assert.Equal(new[] { "COINS x350", "PRETTY x1", "GORGEOUS x1" }, TapThroughGift(game, gift));
+		Assert.Equal(coins + 50 + 350, _.player.SoftCurrency);
+		Assert.Equal(MiniGameTutorial.TutorialEnum.CloseGiftShop, _.tutorialStep);
+		Assert.True(game.Window(c => c.blende).GetComponent<TutorialGui>().handLeftPoint.activeSelf);
+		game.Tap(shop.back);
+		Assert.True(game.RunUntil(() => game.Window(c => c.giftShop) == null && game.Window(c => c.blende) == null, 30));
+
+		// The ninth spin, then the tenth: the contest of the tutorial's pets, judged for the contest reward.
+		game.Tap(mini.spinButton);
+		Assert.True(game.RunUntil(() => _.tutorialStep == MiniGameTutorial.TutorialEnum.EndSpin9, 900));
+		game.Tap(mini.spinButton);
+		var contest = game.WaitFor<BeautyContestWindow>(c => c.newBeautyContestWindow);
+		coins = _.player.SoftCurrency;
+		var pairs = new List<string>();
+		for (int i = 0; i < 3; i++) {
+			pairs.Add(contest.countText.text + " " + contest.name1.text + " " + contest.name2.text);
+			game.Tap(contest.button1);
+			game.Tap(contest.next);
+		}
+		Assert.Equal(new[] { "Vote 1/3 Sophie Jimmy", "Vote 2/3 Kate Bruce", "Vote 3/3 Nick Ann" }, pairs);
+		reward = game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup);
+		Assert.Equal(coins + _.gameModel.prices.getBcReward(_.player.Level), _.player.SoftCurrency);
+		game.Tap(reward.claimButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.RewardModalPopup) == null, 30));
+		Assert.Equal(MiniGameTutorial.TutorialEnum.EndSpin10, _.tutorialStep);
+
+		// The tutorial server answered the spins, the petting, the purchase, the party, the gift and the contest;
+		// the server got every step.
+		var expected = Enumerable.Range(1, (int)MiniGameTutorial.TutorialEnum.ShopClosed)
+			.Concat(new[] { MiniGameTutorial.TutorialEnum.StartSpin7, MiniGameTutorial.TutorialEnum.EndSpin7, MiniGameTutorial.TutorialEnum.StartSpin8, MiniGameTutorial.TutorialEnum.EndSpin8 }.Select(e => (int)e))
+			.Concat(Enumerable.Range((int)MiniGameTutorial.TutorialEnum.PartyHelperPopup, 8))
+			.Concat(Enumerable.Range((int)MiniGameTutorial.TutorialEnum.StartSpin9, 4))
+			.Select(i => i + " " + (MiniGameTutorial.TutorialEnum)i).ToArray();
 		Assert.True(game.RunUntil(() => Steps(game, "MiniGameTutorial").Length == expected.Length, 300));
 		Assert.Equal(expected, Steps(game, "MiniGameTutorial"));
-		Assert.False(game.Sent("SpinWheel") || game.Sent("PetThePet") || game.Sent("BuyItemUpgrade"));
+		var local = new[] { "SpinWheel", "PetThePet", "BuyItemUpgrade", "GetPartyFriends", "PartyHard", "GrantTimedGift", "JudgeBeautyContest" };
+		Assert.DoesNotContain(game.Server.GetCalls(), c => local.Contains(c.method));
+
+		// The player skips the rest: the finish goes to the server, whose player data (tutorial finished) the game
+		// takes; the skip button goes away and the next spin goes to the server.
+		var skip = mini.GetComponent<MiniGameTutorial>().skipTutorial;
+		game.Tap(skip);
+		Assert.True(game.RunUntil(() => _.player.TutorialFinished, 300));
+		Assert.Single(game.Calls("FinishTutorial"));
+		lock (game.Server.Sync) Assert.Equal(game.Server.Current.Coins, _.player.SoftCurrency);
+		Assert.False(skip.gameObject.activeSelf);
+		Assert.Null(mini.GetComponent<MiniGameTutorial>());
+		game.Tap(mini.spinButton);
+		Assert.True(game.RunUntil(() => game.Sent("SpinWheel") && !mini.wheel.IsWheeling, 900));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	/// <summary>
+	/// The player watches the gift box fall and taps out each card once the tap hint shows, until the window
+	/// closes. Gives each card as shown: rarity and amount.
+	/// </summary>
+	static string[] TapThroughGift(GameHost game, GiftWindow gift)
+	{
+		var box = gift.scaleContainer.GetComponentsInChildren<Animator>().Single();
+		Assert.True(game.RunUntil(() => box.currentStateName == "Fall"));
+		Engine.SetAnimatorState(box, "Landed");
+		var shown = new List<string>();
+		for (bool last = false; !last; ) {
+			Assert.True(game.RunUntil(() => box.currentStateName == "Eject"));
+			Engine.SetAnimatorState(box, "Out");
+			Assert.True(game.RunUntil(() => gift.tapToContinue.activeSelf));
+			shown.Add(gift.rarity.text + " " + Engine.AllObjects.SelectMany(g => g.GetComponents<CardContainer>()).Single().label.text);
+			last = gift.numberOfCards.text == "0";
+			game.Tap(gift.touchCollider);
+		}
+		Assert.True(game.RunUntil(() => box.currentStateName == "Hide"));
+		Engine.SetAnimatorState(box, "Hidden");
+		Assert.True(game.RunUntil(() => game.Window(c => c.giftWindow) == null));
+		return shown.ToArray();
 	}
 
 	[Fact]

@@ -72,7 +72,9 @@ namespace UnityEngine
             for (int i = 0; i < maxFrames; i++)
             {
                 if (condition()) return true;
-                if (WWW.pending > 0) System.Threading.Thread.Sleep(1);
+                // A request in flight is let finish (up to 10 s real time) before the next frame, so a reply
+                // takes the same game time however loaded the machine is.
+                for (int waited = 0; WWW.pending > 0 && waited < 10000; waited++) System.Threading.Thread.Sleep(1);
                 Frame(deltaTime);
             }
             return condition();
