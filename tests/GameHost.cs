@@ -102,6 +102,34 @@ public sealed class GameHost : IDisposable
 		return WaitFor<MiniGameWindow>(c => c.miniGameWindow);
 	}
 
+	/// <summary>
+	/// The player watches the box fall, then taps out each card once it has landed and the tap hint shows;
+	/// the tap after the last card ends the gift. Waits for the box to hide and the window to close.
+	/// Gives each card as shown: rarity, amount, its badges, then what andAlso reads once the level bar has filled.
+	/// </summary>
+	public List<string> TapThroughGift(GiftWindow gift, Func<string> andAlso = null)
+	{
+		var box = gift.scaleContainer.GetComponentsInChildren<Animator>().Single();
+		Assert.True(RunUntil(() => box.currentStateName == "Fall"));
+		Engine.SetAnimatorState(box, "Landed");
+		var shown = new List<string>();
+		for (bool last = false; !last; ) {
+			Assert.True(RunUntil(() => box.currentStateName == "Eject"));
+			Engine.SetAnimatorState(box, "Out");
+			Assert.True(RunUntil(() => gift.tapToContinue.activeSelf), "no tap hint; game exceptions: " + string.Join("\n", Exceptions));
+			if (andAlso != null) Frames(60); // the level bar fills
+			var card = Engine.AllObjects.SelectMany(g => g.GetComponents<CardContainer>()).Single();
+			var badges = gift.badges.Where(b => b.activeSelf).Select(b => b.GetComponent<BadgeItem>().badgeName.GetComponents<Chui.TextContent>().Single().text);
+			shown.Add(string.Join(" ", new[] { gift.rarity.text, card.label.text }.Concat(badges).Append(andAlso?.Invoke()).Where(x => x != null)));
+			last = gift.numberOfCards.text == "0";
+			Tap(gift.touchCollider);
+		}
+		Assert.True(RunUntil(() => box.currentStateName == "Hide"));
+		Engine.SetAnimatorState(box, "Hidden");
+		Assert.True(RunUntil(() => Window(c => c.giftWindow) == null));
+		return shown;
+	}
+
 	public void Dispose()
 	{
 		Engine.OnException -= Exceptions.Add;

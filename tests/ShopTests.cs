@@ -33,34 +33,6 @@ public class ShopTests
 	static T Card<T>(GiftShop shop) where T : Component { return shop.giftsContainer.GetComponentsInChildren<T>().Single(); }
 	static string Text(GameObject label) { return label.GetComponents<TextContent>().Single().text; }
 
-	/// <summary>
-	/// The player watches the box fall, then taps out each card once it has landed and the tap hint shows;
-	/// the tap after the last card ends the gift. Waits for the box to hide and the window to close.
-	/// Gives each card as shown: rarity, amount, its badges, then what andAlso reads once the level bar has filled.
-	/// </summary>
-	static List<string> TapThroughGift(GameHost game, GiftWindow gift, Func<string> andAlso = null)
-	{
-		var box = gift.scaleContainer.GetComponentsInChildren<Animator>().Single();
-		Assert.True(game.RunUntil(() => box.currentStateName == "Fall"));
-		Engine.SetAnimatorState(box, "Landed");
-		var shown = new List<string>();
-		for (bool last = false; !last; ) {
-			Assert.True(game.RunUntil(() => box.currentStateName == "Eject"));
-			Engine.SetAnimatorState(box, "Out");
-			Assert.True(game.RunUntil(() => gift.tapToContinue.activeSelf), "no tap hint; game exceptions: " + string.Join("\n", game.Exceptions));
-			if (andAlso != null) game.Frames(60); // the level bar fills
-			var card = Engine.AllObjects.SelectMany(g => g.GetComponents<CardContainer>()).Single();
-			var badges = gift.badges.Where(b => b.activeSelf).Select(b => Text(b.GetComponent<BadgeItem>().badgeName));
-			shown.Add(string.Join(" ", new[] { gift.rarity.text, card.label.text }.Concat(badges).Append(andAlso?.Invoke()).Where(x => x != null)));
-			last = gift.numberOfCards.text == "0";
-			game.Tap(gift.touchCollider);
-		}
-		Assert.True(game.RunUntil(() => box.currentStateName == "Hide"));
-		Engine.SetAnimatorState(box, "Hidden");
-		Assert.True(game.RunUntil(() => game.Window(c => c.giftWindow) == null));
-		return shown;
-	}
-
 	[Fact]
 	public void GiftShopShowsGiftsPacksDailyCardsAndTheAdButton()
 	{
@@ -96,7 +68,7 @@ public class ShopTests
 		var shop = OpenGiftShop(game, Start(game));
 		game.Tap(Card<TimedCard>(shop));
 
-		var shown = TapThroughGift(game, game.WaitFor<GiftWindow>(c => c.giftWindow));
+		var shown = game.TapThroughGift(game.WaitFor<GiftWindow>(c => c.giftWindow));
 		Assert.Equal(new[] { "COINS x350", "PRETTY x1 Cute", "GORGEOUS x1 Elegant Cute" }, shown);
 		Assert.Single(game.Calls("GrantTimedGift"));
 		Assert.Equal(850, game.Server.Current.Coins);
@@ -124,7 +96,7 @@ public class ShopTests
 		game.Tap(gift.buyButton);
 		Assert.True(game.RunUntil(() => game.Sent("BuyScGift")));
 
-		var shown = TapThroughGift(game, gift);
+		var shown = game.TapThroughGift(gift);
 		Assert.Single(game.Calls("GrantScGift"));
 		int coins = shown.Where(x => x.StartsWith("COINS")).Select(x => int.Parse(x.Split(' ')[1].Substring(1))).Single();
 		Assert.Equal(coins, game.Server.Current.Coins); // 500 paid, the gift's coins granted
@@ -159,7 +131,7 @@ public class ShopTests
 		game.Tap(gift.buyButton);
 		Assert.True(game.RunUntil(() => game.Sent("ClaimGoogleReceipt")));
 		Assert.Equal(new object[] { "google", "gold_gift", "0", "USD" }, game.Calls("RegisterPayment").Single());
-		var shown = TapThroughGift(game, gift);
+		var shown = game.TapThroughGift(gift);
 		Assert.Equal(new[] { "ENERGY", "COINS" }, shown.Take(2).Select(x => x.Split(' ')[0]));
 		Assert.Single(game.Calls("GrantHcGift"));
 		Assert.True(game.RunUntil(() => Card<HcCard>(shop).label.gameObject.activeSelf));
@@ -177,7 +149,7 @@ public class ShopTests
 		var gift = game.WaitFor<GiftWindow>(c => c.giftWindow);
 		var bar = gift.levelUpBarInjector.GetComponentsInChildren<LevelUpBar>(true).Single();
 
-		var shown = TapThroughGift(game, gift, () => bar.cardsCounter.text);
+		var shown = game.TapThroughGift(gift, () => bar.cardsCounter.text);
 		Assert.Equal(new[] { "ENERGY x2 ", "COINS x120 ", "PRETTY x2 Cute 2/2", "BEAUTIFUL x1 Elegant 1/4", "GORGEOUS x1 Cool 1/8" }, shown);
 		Assert.Equal(new object[0], game.Calls("GrantScGift").Single());
 		Assert.Equal(620, game.Server.Current.Coins);

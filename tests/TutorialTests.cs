@@ -201,7 +201,7 @@ public class TutorialTests
 		game.Tap(shop.giftsContainer.GetComponentsInChildren<TimedCard>().Single());
 		var gift = game.WaitFor<GiftWindow>(c => c.giftWindow);
 		Assert.Equal(MiniGameTutorial.TutorialEnum.GiftOpened, _.tutorialStep);
-		Assert.Equal(new[] { "COINS x350", "PRETTY x1", "GORGEOUS x1" }, TapThroughGift(game, gift));
+		Assert.Equal(new[] { "COINS x350", "PRETTY x1 Cute", "GORGEOUS x1 Elegant Cute" }, game.TapThroughGift(gift));
 		Assert.Equal(coins + 50 + 350, _.player.SoftCurrency);
 		Assert.Equal(MiniGameTutorial.TutorialEnum.CloseGiftShop, _.tutorialStep);
 		Assert.True(game.Window(c => c.blende).GetComponent<TutorialGui>().handLeftPoint.activeSelf);
@@ -251,30 +251,6 @@ public class TutorialTests
 		game.Tap(mini.spinButton);
 		Assert.True(game.RunUntil(() => game.Sent("SpinWheel") && !mini.wheel.IsWheeling, 900));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
-	}
-
-	/// <summary>
-	/// The player watches the gift box fall and taps out each card once the tap hint shows, until the window
-	/// closes. Gives each card as shown: rarity and amount.
-	/// </summary>
-	static string[] TapThroughGift(GameHost game, GiftWindow gift)
-	{
-		var box = gift.scaleContainer.GetComponentsInChildren<Animator>().Single();
-		Assert.True(game.RunUntil(() => box.currentStateName == "Fall"));
-		Engine.SetAnimatorState(box, "Landed");
-		var shown = new List<string>();
-		for (bool last = false; !last; ) {
-			Assert.True(game.RunUntil(() => box.currentStateName == "Eject"));
-			Engine.SetAnimatorState(box, "Out");
-			Assert.True(game.RunUntil(() => gift.tapToContinue.activeSelf));
-			shown.Add(gift.rarity.text + " " + Engine.AllObjects.SelectMany(g => g.GetComponents<CardContainer>()).Single().label.text);
-			last = gift.numberOfCards.text == "0";
-			game.Tap(gift.touchCollider);
-		}
-		Assert.True(game.RunUntil(() => box.currentStateName == "Hide"));
-		Engine.SetAnimatorState(box, "Hidden");
-		Assert.True(game.RunUntil(() => game.Window(c => c.giftWindow) == null));
-		return shown.ToArray();
 	}
 
 	[Fact]
