@@ -8,7 +8,7 @@ public class TryAgainPopup : MonoBehaviour
 	public TextContent content;
     bool wasQuitSet = false;
 	// Use this for initialization
-	void Start ()
+	void Awake ()
 	{
 		// As in the shop, an earlier custom quit action is left unchanged.
 		if (!wasQuitSet)

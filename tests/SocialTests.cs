@@ -318,6 +318,23 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void QuittingTheRetryOfACancelledInviteGoesOnToTheParty()
+	{
+		using var game = new GameHost();
+		lock (game.Server.Sync) game.Server.Model["fakepets"] = new JsonArray();
+		game.PlayPastTutorial(facebook: true);
+		new PartyStarter().StartParty();
+		Facebook.Unity.FB.StandInCancelNextRequest = true;
+		game.Tap(game.WaitFor<InvitePopup>(c => c.invitePopup).inviteFacebook);
+
+		var retry = game.WaitFor<TryAgainPopup>(c => c.tryAgainPopup);
+		game.Tap(retry.quitButton);
+		Assert.Null(game.Window(c => c.tryAgainPopup));
+		game.WaitFor<PlayerPartySelector>(c => c.playerPartySelector);
+		Assert.False(game.Sent("InvitationSent"));
+	}
+
+	[Fact]
 	public void RankingFromThePetButtonListsPlayersByPaws()
 	{
 		using var game = new GameHost();

@@ -22,6 +22,8 @@ namespace Facebook.Unity
         public static bool StandInRefuseNextLogin;
         /// <summary>Test hook: the user declines the user_friends permission in every login dialog.</summary>
         public static bool StandInRefuseFriendsPermission;
+        /// <summary>Test hook: the next request dialog is cancelled by the user.</summary>
+        public static bool StandInCancelNextRequest;
 
         /// <summary>The stand-in's Facebook user and the friends it may invite.</summary>
         public static string StandInUserId = "100000000000001";
@@ -135,6 +137,7 @@ namespace Facebook.Unity
             var result = new StandInResult();
             result.To = to != null ? to.ToList() : StandInInvitableFriends.Select(f => f.Key).ToList();
             result.RequestID = "request-" + (++requestCount);
+            if (StandInCancelNextRequest) { StandInCancelNextRequest = false; result.Cancelled = true; result.To = new List<string>(); }
             Debug.Log("FB stand-in: AppRequest \"" + message + "\" to " + string.Join(",", result.To));
             if (callback != null) callback(result);
         }
