@@ -47,8 +47,6 @@ namespace UnityEngine
         // ---- host side (not Unity API) ----
         /// <summary>Host: every trigger set, in order (SetTrigger calls).</summary>
         public readonly List<string> triggerHistory = new List<string>();
-        /// <summary>Host: whether a trigger is set and not yet consumed or reset.</summary>
-        public bool IsTriggerSet(string name) { return triggers.Contains(name); }
         /// <summary>Host: the current state's name ("" before any).</summary>
         public string currentStateName { get { return state; } }
         Dictionary<string, string> transitions = new Dictionary<string, string>();

@@ -23,7 +23,6 @@ namespace UnityEngine
 
         /// <summary>The last exception thrown by game code run by the engine (messages, coroutines, invokes).</summary>
         internal static readonly List<KeyValuePair<Animator, string>> pendingStates = new List<KeyValuePair<Animator, string>>();
-        public static Exception LastException;
         public static event Action<Exception> OnException;
         /// <summary>Every Debug.Log* message with its type.</summary>
         public static event Action<string, LogType> OnLog;
@@ -98,7 +97,6 @@ namespace UnityEngine
             prefabs.Clear();
             Resources.cache.Clear();
             Time.Reset();
-            LastException = null;
             LastOpenedURL = null;
             Social.user.signedIn = false;
         }
@@ -158,7 +156,6 @@ namespace UnityEngine
         internal static void ReportException(Exception e)
         {
             if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-            LastException = e;
             Debug.LogException(e);
             OnException?.Invoke(e);
         }
