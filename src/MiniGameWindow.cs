@@ -427,6 +427,10 @@ public class MiniGameWindow : MonoBehaviour
              GoToShop();
         });
 
+        settings.SetClickListener((ti) => {
+            @_.windowManager.OpenWindow(@_.WindowsCatalogue.settingsPopup);
+        });
+
         SetShopNotificationValue();
 
         // While another window covers this one, the tutorial and spin hands are hidden. They are

@@ -18,6 +18,16 @@ public class RankingElement : MonoBehaviour
 
     public void Init(RankingData data)
     {
+        // A near-stationary tap on a player's row opens that player's profile, as a friend's row does.
+        Chui.Util.GetEventHandlers(gameObject).onClicked.Set(ti =>
+        {
+            if (ti.DistanceFromStart < .1f && !data.fake)
+            {
+                _.windowManager.OpenWindow(_.WindowsCatalogue.userProfile).GetComponent<UserProfile>().Init(data.id, string.Empty, CommentScrollElement.Type.ProfileLike);
+                _.windowManager.RepositionBlende();
+            }
+            return true;
+        });
         content.SetActive(!data.fake);
         balls.SetActive(data.fake && data.ballsVisible);
         meHighlight.SetActive(!data.fake && data.isItMe);

@@ -217,10 +217,10 @@ public class SessionTests
 		Assert.Equal(2, game.Calls("GetTimedGift").Count); // at 5 s and again 10 s later, the first reply still out
 	}
 
-	/// <summary>The settings window, opened as the mini-game's settings button opens it (the button's wiring is scene data).</summary>
+	/// <summary>The player taps the main screen's settings button.</summary>
 	static SettingsWindow OpenSettings(GameHost game)
 	{
-		_.windowManager.OpenWindow(_.WindowsCatalogue.settingsPopup);
+		game.Tap(game.WaitFor<MiniGameWindow>(c => c.miniGameWindow).settings);
 		return game.WaitFor<SettingsWindow>(c => c.settingsPopup);
 	}
 

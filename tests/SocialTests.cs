@@ -63,9 +63,22 @@ public class SocialTests
 	}
 
 	/// <summary>Opens a player's profile as a friends-list or likers-list row does.</summary>
+	/// <summary>The player opens the ranking with the main screen's pet button and taps that player's row.</summary>
 	static UserProfile OpenProfile(GameHost game, int playerId)
 	{
-		_.windowManager.OpenWindow(_.WindowsCatalogue.userProfile).GetComponent<UserProfile>().Init(playerId, string.Empty, CommentScrollElement.Type.ProfileLike);
+		game.Tap(game.WaitFor<MiniGameWindow>(c => c.miniGameWindow).petButton);
+		var ranking = game.WaitFor<RankingMenu>(c => c.rankingMenu);
+		Assert.True(game.RunUntil(() => ranking.masterScroll.manager.managedItems?.Count > 0));
+		var items = ranking.masterScroll.manager.managedItems;
+		Func<DynamicItem> row = () => items.FirstOrDefault(i => i.content.activeInHierarchy && ((RankingData)i.currentData).id == playerId);
+		for (int n = 0; row() == null && n < 10; n++) { // the player drags the list up a row (a world unit is 100 of the list's), slowly, and holds before letting go
+			var at = items[0].transform.position;
+			Chui.Touch.Begin(items[0].content, at);
+			for (int y = 1; y <= 9; y++) { Chui.Touch.Move(null, at + new Vector3(0, y * .3f, 0)); game.Frames(1); }
+			game.Frames(10);
+			Chui.Touch.End(null, at + new Vector3(0, 2.7f, 0));
+		}
+		game.Tap(row().content);
 		var profile = game.WaitFor<UserProfile>(c => c.userProfile);
 		// The header shows dashes until the profile's informations arrive.
 		Assert.True(game.RunUntil(() => profile.profileHeader.playerName.text != "-"));
@@ -274,8 +287,8 @@ public class SocialTests
 		using var game = new GameHost();
 		AddPlayer(game, 100, "Zoe", 500);
 		AddPlayer(game, 101, "Ben", 300);
-		game.PlayPastTutorial(d => d["sharedItems"] = ShopItems());
-		var profile = OpenProfile(game, game.Server.Current.Id);
+		game.PlayPastTutorial();
+		var profile = OpenProfile(game, game.Server.Current.Id); // a new player's own profile
 		// The friends tile of one's own profile opens the list.
 		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
 
@@ -287,7 +300,7 @@ public class SocialTests
 		Assert.Equal(new List<object> { 101L }, game.Calls("GetProfileInformations").Last());
 
 		// Not logged in to Facebook: the invite button offers the Facebook connect popup.
-		_.windowManager.CloseAllWindows();
+		_.windowManager.CloseAllWindowsButNotMe("MiniGameWindow");
 		var again = OpenProfile(game, game.Server.Current.Id);
 		game.Tap(again.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
 		game.Tap(game.WaitFor<FriendsList>(c => c.friendsList).inviteFriends);

@@ -370,6 +370,9 @@ namespace GameServer
             Add("GetProfileInformations", (p, a) =>
             {
                 Player who = Players.Values.FirstOrDefault(x => x.Id == Int(a, 0, "playerId")) ?? throw new RpcError(GameRule, "unknown player");
+                // The profile's best items are the shared items; ids below 5 (the pets' own skins) are drawn only in the closet.
+                JsonObject data = who.Snapshot(), shared = data["sharedItems"].AsObject();
+                foreach (string id in shared.Select(kv => kv.Key).Where(id => int.Parse(id) < 5).ToList()) shared.Remove(id);
                 return new JsonObject
                 {
                     ["profileLikes"] = new JsonArray(who.ProfileLikers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
@@ -381,7 +384,7 @@ namespace GameServer
                         ["likers"] = new JsonArray(c.Likers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
                         ["comments"] = new JsonArray(c.Comments.Select(m => (JsonNode)new JsonObject { ["player"] = m.playerId.ToString(), ["comment"] = m.text, ["timestamp"] = m.at.ToString(), ["creationId"] = c.Id }).ToArray())
                     }).ToArray()),
-                    ["playerData"] = who.Snapshot()
+                    ["playerData"] = data
                 };
             });
             Add("LikeProfile", (p, a) =>
