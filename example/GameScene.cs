@@ -83,6 +83,7 @@ public static class GameScene
 	public static _ Build(string backendUrl)
 	{
 		_.HttpsBackendUrl = backendUrl;
+		Heyzap.HZIncentivizedAd.CallbackUrl = backendUrl + "/heyzap/incentivized";
 		Engine.SceneLoader = name => { Engine.Reset(); Build(backendUrl); };
 		// Every window is a Chui widget besides its scripts.
 		foreach (var w in windows) Engine.RegisterPrefab(WindowPath(w.slot), w.scripts.Append(typeof(AnchoredWidget)).ToArray());

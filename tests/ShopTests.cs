@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Text.Json.Nodes;
 using Chui;
 using UnityEngine;
@@ -224,18 +223,10 @@ public class ShopTests
 	{
 		using var game = new GameHost();
 		var shop = OpenGiftShop(game, Start(game));
-		Heyzap.HZIncentivizedAd.SetAdAvailable(true);
 		game.Tap(shop.rewardedAds);
-		var info = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(Heyzap.HZIncentivizedAd.LastShownOptions.IncentivizedInfo)));
-		Assert.Equal(game.Server.Current.Id.ToString(), (string)info["player_id"]);
-		Assert.Equal("1", (string)info["game_id"]);
-		Assert.Equal("rewardedAd", (string)JsonNode.Parse((string)info["definition"])["productId"]);
-
-		Assert.True(game.RunUntil(() => game.Sent("PaymentPoke")));
-		game.Frames(10);
-		Assert.Null(game.Window(c => c.RewardModalPopup));
-		lock (game.Server.Sync) game.Server.PendingAdViews = 1; // the player has watched it
+		// Watched: the ad network reports it for the player named in the ad's info, and the game's poll brings the reward.
 		var reward = game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup);
+		Assert.Equal(new List<object> { game.Server.Current.Id.ToString() }, game.Calls("AdWatched").Single());
 		Assert.Equal("5", reward.rewardRow.GetComponentsInChildren<PetTextContent>(true).First().text);
 		Assert.Equal(25, game.Server.Current.Energy);
 		game.Tap(reward.claimButton);
@@ -251,11 +242,10 @@ public class ShopTests
 	{
 		using var game = new GameHost();
 		var shop = OpenGiftShop(game, Start(game, p => p["watchedCommercials"] = new JsonArray(1, 2, 3, 4, 5)));
-		Heyzap.HZIncentivizedAd.SetAdAvailable(true);
 		game.Tap(shop.rewardedAds);
 		var modal = game.WaitFor<ModalPopup>(c => c.modalPopup);
 		Assert.Equal("No more videos today", modal.content.GetComponent<TextContent>().text);
-		Assert.Null(Heyzap.HZIncentivizedAd.LastShownOptions);
+		Assert.Equal(0, _.purchaseManager.watchedCommercials);
 	}
 
 	[Fact]

@@ -282,8 +282,8 @@ namespace GameServer
             {
                 var done = new JsonArray();
                 foreach (Player.Payment pay in p.Payments.Where(x => x.Paid && !x.Reported)) { pay.Reported = true; done.Add(pay.TxId); }
-                int ads = PendingAdViews;
-                PendingAdViews = 0;
+                int ads = p.AdViews;
+                p.AdViews = 0;
                 for (int i = 0; i < ads; i++)
                 {
                     p.Energy += Num(Global["commercial_energy"]);

@@ -28,6 +28,8 @@ namespace GameServer
         public List<Creation> Creations = new List<Creation>();
         /// <summary>Payments registered through RegisterPayment; paid once the package is credited, reported once by PaymentPoke.</summary>
         public List<Payment> Payments = new List<Payment>();
+        /// <summary>Rewarded ads the ad network reported watched, not yet credited by PaymentPoke.</summary>
+        public int AdViews;
 
         public class Creation
         {

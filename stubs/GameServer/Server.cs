@@ -21,7 +21,8 @@ namespace GameServer
     }
 
     /// <summary>
-    /// Serves GET /game/localeAndBundles/platform/{p} and POST /game/index/apiVersion/{v} (JSON-RPC).
+    /// Serves GET /game/localeAndBundles/platform/{p} and POST /game/index/apiVersion/{v} (JSON-RPC), and takes the
+    /// ad network's reports of watched rewarded ads at POST /heyzap/incentivized.
     /// Requests are handled one at a time under <see cref="Sync"/>; tests lock it too when they read state.
     /// </summary>
     public partial class Server
@@ -40,8 +41,6 @@ namespace GameServer
         public readonly List<(string method, List<object> @params)> Calls = new List<(string, List<object>)>();
         /// <summary>The session: the last player who logged in (the game sends no auth header).</summary>
         public Player Current;
-        /// <summary>Rewarded-ad views not yet reported; a test sets it, the next PaymentPoke credits them to the current player.</summary>
-        public int PendingAdViews;
         /// <summary>The backend's choice of when the contest tutorial starts: the next spin's reply asks for it (a test sets it).</summary>
         public bool StartBcTutorial;
         public Random Rng = new Random();
@@ -159,6 +158,12 @@ namespace GameServer
                     reply = new JsonObject { ["bundle"] = parts[1], ["version"] = Bundles[parts[1]] };
                 }
             }
+            else if (ctx.Request.HttpMethod == "POST" && path == "/heyzap/incentivized")
+            {
+                string body;
+                using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
+                lock (Sync) reply = AdWatched(body);
+            }
             else if (ctx.Request.HttpMethod == "POST" && parts.Length == 4 && parts[0] == "game" && parts[1] == "index" && parts[2] == "apiVersion")
             {
                 string body;
@@ -211,6 +216,17 @@ namespace GameServer
                 Console.Error.WriteLine("[server] " + method + ": " + e);
                 return Error(id, InternalError, "internal error: " + e.Message);
             }
+        }
+
+        /// <summary>A watched rewarded ad, reported with the incentivized info the game gave it (base64 JSON naming the player_id): the player's next PaymentPoke credits it.</summary>
+        JsonNode AdWatched(string info)
+        {
+            string id = (string)JsonNode.Parse(Convert.FromBase64String(info))["player_id"];
+            Calls.Add(("AdWatched", new List<object> { id }));
+            if (Verbose) Console.WriteLine("[server] ad watched by player " + id);
+            Player p = Players.Values.FirstOrDefault(x => x.Id.ToString() == id);
+            if (p != null) p.AdViews++;
+            return new JsonObject { ["counted"] = p != null };
         }
 
         static JsonObject Error(JsonNode id, int code, string message) =>

@@ -1,5 +1,7 @@
-// Stand-in for the Heyzap ads SDK: rewarded video with no ad available unless a test makes one available.
-using System;
+// Stand-in for the Heyzap ads SDK: rewarded video from a plain ad network. Once fetched an ad is available;
+// a shown ad plays to its end and, as the ad network's server does, its incentivized info is posted to the
+// publisher's callback URL (an endpoint of the game server stand-in, which the start sets).
+using System.Net.Http;
 using UnityEngine;
 
 namespace Heyzap
@@ -8,7 +10,7 @@ namespace Heyzap
     {
         public static void Start(string publisherId, int options)
         {
-            Debug.Log("HeyzapAds: started (stand-in, no ad network)");
+            Debug.Log("HeyzapAds: started (stand-in ad network)");
         }
     }
 
@@ -17,32 +19,29 @@ namespace Heyzap
         public string IncentivizedInfo;
     }
 
-    /// <summary>
-    /// Rewarded video. No ad is ever fetched; IsAvailable is true only after a test's own
-    /// SetAdAvailable(true), and showing an ad uses it up (as a shown ad must be fetched again).
-    /// </summary>
+    /// <summary>Rewarded video: available once Fetch was called; each ad shown is watched to its end.</summary>
     public static class HZIncentivizedAd
     {
-        static bool available;
+        static readonly HttpClient client = new HttpClient();
+        static bool fetched;
 
-        /// <summary>The options of the last ad shown, or null.</summary>
-        public static HZIncentivizedShowOptions LastShownOptions { get; private set; }
-
-        /// <summary>Test hook: makes an ad available (or not).</summary>
-        public static void SetAdAvailable(bool value) { available = value; }
+        /// <summary>Where the ad network's server reports a watched ad: the publisher's callback URL.</summary>
+        public static string CallbackUrl;
 
         public static void Fetch()
         {
-            Debug.Log("HZIncentivizedAd: fetch (stand-in, no ad network)");
+            Debug.Log("HZIncentivizedAd: fetched");
+            fetched = true;
         }
 
-        public static bool IsAvailable() { return available; }
+        public static bool IsAvailable() { return fetched; }
 
+        /// <summary>Plays the ad; the ad network's server then posts the incentivized info to the callback URL.</summary>
         public static void ShowWithOptions(HZIncentivizedShowOptions options)
         {
-            Debug.Log("HZIncentivizedAd: show, incentivized info " + (options == null ? "none" : options.IncentivizedInfo));
-            LastShownOptions = options;
-            available = false;
+            string info = options == null ? "" : options.IncentivizedInfo;
+            Debug.Log("HZIncentivizedAd: shown and watched, incentivized info " + info);
+            if (CallbackUrl != null) client.PostAsync(CallbackUrl, new StringContent(info ?? ""));
         }
     }
 }
