@@ -209,12 +209,13 @@ public class SessionTests
 		lock (game.Server.Sync) { // the server is slow to answer: the replies wait until the lock is left
 			game.Frames(18 * 30);
 			Assert.Equal("0s", label.text);
-			game.Server.Current.NextTimedGift = System.DateTime.UtcNow;
+			game.Server.Current.NextTimedGift = System.DateTime.UtcNow.AddSeconds(1.5); // due 1.5 s after the replies
 		}
-		Assert.True(game.RunUntil(() => label.text == _.lockit.Get("open", _.language)), label.text);
-		Assert.True(game.RunUntil(() => game.Calls("GetTimedGift").Count >= 2));
+		// From here the frames keep the clock's pace: the replies say 2 s left, and the gift is there when they end.
+		Assert.True(game.RunUntil(() => { System.Threading.Thread.Sleep(40); return label.text == _.lockit.Get("open", _.language); }, 150), label.text);
 		game.Frames(30);
-		Assert.Equal(2, game.Calls("GetTimedGift").Count); // at 5 s and again 10 s later, the first reply still out
+		// At 5 s, again 10 s later with the first reply still out, then once when the 2 s end (or not, had the replies come late).
+		Assert.InRange(game.Calls("GetTimedGift").Count, 2, 3);
 	}
 
 	/// <summary>The settings window, opened as the mini-game's settings button opens it (the button's wiring is scene data).</summary>

@@ -81,7 +81,7 @@ namespace GameServer
             DateTime now = DateTime.UtcNow;
             JsonObject tg = Data["timedGift"] as JsonObject;
             if (tg != null && tg["hasGift"]?.GetValue<bool>() != true)
-                tg["secondsLeft"] = Math.Max(0, (int)(NextTimedGift - now).TotalSeconds);
+                tg["secondsLeft"] = Math.Max(0, (int)Math.Ceiling((NextTimedGift - now).TotalSeconds)); // rounded up: 0 means the gift is due
             Data["secondsToNewCards"] = Math.Max(0, (int)(NextCards - now).TotalSeconds);
             return Data.DeepClone().AsObject();
         }
