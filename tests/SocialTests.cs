@@ -285,6 +285,10 @@ public class SocialTests
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[1]);
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Ben"));
 		Assert.Equal(new List<object> { 101L }, game.Calls("GetProfileInformations").Last());
+		// A fake pet's row opens its profile too.
+		game.Tap(Rows<FriendListElement>(list.masterScroll)[2]);
+		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Nick"));
+		Assert.Null(game.Window(c => c.modalPopup));
 
 		// Not logged in to Facebook: the invite button offers the Facebook connect popup.
 		_.windowManager.CloseAllWindows();

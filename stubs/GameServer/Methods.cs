@@ -369,11 +369,14 @@ namespace GameServer
             });
             Add("GetProfileInformations", (p, a) =>
             {
-                Player who = Players.Values.FirstOrDefault(x => x.Id == Int(a, 0, "playerId")) ?? throw new RpcError(GameRule, "unknown player");
+                int id = Int(a, 0, "playerId");
+                JsonNode data = FriendData(id);
+                // A fake pet (negative id) has no likes or photos.
+                Player who = Players.Values.FirstOrDefault(x => x.Id == id) ?? new Player();
                 return new JsonObject
                 {
                     ["profileLikes"] = new JsonArray(who.ProfileLikers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
-                    ["name"] = who.Name, ["paws"] = who.Stars.ToString(), ["fbId"] = "", ["friendsCount"] = (Players.Count - 1).ToString(),
+                    ["name"] = (string)data["name"], ["paws"] = ((int)Num(data["stars"])).ToString(), ["fbId"] = "", ["friendsCount"] = (Players.Count - 1).ToString(),
                     ["bcCounter"] = who.Creations.Count.ToString(), ["playerRank"] = "0", ["rankingHistory"] = new JsonArray(),
                     ["creationHistory"] = new JsonArray(who.Creations.Select(c => (JsonNode)new JsonObject
                     {
@@ -381,7 +384,7 @@ namespace GameServer
                         ["likers"] = new JsonArray(c.Likers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
                         ["comments"] = new JsonArray(c.Comments.Select(m => (JsonNode)new JsonObject { ["player"] = m.playerId.ToString(), ["comment"] = m.text, ["timestamp"] = m.at.ToString(), ["creationId"] = c.Id }).ToArray())
                     }).ToArray()),
-                    ["playerData"] = who.Snapshot()
+                    ["playerData"] = data
                 };
             });
             Add("LikeProfile", (p, a) =>
