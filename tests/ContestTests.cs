@@ -306,24 +306,23 @@ public class ContestTests
 	public void ContestTutorialFromTheSpinLeadsThroughTheClosetToSendingThePetInTheTutorialContest()
 	{
 		using var game = new GameHost();
-		var mini = PlayPastTutorial(game);
+		var mini = game.PlayPastTutorial(p => p["meters"]["energy"]["value"] = 1); // the model's spin cost: one spin empties the bar
 		lock (game.Server.Sync) {
-			game.Server.StartBcTutorial = true;
 			// The wheel stops on small coins (the model gives every other part no chance).
 			foreach (JsonObject part in game.Server.Model["settings"]["wheel_parts"].AsArray())
 				part["probability"] = (string)part["action_id"] == "sc1" ? 1 : 0;
 		}
-		// With energy left the tutorial goes straight to the shop button.
+		// The spin that spends the last energy starts the tutorial; past the empty energy bar the hand is on the shop button.
 		game.Tap(mini.spinButton);
-		Assert.True(game.RunUntil(() => BcSteps(game).Length == 1));
-		Assert.Null(game.Window(c => c.tutorialWindow2));
+		game.Tap(game.WaitFor<TutorialWindow>(c => c.tutorialWindow2).button);
+		Assert.True(game.RunUntil(() => BcSteps(game).Length == 2));
 		var blende = game.Window(c => c.blende).GetComponent<TutorialGui>();
 		Assert.True(blende.handRightPoint.activeSelf);
 
 		// In the closet the hand moves to the contest button; the tutorial contest heads the list and alone can be sent.
 		game.Tap(mini.shopButton);
 		var closet = game.WaitFor<Closet>(c => c.closetWindow);
-		Assert.True(game.RunUntil(() => BcSteps(game).Length == 2));
+		Assert.True(game.RunUntil(() => BcSteps(game).Length == 3));
 		Assert.True(blende.handRightPoint.activeSelf);
 		game.Tap(closet.joinBcButton.GetComponentInChildren<PetButton>());
 		var join = game.WaitFor<JoinBeautyContestWindow>(c => c.joinBeautyContestWindow);
@@ -357,8 +356,8 @@ public class ContestTests
 		lock (game.Server.Sync) Assert.Contains(game.Server.Current.InContest, x => x.pet == "cat" && x.contestId == 6);
 		game.Tap(tw.button);
 		game.WaitFor<JoinBeautyContestWindow>(c => c.joinBeautyContestWindow);
-		Assert.True(game.RunUntil(() => BcSteps(game).Length == 4));
-		Assert.Equal(new[] { "2 ShowShop", "3 ShowBcButton", "4 ChooseContest", "5 ShowSendButton" }, BcSteps(game));
+		Assert.True(game.RunUntil(() => BcSteps(game).Length == 5));
+		Assert.Equal(new[] { "1 ShowEnergy", "2 ShowShop", "3 ShowBcButton", "4 ChooseContest", "5 ShowSendButton" }, BcSteps(game));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 

@@ -260,7 +260,6 @@ public class TutorialTests
 		lock (game.Server.Sync) game.Server.NewPlayer["meters"]["energy"]["value"] = 1; // the model's spin cost: one spin empties the bar
 		var mini = PlayPastTutorial(game);
 		lock (game.Server.Sync) {
-			game.Server.StartBcTutorial = true;
 			// The wheel stops on small coins (the model gives every other part no chance).
 			foreach (System.Text.Json.Nodes.JsonObject part in game.Server.Model["settings"]["wheel_parts"].AsArray())
 				part["probability"] = (string)part["action_id"] == "sc1" ? 1 : 0;

@@ -166,8 +166,9 @@ namespace GameServer
                 // report food: the reply's meter is the one before the gain.
                 JsonObject data = p.Snapshot();
                 data["meters"]["food"]["value"] = p.Food - food;
-                bool bcTutorial = StartBcTutorial;
-                StartBcTutorial = false;
+                // The contest tutorial starts once, past the first-play tutorial, on the spin that spends the last energy.
+                bool bcTutorial = p.TutorialFinished && !p.BcTutorialStarted && p.Energy < cost;
+                p.BcTutorialStarted |= bcTutorial;
                 return new JsonObject
                 {
                     ["action"] = action, ["playerData"] = data, ["contestants"] = contestants, ["startBcTutorial"] = bcTutorial,

@@ -30,6 +30,8 @@ namespace GameServer
         public List<Payment> Payments = new List<Payment>();
         /// <summary>Rewarded ads the ad network reported watched, not yet credited by PaymentPoke.</summary>
         public int AdViews;
+        /// <summary>Whether a spin's reply has asked for the contest tutorial, which it does once.</summary>
+        public bool BcTutorialStarted;
 
         public class Creation
         {

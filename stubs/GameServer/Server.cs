@@ -41,8 +41,6 @@ namespace GameServer
         public readonly List<(string method, List<object> @params)> Calls = new List<(string, List<object>)>();
         /// <summary>The session: the last player who logged in (the game sends no auth header).</summary>
         public Player Current;
-        /// <summary>The backend's choice of when the contest tutorial starts: the next spin's reply asks for it (a test sets it).</summary>
-        public bool StartBcTutorial;
         public Random Rng = new Random();
         /// <summary>Seconds from opening the timed gift to the next one, and between card-shop refills.</summary>
         public int TimedGiftSeconds = 4 * 3600, CardsSeconds = 24 * 3600;
