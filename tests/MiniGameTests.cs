@@ -267,7 +267,7 @@ public class MiniGameTests
 		using var game = new GameHost();
 		var mini = game.PlayPastTutorial();
 
-		mini.OnSpoken("What a lovely day"); // no word the pet knows
+		mini.OnSpoken("What a sunny day"); // no word the pet knows
 		game.Frames(5);
 		Assert.False(game.Sent("SayHello"));
 
