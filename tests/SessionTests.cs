@@ -165,11 +165,9 @@ public class SessionTests
 		Assert.Equal(new[] { "notificationsOpened", "notificationsOpened_needs" }, game.Calls("SendStat").Select(c => (string)c[0]));
 	}
 
-	/// <summary>A start past the first-play tutorial with the server listing two bundles; gives the progress texts the bundle popup showed before the mini-game opened.</summary>
+	/// <summary>A start past the first-play tutorial; gives the progress texts the bundle popup showed before the mini-game opened.</summary>
 	static List<string> StartWithBundles(GameHost game)
 	{
-		game.Server.Bundles["content"] = 3;
-		game.Server.Bundles["tutorial"] = 1;
 		lock (game.Server.Sync) game.Server.NewPlayer["tutorialFinished"] = true;
 		if (_.GetAccountType() == AccountType.NONE) game.Tap(game.WaitFor<WelcomeWindow>(c => c.welcomeWindow).playButton);
 		var shown = new List<string>();
@@ -188,13 +186,14 @@ public class SessionTests
 		string prefs;
 		using (var game = new GameHost()) {
 			Assert.Equal("0%", StartWithBundles(game).First());
-			Assert.Equal(new[] { "content", "tutorial" }, game.Calls("GetBundle").Select(c => (string)c[0]));
+			Assert.Equal(new[] { "content", "tutorial", "pets" }, game.Calls("GetBundle").Select(c => (string)c[0]));
 			Assert.True(_.assetBundle.IsLoaded);
 			prefs = game.PrefsDir;
 		}
-		using var second = new GameHost(prefs); // the bundles are cached now: no popup, no download
-		Assert.Empty(StartWithBundles(second));
-		Assert.Empty(second.Calls("GetBundle"));
+		using var second = new GameHost(prefs); // the bundles are cached now; a new version of one is downloaded alone
+		lock (second.Server.Sync) second.Server.Bundles["pets"]++;
+		Assert.Equal("0%", StartWithBundles(second).First());
+		Assert.Equal(new[] { "pets" }, second.Calls("GetBundle").Select(c => (string)c[0]));
 		Assert.True(_.assetBundle.IsLoaded);
 	}
 

@@ -46,7 +46,7 @@ namespace GameServer
         public int TimedGiftSeconds = 4 * 3600, CardsSeconds = 24 * 3600;
         /// <summary>Print each call to the console.</summary>
         public bool Verbose;
-        /// <summary>The asset bundles the locale call lists (name, version), each served at /bundles/{name}; none by default.</summary>
+        /// <summary>The asset bundles the locale call lists (name, version), from the data folder, each served at /bundles/{name}.</summary>
         public readonly Dictionary<string, int> Bundles = new Dictionary<string, int>();
         /// <summary>Set when the current player's account signs in on another device: the session's calls are refused with "session superceded" until it logs in again.</summary>
         public bool Superseded;
@@ -67,6 +67,7 @@ namespace GameServer
             Model = Load(Path.Combine(dataDir, "gamemodel.json"));
             Locale = Load(Path.Combine(dataDir, "locale.json"));
             NewPlayer = Load(Path.Combine(dataDir, "newplayer.json"));
+            foreach (var b in Load(Path.Combine(dataDir, "bundles.json"))) Bundles[b.Key] = (int)Num(b.Value);
             // The root list of fake pets is the content's list.
             if (Model["fakepets"] == null)
                 Model["fakepets"] = Model["content"]?["fakefriend"]?.DeepClone();
@@ -153,6 +154,7 @@ namespace GameServer
                 lock (Sync)
                 {
                     Calls.Add(("GetBundle", new List<object> { parts[1] }));
+                    if (Verbose) Console.WriteLine("[server] GetBundle " + parts[1]);
                     reply = new JsonObject { ["bundle"] = parts[1], ["version"] = Bundles[parts[1]] };
                 }
             }
