@@ -165,11 +165,9 @@ public class SessionTests
 		Assert.Equal(new[] { "notificationsOpened", "notificationsOpened_needs" }, game.Calls("SendStat").Select(c => (string)c[0]));
 	}
 
-	/// <summary>A start past the first-play tutorial with the server listing two bundles; gives the progress texts the bundle popup showed before the mini-game opened.</summary>
+	/// <summary>A start past the first-play tutorial; gives the progress texts the bundle popup showed before the mini-game opened.</summary>
 	static List<string> StartWithBundles(GameHost game)
 	{
-		game.Server.Bundles["content"] = 3;
-		game.Server.Bundles["tutorial"] = 1;
 		lock (game.Server.Sync) game.Server.NewPlayer["tutorialFinished"] = true;
 		if (_.GetAccountType() == AccountType.NONE) game.Tap(game.WaitFor<WelcomeWindow>(c => c.welcomeWindow).playButton);
 		var shown = new List<string>();
@@ -188,13 +186,14 @@ public class SessionTests
 		string prefs;
 		using (var game = new GameHost()) {
 			Assert.Equal("0%", StartWithBundles(game).First());
-			Assert.Equal(new[] { "content", "tutorial" }, game.Calls("GetBundle").Select(c => (string)c[0]));
+			Assert.Equal(new[] { "content", "tutorial", "pets" }, game.Calls("GetBundle").Select(c => (string)c[0]));
 			Assert.True(_.assetBundle.IsLoaded);
 			prefs = game.PrefsDir;
 		}
-		using var second = new GameHost(prefs); // the bundles are cached now: no popup, no download
-		Assert.Empty(StartWithBundles(second));
-		Assert.Empty(second.Calls("GetBundle"));
+		using var second = new GameHost(prefs); // the bundles are cached now; a new version of one is downloaded alone
+		lock (second.Server.Sync) second.Server.Bundles["pets"]++;
+		Assert.Equal("0%", StartWithBundles(second).First());
+		Assert.Equal(new[] { "pets" }, second.Calls("GetBundle").Select(c => (string)c[0]));
 		Assert.True(_.assetBundle.IsLoaded);
 	}
 
@@ -209,12 +208,13 @@ public class SessionTests
 		lock (game.Server.Sync) { // the server is slow to answer: the replies wait until the lock is left
 			game.Frames(18 * 30);
 			Assert.Equal("0s", label.text);
-			game.Server.Current.NextTimedGift = System.DateTime.UtcNow;
+			game.Server.Current.NextTimedGift = System.DateTime.UtcNow.AddSeconds(1.5); // due 1.5 s after the replies
 		}
-		Assert.True(game.RunUntil(() => label.text == _.lockit.Get("open", _.language)), label.text);
-		Assert.True(game.RunUntil(() => game.Calls("GetTimedGift").Count >= 2));
+		// From here the frames keep the clock's pace: the replies say 2 s left, and the gift is there when they end.
+		Assert.True(game.RunUntil(() => { System.Threading.Thread.Sleep(40); return label.text == _.lockit.Get("open", _.language); }, 150), label.text);
 		game.Frames(30);
-		Assert.Equal(2, game.Calls("GetTimedGift").Count); // at 5 s and again 10 s later, the first reply still out
+		// At 5 s, again 10 s later with the first reply still out, then once when the 2 s end (or not, had the replies come late).
+		Assert.InRange(game.Calls("GetTimedGift").Count, 2, 3);
 	}
 
 	/// <summary>The player taps the main screen's settings button.</summary>

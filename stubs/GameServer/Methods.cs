@@ -166,8 +166,9 @@ namespace GameServer
                 // report food: the reply's meter is the one before the gain.
                 JsonObject data = p.Snapshot();
                 data["meters"]["food"]["value"] = p.Food - food;
-                bool bcTutorial = StartBcTutorial;
-                StartBcTutorial = false;
+                // The contest tutorial starts once, past the first-play tutorial, on the spin that spends the last energy.
+                bool bcTutorial = p.TutorialFinished && !p.BcTutorialStarted && p.Energy < cost;
+                p.BcTutorialStarted |= bcTutorial;
                 return new JsonObject
                 {
                     ["action"] = action, ["playerData"] = data, ["contestants"] = contestants, ["startBcTutorial"] = bcTutorial,
@@ -282,8 +283,8 @@ namespace GameServer
             {
                 var done = new JsonArray();
                 foreach (Player.Payment pay in p.Payments.Where(x => x.Paid && !x.Reported)) { pay.Reported = true; done.Add(pay.TxId); }
-                int ads = PendingAdViews;
-                PendingAdViews = 0;
+                int ads = p.AdViews;
+                p.AdViews = 0;
                 for (int i = 0; i < ads; i++)
                 {
                     p.Energy += Num(Global["commercial_energy"]);
@@ -369,14 +370,16 @@ namespace GameServer
             });
             Add("GetProfileInformations", (p, a) =>
             {
-                Player who = Players.Values.FirstOrDefault(x => x.Id == Int(a, 0, "playerId")) ?? throw new RpcError(GameRule, "unknown player");
+                int id = Int(a, 0, "playerId");
+                JsonObject data = FriendData(id).AsObject(), shared = data["sharedItems"].AsObject();
+                // A fake pet (negative id) has no likes or photos.
+                Player who = Players.Values.FirstOrDefault(x => x.Id == id) ?? new Player();
                 // The profile's best items are the shared items; ids below 5 (the pets' own skins) are drawn only in the closet.
-                JsonObject data = who.Snapshot(), shared = data["sharedItems"].AsObject();
-                foreach (string id in shared.Select(kv => kv.Key).Where(id => int.Parse(id) < 5).ToList()) shared.Remove(id);
+                foreach (string item in shared.Select(kv => kv.Key).Where(k => int.Parse(k) < 5).ToList()) shared.Remove(item);
                 return new JsonObject
                 {
                     ["profileLikes"] = new JsonArray(who.ProfileLikers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
-                    ["name"] = who.Name, ["paws"] = who.Stars.ToString(), ["fbId"] = "", ["friendsCount"] = (Players.Count - 1).ToString(),
+                    ["name"] = (string)data["name"], ["paws"] = ((int)Num(data["stars"])).ToString(), ["fbId"] = "", ["friendsCount"] = (Players.Count - 1).ToString(),
                     ["bcCounter"] = who.Creations.Count.ToString(), ["playerRank"] = "0", ["rankingHistory"] = new JsonArray(),
                     ["creationHistory"] = new JsonArray(who.Creations.Select(c => (JsonNode)new JsonObject
                     {

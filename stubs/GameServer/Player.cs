@@ -28,6 +28,10 @@ namespace GameServer
         public List<Creation> Creations = new List<Creation>();
         /// <summary>Payments registered through RegisterPayment; paid once the package is credited, reported once by PaymentPoke.</summary>
         public List<Payment> Payments = new List<Payment>();
+        /// <summary>Rewarded ads the ad network reported watched, not yet credited by PaymentPoke.</summary>
+        public int AdViews;
+        /// <summary>Whether a spin's reply has asked for the contest tutorial, which it does once.</summary>
+        public bool BcTutorialStarted;
 
         public class Creation
         {
@@ -79,7 +83,7 @@ namespace GameServer
             DateTime now = DateTime.UtcNow;
             JsonObject tg = Data["timedGift"] as JsonObject;
             if (tg != null && tg["hasGift"]?.GetValue<bool>() != true)
-                tg["secondsLeft"] = Math.Max(0, (int)(NextTimedGift - now).TotalSeconds);
+                tg["secondsLeft"] = Math.Max(0, (int)Math.Ceiling((NextTimedGift - now).TotalSeconds)); // rounded up: 0 means the gift is due
             Data["secondsToNewCards"] = Math.Max(0, (int)(NextCards - now).TotalSeconds);
             return Data.DeepClone().AsObject();
         }

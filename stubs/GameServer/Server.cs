@@ -21,7 +21,8 @@ namespace GameServer
     }
 
     /// <summary>
-    /// Serves GET /game/localeAndBundles/platform/{p} and POST /game/index/apiVersion/{v} (JSON-RPC).
+    /// Serves GET /game/localeAndBundles/platform/{p} and POST /game/index/apiVersion/{v} (JSON-RPC), and takes the
+    /// ad network's reports of watched rewarded ads at POST /heyzap/incentivized.
     /// Requests are handled one at a time under <see cref="Sync"/>; tests lock it too when they read state.
     /// </summary>
     public partial class Server
@@ -40,16 +41,12 @@ namespace GameServer
         public readonly List<(string method, List<object> @params)> Calls = new List<(string, List<object>)>();
         /// <summary>The session: the last player who logged in (the game sends no auth header).</summary>
         public Player Current;
-        /// <summary>Rewarded-ad views not yet reported; a test sets it, the next PaymentPoke credits them to the current player.</summary>
-        public int PendingAdViews;
-        /// <summary>The backend's choice of when the contest tutorial starts: the next spin's reply asks for it (a test sets it).</summary>
-        public bool StartBcTutorial;
         public Random Rng = new Random();
         /// <summary>Seconds from opening the timed gift to the next one, and between card-shop refills.</summary>
         public int TimedGiftSeconds = 4 * 3600, CardsSeconds = 24 * 3600;
         /// <summary>Print each call to the console.</summary>
         public bool Verbose;
-        /// <summary>The asset bundles the locale call lists (name, version), each served at /bundles/{name}; none by default.</summary>
+        /// <summary>The asset bundles the locale call lists (name, version), from the data folder, each served at /bundles/{name}.</summary>
         public readonly Dictionary<string, int> Bundles = new Dictionary<string, int>();
         /// <summary>Set when the current player's account signs in on another device: the session's calls are refused with "session superceded" until it logs in again.</summary>
         public bool Superseded;
@@ -70,6 +67,7 @@ namespace GameServer
             Model = Load(Path.Combine(dataDir, "gamemodel.json"));
             Locale = Load(Path.Combine(dataDir, "locale.json"));
             NewPlayer = Load(Path.Combine(dataDir, "newplayer.json"));
+            foreach (var b in Load(Path.Combine(dataDir, "bundles.json"))) Bundles[b.Key] = (int)Num(b.Value);
             // The root list of fake pets is the content's list.
             if (Model["fakepets"] == null)
                 Model["fakepets"] = Model["content"]?["fakefriend"]?.DeepClone();
@@ -156,8 +154,15 @@ namespace GameServer
                 lock (Sync)
                 {
                     Calls.Add(("GetBundle", new List<object> { parts[1] }));
+                    if (Verbose) Console.WriteLine("[server] GetBundle " + parts[1]);
                     reply = new JsonObject { ["bundle"] = parts[1], ["version"] = Bundles[parts[1]] };
                 }
+            }
+            else if (ctx.Request.HttpMethod == "POST" && path == "/heyzap/incentivized")
+            {
+                string body;
+                using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
+                lock (Sync) reply = AdWatched(body);
             }
             else if (ctx.Request.HttpMethod == "POST" && parts.Length == 4 && parts[0] == "game" && parts[1] == "index" && parts[2] == "apiVersion")
             {
@@ -211,6 +216,17 @@ namespace GameServer
                 Console.Error.WriteLine("[server] " + method + ": " + e);
                 return Error(id, InternalError, "internal error: " + e.Message);
             }
+        }
+
+        /// <summary>A watched rewarded ad, reported with the incentivized info the game gave it (base64 JSON naming the player_id): the player's next PaymentPoke credits it.</summary>
+        JsonNode AdWatched(string info)
+        {
+            string id = (string)JsonNode.Parse(Convert.FromBase64String(info))["player_id"];
+            Calls.Add(("AdWatched", new List<object> { id }));
+            if (Verbose) Console.WriteLine("[server] ad watched by player " + id);
+            Player p = Players.Values.FirstOrDefault(x => x.Id.ToString() == id);
+            if (p != null) p.AdViews++;
+            return new JsonObject { ["counted"] = p != null };
         }
 
         static JsonObject Error(JsonNode id, int code, string message) =>
