@@ -106,22 +106,31 @@ public static class GameScene
 		welcome.AddBehaviour(new WelcomeWindowBehaviour());
 		welcome.AddTransition("Close", "Closed");
 
-		// The mini-game window's tutorial points at the window's own parts; the pet catcher (the tutorial's glasku catcher) takes the taps on the pet.
+		// The mini-game window's tutorial points at the window's own parts, whose blanks go; its fun and food bars hold
+		// the window's bars (label, fill, mask, pointer, icon). The black button, the swipe collider, the pet catcher (the
+		// tutorial's glasku catcher, which takes the taps on the pet) and the skip button are the tutorial's own.
 		var miniPrefab = Resources.Load<GameObject>(WindowPath("miniGameWindow"));
 		var miniWindow = miniPrefab.GetComponent<MiniGameWindow>();
 		var miniTutorial = miniPrefab.GetComponent<MiniGameTutorial>();
-		miniTutorial.spinButton = miniWindow.spinButton.gameObject;
-		miniTutorial.gameWheel = miniWindow.wheel.gameObject;
-		miniTutorial.shopButton = miniWindow.shopButton.gameObject;
-		miniTutorial.giftsButton = miniWindow.gifts;
-		miniTutorial.petAndIsland = miniWindow.petIslandContainer.gameObject;
-		miniTutorial.pet = miniWindow.petIslandContainer.pet;
+		miniTutorial.spinButton = Replace(miniTutorial.spinButton, miniWindow.spinButton.gameObject);
+		miniTutorial.gameWheel = Replace(miniTutorial.gameWheel, miniWindow.wheel.gameObject);
+		miniTutorial.shopButton = Replace(miniTutorial.shopButton, miniWindow.shopButton.gameObject);
+		miniTutorial.petButton = Replace(miniTutorial.petButton, miniWindow.petButton.gameObject);
+		miniTutorial.giftsButton = Replace(miniTutorial.giftsButton, miniWindow.gifts);
+		miniTutorial.petAndIsland = Replace(miniTutorial.petAndIsland, miniWindow.petIslandContainer.gameObject);
+		miniTutorial.pet = Replace(miniTutorial.pet, miniWindow.petIslandContainer.pet);
+		miniTutorial.scBar = Replace(miniTutorial.scBar, miniWindow.scBarInjector.gameObject);
+		miniTutorial.energyBar = Replace(miniTutorial.energyBar, miniWindow.energyBarObj);
+		miniTutorial.buttonEnergy = Replace(miniTutorial.buttonEnergy, miniWindow.addEnergyButton);
+		miniTutorial.menu = Replace(miniTutorial.menu, miniWindow.menuHolder);
+		foreach (var (bar, parts) in new[] { (miniTutorial.funBar, miniWindow.play), (miniTutorial.foodBar, miniWindow.food) })
+			foreach (var part in new Component[] { parts.label, parts.progress, parts.mask, parts.sadPointer.transform, parts.iconObject }) part.transform.parent.SetParent(bar.transform, false);
 		miniTutorial.glaskuCatcher.AddComponent<PetPetterCatcher>();
 		// The contest tutorial points at the window's energy bar (its spin background) and shop button.
 		var sendPet = miniPrefab.GetComponent<SendPetTutorial>();
-		sendPet.energyBar = miniWindow.energyBarObj;
+		sendPet.energyBar = Replace(sendPet.energyBar, miniWindow.energyBarObj);
 		Engine.AddPart(sendPet.energyBar, "bg_spin");
-		sendPet.shopButton = miniWindow.shopButton.gameObject;
+		sendPet.shopButton = Replace(sendPet.shopButton, miniWindow.shopButton.gameObject);
 
 		// The wheel: its disc (Wheel with one ending, and the disc's animator), its eight slots in order, the four
 		// coin bursts, and its links to the window, the spin button and the pet's holder.
@@ -155,11 +164,13 @@ public static class GameScene
 			injector.prefab = scBar;
 		}
 
-		// The gift window: three badge slots, the level bar its injector holds, and the gift boxes, whose
-		// controller falls on "Open", ejects a card on "Eject" and hides on "Hide", telling the window at each state's end.
+		// The gift window: three badge slots, the level bar its injector holds, its tap hint hidden, and the gift boxes, whose
+		// controller falls on "Open", ejects a card on "Eject" and hides on "Hide", each clip a second long, telling
+		// the window at each state's end.
 		var giftWindow = Resources.Load<GameObject>(WindowPath("giftWindow")).GetComponent<GiftWindow>();
 		giftWindow.badges = Enumerable.Range(0, 3).Select(i => Engine.AddPart(giftWindow.gameObject, "badge" + i, typeof(BadgeItem))).ToArray();
 		Engine.AddPart(giftWindow.levelUpBarInjector, "levelUpBar", typeof(LevelUpBar), typeof(Animator));
+		giftWindow.tapToContinue.SetActive(false);
 		foreach (var box in new[] { "gift_timed", "gift_sc", "gift_gold" }) {
 			Engine.RegisterPrefab("UI/GiftShop/prefabs/" + box, typeof(Animator));
 			var boxAnimator = Resources.Load<GameObject>("UI/GiftShop/prefabs/" + box).GetComponent<Animator>();
@@ -168,10 +179,17 @@ public static class GameScene
 			boxAnimator.AddBehaviour(new GiftBoxHideBehaviour(), "Hide");
 			boxAnimator.AddBehaviour(new GiftBoxSoundBehaviour());
 			foreach (var state in new[] { "Open", "Eject", "Hide" }) boxAnimator.AddTransition(state, state == "Open" ? "Fall" : state);
+			boxAnimator.AddClip("Fall", 1f, "Landed");
+			boxAnimator.AddClip("Eject", 1f, "Out");
+			boxAnimator.AddClip("Hide", 1f, "Hidden");
 		}
 		var cardShop = Resources.Load<GameObject>(WindowPath("cardShopWindow")).GetComponent<CardShopWindow>();
 		cardShop.badges = Enumerable.Range(0, 3).Select(i => Engine.AddPart(cardShop.gameObject, "badge" + i, typeof(BadgeItem))).ToArray();
 		foreach (var badge in cardShop.badges) badge.SetActive(false);
+		// The reward popup's row: its amount and its icon.
+		var rewardRow = Resources.Load<GameObject>(WindowPath("RewardModalPopup")).GetComponent<RewardModalPopup>().rewardRow;
+		Engine.AddPart(rewardRow, "amount", typeof(PetTextContent));
+		Engine.AddPart(rewardRow, "icon", typeof(QuadContent));
 
 		SocialPrefabs();
 		ContestPrefabs();
@@ -326,7 +344,7 @@ public static class GameScene
 		Engine.AddPart(levelUp.cardInjector, "card", typeof(CardContentContainer));
 	}
 
-	/// <summary>What the upgrade shop and the share-item chooser prefabs hold that blanks cannot stand for.</summary>
+	/// <summary>What the upgrade shop, the lottery and the share-item chooser prefabs hold that blanks cannot stand for.</summary>
 	static void UpgradeShopPrefabs()
 	{
 		// The upgrade shop: a row per body part in PetUpgrades order (Head, Body, Legs, Thingy, Island) inside its
@@ -347,6 +365,15 @@ public static class GameScene
 			return row;
 		}).ToArray();
 
+		// The lottery machine: the button's press slides the balls out, the ball opens on "OpenBall"; each clip (a
+		// second) ends with its event to the balls.
+		Engine.RegisterPrefab("machine_prefab", typeof(Animator), typeof(BallsContainer));
+		var machine = Resources.Load<GameObject>("machine_prefab").GetComponent<Animator>();
+		machine.AddTransition("buttonPress", "Slide");
+		machine.AddClip("Slide", 1f, null, "SingnalEndSlide");
+		machine.AddTransition("OpenBall", "OpenBall");
+		machine.AddClip("OpenBall", 1f, null, "SignalEnd");
+
 		// The share-item chooser: its cell prefab (300 wide), the snap scroll covering the window, and the equipped
 		// label's icon.
 		var chooser = Resources.Load<GameObject>(WindowPath("shareItemChooser")).GetComponent<ShareItemChooser>();
@@ -364,6 +391,13 @@ public static class GameScene
 		widget.rightAnchor = new Anchor(0.5f) { offset = width / 2 };
 		widget.bottomAnchor = new Anchor(0.5f) { offset = -height / 2 };
 		widget.topAnchor = new Anchor(0.5f) { offset = height / 2 };
+	}
+
+	/// <summary>A script's reference pointed at the window's own part: the blank it held goes, with its holder.</summary>
+	static GameObject Replace(GameObject blank, GameObject part)
+	{
+		UnityEngine.Object.DestroyImmediate(blank.transform.parent.gameObject);
+		return part;
 	}
 
 	static T Add<T>(GameObject parent, string name) where T : Component

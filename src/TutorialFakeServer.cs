@@ -64,16 +64,17 @@ public class TutorialFakeServer : ServerActions
 		return fields;
 	}
 
-	// Player data reads: the tutorial's own state.
+	// Player data reads: the tutorial's own state as it stands when the answer comes, so that the
+	// scripted answers built in between are not undone.
 
 	public override void GetPlayerData(Action<PlayerData> callback)
 	{
-		Reply(callback, Copy(Local));
+		_.instance.StartCoroutine(NextFrame(() => callback(Copy(Local))));
 	}
 
 	public override void GetTimedGift(Action<PlayerData> callback)
 	{
-		Reply(callback, Copy(Local));
+		_.instance.StartCoroutine(NextFrame(() => callback(Copy(Local))));
 	}
 
 	// Scripted answers, built on the next frame for the step of the call. TutorialRespones

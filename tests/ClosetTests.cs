@@ -91,8 +91,6 @@ public class ClosetTests
 		Assert.Equal(new List<object> { "legs", 5L, 500L }, game.Calls("BuyItemUpgrade").Single());
 		Assert.Equal(100, game.Server.Current.Coins);
 		game.Tap(lottery.openBallButton);
-		// The machine's animation ends with its event: the ball is out.
-		lottery.machineContainer.GetComponentInChildren<BallsContainer>().SignalEnd();
 		var reward = game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup);
 		string won = (string)game.Server.Current.Data["newSharedItems"].AsArray().Single();
 		string icon = (string)game.Server.Model["content"]["global_upgrades"].AsArray().Single(x => x["unique_id"].ToString() == won)["iconname"];

@@ -109,13 +109,8 @@ public sealed class GameHost : IDisposable
 	/// </summary>
 	public List<string> TapThroughGift(GiftWindow gift, Func<string> andAlso = null)
 	{
-		var box = gift.scaleContainer.GetComponentsInChildren<Animator>().Single();
-		Assert.True(RunUntil(() => box.currentStateName == "Fall"));
-		Engine.SetAnimatorState(box, "Landed");
 		var shown = new List<string>();
 		for (bool last = false; !last; ) {
-			Assert.True(RunUntil(() => box.currentStateName == "Eject"));
-			Engine.SetAnimatorState(box, "Out");
 			Assert.True(RunUntil(() => gift.tapToContinue.activeSelf), "no tap hint; game exceptions: " + string.Join("\n", Exceptions));
 			if (andAlso != null) Frames(60); // the level bar fills
 			var card = Engine.AllObjects.SelectMany(g => g.GetComponents<CardContainer>()).Single();
@@ -124,8 +119,6 @@ public sealed class GameHost : IDisposable
 			last = gift.numberOfCards.text == "0";
 			Tap(gift.touchCollider);
 		}
-		Assert.True(RunUntil(() => box.currentStateName == "Hide"));
-		Engine.SetAnimatorState(box, "Hidden");
 		Assert.True(RunUntil(() => Window(c => c.giftWindow) == null));
 		return shown;
 	}

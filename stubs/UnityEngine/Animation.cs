@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animator (keeps parameters and triggers; the host moves states), clips, curves.
+// Stand-in for the Unity engine: Animator (keeps parameters and triggers; moves on the host's transitions and clip ends), clips, curves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +15,7 @@ namespace UnityEngine
         List<string> behaviourStates = new List<string>();
         string state = "";
         float stateEnterTime;
+        float clipEnd = float.PositiveInfinity;
 
         /// <summary>No animator art here: a blank controller (no clips) stands in for the one the prefab names.</summary>
         public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
@@ -53,6 +54,27 @@ namespace UnityEngine
         /// <summary>Host: a transition of the controller (not here): the trigger moves the animator to the state on the next frame.</summary>
         public void AddTransition(string trigger, string stateName) { transitions[trigger] = stateName; }
         internal void TakeTransition(string trigger, string stateName) { triggers.Remove(trigger); MoveToState(stateName); }
+        Dictionary<string, string[]> clips = new Dictionary<string, string[]>();
+        /// <summary>
+        /// Host: the state's clip (`length` seconds), as the controller holds it: once it has played, its animation
+        /// event at the end (a method name, if any) is sent to the object's scripts and the animator moves into
+        /// `next` (the state's exit transition; with none it stays).
+        /// </summary>
+        public void AddClip(string stateName, float length, string next, string endEvent = null)
+        {
+            runtimeAnimatorController.animationClips = runtimeAnimatorController.animationClips.Append(new AnimationClip { name = stateName, length = length }).ToArray();
+            clips[stateName] = new[] { next, endEvent };
+        }
+        /// <summary>The frame loop: the clip that was to end at `end` has played, if the animator is still in it.</summary>
+        internal void EndClip(float end)
+        {
+            if (end != clipEnd) return;
+            clipEnd = float.PositiveInfinity;
+            var clip = clips[state];
+            if (clip[1] != null)
+                foreach (var mb in gameObject.GetComponents<MonoBehaviour>()) Engine.Send(mb, clip[1]);
+            if (clip[0] != null) MoveToState(clip[0]);
+        }
         /// <summary>Host: adds a StateMachineBehaviour, as the controller would carry: on the named state only, or on every state (null).</summary>
         public void AddBehaviour(StateMachineBehaviour b, string onState = null) { behaviours.Add(b); behaviourStates.Add(onState); }
         bool On(int i, string s) { return behaviourStates[i] == null || behaviourStates[i] == s; }
@@ -67,6 +89,8 @@ namespace UnityEngine
             state = stateName ?? "";
             stateEnterTime = Time.time;
             var info = Info();
+            clipEnd = clips.ContainsKey(state) ? Time.time + info.length : float.PositiveInfinity;
+            if (clips.ContainsKey(state)) Engine.clipEnds.Add(new KeyValuePair<Animator, float>(this, clipEnd));
             foreach (var i in Enumerable.Range(0, behaviours.Count).Where(i => On(i, state)).ToArray())
                 try { behaviours[i].OnStateEnter(this, info, 0); } catch (Exception e) { Engine.ReportException(e); }
         }

@@ -23,6 +23,8 @@ namespace UnityEngine
 
         /// <summary>The last exception thrown by game code run by the engine (messages, coroutines, invokes).</summary>
         internal static readonly List<KeyValuePair<Animator, string>> pendingStates = new List<KeyValuePair<Animator, string>>();
+        /// <summary>Animators playing a state's clip, with the time it ends.</summary>
+        internal static readonly List<KeyValuePair<Animator, float>> clipEnds = new List<KeyValuePair<Animator, float>>();
         public static event Action<Exception> OnException;
         /// <summary>Every Debug.Log* message with its type.</summary>
         public static event Action<string, LogType> OnLog;
@@ -50,6 +52,11 @@ namespace UnityEngine
             pendingStates.Clear();
             foreach (var m in moves)
                 if (!m.Key.destroyed) m.Key.MoveToState(m.Value);
+            foreach (var c in clipEnds.Where(c => c.Value <= Time.time).ToArray())
+            {
+                clipEnds.Remove(c);
+                if (!c.Key.destroyed) c.Key.EndClip(c.Value);
+            }
             foreach (var c in coroutines.ToArray())
             {
                 if (c.done || c.waitFor != null) continue;
@@ -94,6 +101,7 @@ namespace UnityEngine
             invokes.Clear();
             pendingDestroy.Clear();
             pendingStates.Clear();
+            clipEnds.Clear();
             prefabs.Clear();
             Resources.cache.Clear();
             Time.Reset();
@@ -107,9 +115,6 @@ namespace UnityEngine
             foreach (var mb in behaviours.ToArray())
                 if (mb.live && !mb.destroyed) Send(mb, "OnApplicationPause", new object[] { paused });
         }
-
-        /// <summary>Moves the animator to a state: OnStateExit on its behaviours for the old one, OnStateEnter for the new one.</summary>
-        public static void SetAnimatorState(Animator animator, string stateName) { animator.MoveToState(stateName); }
 
         /// <summary>Resources.Load(path) then gives a placeholder prefab carrying these components (see Resources).</summary>
         public static void RegisterPrefab(string path, params Type[] components)
