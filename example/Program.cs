@@ -1,38 +1,135 @@
 // The start: builds the game's scene against a backend and runs the frame loop, as Unity would.
 // Usage: Example [backend-url]   (or GAME_BACKEND_URL; default http://127.0.0.1:8080)
-// While it runs, a line on standard input names an object in the front window to tap.
+// While it runs, each line on standard input is what the player does (README, "How to play"):
+//   NAME [N]                taps the N-th (default the first) object of that name that a finger reaches
+//   "TEXT                   types TEXT into the field that has the keyboard, and submits it
+//   :pause  :resume         the app goes to the background, comes back
+//   :push [TYPE [MESSAGE]]  the player opens a push notification from the system tray
+//   an empty line           shows the screen again
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Chui;
 using UnityEngine;
 
 public static class Program
 {
+	/// <summary>The text field the player tapped last: its keyboard is up until a typed line submits it.</summary>
+	static PetKeyboardInput typing;
+
 	public static void Main(string[] args)
 	{
 		string url = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_BACKEND_URL") ?? "http://127.0.0.1:8080";
-		var taps = new ConcurrentQueue<string>();
-		new Thread(() => { string line; while ((line = Console.ReadLine()) != null) taps.Enqueue(line.Trim()); }) { IsBackground = true }.Start();
+		var lines = new ConcurrentQueue<string>();
+		new Thread(() => { string line; while ((line = Console.ReadLine()) != null) lines.Enqueue(line.Trim()); }) { IsBackground = true }.Start();
 
 		GameScene.Build(url);
 		string shown = "";
+		int settle = 0;
 		while (true) {
-			while (taps.TryDequeue(out var name)) Tap(name);
+			while (lines.TryDequeue(out var line)) {
+				// What the player does runs in the frame, where Unity logs what it throws and goes on.
+				try { Do(line); } catch (Exception e) { Debug.LogException(e); }
+			}
 			Engine.Frame(1f / 30f);
-			// No screen here: say which windows are open whenever that changes.
-			var open = string.Join(", ", _.windowManager.transform.Cast<Transform>().Select(t => t.gameObject)
-				.Where(g => g.activeSelf && GameScene.IsWindow(g.name)).Select(g => g.name));
-			if (open != shown) Console.WriteLine("[screen] " + (shown = open));
+			// No screen here: print it once the open windows have changed and then stayed for a third of a second.
+			var open = string.Join(", ", Windows().Select(g => g.name));
+			if (open != shown) { shown = open; settle = 10; }
+			if (settle > 0 && --settle == 0) Show();
 			Thread.Sleep(33);
 		}
 	}
 
-	/// <summary>Taps the newest active object of that name, as a finger on the screen would.</summary>
-	static void Tap(string name)
+	static void Do(string line)
 	{
-		var target = Engine.AllObjects.LastOrDefault(g => g.name == name && g.activeInHierarchy);
-		if (target == null) { Console.WriteLine("nothing to tap named " + name); return; }
-		Chui.Touch.Click(target);
+		if (line == "") Show();
+		else if (line == ":pause" || line == ":resume") Engine.ApplicationPause(line == ":pause");
+		else if (line == ":push" || line.StartsWith(":push ")) {
+			var words = line.Split(' ', 3);
+			OneSignal.DeliverNotification(words.Length > 2 ? words[2] : "", words.Length > 1 ? new Dictionary<string, object> { { "type", words[1] } } : null, false);
+		}
+		else if (line.StartsWith("\"")) Type(line.Substring(1));
+		else Tap(line);
+	}
+
+	/// <summary>Taps the N-th reachable object of that name in screen order, as a finger on the screen would.</summary>
+	static void Tap(string line)
+	{
+		int space = line.LastIndexOf(' '), n = 1;
+		string name = space > 0 && int.TryParse(line.Substring(space + 1), out n) ? line.Substring(0, space) : line;
+		if (name == line) n = 1;
+		var target = Reachable().Where(g => g.name == name).ElementAtOrDefault(n - 1);
+		if (target == null) { Console.WriteLine("nothing to tap named " + line); return; }
+		typing = target.GetComponents<PetKeyboardInput>().FirstOrDefault() ?? typing;
+		Touch.Click(target);
+	}
+
+	/// <summary>The text goes into the open keyboard's field, then the keyboard's done key submits it.</summary>
+	static void Type(string text)
+	{
+		var keyboard = Windows().Where(InFront).SelectMany(Visible).SelectMany(g => g.GetComponents<KeyboardInput>()).FirstOrDefault(k => k.IsOpen);
+		if (keyboard != null) {
+			keyboard.text = text;
+			keyboard.Submit();
+		} else if (typing != null && typing.gameObject.activeInHierarchy) {
+			typing.Text = text;
+			typing.Submit();
+			typing = null;
+		} else Console.WriteLine("no keyboard is open: tap a text field first");
+	}
+
+	/// <summary>Each open window, back to front, with its visible texts and what a finger reaches in it (numbered where names repeat).</summary>
+	static void Show()
+	{
+		var reachable = Reachable();
+		Console.WriteLine("[screen]");
+		foreach (var window in Windows()) {
+			var parts = ScreenOrder(Visible(window)).ToList();
+			var texts = parts.SelectMany(g => g.GetComponents<TextContent>()).Select(t => (t.text ?? "").Replace('\n', ' ').Trim()).Where(t => t != "");
+			var taps = parts.Where(reachable.Contains).Select(g => {
+				var same = reachable.Where(o => o.name == g.name).ToList();
+				return same.Count > 1 ? g.name + " " + (same.IndexOf(g) + 1) : g.name;
+			});
+			Console.WriteLine("  " + window.name + (InFront(window) ? "" : " (behind the blende)"));
+			if (texts.Any()) Console.WriteLine("    text: " + string.Join(" | ", texts));
+			if (taps.Any()) Console.WriteLine("    tap:  " + string.Join(", ", taps));
+		}
+	}
+
+	static List<GameObject> Windows()
+	{
+		return _.windowManager.transform.Cast<Transform>().Select(t => t.gameObject)
+			.Where(g => g.activeSelf && GameScene.IsWindow(g.name)).OrderByDescending(g => g.transform.localPosition.z).ToList();
+	}
+
+	/// <summary>A finger reaches a window unless the window manager's blende (the dark layer behind the front window) lies in front of it.</summary>
+	static bool InFront(GameObject window)
+	{
+		var blende = _.windowManager.transform.Find("Blende");
+		return blende == null || window.transform.localPosition.z < blende.localPosition.z;
+	}
+
+	/// <summary>What a tap can reach: objects with a touch handler or a button, in the windows in front, in screen order.</summary>
+	static List<GameObject> Reachable()
+	{
+		return Windows().Where(InFront).SelectMany(w => ScreenOrder(Visible(w))).Where(g => {
+			var h = g.GetComponents<EventHandlers>().FirstOrDefault();
+			var collider = g.GetComponents<Collider>().FirstOrDefault();
+			return (collider == null || collider.enabled) && (g.GetComponents<Button>().Length > 0
+				|| h != null && h.onTouchBegan.Count + h.onPressed.Count + h.onTouchEnded.Count + h.onClicked.Count > 0);
+		}).ToList();
+	}
+
+	static IEnumerable<GameObject> Visible(GameObject go)
+	{
+		return go.activeInHierarchy ? go.transform.Cast<Transform>().SelectMany(t => Visible(t.gameObject)).Prepend(go) : Enumerable.Empty<GameObject>();
+	}
+
+	/// <summary>Top to bottom, then left to right; objects at one place keep their order in the hierarchy.</summary>
+	static IEnumerable<GameObject> ScreenOrder(IEnumerable<GameObject> objects)
+	{
+		return objects.OrderBy(g => -Mathf.Round(g.transform.position.y)).ThenBy(g => Mathf.Round(g.transform.position.x));
 	}
 }

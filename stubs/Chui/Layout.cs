@@ -122,7 +122,7 @@ namespace Chui
 
     /// <summary>
     /// On-screen keyboard for the TextContent on its object. Open() shows the keyboard (IsOpen);
-    /// what is typed goes through `text` into the TextContent.
+    /// what is typed goes through `text` into the TextContent, and Submit() closes the keyboard.
     /// </summary>
     public class KeyboardInput : MonoBehaviour
     {
@@ -140,6 +140,12 @@ namespace Chui
         {
             open = true;
             Debug.Log("KeyboardInput: keyboard opened on " + name);
+        }
+
+        /// <summary>The keyboard's done key: the keyboard goes away, the text stays.</summary>
+        public void Submit()
+        {
+            open = false;
         }
     }
 }
