@@ -2,6 +2,7 @@
 // Usage: Example [backend-url]   (or GAME_BACKEND_URL; default http://127.0.0.1:8080)
 // While it runs, each line on standard input is what the player does (README, "How to play"):
 //   NAME [N]                taps the N-th (default the first) object of that name that a finger reaches
+//   :drag NAME [N] DX DY    drags that object by DX, DY (world units; a list moves 100 of its own per unit)
 //   "TEXT                   types TEXT into the field that has the keyboard, and submits it
 //   :pause  :resume         the app goes to the background, comes back
 //   :push [TYPE [MESSAGE]]  the player opens a push notification from the system tray
@@ -9,6 +10,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Chui;
@@ -50,20 +52,43 @@ public static class Program
 			var words = line.Split(' ', 3);
 			OneSignal.DeliverNotification(words.Length > 2 ? words[2] : "", words.Length > 1 ? new Dictionary<string, object> { { "type", words[1] } } : null, false);
 		}
+		else if (line.StartsWith(":drag ")) Drag(line.Substring(6));
 		else if (line.StartsWith("\"")) Type(line.Substring(1));
 		else Tap(line);
 	}
 
-	/// <summary>Taps the N-th reachable object of that name in screen order, as a finger on the screen would.</summary>
-	static void Tap(string line)
+	/// <summary>The N-th reachable object of that name ("NAME [N]") in screen order, or null.</summary>
+	static GameObject Find(string line)
 	{
 		int space = line.LastIndexOf(' '), n = 1;
 		string name = space > 0 && int.TryParse(line.Substring(space + 1), out n) ? line.Substring(0, space) : line;
 		if (name == line) n = 1;
 		var target = Reachable().Where(g => g.name == name).ElementAtOrDefault(n - 1);
-		if (target == null) { Console.WriteLine("nothing to tap named " + line); return; }
+		if (target == null) Console.WriteLine("nothing to tap named " + line);
+		return target;
+	}
+
+	/// <summary>Taps the object, as a finger on the screen would.</summary>
+	static void Tap(string line)
+	{
+		var target = Find(line);
+		if (target == null) return;
 		typing = target.GetComponents<PetKeyboardInput>().FirstOrDefault() ?? typing;
 		Touch.Click(target);
+	}
+
+	/// <summary>A finger drags the object slowly over a third of a second, and holds still before letting go.</summary>
+	static void Drag(string line)
+	{
+		var words = line.Split(' ');
+		var target = Find(string.Join(" ", words.SkipLast(2)));
+		if (target == null) return;
+		var by = new Vector3(float.Parse(words[^2], CultureInfo.InvariantCulture), float.Parse(words[^1], CultureInfo.InvariantCulture), 0);
+		var at = target.transform.position;
+		Touch.Begin(target, at);
+		for (int i = 1; i <= 10; i++) { Touch.Move(null, at + by * (i / 10f)); Engine.Frame(1f / 30f); }
+		for (int i = 0; i < 10; i++) Engine.Frame(1f / 30f);
+		Touch.End(null, at + by);
 	}
 
 	/// <summary>The text goes into the open keyboard's field, then the keyboard's done key submits it.</summary>

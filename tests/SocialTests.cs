@@ -298,9 +298,11 @@ public class SocialTests
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[1]);
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Ben"));
 		Assert.Equal(new List<object> { 101L }, game.Calls("GetProfileInformations").Last());
-		// A fake pet's row opens its profile too.
+		// A fake pet's row opens its profile too, and its (empty) likers list.
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[2]);
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Nick"));
+		game.Tap(game.Window(c => c.userProfile).GetComponent<UserProfile>().profileHeader.openLikeListButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.likersList)?.GetComponent<LikeList>().counter.text == "0"));
 		Assert.Null(game.Window(c => c.modalPopup));
 
 		// Not logged in to Facebook: the invite button offers the Facebook connect popup.

@@ -370,10 +370,8 @@ namespace GameServer
             });
             Add("GetProfileInformations", (p, a) =>
             {
-                int id = Int(a, 0, "playerId");
-                JsonObject data = FriendData(id).AsObject(), shared = data["sharedItems"].AsObject();
-                // A fake pet (negative id) has no likes or photos.
-                Player who = Players.Values.FirstOrDefault(x => x.Id == id) ?? new Player();
+                Player who = ProfileOwner(Int(a, 0, "playerId"));
+                JsonObject data = who.Snapshot(), shared = data["sharedItems"].AsObject();
                 // The profile's best items are the shared items; ids below 5 (the pets' own skins) are drawn only in the closet.
                 foreach (string item in shared.Select(kv => kv.Key).Where(k => int.Parse(k) < 5).ToList()) shared.Remove(item);
                 return new JsonObject
@@ -392,7 +390,7 @@ namespace GameServer
             });
             Add("LikeProfile", (p, a) =>
             {
-                Player who = Players.Values.FirstOrDefault(x => x.Id.ToString() == Str(a, 0, "playerId")) ?? throw new RpcError(GameRule, "unknown player");
+                Player who = ProfileOwner(int.Parse(Str(a, 0, "playerId")));
                 if (who != p && !who.ProfileLikers.Any(l => l.playerId == p.Id))
                 {
                     who.ProfileLikers.Add((p.Id, DateTime.UtcNow));
@@ -400,11 +398,7 @@ namespace GameServer
                 }
                 return null;
             });
-            Add("GetProfileLikes", (p, a) =>
-            {
-                Player who = Players.Values.FirstOrDefault(x => x.Id.ToString() == Str(a, 0, "playerId")) ?? throw new RpcError(GameRule, "unknown player");
-                return Likers(who.ProfileLikers);
-            });
+            Add("GetProfileLikes", (p, a) => Likers(ProfileOwner(int.Parse(Str(a, 0, "playerId"))).ProfileLikers));
             Add("LikeCreation", (p, a) =>
             {
                 Player.Creation c = FindCreation(Str(a, 0, "creationId"));
@@ -703,6 +697,10 @@ namespace GameServer
             d["clothes"] = new JsonObject { [(string)fake["pet"]] = fake["clothes"]?.DeepClone() };
             return d;
         }
+
+        /// <summary>A profile's owner: a player, or a fake pet of the model as a new blank player each time (no likes, no photos).</summary>
+        Player ProfileOwner(int id) =>
+            Players.Values.FirstOrDefault(x => x.Id == id) ?? new Player { Id = id, Data = FriendData(id).AsObject() };
 
         Player.Creation FindCreation(string id) =>
             Players.Values.SelectMany(x => x.Creations).FirstOrDefault(c => c.Id == id) ?? throw new RpcError(GameRule, "unknown creation");
