@@ -62,6 +62,7 @@ public static class GameScene
 		("commentInput", new[] { typeof(CommentInput) }),
 		("cardShopWindow", new[] { typeof(CardShopWindow) }),
 		("likersList", new[] { typeof(LikeList) }),
+		("rateUsPopup", new[] { typeof(RateUsPopup) }),
 	};
 
 	public static bool IsWindow(string name) { return windows.Any(w => w.scripts[0].Name == name); }

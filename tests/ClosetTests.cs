@@ -74,6 +74,27 @@ public class ClosetTests
 	}
 
 	[Fact]
+	public void TheFourthBoughtItemOffersRatingWhichMarksTheGameRatedAndGivesTheClosetBack()
+	{
+		using var game = new GameHost();
+		Set(game, "upgrades.headLevel", 3);
+		Set(game, "clothes.cat.head", 3);
+		Set(game, "meters.softCurrency.value", 5000);
+		game.Tap(PlayPastTutorial(game).shopButton);
+		var closet = game.WaitFor<Closet>(c => c.closetWindow);
+		Assert.True(game.RunUntil(() => game.Sent("GetPetsInBC") && closet.petsInBc != null));
+		game.Tap(ShopItems(closet)[3]);
+		var rate = game.WaitFor<RateUsPopup>(c => c.rateUsPopup);
+		Assert.False(closet.gui.activeSelf);
+		game.Tap(rate.rateButton);
+		Assert.Equal(_.AppLink, Engine.LastOpenedURL);
+		Assert.True(_.player.IsGameRated());
+		Assert.Null(game.Window(c => c.rateUsPopup));
+		Assert.True(closet.gui.activeSelf);
+		Assert.Empty(game.Exceptions);
+	}
+
+	[Fact]
 	public void LotteryDrawBuysLevelFiveShowsTheWonItemAndReturnsToTheCategory()
 	{
 		using var game = new GameHost();
