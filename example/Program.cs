@@ -12,6 +12,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using Chui;
 using UnityEngine;
@@ -28,7 +29,8 @@ public static class Program
 		new Thread(() => { string line; while ((line = Console.ReadLine()) != null) lines.Enqueue(line.Trim()); }) { IsBackground = true }.Start();
 
 		GameScene.Build(url);
-		string shown = "";
+		var shown = new List<string>();
+		string screen = "";
 		int settle = 0;
 		while (true) {
 			while (lines.TryDequeue(out var line)) {
@@ -36,17 +38,23 @@ public static class Program
 				try { Do(line); } catch (Exception e) { Debug.LogException(e); }
 			}
 			Engine.Frame(1f / 30f);
-			// No screen here: print it once the open windows have changed and then stayed for a third of a second.
-			var open = string.Join(", ", Windows().Select(g => g.name));
-			if (open != shown) { shown = open; settle = 10; }
-			if (settle > 0 && --settle == 0) Show();
+			// No screen here: print it once the open windows have changed and then stayed for a third of a second; a
+			// window that closes sooner (a quick download's progress popup) is printed as it was last.
+			var open = Windows().Select(g => g.name).ToList();
+			if (!open.SequenceEqual(shown)) {
+				if (settle > 0 && shown.Except(open).Any()) Console.Write(screen);
+				shown = open;
+				settle = 10;
+			}
+			if (settle > 0) screen = Screen();
+			if (settle > 0 && --settle == 0) Console.Write(screen);
 			Thread.Sleep(33);
 		}
 	}
 
 	static void Do(string line)
 	{
-		if (line == "") Show();
+		if (line == "") Console.Write(Screen());
 		else if (line == ":pause" || line == ":resume") Engine.ApplicationPause(line == ":pause");
 		else if (line == ":push" || line.StartsWith(":push ")) {
 			var words = line.Split(' ', 3);
@@ -106,10 +114,10 @@ public static class Program
 	}
 
 	/// <summary>Each open window, back to front, with its visible texts and what a finger reaches in it (numbered where names repeat).</summary>
-	static void Show()
+	static string Screen()
 	{
 		var reachable = Reachable();
-		Console.WriteLine("[screen]");
+		var screen = new StringBuilder().AppendLine("[screen]");
 		foreach (var window in Windows()) {
 			var parts = ScreenOrder(Visible(window)).ToList();
 			var texts = parts.SelectMany(g => g.GetComponents<TextContent>()).Select(t => (t.text ?? "").Replace('\n', ' ').Trim()).Where(t => t != "");
@@ -117,10 +125,11 @@ public static class Program
 				var same = reachable.Where(o => o.name == g.name).ToList();
 				return same.Count > 1 ? g.name + " " + (same.IndexOf(g) + 1) : g.name;
 			});
-			Console.WriteLine("  " + window.name + (InFront(window) ? "" : " (behind the blende)"));
-			if (texts.Any()) Console.WriteLine("    text: " + string.Join(" | ", texts));
-			if (taps.Any()) Console.WriteLine("    tap:  " + string.Join(", ", taps));
+			screen.AppendLine("  " + window.name + (InFront(window) ? "" : " (behind the blende)"));
+			if (texts.Any()) screen.AppendLine("    text: " + string.Join(" | ", texts));
+			if (taps.Any()) screen.AppendLine("    tap:  " + string.Join(", ", taps));
 		}
+		return screen.ToString();
 	}
 
 	static List<GameObject> Windows()
