@@ -126,7 +126,7 @@ public sealed class GameHost : IDisposable
 	public void Dispose()
 	{
 		Engine.OnException -= Exceptions.Add;
-		Server.Stop();
 		Engine.Reset();
+		Server.Stop();
 	}
 }

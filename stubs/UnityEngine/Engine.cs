@@ -86,9 +86,11 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>Destroys every scene object without calling game code; clears coroutines, invokes, prefabs, Time.</summary>
+        /// <summary>Lets the requests in flight finish, then destroys every scene object without calling game code; clears coroutines, invokes, prefabs, Time.</summary>
         public static void Reset()
         {
+            // A request still out would end after the next launch began and count against its own (up to 10 s real time).
+            for (int waited = 0; WWW.pending > 0 && waited < 10000; waited++) System.Threading.Thread.Sleep(1);
             foreach (var g in sceneObjects)
             {
                 g.destroyed = true;
