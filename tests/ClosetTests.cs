@@ -311,11 +311,10 @@ public class ClosetTests
 	/// <summary>The pet chooser's shop button opens the upgrade shop for the pet shown; its rows are drawn again once the player's data arrives.</summary>
 	static UpgradeShop OpenUpgradeShop(GameHost game, PetChooserWindow chooser)
 	{
-		int asked = game.Calls("GetPlayerData").Count;
+		var data = _.player.playerData;
 		game.Tap(chooser.shopButton);
 		var shop = game.WaitFor<UpgradeShop>(c => c.upgradeShopWindow);
-		Assert.True(game.RunUntil(() => game.Calls("GetPlayerData").Count > asked, 300));
-		game.Frames(2);
+		Assert.True(game.RunUntil(() => _.player.playerData != data, 300));
 		return shop;
 	}
 

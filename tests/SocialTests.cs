@@ -86,6 +86,15 @@ public class SocialTests
 		return profile;
 	}
 
+	/// <summary>The friends tile of one's own profile opens the list; the player waits for its rows (a tap before the friends arrive would close the list under their reply).</summary>
+	static FriendsList OpenFriendsList(GameHost game, UserProfile profile)
+	{
+		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
+		var list = game.WaitFor<FriendsList>(c => c.friendsList);
+		Assert.True(game.RunUntil(() => list.masterScroll.manager.managedItems?.Count > 0));
+		return list;
+	}
+
 	static List<SinglePhotoElement> Photos(UserProfile profile, GameObject section) =>
 		section.GetComponent<Chui.Injector>().Instance.GetComponentsInChildren<SinglePhotoElement>().ToList();
 
@@ -289,11 +298,7 @@ public class SocialTests
 		AddPlayer(game, 101, "Ben", 300);
 		game.PlayPastTutorial();
 		var profile = OpenProfile(game, game.Server.Current.Id); // a new player's own profile
-		// The friends tile of one's own profile opens the list.
-		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
-
-		var list = game.WaitFor<FriendsList>(c => c.friendsList);
-		Assert.True(game.RunUntil(() => game.Sent("GetFriends") && list.masterScroll.manager.managedItems?.Count > 0));
+		var list = OpenFriendsList(game, profile);
 		Assert.Equal(new[] { "Zoe", "Ben", "Nick", "Jimmy" }, Rows<FriendListElement>(list.masterScroll).Select(r => r.nameText.text));
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[1]);
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Ben"));
@@ -308,8 +313,7 @@ public class SocialTests
 		// Not logged in to Facebook: the invite button offers the Facebook connect popup.
 		_.windowManager.CloseAllWindowsButNotMe("MiniGameWindow");
 		var again = OpenProfile(game, game.Server.Current.Id);
-		game.Tap(again.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
-		game.Tap(game.WaitFor<FriendsList>(c => c.friendsList).inviteFriends);
+		game.Tap(OpenFriendsList(game, again).inviteFriends);
 		game.WaitFor<FbInviteFriendsPopup>(c => c.fbInviteFriendsPopup);
 		Assert.Equal(1, PlayerPrefs.GetInt("facebookPopupShownCounter", 0));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
@@ -395,9 +399,8 @@ public class SocialTests
 		game.PlayPastTutorial(d => d["sharedItems"] = ShopItems(), facebook: true);
 		double energy = game.Server.Current.Energy;
 		var profile = OpenProfile(game, game.Server.Current.Id);
-		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
 		// Logged in to Facebook: the friends list's invite button opens the selector.
-		game.Tap(game.WaitFor<FriendsList>(c => c.friendsList).inviteFriends);
+		game.Tap(OpenFriendsList(game, profile).inviteFriends);
 		var mfs = game.WaitFor<MultiFriendSelector>(c => c.multiFriendSelector);
 		Assert.True(game.RunUntil(() => game.Sent("GetInvitedFriends") && mfs.allFriends?.Length == 60));
 		Assert.Equal("Friend 1", Rows<FriendGameObject>(mfs.masterScroll)[0].nameText.text);
@@ -436,8 +439,7 @@ public class SocialTests
 		game.PlayPastTutorial(d => d["sharedItems"] = ShopItems());
 		PlayerPrefs.SetInt("facebookPopupShownCounter", 5);
 		var profile = OpenProfile(game, game.Server.Current.Id);
-		game.Tap(profile.profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
-		game.Tap(game.WaitFor<FriendsList>(c => c.friendsList).inviteFriends);
+		game.Tap(OpenFriendsList(game, profile).inviteFriends);
 
 		var other = game.WaitFor<InviteOtherWaysPopup>(c => c.inviteOtherWaysPopup);
 		Assert.Null(game.Window(c => c.fbInviteFriendsPopup));
