@@ -53,7 +53,7 @@ public class ContestTests
 		// Other players' pets can be invited.
 		game.Tap(bc.invite1);
 		Assert.True(game.RunUntil(() => game.Sent("InviteFriend"), 100));
-		Assert.Equal(-(fakes.IndexOf(bc.name1.text) + 1), Convert.ToInt32(game.Calls("InviteFriend").Single()[0]));
+		Assert.Equal(-(fakes.IndexOf(bc.name1.text) + 2), Convert.ToInt32(game.Calls("InviteFriend").Single()[0]));
 		game.Tap(bc.next);
 		Assert.Equal("Vote 2/3", bc.countText.text);
 		Assert.Contains(bc.name1.text, fakes);

@@ -90,7 +90,7 @@ public class SocialTests
 		section.GetComponent<Chui.Injector>().Instance.GetComponentsInChildren<SinglePhotoElement>().ToList();
 
 	[Fact]
-	public void PartyListsFriendsAfterTheConnectOfferAndGoesToThePickedOnesParty()
+	public void PartyListsFriendsAfterTheConnectOfferAndGoesToAModelPetsParty()
 	{
 		using var game = new GameHost();
 		AddPlayer(game, 100, "Zoe", 12);
@@ -105,11 +105,11 @@ public class SocialTests
 		// At most five friends: the server's player first, then the model's pets.
 		Assert.Equal(new[] { "Zoe", "Sophie", "Jimmy", "Kate", "Bruce" }, selector.playerToParty.Select(r => r.nameText.text));
 		Assert.Equal("12", selector.playerToParty[0].starsText.text);
-		game.Tap(selector.playerToParty[0].sendForPartyButton);
+		// A model's pet's row goes to a party too, with the game's own party animal (no player data to ask for).
+		game.Tap(selector.playerToParty[1].sendForPartyButton);
 
 		var party = game.WaitFor<PartyWindow>(c => c.partyWindow);
-		Assert.True(game.RunUntil(() => game.Sent("GetFriend")));
-		Assert.Equal(100L, game.Calls("GetFriend").Single()[0]);
+		Assert.False(game.Sent("GetFriend"));
 		Assert.Null(game.Window(c => c.playerPartySelector));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}

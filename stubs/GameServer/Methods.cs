@@ -485,6 +485,8 @@ namespace GameServer
         IEnumerable<JsonObject> Contests => Model["beautycontest"]["contest_content"].AsArray().OfType<JsonObject>();
         IEnumerable<JsonObject> Packages => Settings["packages"].AsArray().OfType<JsonObject>();
         IEnumerable<JsonObject> FakePets => (Model["fakepets"] as JsonArray ?? new JsonArray()).OfType<JsonObject>();
+        // A fake pet's id, from -2 down: -1 is the game's "no friend picked" (PlayerPartySelector.cs:45).
+        static int FakeId(int index) => -(index + 2);
         static int ItemId(JsonObject item) => (int)Num(item["unique_id"]);
 
         JsonObject Animal(string id) =>
@@ -651,7 +653,7 @@ namespace GameServer
             var pool = Players.Values.Where(x => x != p && x.Clothes(x.Pet) != null)
                 .Select(x => new JsonObject { ["id"] = x.Id, ["name"] = x.Name, ["stars"] = x.Stars, ["isFriend"] = true,
                                              ["pet"] = new JsonObject { ["pet"] = x.Pet, ["clothes"] = x.Clothes(x.Pet).DeepClone() } })
-                .Concat(FakePets.Select((f, i) => new JsonObject { ["id"] = -(i + 1), ["name"] = (string)f["name"], ["stars"] = (int)Num(f["stars"]), ["isFriend"] = false,
+                .Concat(FakePets.Select((f, i) => new JsonObject { ["id"] = FakeId(i), ["name"] = (string)f["name"], ["stars"] = (int)Num(f["stars"]), ["isFriend"] = false,
                                              ["pet"] = new JsonObject { ["pet"] = (string)f["pet"], ["clothes"] = f["clothes"]?.DeepClone() } }))
                 .OrderBy(x => Rng.Next()).ToList();
             var pairs = new JsonArray();
@@ -666,7 +668,7 @@ namespace GameServer
         IEnumerable<JsonObject> Friends(Player me) =>
             Players.Values.Where(x => x != me).OrderBy(x => x.Id)
                 .Select(x => new JsonObject { ["name"] = x.Name, ["id"] = x.Id, ["stars"] = x.Stars.ToString(), ["facebookId"] = "", ["realFriend"] = true })
-                .Concat(FakePets.Select((f, i) => new JsonObject { ["name"] = (string)f["name"], ["id"] = -(i + 1), ["stars"] = ((int)Num(f["stars"])).ToString(), ["facebookId"] = "", ["realFriend"] = false }));
+                .Concat(FakePets.Select((f, i) => new JsonObject { ["name"] = (string)f["name"], ["id"] = FakeId(i), ["stars"] = ((int)Num(f["stars"])).ToString(), ["facebookId"] = "", ["realFriend"] = false }));
 
         int PartyReward(Player p)
         {
@@ -687,7 +689,7 @@ namespace GameServer
         {
             Player who = Players.Values.FirstOrDefault(x => x.Id == id);
             if (who != null) return who.Snapshot();
-            JsonObject fake = id < 0 ? FakePets.ElementAtOrDefault(-id - 1) : null;
+            JsonObject fake = id < 0 ? FakePets.ElementAtOrDefault(-id - 2) : null;
             if (fake == null) throw new RpcError(GameRule, "unknown player");
             JsonObject d = NewPlayer.DeepClone().AsObject();
             d["id"] = id;
