@@ -12,6 +12,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Chui;
 using UnityEngine;
@@ -20,6 +22,8 @@ public static class Program
 {
 	/// <summary>The text field the player tapped last: its keyboard is up until a typed line submits it.</summary>
 	static PetKeyboardInput typing;
+	/// <summary>Each tutorial hand and what it points at (the screen draws the hand over it).</summary>
+	static readonly FieldInfo handTargets = typeof(TutorialGui).GetField("handTargets", BindingFlags.NonPublic | BindingFlags.Instance);
 
 	public static void Main(string[] args)
 	{
@@ -36,8 +40,8 @@ public static class Program
 				try { Do(line); } catch (Exception e) { Debug.LogException(e); }
 			}
 			Engine.Frame(1f / 30f);
-			// No screen here: print it once the open windows have changed and then stayed for a third of a second.
-			var open = string.Join(", ", Windows().Select(g => g.name));
+			// No screen here: print it once the open windows or the tutorial's hands have changed and then stayed for a third of a second.
+			var open = string.Join(", ", Windows().Select(g => g.name + RuntimeHelpers.GetHashCode(g)).Concat(Windows().SelectMany(Hands).Select(h => h.name)));
 			if (open != shown) { shown = open; settle = 10; }
 			if (settle > 0 && --settle == 0) Show();
 			Thread.Sleep(33);
@@ -109,18 +113,33 @@ public static class Program
 	static void Show()
 	{
 		var reachable = Reachable();
+		Func<GameObject, string> label = g => {
+			var same = reachable.Where(o => o.name == g.name).ToList();
+			return same.Count > 1 ? g.name + " " + (same.IndexOf(g) + 1) : g.name;
+		};
 		Console.WriteLine("[screen]");
 		foreach (var window in Windows()) {
 			var parts = ScreenOrder(Visible(window)).ToList();
 			var texts = parts.SelectMany(g => g.GetComponents<TextContent>()).Select(t => (t.text ?? "").Replace('\n', ' ').Trim()).Where(t => t != "");
-			var taps = parts.Where(reachable.Contains).Select(g => {
-				var same = reachable.Where(o => o.name == g.name).ToList();
-				return same.Count > 1 ? g.name + " " + (same.IndexOf(g) + 1) : g.name;
+			var taps = parts.Where(reachable.Contains).Select(label);
+			// A tutorial hand is drawn over what it points at: named by what a tap reaches there (in it, else the part holding it).
+			var hands = Hands(window).Select(target => {
+				var at = Visible(target).FirstOrDefault(reachable.Contains);
+				for (var t = target.transform.parent; at == null && t != null; t = t.parent) if (reachable.Contains(t.gameObject)) at = t.gameObject;
+				return at != null ? label(at) : target.name;
 			});
 			Console.WriteLine("  " + window.name + (InFront(window) ? "" : " (behind the blende)"));
 			if (texts.Any()) Console.WriteLine("    text: " + string.Join(" | ", texts));
 			if (taps.Any()) Console.WriteLine("    tap:  " + string.Join(", ", taps));
+			if (hands.Any()) Console.WriteLine("    hand: " + string.Join(", ", hands));
 		}
+	}
+
+	/// <summary>What the tutorial hands shown in the window point at.</summary>
+	static IEnumerable<GameObject> Hands(GameObject window)
+	{
+		return Visible(window).SelectMany(g => g.GetComponents<TutorialGui>())
+			.SelectMany(t => ((Dictionary<GameObject, GameObject>)handTargets.GetValue(t)).Where(p => p.Key != null && p.Key.activeInHierarchy && p.Value != null).Select(p => p.Value));
 	}
 
 	static List<GameObject> Windows()
