@@ -12,6 +12,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Chui;
@@ -21,6 +23,8 @@ public static class Program
 {
 	/// <summary>The text field the player tapped last: its keyboard is up until a typed line submits it.</summary>
 	static PetKeyboardInput typing;
+	/// <summary>Each tutorial hand and what it points at (the screen draws the hand over it).</summary>
+	static readonly FieldInfo handTargets = typeof(TutorialGui).GetField("handTargets", BindingFlags.NonPublic | BindingFlags.Instance);
 
 	public static void Main(string[] args)
 	{
@@ -38,9 +42,9 @@ public static class Program
 				try { Do(line); } catch (Exception e) { Debug.LogException(e); }
 			}
 			Engine.Frame(1f / 30f);
-			// No screen here: print it once the open windows have changed and then stayed for a third of a second; a
-			// window that closes sooner (a quick download's progress popup) is printed as it was last.
-			var open = Windows().Select(g => g.name).ToList();
+			// No screen here: print it once the open windows or the tutorial's hands have changed and then stayed for a
+			// third of a second; a window that closes sooner (a quick download's progress popup) is printed as it was last.
+			var open = Windows().Select(g => g.name + RuntimeHelpers.GetHashCode(g)).Concat(Windows().SelectMany(Hands).Select(h => h.name)).ToList();
 			if (!open.SequenceEqual(shown)) {
 				if (settle > 0 && shown.Except(open).Any()) Console.Write(screen);
 				shown = open;
@@ -117,19 +121,34 @@ public static class Program
 	static string Screen()
 	{
 		var reachable = Reachable();
+		Func<GameObject, string> label = g => {
+			var same = reachable.Where(o => o.name == g.name).ToList();
+			return same.Count > 1 ? g.name + " " + (same.IndexOf(g) + 1) : g.name;
+		};
 		var screen = new StringBuilder().AppendLine("[screen]");
 		foreach (var window in Windows()) {
 			var parts = ScreenOrder(Visible(window)).ToList();
 			var texts = parts.SelectMany(g => g.GetComponents<TextContent>()).Select(t => (t.text ?? "").Replace('\n', ' ').Trim()).Where(t => t != "");
-			var taps = parts.Where(reachable.Contains).Select(g => {
-				var same = reachable.Where(o => o.name == g.name).ToList();
-				return same.Count > 1 ? g.name + " " + (same.IndexOf(g) + 1) : g.name;
+			var taps = parts.Where(reachable.Contains).Select(label);
+			// A tutorial hand is drawn over what it points at: named by what a tap reaches there (in it, else the part holding it).
+			var hands = Hands(window).Select(target => {
+				var at = Visible(target).FirstOrDefault(reachable.Contains);
+				for (var t = target.transform.parent; at == null && t != null; t = t.parent) if (reachable.Contains(t.gameObject)) at = t.gameObject;
+				return at != null ? label(at) : target.name;
 			});
 			screen.AppendLine("  " + window.name + (InFront(window) ? "" : " (behind the blende)"));
 			if (texts.Any()) screen.AppendLine("    text: " + string.Join(" | ", texts));
 			if (taps.Any()) screen.AppendLine("    tap:  " + string.Join(", ", taps));
+			if (hands.Any()) screen.AppendLine("    hand: " + string.Join(", ", hands));
 		}
 		return screen.ToString();
+	}
+
+	/// <summary>What the tutorial hands shown in the window point at.</summary>
+	static IEnumerable<GameObject> Hands(GameObject window)
+	{
+		return Visible(window).SelectMany(g => g.GetComponents<TutorialGui>())
+			.SelectMany(t => ((Dictionary<GameObject, GameObject>)handTargets.GetValue(t)).Where(p => p.Key != null && p.Key.activeInHierarchy && p.Value != null).Select(p => p.Value));
 	}
 
 	static List<GameObject> Windows()
