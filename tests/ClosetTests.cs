@@ -77,13 +77,9 @@ public class ClosetTests
 	public void TheFourthBoughtItemOffersRatingWhichMarksTheGameRatedAndGivesTheClosetBack()
 	{
 		using var game = new GameHost();
-		Set(game, "upgrades.headLevel", 3);
-		Set(game, "clothes.cat.head", 3);
-		Set(game, "meters.softCurrency.value", 5000);
-		game.Tap(PlayPastTutorial(game).shopButton);
-		var closet = game.WaitFor<Closet>(c => c.closetWindow);
-		Assert.True(game.RunUntil(() => game.Sent("GetPetsInBC") && closet.petsInBc != null));
-		game.Tap(ShopItems(closet)[3]);
+		Set(game, "upgrades.bodyLevel", 2);
+		var closet = OpenShop(game, 5000);
+		game.Tap(ShopItems(closet)[1]); // head 2 and body 2: the fourth
 		var rate = game.WaitFor<RateUsPopup>(c => c.rateUsPopup);
 		Assert.False(closet.gui.activeSelf);
 		game.Tap(rate.rateButton);
