@@ -80,7 +80,7 @@ public class SessionTests
 	{
 		using var game = new GameHost();
 		var mini = game.PlayPastTutorial();
-		lock (game.Server.Sync) game.Server.Current = null; // the server lost the session
+		lock (game.Server.Sync) game.Server.Sessions.Clear(); // the server lost the session
 		Engine.ApplicationPause(false); // the resume asks for the player's data, a call with no error handler of its own
 
 		var modal = game.WaitFor<ModalPopup>(c => c.modalPopup);
@@ -94,12 +94,37 @@ public class SessionTests
 		Assert.Null(game.Window(c => c.modalPopup));
 	}
 
+	/// <summary>A login of that device id sent to the game's server from elsewhere (another device, with its own cookies); gives its player.</summary>
+	static GameServer.Player LoginElsewhere(GameHost game, string deviceId)
+	{
+		using var http = new System.Net.Http.HttpClient();
+		string login = "{\"id\":1,\"method\":\"Login\",\"params\":[\"" + deviceId + "\",\"en\"]}";
+		http.PostAsync(game.Server.Url + "/game/index/apiVersion/24", new System.Net.Http.StringContent(login)).Result.EnsureSuccessStatusCode();
+		return game.Server.FindPlayer(deviceId);
+	}
+
+	[Fact]
+	public void EachDevicesCallsChangeOnlyItsOwnPlayer()
+	{
+		using var game = new GameHost();
+		var mini = game.PlayPastTutorial();
+		var other = LoginElsewhere(game, "another-device");
+		var own = game.Server.FindPlayer(SystemInfo.deviceUniqueIdentifier);
+		double energy = own.Energy, otherEnergy = other.Energy;
+		game.Tap(mini.spinButton);
+		Assert.True(game.RunUntil(() => game.Sent("SpinWheel") && !mini.wheel.IsWheeling, 300));
+		lock (game.Server.Sync) {
+			Assert.Equal(energy - 1, own.Energy);
+			Assert.Equal(otherEnergy, other.Energy);
+		}
+	}
+
 	[Fact]
 	public void SupersededSessionSaysTheAccountIsLoggedInElsewhere()
 	{
 		using var game = new GameHost();
 		game.PlayPastTutorial();
-		lock (game.Server.Sync) game.Server.Superseded = true;
+		LoginElsewhere(game, SystemInfo.deviceUniqueIdentifier); // the same account signs in on another device
 		Engine.ApplicationPause(false);
 
 		var modal = game.WaitFor<ModalPopup>(c => c.modalPopup);

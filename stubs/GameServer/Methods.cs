@@ -441,8 +441,16 @@ namespace GameServer
             p.DeviceModel = a.Count > 2 ? Str(a, 2, "deviceModel") : null;
             p.Os = a.Count > 3 ? Str(a, 3, "os") : null;
             p.Platform = a.Count > 4 ? Str(a, 4, "platform") : null;
+            // A new session for this login; the account's other sessions are superseded.
+            if (session != null) Sessions.Remove(session);
+            foreach (string other in Sessions.Where(s => s.Value == p).Select(s => s.Key).ToList())
+            {
+                Sessions.Remove(other);
+                superseded.Add(other);
+            }
+            session = Guid.NewGuid().ToString("N");
+            Sessions[session] = p;
             Current = p;
-            Superseded = false;
             Tick(p);
             return new JsonObject { ["authId"] = p.AuthId, ["player"] = p.Snapshot(), ["newAccount"] = created, ["gameId"] = "1" };
         }

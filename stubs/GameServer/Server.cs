@@ -39,8 +39,10 @@ namespace GameServer
         public readonly Dictionary<string, Player> Players = new Dictionary<string, Player>();
         /// <summary>Every call received, in order; params as plain values (string, long, double, bool, null, List, Dictionary). Lock Sync or use GetCalls().</summary>
         public readonly List<(string method, List<object> @params)> Calls = new List<(string, List<object>)>();
-        /// <summary>The session: the last player who logged in (the game sends no auth header).</summary>
-        public Player Current;
+        /// <summary>Each login's session (the cookie "session" it was given) and its player; a call is answered for its session's player.</summary>
+        public readonly Dictionary<string, Player> Sessions = new Dictionary<string, Player>();
+        /// <summary>The player of the newest login, as a test reads the game's own player.</summary>
+        public Player Current { get; private set; }
         public Random Rng = new Random();
         /// <summary>Seconds from opening the timed gift to the next one, and between card-shop refills.</summary>
         public int TimedGiftSeconds = 4 * 3600, CardsSeconds = 24 * 3600;
@@ -48,8 +50,10 @@ namespace GameServer
         public bool Verbose;
         /// <summary>The asset bundles the locale call lists (name, version), from the data folder, each served at /bundles/{name}.</summary>
         public readonly Dictionary<string, int> Bundles = new Dictionary<string, int>();
-        /// <summary>Set when the current player's account signs in on another device: the session's calls are refused with "session superceded" until it logs in again.</summary>
-        public bool Superseded;
+        /// <summary>Sessions whose account signed in from another session: their calls are refused with "session superceded" until they log in again.</summary>
+        private readonly HashSet<string> superseded = new HashSet<string>();
+        /// <summary>The session of the call being answered; a login gives it a new one.</summary>
+        private string session;
 
         public int Port { get; private set; }
         public string Url => "http://127.0.0.1:" + Port;
@@ -168,7 +172,13 @@ namespace GameServer
             {
                 string body;
                 using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
-                lock (Sync) reply = Rpc(parts[3], body);
+                string cookie = ctx.Request.Cookies["session"]?.Value;
+                lock (Sync)
+                {
+                    session = cookie;
+                    reply = Rpc(parts[3], body);
+                    if (session != cookie) ctx.Response.AppendHeader("Set-Cookie", "session=" + session + "; Path=/");
+                }
             }
             else
             {
@@ -200,14 +210,16 @@ namespace GameServer
             Func<Player, JsonArray, JsonNode> handler;
             if (!methods.TryGetValue(method, out handler))
                 return Error(id, MethodNotFound, "method not found");
-            if (Superseded && method != "Login" && method != "FacebookLogin")
+            if (superseded.Contains(session) && method != "Login" && method != "FacebookLogin")
                 return Error(id, GameRule, "session superceded");
             try
             {
-                if (Current == null && !noSession.Contains(method))
+                Player p = null;
+                if (session != null) Sessions.TryGetValue(session, out p);
+                if (p == null && !noSession.Contains(method))
                     throw new RpcError(GameRule, "not logged in");
-                if (Current != null) Tick(Current);
-                JsonNode result = handler(Current, args);
+                if (p != null) Tick(p);
+                JsonNode result = handler(p, args);
                 return new JsonObject { ["id"] = id, ["result"] = result };
             }
             catch (RpcError e) { return Error(id, e.Code, e.Message); }

@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine: WWW doing real HTTP (GET, POST with headers) with System.Net.Http.
+// Stand-in for the Unity engine: WWW doing real HTTP (GET, POST with headers) with System.Net.Http, keeping
+// each host's cookies for the app's run as the phone's web stack does.
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -11,7 +13,9 @@ namespace UnityEngine
     /// <summary>`yield return www` in a coroutine waits until the request is done.</summary>
     public class WWW : CustomYieldInstruction
     {
-        static readonly HttpClient client = new HttpClient();
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
+        /// <summary>The cookies the hosts set, sent back to them; a new launch starts with none.</summary>
+        static CookieContainer cookies = new CookieContainer();
         internal static int pending;
 
         volatile bool done;
@@ -31,6 +35,9 @@ namespace UnityEngine
             try
             {
                 var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+                CookieContainer jar = cookies;
+                string cookie = jar.GetCookieHeader(req.RequestUri);
+                if (cookie.Length > 0) req.Headers.Add("Cookie", cookie);
                 if (postData != null)
                 {
                     req.Content = new ByteArrayContent(postData);
@@ -48,6 +55,8 @@ namespace UnityEngine
                     }
                 using (var resp = await client.SendAsync(req).ConfigureAwait(false))
                 {
+                    if (resp.Headers.TryGetValues("Set-Cookie", out var set))
+                        foreach (string c in set) jar.SetCookies(req.RequestUri, c);
                     data = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
