@@ -22,6 +22,7 @@ public static class GameScene
 		("fbModalPopup", new[] { typeof(FBModalPopup) }),
 		("settingsPopup", new[] { typeof(SettingsWindow) }),
 		("modal2Popup", new[] { typeof(Modal2Popup) }),
+		("notificationsWindow", new[] { typeof(NotificationsWindow) }),
 		("upgradeShopWindow", new[] { typeof(UpgradeShop), typeof(TutorialGui), typeof(Animator) }),
 		("shareItemLottery", new[] { typeof(ShareItemLottery) }),
 		("shareItemChooser", new[] { typeof(ShareItemChooser), typeof(Animator) }),
@@ -192,6 +193,10 @@ public static class GameScene
 		var rewardRow = Resources.Load<GameObject>(WindowPath("RewardModalPopup")).GetComponent<RewardModalPopup>().rewardRow;
 		Engine.AddPart(rewardRow, "amount", typeof(PetTextContent));
 		Engine.AddPart(rewardRow, "icon", typeof(QuadContent));
+		// The inbox's message row: its text and the button that opens the message's gifts.
+		var messageRow = Resources.Load<GameObject>(WindowPath("notificationsWindow")).GetComponent<NotificationsWindow>().messageRow;
+		Engine.AddPart(messageRow, "text", typeof(PetTextContent));
+		Engine.AddPart(messageRow, "giftsButton", typeof(PetButton));
 
 		SocialPrefabs();
 		ContestPrefabs();

@@ -99,6 +99,7 @@ public class ServerActions
 	public virtual void ShouldSayHello(Action<ShouldSayHelloResponse> callback) { Send("ShouldSayHello", callback); }
 	public virtual void SayHello(Action<PlayerData> callback) { Send("SayHello", callback); }
 	public virtual void GetInboxSize(Action<int> callback) { Send("GetInboxSize", callback); }
+	public virtual void ReadInbox(int[] messageIds, Action<InboxResponse> callback) { Send("ReadInbox", callback, messageIds); }
 
 	// Clothes and items
 

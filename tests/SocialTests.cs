@@ -377,17 +377,41 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void UnreadMessagesOpenTheNotificationsSlotAndTheMenuCountsThem()
+	public void UnreadMessagesOpenTheInboxWhoseGiftsShowAndWhoseCloseGivesWhatTheyCarry()
 	{
 		using var game = new GameHost();
-		var mini = game.PlayPastTutorial(d => d["inbox"] = new JsonArray(
-			new JsonObject { ["id"] = 1, ["type"] = "like", ["read"] = false },
-			new JsonObject { ["id"] = 2, ["type"] = "like", ["read"] = true },
-			new JsonObject { ["id"] = 3, ["type"] = "comment", ["read"] = false }));
-		Assert.True(game.RunUntil(() => game.Window(c => c.notificationsWindow) != null));
+		var mini = game.PlayPastTutorial(d => {
+			d["scBySadnessLost"] = 40;
+			d["inbox"] = new JsonArray(
+				new JsonObject { ["id"] = 1, ["type"] = "party", ["topic"] = "party_contest", ["from"] = new JsonObject { ["name"] = "Ann" }, ["reward"] = new JsonObject { ["sc"] = 100, ["spins"] = 2 }, ["read"] = false },
+				new JsonObject { ["id"] = 2, ["type"] = "like", ["read"] = true },
+				new JsonObject { ["id"] = 3, ["type"] = "gift", ["read"] = false, ["gifts"] = new JsonArray(
+					new JsonObject { ["modelId"] = "timed_gift", ["sc"] = 50, ["energy"] = 0, ["sharedItems"] = new JsonObject { ["24"] = 1 } }) });
+		});
+		var inbox = game.WaitFor<NotificationsWindow>(c => c.notificationsWindow);
 		Assert.True(game.RunUntil(() => game.Sent("GetInboxSize") && mini.menu.notifications.text != ""));
 		Assert.Equal("2", mini.menu.notifications.text);
-		Assert.True(mini.menu.notifications.gameObject.activeSelf);
+		var rows = inbox.messageRow.transform.parent.Cast<Transform>().Select(t => t.gameObject).ToList();
+		Assert.Equal(new[] { "Ann: Party look [icon:coin] 100 +2 spins", "gift" }, rows.Select(r => r.GetComponentInChildren<PetTextContent>().text));
+		Assert.Equal("Your pet was sad and lost 40 coins", inbox.lostScLabel.text);
+		Assert.Equal(new[] { false, true }, rows.Select(r => r.GetComponentInChildren<PetButton>(true).gameObject.activeSelf));
+
+		game.Tap(rows[1].GetComponentInChildren<PetButton>());
+		Assert.Equal(2, game.TapThroughGift(game.WaitFor<GiftWindow>(c => c.giftWindow)).Count); // its coins and its card
+		game.Tap(inbox.closeButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.notificationsWindow) == null && !mini.menu.notifications.gameObject.activeSelf));
+		Assert.Equal(new object[] { new List<object> { 1L, 3L } }, game.Calls("ReadInbox").Single());
+		Assert.Equal(650, _.player.SoftCurrency);
+		Assert.Equal(22, game.Server.Current.Energy);
+		Assert.Equal(1, game.Server.Current.Cards(24));
+		Assert.Null(_.windowManager.transform.Find("Blende"));
+
+		int refreshes = game.Calls("GetPlayerData").Count;
+		Engine.ApplicationPause(true);
+		Engine.ApplicationPause(false);
+		Assert.True(game.RunUntil(() => game.Calls("GetPlayerData").Count > refreshes));
+		game.Frames(30);
+		Assert.Null(game.Window(c => c.notificationsWindow));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 

@@ -202,6 +202,22 @@ namespace GameServer
             Add("ShouldSayHello", (p, a) => new JsonObject { ["shouldSayHello"] = p.LastHello == null || DateTime.UtcNow - p.LastHello.Value > TimeSpan.FromDays(1) });
             Add("SayHello", (p, a) => { p.LastHello = DateTime.UtcNow; return p.Snapshot(); });
             Add("GetInboxSize", (p, a) => p.Data["inbox"]?.AsArray().Count(m => m?["read"]?.GetValue<bool>() != true) ?? 0);
+            Add("ReadInbox", (p, a) =>
+            {
+                // The messages the player was shown are read and give what they carry (coins, a spin's energy per spin, gifts);
+                // the coins lost to sadness have been told, so their count goes back to 0.
+                var ids = (Arg(a, 0, "messageIds") as JsonArray ?? new JsonArray()).Select(n => (int)Num(n)).ToList();
+                foreach (JsonObject m in p.Data["inbox"].AsArray().OfType<JsonObject>())
+                {
+                    if (m["read"]?.GetValue<bool>() == true || !ids.Contains((int)Num(m["id"]))) continue;
+                    m["read"] = true;
+                    p.Coins += Num(m["reward"]?["sc"]);
+                    p.Energy += Num(m["reward"]?["spins"]) * Num(Model["spin_cost"] ?? 1);
+                    foreach (JsonNode gift in m["gifts"] as JsonArray ?? new JsonArray()) ApplyGift(p, gift);
+                }
+                p.Data["scBySadnessLost"] = 0;
+                return new JsonObject { ["inbox"] = p.Data["inbox"].DeepClone(), ["player"] = p.Snapshot() };
+            });
 
             // ---- cards and gifts ----
             Add("GetShopCards", (p, a) =>
