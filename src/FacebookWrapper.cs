@@ -77,29 +77,44 @@ public class FacebookWrapper
     }
 
     /// <summary>
-    /// Connects the running game to Facebook: after a granted login the callback runs, every window
-    /// closes and the game signs in again as a Facebook account, as a start with that account does.
+    /// Connects the running player to Facebook: after a granted login the server links the account
+    /// and the game goes on with the player's data and the caller's callback. When that Facebook
+    /// account already has a player of its own, the game reloads as it, as a start with it does.
     /// A refused login does nothing, so the caller's popup stays open.
     /// </summary>
     public void ConnectAccount(Action callback) {
         Login((LoginResult res) => {
             if (res.isLoggedIn && res.arePermissionsGranted) {
-                if (callback != null) callback();
-                _.windowManager.CloseAllWindows();
-                _.windowManager.cloudTransition.ShowClouds();
-                _.initializer.FacebookLogin();
+                _.endpoints.ConnectAccount(AccessToken, (ConnectAccountResponse car) => {
+                    if (car.reload) {
+                        _.windowManager.CloseAllWindows();
+                        _.windowManager.cloudTransition.ShowClouds();
+                        _.initializer.FacebookLogin();
+                        return;
+                    }
+                    _.SetAccountType(AccountType.FACEBOOK);
+                    _.cookies = new Cookies(car.authId);
+                    _.UpdatePlayerData(car.playerData);
+                    if (callback != null) callback();
+                });
             }
         });
     }
 
     /// <summary>
-    /// Logs out of Facebook and signs in again with the device account.
+    /// The server unlinks Facebook and the game goes on with the same player as the device's
+    /// account, so the next start signs in by device. An error leaves the account connected.
     /// </summary>
     public void DisconnectAccount() {
-        Logout();
-        _.windowManager.CloseAllWindows();
-        _.windowManager.cloudTransition.ShowClouds();
-        _.initializer.DeviceLogin();
+        _.endpoints.DisconnectAccount(SystemInfo.deviceUniqueIdentifier, (DisconnectAccountResponse res) => {
+            if (res.error != null) {
+                Debug.LogError(res.error);
+                return;
+            }
+            Logout();
+            _.SetAccountType(AccountType.DEVICE);
+            _.cookies = new Cookies(res.authId);
+        });
     }
 
     public void ActivateApp() {

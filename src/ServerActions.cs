@@ -58,6 +58,9 @@ public class ServerActions
 		Send("FacebookLogin", callback, accessToken, language, deviceModel, os, platform);
 	}
 
+	public virtual void ConnectAccount(string accessToken, Action<ConnectAccountResponse> callback) { Send("ConnectAccount", callback, accessToken); }
+	public virtual void DisconnectAccount(string deviceId, Action<DisconnectAccountResponse> callback) { Send("DisconnectAccount", callback, deviceId); }
+
 	public virtual void GetGameModel(Action<GameModel> callback) { Send("GetGameModel", callback); }
 	public virtual void LoadPlayer(Action<PlayerData> callback) { Send("LoadPlayer", callback); }
 	public virtual void TrackCampaign(Dictionary<string, string> urlParams) { Send("TrackCampaign", urlParams); }

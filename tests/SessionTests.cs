@@ -256,17 +256,23 @@ public class SessionTests
 	}
 
 	[Fact]
-	public void SettingsConnectAndDisconnectFacebook()
+	public void SettingsConnectKeepsThePlayerAndDisconnectKeepsItOnTheDevice()
 	{
 		using var game = new GameHost();
-		game.PlayPastTutorial();
+		var mini = game.PlayPastTutorial();
+		var me = game.Server.FindPlayer(SystemInfo.deviceUniqueIdentifier);
+		lock (game.Server.Sync) me.Coins = 405; // coins spent since the start
 		var settings = OpenSettings(game);
 		Assert.Equal(_.lockit.Get("fb_connect_info", _.language), settings.fbConnnectContent.text);
 		game.Tap(settings.connectToFbButton);
-		Assert.True(game.RunUntil(() => game.Sent("FacebookLogin")));
-		game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
-		Assert.Null(game.Window(c => c.settingsPopup));
-		Assert.Equal("facebook:" + AccessToken.CurrentAccessToken.TokenString, game.Server.Current.Login);
+		Assert.True(game.RunUntil(() => game.Window(c => c.settingsPopup) == null));
+		string token = AccessToken.CurrentAccessToken.TokenString;
+		Assert.Same(me, game.Server.FindPlayer(token)); // a later Facebook sign-in finds this player
+		Assert.Equal(me.Id, _.player.playerData.id);
+		Assert.Equal(405, _.player.SoftCurrency);
+		Assert.Same(mini, game.Window(c => c.miniGameWindow).GetComponent<MiniGameWindow>());
+		Assert.False(game.Sent("FacebookLogin"));
+		Assert.Equal(AccountType.FACEBOOK, _.GetAccountType());
 
 		settings = OpenSettings(game);
 		Assert.Equal(_.lockit.Get("fb_disconnect_info", _.language), settings.fbConnnectContent.text);
@@ -280,11 +286,27 @@ public class SessionTests
 
 		game.Tap(settings.disconnectFromFbButton);
 		game.Tap(game.WaitFor<Modal2Popup>(c => c.modal2Popup).actionButton);
-		Assert.True(game.RunUntil(() => game.Server.Current.Login.StartsWith("device:")));
-		game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
+		Assert.True(game.RunUntil(() => !FB.IsLoggedIn));
+		Assert.Null(game.Server.FindPlayer(token));
+		Assert.Same(me, game.Server.FindPlayer(SystemInfo.deviceUniqueIdentifier));
 		Assert.Null(game.Window(c => c.settingsPopup));
-		Assert.False(FB.IsLoggedIn);
+		Assert.Same(mini, game.Window(c => c.miniGameWindow).GetComponent<MiniGameWindow>());
 		Assert.Equal(AccountType.DEVICE, _.GetAccountType());
+		Assert.Single(game.Calls("Login"));
+	}
+
+	[Fact]
+	public void ConnectingAFacebookAccountWithItsOwnPlayerReloadsAsThatPlayer()
+	{
+		using var game = new GameHost();
+		game.PlayPastTutorial();
+		var own = new GameServer.Player { Id = 100, Login = "facebook:standin-token-" + FB.StandInUserId, AuthId = "auth100", Data = game.Server.NewPlayer.DeepClone().AsObject() };
+		own.Data["id"] = own.Id;
+		lock (game.Server.Sync) game.Server.Players[own.Login] = own;
+		game.Tap(OpenSettings(game).connectToFbButton);
+		Assert.True(game.RunUntil(() => game.Sent("FacebookLogin") && _.player.playerData?.id == own.Id && game.Window(c => c.miniGameWindow) != null));
+		Assert.Same(own, game.Server.FindPlayer(AccessToken.CurrentAccessToken.TokenString));
+		Assert.Equal(AccountType.FACEBOOK, _.GetAccountType());
 	}
 
 	[Fact]

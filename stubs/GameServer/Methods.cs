@@ -13,6 +13,22 @@ namespace GameServer
             // ---- login and loading ----
             AddOpen("Login", (p, a) => LoginAs("device:" + Str(a, 0, "deviceId"), a));
             AddOpen("FacebookLogin", (p, a) => LoginAs("facebook:" + Str(a, 0, "accessToken"), a));
+            // Links the Facebook login to the player, unless that account already has a player of its own, which the game then reloads as.
+            Add("ConnectAccount", (p, a) =>
+            {
+                string login = "facebook:" + Str(a, 0, "accessToken");
+                if (!Players.TryGetValue(login, out Player f)) Players[login] = f = p;
+                return new JsonObject { ["reload"] = f != p, ["authId"] = f.AuthId, ["playerData"] = f.Snapshot() };
+            });
+            // Unlinks the player's Facebook logins and keeps the player as the device's account, unless the device has another.
+            Add("DisconnectAccount", (p, a) =>
+            {
+                string device = "device:" + Str(a, 0, "deviceId");
+                if (Players.TryGetValue(device, out Player d) && d != p) return new JsonObject { ["error"] = "the device has another account" };
+                foreach (string login in Players.Where(kv => kv.Value == p && kv.Key.StartsWith("facebook:")).Select(kv => kv.Key).ToList()) Players.Remove(login);
+                Players[device] = p;
+                return new JsonObject { ["authId"] = p.AuthId };
+            });
             AddOpen("GetGameModel", (p, a) => Model.DeepClone());
             Add("GetPlayerData", (p, a) => p.Snapshot());
             Add("LoadPlayer", (p, a) => p.Snapshot());
