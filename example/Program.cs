@@ -25,6 +25,8 @@ public static class Program
 	static PetKeyboardInput typing;
 	/// <summary>Each tutorial hand and what it points at (the screen draws the hand over it).</summary>
 	static readonly FieldInfo handTargets = typeof(TutorialGui).GetField("handTargets", BindingFlags.NonPublic | BindingFlags.Instance);
+	/// <summary>The pet tutorials, whose hand is an object of its own (handInstance), and the field naming what it points at.</summary>
+	static readonly (Type tutorial, string target)[] loneHands = { (typeof(NewPetTutorial), "shopButton"), (typeof(UnlockPetTutorial), "unlockButton") };
 
 	public static void Main(string[] args)
 	{
@@ -42,9 +44,10 @@ public static class Program
 				try { Do(line); } catch (Exception e) { Debug.LogException(e); }
 			}
 			Engine.Frame(1f / 30f);
-			// No screen here: print it once the open windows or the tutorial's hands have changed and then stayed for a
-			// third of a second; a window that closes sooner (a quick download's progress popup) is printed as it was last.
-			var open = Windows().Select(g => g.name + RuntimeHelpers.GetHashCode(g)).Concat(Windows().SelectMany(Hands).Select(h => h.name)).ToList();
+			// No screen here: print it once the open windows, the gift cards or the tutorial's hands have changed and then
+			// stayed for a third of a second; a window that closes sooner (a quick download's progress popup) is printed as it
+			// was last.
+			var open = Windows().SelectMany(g => Cards(g).Prepend(g)).Select(g => g.name + RuntimeHelpers.GetHashCode(g)).Concat(Windows().SelectMany(Hands).Select(h => h.name)).ToList();
 			if (!open.SequenceEqual(shown)) {
 				if (settle > 0 && shown.Except(open).Any()) Console.Write(screen);
 				shown = open;
@@ -127,8 +130,9 @@ public static class Program
 		};
 		var screen = new StringBuilder().AppendLine("[screen]");
 		foreach (var window in Windows()) {
-			var parts = ScreenOrder(Visible(window)).ToList();
-			var texts = parts.SelectMany(g => g.GetComponents<TextContent>()).Select(t => (t.text ?? "").Replace('\n', ' ').Trim()).Where(t => t != "");
+			var parts = ScreenOrder(Parts(window)).ToList();
+			// A text shows while its renderer is on.
+			var texts = parts.Where(g => g.GetComponents<Renderer>().All(r => r.enabled)).SelectMany(g => g.GetComponents<TextContent>()).Select(t => (t.text ?? "").Replace('\n', ' ').Trim()).Where(t => t != "");
 			var taps = parts.Where(reachable.Contains).Select(label);
 			// A tutorial hand is drawn over what it points at: named by what a tap reaches there (in it, else the part holding it).
 			var hands = Hands(window).Select(target => {
@@ -144,11 +148,27 @@ public static class Program
 		return screen.ToString();
 	}
 
-	/// <summary>What the tutorial hands shown in the window point at.</summary>
+	/// <summary>What the tutorial hands shown in the window point at: its TutorialGui's, then its pet tutorials'.</summary>
 	static IEnumerable<GameObject> Hands(GameObject window)
 	{
-		return Visible(window).SelectMany(g => g.GetComponents<TutorialGui>())
-			.SelectMany(t => ((Dictionary<GameObject, GameObject>)handTargets.GetValue(t)).Where(p => p.Key != null && p.Key.activeInHierarchy && p.Value != null).Select(p => p.Value));
+		var parts = Parts(window).ToList();
+		var lone = loneHands.SelectMany(h => parts.SelectMany(g => g.GetComponents(h.tutorial)).Select(t => (
+			hand: (GameObject)h.tutorial.GetField("handInstance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(t),
+			target: (GameObject)h.tutorial.GetField(h.target).GetValue(t))));
+		return parts.SelectMany(g => g.GetComponents<TutorialGui>())
+			.SelectMany(t => ((Dictionary<GameObject, GameObject>)handTargets.GetValue(t)).Where(p => p.Key != null && p.Key.activeInHierarchy && p.Value != null).Select(p => p.Value))
+			.Concat(lone.Where(p => p.hand != null && p.hand.activeInHierarchy && p.target != null).Select(p => p.target));
+	}
+
+	/// <summary>The window's visible parts and, in the gift window, the cards out of the gift box (made at the scene root).</summary>
+	static IEnumerable<GameObject> Parts(GameObject window)
+	{
+		return Visible(window).Concat(Cards(window).SelectMany(Visible));
+	}
+
+	static IEnumerable<GameObject> Cards(GameObject window)
+	{
+		return window.GetComponents<GiftWindow>().Any() ? Engine.AllObjects.Where(g => g.transform.parent == null && g.GetComponents<CardContainer>().Any()) : Enumerable.Empty<GameObject>();
 	}
 
 	static List<GameObject> Windows()
@@ -164,10 +184,15 @@ public static class Program
 		return blende == null || window.transform.localPosition.z < blende.localPosition.z;
 	}
 
-	/// <summary>What a tap can reach: objects with a touch handler or a button, in the windows in front, in screen order.</summary>
+	/// <summary>
+	/// What a tap can reach: objects with a touch handler or a button, in the windows in front, in screen order; while
+	/// the tutorial's dark layer (the blende window's background) shows, only what lies in front of it (smaller z).
+	/// </summary>
 	static List<GameObject> Reachable()
 	{
-		return Windows().Where(InFront).SelectMany(w => ScreenOrder(Visible(w))).Where(g => {
+		var gui = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende)?.GetComponents<TutorialGui>().FirstOrDefault();
+		var dark = gui != null && gui.background != null && gui.background.activeInHierarchy ? gui.background.transform : null;
+		return Windows().Where(InFront).SelectMany(w => ScreenOrder(Parts(w))).Where(g => dark == null || g.transform.position.z < dark.position.z).Where(g => {
 			var h = g.GetComponents<EventHandlers>().FirstOrDefault();
 			var collider = g.GetComponents<Collider>().FirstOrDefault();
 			return (collider == null || collider.enabled) && (g.GetComponents<Button>().Length > 0
