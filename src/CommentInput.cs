@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Comment entry over the photo window. The backend has no call to store a comment, so a sent
-/// comment is only added to the open photo window and its profile data.
+/// Comment entry over the photo window. A sent comment goes to the server, which keeps it with the
+/// photo, and is added to the open photo window and its profile data.
 /// </summary>
 public class CommentInput : MonoBehaviour
 {
@@ -38,6 +38,7 @@ public class CommentInput : MonoBehaviour
         {
             return;
         }
+        _.endpoints.CommentCreation(creationId, text);
         GameObject photo = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.photoDetails);
         if (photo != null)
         {

@@ -175,6 +175,7 @@ public class ServerActions
 	public virtual void LikeProfile(string playerId) { Send("LikeProfile", playerId); }
 	public virtual void GetCreationLikes(string creationId, Action<List<Liker>> callback) { Send("GetCreationLikes", callback, creationId); }
 	public virtual void LikeCreation(string creationId) { Send("LikeCreation", creationId); }
+	public virtual void CommentCreation(string creationId, string comment) { Send("CommentCreation", creationId, comment); }
 
 	// Payments
 

@@ -221,7 +221,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void PhotoShowsLikesAndNamedCommentsTakesALikeAndOpensCommentsAndLikers()
+	public void PhotoShowsLikesAndNamedCommentsTakesALikeAndAKeptCommentAndOpensLikers()
 	{
 		using var game = new GameHost();
 		var zoe = AddPlayer(game, 100, "Zoe", 12);
@@ -230,7 +230,7 @@ public class SocialTests
 		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		photo.Comments.Add((101, "Nice hat", now - 300));
 		photo.Comments.Add((100, "Thanks!", now - 100));
-		game.PlayPastTutorial();
+		game.PlayPastTutorial(d => d["name"] = "Amy");
 		var profile = OpenProfile(game, 100);
 		game.Tap(Photos(profile, profile.newPhotosElement).Single());
 
@@ -253,11 +253,27 @@ public class SocialTests
 		game.Tap(window.commentField);
 		Assert.Equal("Photo", window.underPhotoText.text);
 		game.Tap(window.sendCommentClickableArea);
-		game.WaitFor<CommentInput>(c => c.commentInput);
+		var input = game.WaitFor<CommentInput>(c => c.commentInput);
+		game.Tap(input.sendButton); // an empty comment is not sent
+		input.input.Text = "Cute!";
+		game.Tap(input.sendButton);
+		Assert.True(game.RunUntil(() => game.Sent("CommentCreation")));
+		Assert.Equal(new List<object> { photo.Id, "Cute!" }, game.Calls("CommentCreation").Single());
+		Assert.Equal("3", window.commentCounter.text);
 		game.Tap(window.likeslistShower);
 		game.WaitFor<LikeList>(c => c.likersList);
 		Assert.True(game.RunUntil(() => game.Sent("GetCreationLikes")));
 		Assert.Equal(new List<object> { photo.Id }, game.Calls("GetCreationLikes").Single());
+
+		// The server kept the comment: the reopened profile's photo shows it first, with its writer's name.
+		_.windowManager.CloseAllWindowsButNotMe("MiniGameWindow");
+		profile = OpenProfile(game, 100);
+		game.Tap(Photos(profile, profile.newPhotosElement).Single());
+		window = game.WaitFor<PhotoWindow>(c => c.photoDetails);
+		comments = window.commentsContainer.GetComponent<PetPackLayout>().itemsToPack.Skip(1).Select(r => r.GetComponent<CommentScrollElement>()).ToList();
+		Assert.True(game.RunUntil(() => comments.All(c => c.nameText.text != "")));
+		Assert.Equal(new[] { "Cute!", "Thanks!", "Nice hat" }, comments.Select(c => c.commentText.text));
+		Assert.Equal(new[] { "Amy", "Zoe", "Ben" }, comments.Select(c => c.nameText.text));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 

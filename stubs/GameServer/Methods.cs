@@ -405,6 +405,11 @@ namespace GameServer
                 if (!c.Likers.Any(l => l.playerId == p.Id)) c.Likers.Add((p.Id, DateTime.UtcNow));
                 return null;
             });
+            Add("CommentCreation", (p, a) =>
+            {
+                FindCreation(Str(a, 0, "creationId")).Comments.Add((p.Id, Str(a, 1, "comment"), DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
+                return null;
+            });
             Add("GetCreationLikes", (p, a) => Likers(FindCreation(Str(a, 0, "creationId")).Likers));
             Add("GetInvitedFriends", (p, a) => new JsonObject { ["friends"] = new JsonArray(p.Invited.Select(n => (JsonNode)n).ToArray()), ["information"] = "" });
             Add("UpdateMultifriendselector", (p, a) =>
