@@ -99,7 +99,7 @@ public class SocialTests
 		section.GetComponent<Chui.Injector>().Instance.GetComponentsInChildren<SinglePhotoElement>().ToList();
 
 	[Fact]
-	public void PartyListsFriendsAfterTheConnectOfferAndGoesToAModelPetsParty()
+	public void PartyListsFriendsAfterTheConnectOfferAndGoesToThePickedFriendsParty()
 	{
 		using var game = new GameHost();
 		AddPlayer(game, 100, "Zoe", 12);
@@ -111,14 +111,14 @@ public class SocialTests
 		game.Tap(offer.cancelButton);
 
 		var selector = game.WaitFor<PlayerPartySelector>(c => c.playerPartySelector);
-		// At most five friends: the server's player first, then the model's pets.
-		Assert.Equal(new[] { "Zoe", "Sophie", "Jimmy", "Kate", "Bruce" }, selector.playerToParty.Select(r => r.nameText.text));
+		// The players a party can fetch: the server's other player, not the model's pets.
+		Assert.Equal(new[] { "Zoe" }, selector.playerToParty.Select(r => r.nameText.text));
 		Assert.Equal("12", selector.playerToParty[0].starsText.text);
-		// A model's pet's row goes to a party too, with the game's own party animal (no player data to ask for).
-		game.Tap(selector.playerToParty[1].sendForPartyButton);
+		game.Tap(selector.playerToParty[0].sendForPartyButton);
 
 		var party = game.WaitFor<PartyWindow>(c => c.partyWindow);
-		Assert.False(game.Sent("GetFriend"));
+		Assert.True(game.RunUntil(() => party.partyFriend?.name == "Zoe"));
+		Assert.Equal(new List<object> { 100L }, game.Calls("GetFriend").Single());
 		Assert.Null(game.Window(c => c.playerPartySelector));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}

@@ -679,7 +679,8 @@ namespace GameServer
         JsonNode PartyFriends(Player p)
         {
             int reward = PartyReward(p);
-            var list = Friends(p).ToList();
+            // The players a party can fetch with GetFriend; with none, the game adds its own tutorial friend (PlayerPartySelector.InflateWithFriends).
+            var list = Friends(p).Where(f => (bool)f["realFriend"]).ToList();
             foreach (JsonObject f in list) f["cashReward"] = reward;
             return new JsonObject { ["friends"] = new JsonArray(list.ToArray()) };
         }
