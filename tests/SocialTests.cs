@@ -202,8 +202,8 @@ public class SocialTests
 		Assert.Equal("Zoe", header.playerName.text);
 		Assert.Equal("[icon:paw] 12", header.playerScoreText.text);
 		Assert.Equal("1", header.petLikesCounter.text);
-		// Stats: pets, friends, rank, items, contests.
-		Assert.Equal(new[] { "1", "2", "0", "2", "2" }, header.statsItemsInjectors.Select(s => s.GetComponentInChildren<ProfilStatItem>().valueText.text));
+		// Stats: pets, friends (the other two players and the model's six pets), rank, items, contests.
+		Assert.Equal(new[] { "1", "8", "0", "2", "2" }, header.statsItemsInjectors.Select(s => s.GetComponentInChildren<ProfilStatItem>().valueText.text));
 		// New photos oldest first; each shows its likes.
 		Assert.Equal(new[] { "[icon:hearth] 0", "[icon:hearth] 1" }, Photos(profile, profile.newPhotosElement).Select(p => p.likesCounter.text));
 		Assert.Equal(2, Photos(profile, profile.bestPhotosElement).Count);

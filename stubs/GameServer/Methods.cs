@@ -377,7 +377,7 @@ namespace GameServer
                 return new JsonObject
                 {
                     ["profileLikes"] = new JsonArray(who.ProfileLikers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
-                    ["name"] = (string)data["name"], ["paws"] = ((int)Num(data["stars"])).ToString(), ["fbId"] = "", ["friendsCount"] = (Players.Count - 1).ToString(),
+                    ["name"] = (string)data["name"], ["paws"] = ((int)Num(data["stars"])).ToString(), ["fbId"] = "", ["friendsCount"] = Friends(who).Count(f => (int)f["id"] != who.Id).ToString(),
                     ["bcCounter"] = who.Creations.Count.ToString(), ["playerRank"] = "0", ["rankingHistory"] = new JsonArray(),
                     ["creationHistory"] = new JsonArray(who.Creations.Select(c => (JsonNode)new JsonObject
                     {
