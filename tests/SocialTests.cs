@@ -303,11 +303,14 @@ public class SocialTests
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[1]);
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Ben"));
 		Assert.Equal(new List<object> { 101L }, game.Calls("GetProfileInformations").Last());
-		// A fake pet's row opens its profile too, and its (empty) likers list.
+		// A fake pet's row opens its profile too; a like given there is kept and listed.
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[2]);
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Nick"));
-		game.Tap(game.Window(c => c.userProfile).GetComponent<UserProfile>().profileHeader.openLikeListButton);
-		Assert.True(game.RunUntil(() => game.Window(c => c.likersList)?.GetComponent<LikeList>().counter.text == "0"));
+		var nick = game.Window(c => c.userProfile).GetComponent<UserProfile>().profileHeader;
+		game.Tap(nick.likeButton);
+		Assert.True(game.RunUntil(() => game.Sent("LikeProfile")));
+		game.Tap(nick.openLikeListButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.likersList)?.GetComponent<LikeList>().counter.text == "1"));
 		Assert.Null(game.Window(c => c.modalPopup));
 
 		// Not logged in to Facebook: the invite button offers the Facebook connect popup.

@@ -685,11 +685,17 @@ namespace GameServer
             return new JsonObject { ["friends"] = new JsonArray(list.ToArray()) };
         }
 
-        /// <summary>A player's data, or for a fake pet (negative id) a new player's data wearing its name, pet and clothes.</summary>
-        JsonNode FriendData(int id)
+        /// <summary>A player's data, or a fake pet's (negative id).</summary>
+        JsonNode FriendData(int id) => ProfileOwner(id).Snapshot();
+
+        /// <summary>The model's fake pets as players, by id, kept apart from Players (not logged in, not in the players' lists).</summary>
+        readonly Dictionary<int, Player> fakePlayers = new Dictionary<int, Player>();
+
+        /// <summary>A profile's owner: a player, or a fake pet (negative id), made once as a new player wearing its name, pet and clothes and kept, likes and all.</summary>
+        Player ProfileOwner(int id)
         {
             Player who = Players.Values.FirstOrDefault(x => x.Id == id);
-            if (who != null) return who.Snapshot();
+            if (who != null || fakePlayers.TryGetValue(id, out who)) return who;
             JsonObject fake = id < 0 ? FakePets.ElementAtOrDefault(-id - 2) : null;
             if (fake == null) throw new RpcError(GameRule, "unknown player");
             JsonObject d = NewPlayer.DeepClone().AsObject();
@@ -698,12 +704,8 @@ namespace GameServer
             d["stars"] = (int)Num(fake["stars"]);
             d["pet"] = (string)fake["pet"];
             d["clothes"] = new JsonObject { [(string)fake["pet"]] = fake["clothes"]?.DeepClone() };
-            return d;
+            return fakePlayers[id] = new Player { Id = id, Data = d };
         }
-
-        /// <summary>A profile's owner: a player, or a fake pet of the model as a new blank player each time (no likes, no photos).</summary>
-        Player ProfileOwner(int id) =>
-            Players.Values.FirstOrDefault(x => x.Id == id) ?? new Player { Id = id, Data = FriendData(id).AsObject() };
 
         Player.Creation FindCreation(string id) =>
             Players.Values.SelectMany(x => x.Creations).FirstOrDefault(c => c.Id == id) ?? throw new RpcError(GameRule, "unknown creation");
