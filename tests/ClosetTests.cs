@@ -52,7 +52,8 @@ public class ClosetTests
 		game.Tap(items[1]);
 		Assert.True(game.RunUntil(() => game.Sent("BuyItemUpgrade")));
 		Assert.Equal(new List<object> { "head", 2L, 200L }, game.Calls("BuyItemUpgrade").Single());
-		Assert.True(game.RunUntil(() => game.Server.Current.Coins == 50 && _.player.SoftCurrency == 50));
+		// The bought item adds a star, as the shop's header animates it.
+		Assert.True(game.RunUntil(() => game.Server.Current.Coins == 50 && _.player.SoftCurrency == 50 && _.player.playerData.stars == 1));
 		Assert.Equal(ShopItemCloset.State.ActiveAndWearing, items[1].currentState);
 		Assert.Equal(ShopItemCloset.State.CanBuy, items[2].currentState);
 

@@ -100,6 +100,8 @@ namespace GameServer
                 p.Data["upgrades"][key] = Math.Max((int)Num(p.Data["upgrades"][key]), level);
                 // The bought item (levels 1-4 are the items themselves) is put on the player's pet, as the game shows it at once.
                 if (level < 5 && p.Clothes(p.Pet) != null) p.Clothes(p.Pet)[part] = level;
+                // Each bought item adds a star, as the closet and the upgrade shop show it (Closet.AnimatePetAfterPurchase); the draw (5) is no item.
+                if (level < 5) p.Data["stars"] = p.Stars + 1;
                 JsonObject item = RollItem(x => (string)x["type"] == part);
                 var ids = new JsonArray();
                 if (item != null) { p.AddItem(ItemId(item)); ids.Add(ItemId(item)); }
