@@ -241,11 +241,25 @@ public class ShopTests
 	public void RewardedAdAtTheDailyLimitShowsTheLimitInstead()
 	{
 		using var game = new GameHost();
-		var shop = OpenGiftShop(game, Start(game, p => p["watchedCommercials"] = new JsonArray(1, 2, 3, 4, 5)));
+		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), today = now / 86400 * 86400;
+		var shop = OpenGiftShop(game, Start(game, p => p["watchedCommercials"] = new JsonArray(today, today, today, today, now)));
 		game.Tap(shop.rewardedAds);
 		var modal = game.WaitFor<ModalPopup>(c => c.modalPopup);
 		Assert.Equal("No more videos today", modal.content.GetComponent<TextContent>().text);
 		Assert.Equal(0, _.purchaseManager.watchedCommercials);
+	}
+
+	[Fact]
+	public void RewardedAdsOfEarlierDaysLeaveTodaysLimitOpen()
+	{
+		using var game = new GameHost();
+		long yesterday = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400 * 86400 - 1;
+		var shop = OpenGiftShop(game, Start(game, p => p["watchedCommercials"] = new JsonArray(yesterday, yesterday, yesterday, yesterday, yesterday)));
+		Assert.Empty(_.player.playerData.watchedCommercials);
+		game.Tap(shop.rewardedAds);
+		game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup);
+		Assert.Null(game.Window(c => c.modalPopup));
+		lock (game.Server.Sync) Assert.Single(game.Server.FindPlayer(_.player.playerData.id).Data["watchedCommercials"].AsArray());
 	}
 
 	[Fact]

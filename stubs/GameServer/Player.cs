@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -85,6 +86,10 @@ namespace GameServer
             if (tg != null && tg["hasGift"]?.GetValue<bool>() != true)
                 tg["secondsLeft"] = Math.Max(0, (int)Math.Ceiling((NextTimedGift - now).TotalSeconds)); // rounded up: 0 means the gift is due
             Data["secondsToNewCards"] = Math.Max(0, (int)(NextCards - now).TotalSeconds);
+            // The daily ad limit counts today's ads (UTC) only: earlier days' are dropped.
+            long today = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400 * 86400;
+            if (Data["watchedCommercials"] is JsonArray ads)
+                foreach (JsonNode t in ads.Where(t => Server.Num(t) < today).ToList()) ads.Remove(t);
             return Data.DeepClone().AsObject();
         }
     }
