@@ -99,7 +99,7 @@ public class SocialTests
 		section.GetComponent<Chui.Injector>().Instance.GetComponentsInChildren<SinglePhotoElement>().ToList();
 
 	[Fact]
-	public void PartyListsFriendsAfterTheConnectOfferAndGoesToAModelPetsParty()
+	public void PartyListsFriendsAfterTheConnectOfferAndGoesToThePickedFriendsParty()
 	{
 		using var game = new GameHost();
 		AddPlayer(game, 100, "Zoe", 12);
@@ -111,14 +111,14 @@ public class SocialTests
 		game.Tap(offer.cancelButton);
 
 		var selector = game.WaitFor<PlayerPartySelector>(c => c.playerPartySelector);
-		// At most five friends: the server's player first, then the model's pets.
-		Assert.Equal(new[] { "Zoe", "Sophie", "Jimmy", "Kate", "Bruce" }, selector.playerToParty.Select(r => r.nameText.text));
+		// The players a party can fetch: the server's other player, not the model's pets.
+		Assert.Equal(new[] { "Zoe" }, selector.playerToParty.Select(r => r.nameText.text));
 		Assert.Equal("12", selector.playerToParty[0].starsText.text);
-		// A model's pet's row goes to a party too, with the game's own party animal (no player data to ask for).
-		game.Tap(selector.playerToParty[1].sendForPartyButton);
+		game.Tap(selector.playerToParty[0].sendForPartyButton);
 
 		var party = game.WaitFor<PartyWindow>(c => c.partyWindow);
-		Assert.False(game.Sent("GetFriend"));
+		Assert.True(game.RunUntil(() => party.partyFriend?.name == "Zoe"));
+		Assert.Equal(new List<object> { 100L }, game.Calls("GetFriend").Single());
 		Assert.Null(game.Window(c => c.playerPartySelector));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
@@ -202,8 +202,8 @@ public class SocialTests
 		Assert.Equal("Zoe", header.playerName.text);
 		Assert.Equal("[icon:paw] 12", header.playerScoreText.text);
 		Assert.Equal("1", header.petLikesCounter.text);
-		// Stats: pets, friends, rank, items, contests.
-		Assert.Equal(new[] { "1", "2", "0", "2", "2" }, header.statsItemsInjectors.Select(s => s.GetComponentInChildren<ProfilStatItem>().valueText.text));
+		// Stats: pets, friends (the other two players and the model's six pets), rank, items, contests.
+		Assert.Equal(new[] { "1", "8", "0", "2", "2" }, header.statsItemsInjectors.Select(s => s.GetComponentInChildren<ProfilStatItem>().valueText.text));
 		// New photos oldest first; each shows its likes.
 		Assert.Equal(new[] { "[icon:hearth] 0", "[icon:hearth] 1" }, Photos(profile, profile.newPhotosElement).Select(p => p.likesCounter.text));
 		Assert.Equal(2, Photos(profile, profile.bestPhotosElement).Count);
@@ -319,11 +319,14 @@ public class SocialTests
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[1]);
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Ben"));
 		Assert.Equal(new List<object> { 101L }, game.Calls("GetProfileInformations").Last());
-		// A fake pet's row opens its profile too, and its (empty) likers list.
+		// A fake pet's row opens its profile too; a like given there is kept and listed.
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[2]);
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Nick"));
-		game.Tap(game.Window(c => c.userProfile).GetComponent<UserProfile>().profileHeader.openLikeListButton);
-		Assert.True(game.RunUntil(() => game.Window(c => c.likersList)?.GetComponent<LikeList>().counter.text == "0"));
+		var nick = game.Window(c => c.userProfile).GetComponent<UserProfile>().profileHeader;
+		game.Tap(nick.likeButton);
+		Assert.True(game.RunUntil(() => game.Sent("LikeProfile")));
+		game.Tap(nick.openLikeListButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.likersList)?.GetComponent<LikeList>().counter.text == "1"));
 		Assert.Null(game.Window(c => c.modalPopup));
 
 		// Not logged in to Facebook: the invite button offers the Facebook connect popup.

@@ -116,6 +116,8 @@ namespace GameServer
                 p.Data["upgrades"][key] = Math.Max((int)Num(p.Data["upgrades"][key]), level);
                 // The bought item (levels 1-4 are the items themselves) is put on the player's pet, as the game shows it at once.
                 if (level < 5 && p.Clothes(p.Pet) != null) p.Clothes(p.Pet)[part] = level;
+                // Each bought item adds a star, as the closet and the upgrade shop show it (Closet.AnimatePetAfterPurchase); the draw (5) is no item.
+                if (level < 5) p.Data["stars"] = p.Stars + 1;
                 JsonObject item = RollItem(x => (string)x["type"] == part);
                 var ids = new JsonArray();
                 if (item != null) { p.AddItem(ItemId(item)); ids.Add(ItemId(item)); }
@@ -409,7 +411,7 @@ namespace GameServer
                 return new JsonObject
                 {
                     ["profileLikes"] = new JsonArray(who.ProfileLikers.Select(l => (JsonNode)l.playerId.ToString()).ToArray()),
-                    ["name"] = (string)data["name"], ["paws"] = ((int)Num(data["stars"])).ToString(), ["fbId"] = "", ["friendsCount"] = (Players.Count - 1).ToString(),
+                    ["name"] = (string)data["name"], ["paws"] = ((int)Num(data["stars"])).ToString(), ["fbId"] = "", ["friendsCount"] = Friends(who).Count(f => (int)f["id"] != who.Id).ToString(),
                     ["bcCounter"] = who.Creations.Count.ToString(), ["playerRank"] = "0", ["rankingHistory"] = new JsonArray(),
                     ["creationHistory"] = new JsonArray(who.Creations.Select(c => (JsonNode)new JsonObject
                     {
@@ -724,16 +726,23 @@ namespace GameServer
         JsonNode PartyFriends(Player p)
         {
             int reward = PartyReward(p);
-            var list = Friends(p).ToList();
+            // The players a party can fetch with GetFriend; with none, the game adds its own tutorial friend (PlayerPartySelector.InflateWithFriends).
+            var list = Friends(p).Where(f => (bool)f["realFriend"]).ToList();
             foreach (JsonObject f in list) f["cashReward"] = reward;
             return new JsonObject { ["friends"] = new JsonArray(list.ToArray()) };
         }
 
-        /// <summary>A player's data, or for a fake pet (negative id) a new player's data wearing its name, pet and clothes.</summary>
-        JsonNode FriendData(int id)
+        /// <summary>A player's data, or a fake pet's (negative id).</summary>
+        JsonNode FriendData(int id) => ProfileOwner(id).Snapshot();
+
+        /// <summary>The model's fake pets as players, by id, kept apart from Players (not logged in, not in the players' lists).</summary>
+        readonly Dictionary<int, Player> fakePlayers = new Dictionary<int, Player>();
+
+        /// <summary>A profile's owner: a player, or a fake pet (negative id), made once as a new player wearing its name, pet and clothes and kept, likes and all.</summary>
+        Player ProfileOwner(int id)
         {
             Player who = Players.Values.FirstOrDefault(x => x.Id == id);
-            if (who != null) return who.Snapshot();
+            if (who != null || fakePlayers.TryGetValue(id, out who)) return who;
             JsonObject fake = id < 0 ? FakePets.ElementAtOrDefault(-id - 2) : null;
             if (fake == null) throw new RpcError(GameRule, "unknown player");
             JsonObject d = NewPlayer.DeepClone().AsObject();
@@ -742,12 +751,8 @@ namespace GameServer
             d["stars"] = (int)Num(fake["stars"]);
             d["pet"] = (string)fake["pet"];
             d["clothes"] = new JsonObject { [(string)fake["pet"]] = fake["clothes"]?.DeepClone() };
-            return d;
+            return fakePlayers[id] = new Player { Id = id, Data = d };
         }
-
-        /// <summary>A profile's owner: a player, or a fake pet of the model as a new blank player each time (no likes, no photos).</summary>
-        Player ProfileOwner(int id) =>
-            Players.Values.FirstOrDefault(x => x.Id == id) ?? new Player { Id = id, Data = FriendData(id).AsObject() };
 
         Player.Creation FindCreation(string id) =>
             Players.Values.SelectMany(x => x.Creations).FirstOrDefault(c => c.Id == id) ?? throw new RpcError(GameRule, "unknown creation");
