@@ -697,7 +697,7 @@ namespace GameServer
         JsonNode Contest(Player p)
         {
             JsonObject c = Pick(Contests.Where(x => (string)x["duration"] != "tutorial").ToList(), x => 1) ?? Contests.First();
-            var pool = Players.Values.Where(x => x != p && x.Clothes(x.Pet) != null)
+            var pool = Players.Values.Distinct().Where(x => x != p && x.Clothes(x.Pet) != null)
                 .Select(x => new JsonObject { ["id"] = x.Id, ["name"] = x.Name, ["stars"] = x.Stars, ["isFriend"] = true,
                                              ["pet"] = new JsonObject { ["pet"] = x.Pet, ["clothes"] = x.Clothes(x.Pet).DeepClone() } })
                 .Concat(FakePets.Select((f, i) => new JsonObject { ["id"] = FakeId(i), ["name"] = (string)f["name"], ["stars"] = (int)Num(f["stars"]), ["isFriend"] = false,
@@ -711,9 +711,9 @@ namespace GameServer
 
         // ---- friends ----
 
-        /// <summary>Friends: the other players on this server, then the model's fake pets (negative ids).</summary>
+        /// <summary>Friends: the other players on this server (once, though a connected account logs in by device and by Facebook), then the model's fake pets (negative ids).</summary>
         IEnumerable<JsonObject> Friends(Player me) =>
-            Players.Values.Where(x => x != me).OrderBy(x => x.Id)
+            Players.Values.Distinct().Where(x => x != me).OrderBy(x => x.Id)
                 .Select(x => new JsonObject { ["name"] = x.Name, ["id"] = x.Id, ["stars"] = x.Stars.ToString(), ["facebookId"] = "", ["realFriend"] = true })
                 .Concat(FakePets.Select((f, i) => new JsonObject { ["name"] = (string)f["name"], ["id"] = FakeId(i), ["stars"] = ((int)Num(f["stars"])).ToString(), ["facebookId"] = "", ["realFriend"] = false }));
 
