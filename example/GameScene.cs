@@ -333,6 +333,8 @@ public static class GameScene
 		// The shop bottom: the balloon's four upgrade items, the chooser's category buttons (five parts and the pet avatar), the five sashes.
 		var bottom = closet.shopBottom.GetComponent<ShopBottomCloset>();
 		bottom.ballon.items = Enumerable.Range(1, 4).Select(i => Engine.AddPart(bottom.ballon.gameObject, "item" + i, typeof(ShopItemCloset))).ToArray();
+		// The balloon holds no unlock tutorial: the game adds its own while a new pet can be unlocked.
+		Engine.Complete(bottom.ballon.gameObject);
 		bottom.chooser.categoryButtons = Enumerable.Range(0, 6).Select(i => Engine.AddPart(bottom.chooser.gameObject, "categoryButton" + i, typeof(InsideColoringController), typeof(Animator)).GetComponent<InsideColoringController>()).ToArray();
 		var sashes = Engine.AddPart(bottom.chooser.backgroundSash, "sashes", typeof(SashKeeper)).GetComponent<SashKeeper>();
 		sashes.sashes = Enumerable.Range(0, 5).Select(i => Engine.AddPart(sashes.gameObject, "sash" + i, typeof(Animator))).ToArray();

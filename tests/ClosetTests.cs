@@ -254,6 +254,17 @@ public class ClosetTests
 	}
 
 	[Fact]
+	public void TheUnlockHandPointsAtTheBalloonsUpgradeButtonWhoseTapUnlocksThePet()
+	{
+		using var game = new GameHost();
+		var ballon = OpenMaxedShop(game).shopBottom.GetComponent<ShopBottomCloset>().ballon;
+		Assert.Same(ballon.upgradeButton.gameObject, ballon.GetComponents<UnlockPetTutorial>().Single().unlockButton);
+		game.Tap(ballon.upgradeButton);
+		Assert.True(game.RunUntil(() => game.Sent("UnlockPet") && _.player.Pet == "dog"));
+		Assert.Empty(game.Exceptions);
+	}
+
+	[Fact]
 	public void TheUnlockBalloonOverTheNextPetUnlocksIt()
 	{
 		using var game = new GameHost();

@@ -152,6 +152,9 @@ namespace UnityEngine
             finally { creatingAssets--; }
         }
 
+        /// <summary>Host: a prefab part that carries just the components it has: the game's lookups get no blank ones on it.</summary>
+        public static void Complete(GameObject part) { part.placeholder = false; }
+
         /// <summary>Gives the still-empty serialized fields of a scene built by the host blank placeholders, as a loaded scene's are.</summary>
         public static void FillPlaceholders(GameObject root)
         {
