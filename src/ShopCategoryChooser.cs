@@ -124,6 +124,8 @@ public class ShopCategoryChooser : MonoBehaviour
 
     public void ChangeCategory(Closet.ClosetCategories category)
     {
+        // Init runs only when the closet opens as the shop; my pets re-enables its GUI through here too.
+        if (closet == null) return;
         ballon.ChangeCategory(category);
         closet.SelectCategory(category);
         HandleParticles(category);

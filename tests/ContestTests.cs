@@ -77,6 +77,23 @@ public class ContestTests
 	}
 
 	[Fact]
+	public void TheRewardsSendButtonOpensMyPetsWhoseContestListQuitsBackToIt()
+	{
+		using var game = new GameHost();
+		var bc = SpinToContest(game);
+		for (int i = 0; i < 3; i++) { game.Tap(bc.button1); game.Tap(bc.next); }
+		game.Tap(game.WaitFor<RewardModalPopup>(c => c.RewardModalPopup).sendButton);
+		var closet = game.WaitFor<Closet>(c => c.closetWindow);
+		Assert.True(game.RunUntil(() => closet.petsInBc != null, 300));
+		Assert.Equal(Closet.ClosetType.ClosetMyPets, closet.currentState);
+		game.Tap(closet.bigBottomRightButton);
+		game.Tap(game.WaitFor<JoinBeautyContestWindow>(c => c.joinBeautyContestWindow).quitButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.joinBeautyContestWindow) == null, 30));
+		Assert.True(closet.gui.activeSelf);
+		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
+	}
+
+	[Fact]
 	public void ZoomVisitsTheContestantsPetOnItsIslandAndBackCloses()
 	{
 		using var game = new GameHost();
