@@ -111,6 +111,9 @@ public class SessionTests
 		var other = LoginElsewhere(game, "another-device");
 		var own = game.Server.FindPlayer(SystemInfo.deviceUniqueIdentifier);
 		double energy = own.Energy, otherEnergy = other.Energy;
+		lock (game.Server.Sync) // the wheel stops on coins, which leave energy as the spin's cost left it
+			foreach (System.Text.Json.Nodes.JsonObject part in game.Server.Model["settings"]["wheel_parts"].AsArray())
+				part["probability"] = (string)part["action_id"] == "sc1" ? 1 : 0;
 		game.Tap(mini.spinButton);
 		Assert.True(game.RunUntil(() => game.Sent("SpinWheel") && !mini.wheel.IsWheeling, 300));
 		lock (game.Server.Sync) {
