@@ -177,8 +177,7 @@ public class ContestTests
 		PlayPastTutorial(game);
 		_.windowManager.OpenWindow(_.WindowsCatalogue.petChooserWindow);
 		var chooser = game.WaitFor<PetChooserWindow>(c => c.petChooserWindow);
-		Assert.True(game.RunUntil(() => game.Sent("CheckIfAbleToUnlockPet") && _.petInstance != null, 300));
-		game.Frames(2);
+		Assert.True(game.RunUntil(() => _.petInstance != null && _.petInstance.transform.parent == chooser.pet.transform, 300)); // the pets have arrived
 		game.Tap(chooser.rightArrow);
 		game.Tap(chooser.shopButton);
 		var shop = game.WaitFor<UpgradeShop>(c => c.upgradeShopWindow);

@@ -261,8 +261,8 @@ public class SocialTests
 		Assert.Equal(new List<object> { photo.Id, "Cute!" }, game.Calls("CommentCreation").Single());
 		Assert.Equal("3", window.commentCounter.text);
 		game.Tap(window.likeslistShower);
-		game.WaitFor<LikeList>(c => c.likersList);
-		Assert.True(game.RunUntil(() => game.Sent("GetCreationLikes")));
+		var likers = game.WaitFor<LikeList>(c => c.likersList);
+		Assert.True(game.RunUntil(() => likers.counter.text != "")); // the likers have arrived
 		Assert.Equal(new List<object> { photo.Id }, game.Calls("GetCreationLikes").Single());
 
 		// The server kept the comment: the reopened profile's photo shows it first, with its writer's name.
