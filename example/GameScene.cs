@@ -129,6 +129,9 @@ public static class GameScene
 		foreach (var (bar, parts) in new[] { (miniTutorial.funBar, miniWindow.play), (miniTutorial.foodBar, miniWindow.food) })
 			foreach (var part in new Component[] { parts.label, parts.progress, parts.mask, parts.sadPointer.transform, parts.iconObject }) part.transform.parent.SetParent(bar.transform, false);
 		miniTutorial.glaskuCatcher.AddComponent<PetPetterCatcher>();
+		// The window's soft-currency timer is the SC bar's own label (Initialize); the window holds none.
+		UnityEngine.Object.DestroyImmediate(miniWindow.softCurrencyTime.transform.parent.gameObject);
+		miniWindow.softCurrencyTime = null;
 		// The contest tutorial points at the window's energy bar (its spin background) and shop button.
 		var sendPet = miniPrefab.GetComponent<SendPetTutorial>();
 		sendPet.energyBar = Replace(sendPet.energyBar, miniWindow.energyBarObj);
@@ -174,6 +177,16 @@ public static class GameScene
 		giftWindow.badges = Enumerable.Range(0, 3).Select(i => Engine.AddPart(giftWindow.gameObject, "badge" + i, typeof(BadgeItem))).ToArray();
 		Engine.AddPart(giftWindow.levelUpBarInjector, "levelUpBar", typeof(LevelUpBar), typeof(Animator));
 		giftWindow.tapToContinue.SetActive(false);
+		// The preview, which opening the gift turns off (cardWindow), holds the header, the buttons and the reward slots,
+		// each slot its amount.
+		giftWindow.header.transform.parent.SetParent(giftWindow.cardWindow.transform, false);
+		foreach (var (slot, amount) in new (GameObject, Component)[] { (giftWindow.goldContainer, giftWindow.scReward), (giftWindow.energySlot, giftWindow.energyReward),
+			(giftWindow.cardSlot, giftWindow.cardCount), (giftWindow.prettyCards, giftWindow.prettyCardsCount), (giftWindow.beautifulCards, giftWindow.beautifulCardsCount),
+			(giftWindow.gorgeousCards, giftWindow.gorgeousCardsCount) }) {
+			amount.transform.parent.SetParent(slot.transform, false);
+			slot.transform.parent.SetParent(giftWindow.cardWindow.transform, false);
+		}
+		foreach (var part in new Component[] { giftWindow.closeButton, giftWindow.buyButton }) part.transform.parent.SetParent(giftWindow.cardWindow.transform, false);
 		foreach (var box in new[] { "gift_timed", "gift_sc", "gift_gold" }) {
 			Engine.RegisterPrefab("UI/GiftShop/prefabs/" + box, typeof(Animator));
 			var boxAnimator = Resources.Load<GameObject>("UI/GiftShop/prefabs/" + box).GetComponent<Animator>();
@@ -344,6 +357,9 @@ public static class GameScene
 		var manager = Engine.AddPart(closet.masterScroll.gameObject, "manager", typeof(AxisXitemManager), typeof(AnchoredWidget), typeof(BoxCollider)).GetComponent<AxisXitemManager>();
 		manager.emptyDynamic = Resources.Load<GameObject>("Closet/DynamicItem").GetComponent<DynamicItem>();
 		manager.contentPrefab = Resources.Load<GameObject>("Closet/ItemScrollElement");
+		// The tile's level-up sign holds its label.
+		var tile = manager.contentPrefab.GetComponent<ItemScrollElement>();
+		tile.levelUpText.transform.parent.SetParent(tile.levelUp.transform, false);
 		closet.masterScroll.manager = manager;
 		closet.masterScroll.GetComponent<AnchoredWidget>().Width = manager.GetComponent<AnchoredWidget>().Width = 4 * 315f;
 		// The unlock balloon the closet's injector holds.

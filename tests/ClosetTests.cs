@@ -170,6 +170,7 @@ public class ClosetTests
 		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Heads]);
 		var tile = Tile(closet, 60);
 		Assert.True(tile.levelUp.activeSelf);
+		Assert.False(Tile(closet, 24).levelUpText.gameObject.activeInHierarchy); // one card: no level up to show
 		game.Tap(tile.levelUp);
 		var card = game.WaitFor<LevelUpWindow>(c => c.levelUpPopup);
 		Assert.Equal("[icon:coin] 100", card.levelUpButton.text);

@@ -90,10 +90,12 @@ public class ShopTests
 		var gift = game.WaitFor<GiftWindow>(c => c.giftWindow);
 
 		Assert.Equal("Coin gift x3 1 - 3 100 - 300 x2 x1", string.Join(" ", new[] { gift.header, gift.cardCount, gift.energyReward, gift.scReward, gift.prettyCardsCount, gift.beautifulCardsCount }.Select(l => l.text)));
-		Assert.False(gift.gorgeousCards.activeSelf);
+		Assert.False(gift.gorgeousCardsCount.gameObject.activeInHierarchy);
 		Assert.Equal("[icon:coin] 500", gift.buyButton.label.text);
 		game.Tap(gift.buyButton);
 		Assert.True(game.RunUntil(() => game.Sent("BuyScGift")));
+		// Opening the gift hides the preview with its texts and buttons.
+		Assert.True(game.RunUntil(() => !gift.header.gameObject.activeInHierarchy && !gift.scReward.gameObject.activeInHierarchy && !gift.buyButton.gameObject.activeInHierarchy));
 
 		var shown = game.TapThroughGift(gift);
 		Assert.Single(game.Calls("GrantScGift"));
