@@ -211,6 +211,11 @@ public static class GameScene
 		Engine.AddPart(messageRow, "text", typeof(PetTextContent));
 		Engine.AddPart(messageRow, "giftsButton", typeof(PetButton));
 
+		// The Facebook connect offers' reward labels: each prefab text holds the "[value]" that Init fills.
+		var connectOffer = Resources.Load<GameObject>(WindowPath("fbConnectPopup")).GetComponent<FbConnectPopup>();
+		var inviteOffer = Resources.Load<GameObject>(WindowPath("fbInviteFriendsPopup")).GetComponent<FbInviteFriendsPopup>();
+		foreach (var label in new[] { connectOffer.energyLabel, connectOffer.startLabel, connectOffer.coinLabel, inviteOffer.energyLabel, inviteOffer.startLabel, inviteOffer.coinLabel }) label.text = "[value]";
+
 		SocialPrefabs();
 		ContestPrefabs();
 		ClosetPrefabs();

@@ -20,6 +20,7 @@ public class SessionTests
 		Assert.Equal("facebook:" + token, game.Server.Current.Login);
 		Assert.Equal(game.Server.Current.Id, _.player.playerData.id);
 		Assert.False(game.Sent("Login"));
+		Assert.Equal("ready", _.player.playerData.GetFacebookReward().state); // a Facebook account has earned the connect reward
 		Assert.True(game.RunUntil(() => game.Window(c => c.welcomeWindow) == null));
 		Assert.Equal(AccountType.FACEBOOK, _.GetAccountType());
 	}
@@ -133,6 +134,13 @@ public class SessionTests
 		var modal = game.WaitFor<ModalPopup>(c => c.modalPopup);
 		Assert.Contains(game.Exceptions, e => e is ServerError && e.Message == "You are already logged in.");
 		Assert.Equal(_.lockit.Get("server_error", _.language), modal.content.GetComponent<TextContent>().text);
+
+		// Its OK reloads the game, whose calls before the new login, still under the superseded session, leave no error behind.
+		int logins = game.Calls("Login").Count;
+		game.Tap(modal.actionButton);
+		Assert.True(game.RunUntil(() => game.Calls("Login").Count > logins && game.Window(c => c.miniGameWindow) != null));
+		game.Frames(30);
+		Assert.Null(game.Window(c => c.modalPopup));
 	}
 
 	[Fact]
@@ -292,12 +300,17 @@ public class SessionTests
 		lock (game.Server.Sync) me.Coins = 405; // coins spent since the start
 		var settings = OpenSettings(game);
 		Assert.Equal(_.lockit.Get("fb_connect_info", _.language), settings.fbConnnectContent.text);
+		Assert.Null(_.player.playerData.GetFacebookReward()); // a device account has not earned the connect reward
 		game.Tap(settings.connectToFbButton);
 		Assert.True(game.RunUntil(() => game.Window(c => c.settingsPopup) == null));
 		string token = AccessToken.CurrentAccessToken.TokenString;
 		Assert.Same(me, game.Server.FindPlayer(token)); // a later Facebook sign-in finds this player
 		Assert.Equal(me.Id, _.player.playerData.id);
-		Assert.Equal(405, _.player.SoftCurrency);
+		// Connecting past the tutorial gives the connect reward at once.
+		var reward = _.gameModel.settings.global_settings;
+		Assert.Equal(405 + reward.fb_connect_sc, _.player.SoftCurrency);
+		Assert.Equal(20 + reward.fb_connect_energy, _.player.Energy);
+		Assert.Equal("claimed", _.player.playerData.GetFacebookReward().state);
 		Assert.Same(mini, game.Window(c => c.miniGameWindow).GetComponent<MiniGameWindow>());
 		Assert.False(game.Sent("FacebookLogin"));
 		Assert.Equal(AccountType.FACEBOOK, _.GetAccountType());
@@ -321,6 +334,11 @@ public class SessionTests
 		Assert.Same(mini, game.Window(c => c.miniGameWindow).GetComponent<MiniGameWindow>());
 		Assert.Equal(AccountType.DEVICE, _.GetAccountType());
 		Assert.Single(game.Calls("Login"));
+
+		// Connecting again gives no second reward.
+		game.Tap(OpenSettings(game).connectToFbButton);
+		Assert.True(game.RunUntil(() => game.Calls("ConnectAccount").Count == 2 && game.Window(c => c.settingsPopup) == null));
+		Assert.Equal(405 + reward.fb_connect_sc, _.player.SoftCurrency);
 	}
 
 	[Fact]

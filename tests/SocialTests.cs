@@ -108,6 +108,7 @@ public class SocialTests
 		new PartyStarter().StartParty();
 		var offer = game.WaitFor<FbInviteFriendsPopup>(c => c.fbInviteFriendsPopup);
 		Assert.Single(game.Calls("GetPartyFriends"));
+		Assert.Equal("10 5 500", string.Join(" ", offer.energyLabel.text, offer.startLabel.text, offer.coinLabel.text)); // what connecting gives
 		game.Tap(offer.cancelButton);
 
 		var selector = game.WaitFor<PlayerPartySelector>(c => c.playerPartySelector);

@@ -14,10 +14,17 @@ namespace GameServer
             AddOpen("Login", (p, a) => LoginAs("device:" + Str(a, 0, "deviceId"), a));
             AddOpen("FacebookLogin", (p, a) => LoginAs("facebook:" + Str(a, 0, "accessToken"), a));
             // Links the Facebook login to the player, unless that account already has a player of its own, which the game then reloads as.
+            // Linking earns the Facebook reward once: the first-play tutorial's end claims it, a player past the tutorial gets it here.
             Add("ConnectAccount", (p, a) =>
             {
                 string login = "facebook:" + Str(a, 0, "accessToken");
-                if (!Players.TryGetValue(login, out Player f)) Players[login] = f = p;
+                if (!Players.TryGetValue(login, out Player f))
+                {
+                    Players[login] = f = p;
+                    JsonObject reward = FacebookReward(p);
+                    if (reward == null) p.Data["rewards"].AsArray().Add(reward = new JsonObject { ["name"] = "facebook", ["state"] = "ready" });
+                    if (p.TutorialFinished && (string)reward["state"] == "ready") GiveFacebookReward(p, reward);
+                }
                 return new JsonObject { ["reload"] = f != p, ["authId"] = f.AuthId, ["playerData"] = f.Snapshot() };
             });
             // Unlinks the player's Facebook logins and keeps the player as the device's account, unless the device has another.
@@ -69,12 +76,9 @@ namespace GameServer
             Add("FinishTutorial", (p, a) => { p.Data["tutorialFinished"] = true; return p.Snapshot(); });
             Add("ClaimFacebookReward", (p, a) =>
             {
-                JsonObject reward = p.Data["rewards"].AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["name"] == "facebook");
+                JsonObject reward = FacebookReward(p);
                 if (reward == null || (string)reward["state"] != "ready") throw new RpcError(GameRule, "no facebook reward");
-                p.Coins += Num(Global["fb_connect_sc"]);
-                p.Energy += Num(Global["fb_connect_energy"]);
-                p.Data["stars"] = p.Stars + (int)Num(Global["fb_connect_stars"]);
-                reward["state"] = "claimed";
+                GiveFacebookReward(p, reward);
                 return p.Snapshot();
             });
 
@@ -472,6 +476,8 @@ namespace GameServer
             {
                 p = new Player { Id = nextPlayerId++, Login = login, AuthId = Guid.NewGuid().ToString("N"), Data = NewPlayer.DeepClone().AsObject() };
                 p.Data["id"] = p.Id;
+                // Only an account with a Facebook login has the Facebook reward (a device player earns it by ConnectAccount).
+                if (!login.StartsWith("facebook:")) p.Data["rewards"].AsArray().Remove(FacebookReward(p));
                 p.NextTimedGift = DateTime.UtcNow.AddSeconds(Num(NewPlayer["timedGift"]?["secondsLeft"]));
                 p.NextCards = DateTime.UtcNow;
                 Players[login] = p;
@@ -492,6 +498,18 @@ namespace GameServer
             Current = p;
             Tick(p);
             return new JsonObject { ["authId"] = p.AuthId, ["player"] = p.Snapshot(), ["newAccount"] = created, ["gameId"] = "1" };
+        }
+
+        /// <summary>The player's Facebook reward row, if it has one.</summary>
+        static JsonObject FacebookReward(Player p) => p.Data["rewards"].AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["name"] == "facebook");
+
+        /// <summary>The model's reward for connecting Facebook (coins, energy, stars), given once: the row is claimed.</summary>
+        void GiveFacebookReward(Player p, JsonObject reward)
+        {
+            p.Coins += Num(Global["fb_connect_sc"]);
+            p.Energy += Num(Global["fb_connect_energy"]);
+            p.Data["stars"] = p.Stars + (int)Num(Global["fb_connect_stars"]);
+            reward["state"] = "claimed";
         }
 
         /// <summary>Meters move with time as the model's settings say: energy refills up to max_spin_number, food and play run down to 0.</summary>

@@ -210,7 +210,7 @@ namespace GameServer
             Func<Player, JsonArray, JsonNode> handler;
             if (!methods.TryGetValue(method, out handler))
                 return Error(id, MethodNotFound, "method not found");
-            if (superseded.Contains(session) && method != "Login" && method != "FacebookLogin")
+            if (superseded.Contains(session) && !noSession.Contains(method))
                 return Error(id, GameRule, "session superceded");
             try
             {
