@@ -165,8 +165,10 @@ public class Initializer
 
 	public void Login (string id, Action callback = null)
 	{
-		// The response is used without checking its error field, unlike the social path.
 		_.endpoints.Login (id, _.language, UnityEngine.SystemInfo.deviceModel, UnityEngine.SystemInfo.operatingSystem, Utilities.GetPlatform (), (LoginResponse res) => {
+			if (res.error != null) {
+				throw new ServerError ("Login failed: " + res.error.text, null);
+			}
 			this.OnLogged (res);
 			if (callback != null) {
 				callback ();

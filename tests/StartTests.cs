@@ -6,9 +6,26 @@ using Xunit;
 /// <summary>The start: the example's scene against the server stand-in, as a player launches the game.</summary>
 public class StartTests
 {
+	/// <summary>The game's client, with a server that answers the device login with an error.</summary>
+	class RefusedLogin : ServerActions
+	{
+		public override void Login(string deviceId, string language, string deviceModel, string os, string platform, System.Action<LoginResponse> callback)
+		{
+			callback(new LoginResponse { error = new Error { code = 1, text = "account locked" } });
+		}
+	}
+
 	[Fact]
 	public void NewPlayerTapsPlayAndReachesTheMiniGame()
 	{
+		using (var refused = new GameHost()) { // a refused login reports its error and asks for nothing as a signed-in player
+			_.realEndpoints = new RefusedLogin();
+			refused.Tap(refused.WaitFor<WelcomeWindow>(c => c.welcomeWindow).playButton);
+			Assert.True(refused.RunUntil(() => refused.Exceptions.Count > 0));
+			refused.Frames(30);
+			Assert.Contains(refused.Exceptions, e => e is ServerError && e.Message.Contains("account locked"));
+			Assert.False(refused.Sent("GetGameModel"));
+		}
 		using var game = new GameHost();
 		var mini = game.PlayAsNewPlayer();
 
