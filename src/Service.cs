@@ -126,10 +126,12 @@ public class Service : MonoBehaviour
 
         yield return www;
 
+        isBlocked = false;
+        if (!String.IsNullOrEmpty(www.error))
+            throw new ServerError(www.error, null);
+
         object deserializedJson = Json.Deserialize(www.text);
         callback(deserializedJson);
-
-        isBlocked = false;
     }
 	
 	IEnumerator CallEx(RequestContext context)

@@ -55,6 +55,19 @@ public class StartTests
 	}
 
 	[Fact]
+	public void StartWithoutAConnectionReportsItAndLaterCallsStillGoOut()
+	{
+		using var game = new GameHost();
+		game.Server.Stop(); // no connection when the game asks for its texts
+		Assert.True(game.RunUntil(() => game.Exceptions.Any(e => e.StackTrace.Contains("GetLocaleAndBundles"))));
+		Assert.IsType<ServerError>(game.Exceptions.Single(e => e.StackTrace.Contains("GetLocaleAndBundles")));
+
+		game.Server.Start(game.Server.Port);
+		Engine.ApplicationPause(false); // the player comes back to the app once the connection is back
+		Assert.True(game.RunUntil(() => game.Sent("UpdateActivityTime"), 300));
+	}
+
+	[Fact]
 	public void ServerOfAnotherApiVersionShowsTheOldApiModal()
 	{
 		using var game = new GameHost(serverApiVersion: _.apiVersion + 1);
