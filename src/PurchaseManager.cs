@@ -419,9 +419,8 @@ public class PurchaseManager : IStoreListener {
 							}
 						}
 
-						// Player data is refreshed only when at least one transaction came back,
-						// even if only ad views were counted.
-						if(res.products.Count > 0)
+						// Player data is refreshed when a transaction or an ad view came back.
+						if(res.products.Count > 0 || res.watchedCommercials > 0)
 						{
 							@_.UpdatePlayerData(res.playerData, true);
 						}

@@ -231,6 +231,7 @@ public class ShopTests
 		Assert.Equal(new List<object> { game.Server.Current.Id.ToString() }, game.Calls("AdWatched").Single());
 		Assert.Equal("5", reward.rewardRow.GetComponentsInChildren<PetTextContent>(true).First().text);
 		Assert.Equal(25, game.Server.Current.Energy);
+		Assert.Equal(25, _.player.Energy);
 		game.Tap(reward.claimButton);
 		Assert.True(game.RunUntil(() => game.Window(c => c.RewardModalPopup) == null));
 		int polls = game.Calls("PaymentPoke").Count;
