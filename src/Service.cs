@@ -379,11 +379,11 @@ public class Service : MonoBehaviour
 
 		if (t == typeof(Hashtable)) {
 			Hashtable map = new Hashtable();
-			IList<PropertyInfo> fields = new List<PropertyInfo>(t.GetProperties());
+			IDictionary fields = (IDictionary)d;
 
-			foreach (PropertyInfo key in fields) {
-				object value = key.GetValue(d, null);
-				map.Add(value.ToString(), value);
+			foreach (object key in fields.Keys) {
+				object value = fields[key];
+				map.Add(key.ToString(), value);
 			}
 
 			return map;

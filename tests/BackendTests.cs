@@ -48,5 +48,8 @@ public class BackendTests
 		Assert.Equal(friends.friends[0].id, ((FriendResponse)got["FriendResponse"]).playerData.id);
 		Assert.Equal(game.Server.Current.Coins, ((BuyShopCardResponse)got["BuyShopCardResponse"]).playerData.SoftCurrency);
 		Assert.Empty(game.Exceptions);
+
+		// An object as a Hashtable.
+		Assert.Equal(1L, Service.Deserialize<System.Collections.Hashtable>(MiniJSON.Json.Deserialize("{\"a\":1}"))["a"]);
 	}
 }
