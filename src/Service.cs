@@ -241,8 +241,8 @@ public class Service : MonoBehaviour
 	}
 
     /// <summary>
-    /// Checks run in order: exact simple types first, then null, then arrays and lists, then
-    /// dictionaries and plain classes.
+    /// Checks run in order: a null for a value type gives its default, then exact simple types, then
+    /// null, then arrays and lists, then dictionaries and plain classes.
     /// </summary>
     public static object Deserialize(Type t, object d)
 	{
@@ -250,6 +250,7 @@ public class Service : MonoBehaviour
 		  * exact numeric type is required.
 		  **/
 		if (t == typeof(object)) return d;
+		if (d == null && t.IsValueType) return Activator.CreateInstance(t);
 		
 		if (t == typeof(decimal)) {
 			return Convert.ToDecimal(d);
@@ -320,8 +321,7 @@ public class Service : MonoBehaviour
 		 * a default value.
 		 **/
 		if (d == null) {
-			// Only reference types get a null result; a value type not handled above is left unset
-			// where this null is assigned.
+			// Only reference types reach here; a null for a value type got its default above.
 			if(t == typeof(bool)) return false; else return null;
 		}
 

@@ -49,7 +49,8 @@ public class BackendTests
 		Assert.Equal(game.Server.Current.Coins, ((BuyShopCardResponse)got["BuyShopCardResponse"]).playerData.SoftCurrency);
 		Assert.Empty(game.Exceptions);
 
-		// An object as a Hashtable.
+		// An object as a Hashtable, and a null number.
 		Assert.Equal(1L, Service.Deserialize<System.Collections.Hashtable>(MiniJSON.Json.Deserialize("{\"a\":1}"))["a"]);
+		Assert.Equal(0, Service.Deserialize<int>(null));
 	}
 }
