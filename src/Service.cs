@@ -253,7 +253,7 @@ public class Service : MonoBehaviour
 		if (d == null && t.IsValueType) return Activator.CreateInstance(t);
 		
 		if (t == typeof(decimal)) {
-			return Convert.ToDecimal(d);
+			return Convert.ToDecimal(d, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if (t == typeof(double)) {
 			if (d is double || d is long) return d;
@@ -262,7 +262,7 @@ public class Service : MonoBehaviour
 		if (t == typeof(float)) {
 			// Strings are also accepted for float, e.g. "1.5" becomes 1.5f.
 			if (d is double || d is long) return Convert.ToSingle(d);
-			else if (d is string) return Convert.ToSingle((string)d);
+			else if (d is string) return Convert.ToSingle((string)d, System.Globalization.CultureInfo.InvariantCulture);
 			else throw new DeserializationException("Cannot convert "+d.GetType()+" to "+t);
 		}
 		if (t == typeof(byte)) {

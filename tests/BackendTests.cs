@@ -49,8 +49,14 @@ public class BackendTests
 		Assert.Equal(game.Server.Current.Coins, ((BuyShopCardResponse)got["BuyShopCardResponse"]).playerData.SoftCurrency);
 		Assert.Empty(game.Exceptions);
 
-		// An object as a Hashtable, and a null number.
+		// An object as a Hashtable, a null number, and number texts on a device whose decimal separator is a comma.
 		Assert.Equal(1L, Service.Deserialize<System.Collections.Hashtable>(MiniJSON.Json.Deserialize("{\"a\":1}"))["a"]);
 		Assert.Equal(0, Service.Deserialize<int>(null));
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		try {
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("pl-PL");
+			Assert.Equal(0.99m, Service.Deserialize<decimal>("0.99"));
+			Assert.Equal(1.5f, Service.Deserialize<float>("1.5"));
+		} finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 	}
 }
