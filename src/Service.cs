@@ -44,6 +44,7 @@ public class Service : MonoBehaviour
 	/// </summary>
 	private int messageId;
     private bool isBlocked;
+    private bool waitingForLocale;
 	private Queue<RequestContext> queue = new Queue<RequestContext>();
 	
 	void Awake()
@@ -52,9 +53,9 @@ public class Service : MonoBehaviour
 
     void Update()
     {
-        // isBlocked is the gate: it stays true from send until CallEx or GetLocaleAndBundlesEx
-        // clears it, so at most one queued request is in flight and the rest wait in order.
-        if (!isBlocked && queue.Count > 0)
+        // isBlocked is the gate: it stays true from send until CallEx clears it, so at most one
+        // queued request is in flight and the rest wait in order; waitingForLocale holds them too.
+        if (!isBlocked && !waitingForLocale && queue.Count > 0)
         {
             isBlocked = true;
             RequestContext context = queue.Dequeue();
@@ -111,12 +112,12 @@ public class Service : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets isBlocked before the coroutine starts so Update sends nothing from the queue until the
-    /// locale response has been handed to the callback.
+    /// Sets waitingForLocale before the coroutine starts so Update sends nothing from the queue until
+    /// the locale response has been handed to the callback.
     /// </summary>
     public void GetLocaleAndBundles(string platform, Action<object> callback)
     {
-        isBlocked = true;
+        waitingForLocale = true;
         StartCoroutine(GetLocaleAndBundlesEx(platform, callback));
     }
 
@@ -126,7 +127,7 @@ public class Service : MonoBehaviour
 
         yield return www;
 
-        isBlocked = false;
+        waitingForLocale = false;
         if (!String.IsNullOrEmpty(www.error))
             throw new ServerError(www.error, null);
 
