@@ -230,7 +230,7 @@ public class SettingsWindow : MonoBehaviour
 
 	public void ToggleProfile(bool enable)
 	{
-		Debug.LogError(enable);
+		Debug.Log(enable);
 		_.endpoints.SetPushSettingState("profile", enable, (PlayerData pd)=>{});
 	}
 
