@@ -86,8 +86,8 @@ public class Closet : MonoBehaviour
 
   /// <summary>
   /// In contest mode the model is fetched once and cached in _bcClothesModel, so changes stay on
-  /// that one instance until ChangeState clears it. In the other modes, a pet with no saved clothes
-  /// gets a new empty model on every read, so edits to it are not kept.
+  /// that one instance until SetPet swaps it or ChangeState clears it. In the other modes, a pet
+  /// with no saved clothes gets a new empty model on every read, so edits to it are not kept.
   /// </summary>
   public ClothesModel clothesModel
   {
@@ -822,6 +822,7 @@ public class Closet : MonoBehaviour
     {
       // Throws if petName has no clothes entry, because the dictionary is indexed directly.
       Debug.LogError(petName + " " + _.player.playerData.clothes[petName].skin);
+      this._bcClothesModel = _.player.playerData.clothes[petName];
       this.clothesModel.skin = getSkinId(petName);
       this.InitPet(petName);
     }

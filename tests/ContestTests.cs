@@ -308,6 +308,7 @@ public class ContestTests
 		game.WaitFor<JoinBeautyContestWindow>(c => c.joinBeautyContestWindow);
 		game.Frames(3);
 		Assert.Equal("dog", ShownPet());
+		Assert.Equal(0, closet.clothesModel.head); // the dog's own outfit, not the cat's
 		Assert.Equal(550, _.player.SoftCurrency);
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
