@@ -709,7 +709,7 @@ public class Closet : MonoBehaviour
         this.SetUpCard(this.getSkinId(dataToSelect.petName));
 
       }
-      else
+      else if (cardContainer != null)
       {
         cardContainer.SetClearCard(this.getCurrentPetName());
       }
@@ -943,7 +943,7 @@ public class Closet : MonoBehaviour
         this.SetUpCard(getSkinId(this.getCurrentPetName()));
 
       }
-      else
+      else if (cardContainer != null)
       {
         cardContainer.SetClearCard(this.getCurrentPetName());
       }
