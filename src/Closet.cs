@@ -1205,7 +1205,7 @@ public class Closet : MonoBehaviour
   {
     var joinWindow = _.windowManager.OpenWindow(_.WindowsCatalogue.joinBeautyContestWindow).GetComponent<JoinBeautyContestWindow>();
     this.gui.SetActive(false);
-    // The joined result builds a Contestant that is never stored, so petsInBc is left as it was.
+    // The joined result adds a Contestant to petsInBc, so the pet is no longer treated as free.
     joinWindow.Init(this.currentPetName, this.clothesModel, res =>
     {
       if (res.joined)
@@ -1214,6 +1214,7 @@ public class Closet : MonoBehaviour
         c.contestId = res.contestId;
         c.timeLeft = res.secondsLeft;
         c.pet = this.currentPetName;
+        this.petsInBc.pets.Add(c);
       }
     }, this.onBeautyContestClick(returnFromSuccess), () =>
     {
