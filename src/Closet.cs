@@ -1313,6 +1313,7 @@ public class Closet : MonoBehaviour
          Texture2D tex = new Texture2D(width, height, TextureFormat.RGB24, false);
          tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
          var bytes = tex.EncodeToJPG();
+         Destroy(tex);
          var image = Convert.ToBase64String(bytes);
          RenderTexture.active = null;
          var contest = _.gameModel.beautycontest.GetContestByModelId(this.currentBCModelId);
