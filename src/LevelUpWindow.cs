@@ -343,6 +343,10 @@ public class LevelUpWindow : MonoBehaviour {
 			if (checkAndShowModalCashPopup(washCost))
 				return true;
 
+			// Both buttons stay disabled until the reply arrives, so a second tap cannot send the
+			// request twice.
+			levelUpButton.SetDisabled(true);
+			washUpButton.SetDisabled(true);
 			_.endpoints.WashUpItem(sharedItemId, delegate(PlayerData cb)
             {
                 washUpButton.gameObject.SetActive(false);

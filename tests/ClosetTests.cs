@@ -186,6 +186,7 @@ public class ClosetTests
 		Assert.False(card.levelUpButton.gameObject.activeSelf);
 		Assert.Equal("[icon:coin] 10", card.washUpButton.text);
 		game.Tap(card.washUpButton);
+		game.Tap(card.washUpButton); // a second tap before the reply sends nothing
 		Assert.True(game.RunUntil(() => game.Window(c => c.levelUpPopup) == null));
 		Assert.Equal(new List<object> { 24L }, game.Calls("WashUpItem").Single());
 		Assert.False(_.player.canItemBeWashed(24));
