@@ -233,14 +233,16 @@ public class ShopCategoryChooser : MonoBehaviour
 
     public void UnlockNewPet()
     {
-        // Does nothing when the current pet is the last one.
-        if (string.IsNullOrEmpty(_.gameModel.content.getNextPetID(_.player.Pet)))
+        // Does nothing when the current pet is the last one, or while an unlock is under way.
+        if (string.IsNullOrEmpty(_.gameModel.content.getNextPetID(_.player.Pet)) || unlockingPet)
             return;
+        unlockingPet = true;
         HandleParticles(Closet.ClosetCategories.Pet);
         StartCoroutine("UnlockNewPetCorutine");
     }
 
     bool movingElements = false;
+    bool unlockingPet = false;
     PetUnclockAnimation simpleAnimation;
     void Update()
     {
@@ -283,6 +285,7 @@ public class ShopCategoryChooser : MonoBehaviour
             simpleAnimation = new PetUnclockAnimation(to.gameObject, from.gameObject, 2f, to.GetLocalPosition(), () =>
             {
                 Destroy(petImageInstance.gameObject);
+                unlockingPet = false;
                 closet.FireTheCurtainEvent();
                 AvatarVisiblityAnimation(true);
                 closet.ShowAnimation();
