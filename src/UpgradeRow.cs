@@ -314,9 +314,8 @@ public class UpgradeRow : MonoBehaviour {
 	// Pro previev.
 	//value bude pretypovat na do intu
 	private UpgradeItem.UpgradeState decideItemStateOverrriden( int itemLevel, UpgradeShop.PetUpgrades upgradePath, int value, bool isShared = false ) {
-		// Levels above the saved value also end up as Bought, since the default is never changed
-		// for them.
-		UpgradeItem.UpgradeState state = UpgradeItem.UpgradeState.Bought;
+		// Levels above the saved value stay Inactive.
+		UpgradeItem.UpgradeState state = UpgradeItem.UpgradeState.Inacitve;
 
 		if ( value == itemLevel ) {
 			state = UpgradeItem.UpgradeState.BoughtAndEquipped;

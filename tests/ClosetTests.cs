@@ -406,6 +406,7 @@ public class ClosetTests
 		Assert.Equal("dog", _.petInstance.GetComponent<PetInfo>().petName);
 		shop = OpenUpgradeShop(game, chooser);
 		Assert.Equal(UpgradeItem.UpgradeState.BoughtAndEquipped, RowStates(shop, head)[1]);
+		Assert.Equal(UpgradeItem.UpgradeState.Inacitve, RowStates(shop, head)[2]); // a hat the dog never had
 		game.Tap(Upgrade(shop, head, 1).transform.parent);
 		Assert.True(game.RunUntil(() => game.Sent("SaveHistoricClothes")));
 		Assert.Equal(new List<object> { "dog", 1L, 0L, 0L, 0L, 0L }, game.Calls("SaveHistoricClothes").Single());
