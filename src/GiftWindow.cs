@@ -502,15 +502,15 @@ public class GiftWindow : MonoBehaviour
 		{
 			playCardSound(gift.rarity);
 			touchCollider.GetComponent<AnchoredWidget>().isColliderEnabled = true;
-			// The level bar only moves once a card replaces an earlier one, and it uses the card
+			// The level bar moves for every item card, the first one too, and it uses the card
 			// just arrived.
 			if (prevCard != null)
 			{
 
 				Destroy(prevCard);
-				if (gift.type == "item")
-					AnimateLevelBar(gift);
 			}
+			if (gift.type == "item")
+				AnimateLevelBar(gift);
 			prevCard = card;
 		});
 	}

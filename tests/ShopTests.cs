@@ -143,7 +143,8 @@ public class ShopTests
 	public void GiftWindowBringsOutEachCardInTheModelsOrderThenGrantsTheGift()
 	{
 		using var game = new GameHost();
-		var owned = new JsonObject { ["modelId"] = "sc_gift", ["sc"] = 120, ["energy"] = 2, ["sharedItems"] = new JsonObject { ["100"] = 1, ["72"] = 1, ["24"] = 2 } };
+		// Cards only: the first card out is an item card, whose level bar fills too.
+		var owned = new JsonObject { ["modelId"] = "sc_gift", ["sc"] = 0, ["energy"] = 0, ["sharedItems"] = new JsonObject { ["100"] = 1, ["72"] = 1, ["24"] = 2 } };
 		var shop = OpenGiftShop(game, Start(game, p => p["scGift"] = owned));
 		Assert.True(Card<ScCard>(shop).openLabel.gameObject.activeSelf);
 		game.Tap(Card<ScCard>(shop));
@@ -151,9 +152,9 @@ public class ShopTests
 		var bar = gift.levelUpBarInjector.GetComponentsInChildren<LevelUpBar>(true).Single();
 
 		var shown = game.TapThroughGift(gift, () => bar.cardsCounter.text);
-		Assert.Equal(new[] { "ENERGY x2 ", "COINS x120 ", "PRETTY x2 Cute 2/2", "BEAUTIFUL x1 Elegant 1/4", "GORGEOUS x1 Cool 1/8" }, shown);
+		Assert.Equal(new[] { "PRETTY x2 Cute 2/2", "BEAUTIFUL x1 Elegant 1/4", "GORGEOUS x1 Cool 1/8" }, shown);
 		Assert.Equal(new object[0], game.Calls("GrantScGift").Single());
-		Assert.Equal(620, game.Server.Current.Coins);
+		Assert.Equal(500, game.Server.Current.Coins);
 		Assert.Equal(2, game.Server.Current.Cards(24));
 		Assert.Empty(game.Exceptions);
 	}
