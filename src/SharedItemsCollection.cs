@@ -419,8 +419,9 @@ public class SharedItemsCollection : MonoBehaviour
 
     public GameObject getItem(string nameOfItem)
     {
-        // Find returns null when no name matches, and then getGameObject throws.
-        return allSharedItems.Find(x => x.getName() == nameOfItem).getGameObject();
+        // Entries whose prefab is not loaded yet are passed over. Find returns null when no name
+        // matches, and then getGameObject throws.
+        return allSharedItems.Find(x => x.prefab != null && x.getName() == nameOfItem).getGameObject();
     }
 
     private GameObject getItem(int indexOfItem)
@@ -436,9 +437,7 @@ public class SharedItemsCollection : MonoBehaviour
     {
         if (allSharedItems.Count > index)
         {
-            // This casts the item's unique ID to the enum. It does not read the item's stored
-            // type.
-            return (UpgradeShop.PetUpgrades)allSharedItems[index].uniqueID;
+            return allSharedItems[index].getType();
         }
         return UpgradeShop.PetUpgrades.Head;
         
