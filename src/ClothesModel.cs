@@ -27,12 +27,11 @@ public partial class ClothesModel
       var topItem = shared.getItemByUniqueID(itemID);
       if (topItem != null && topItem.petRequired == petName) glamour /= 2;
       g += glamour;
-
-      // These bonuses are applied inside the loop, so they compound on every later slot rather
-      // than once on the total.
-      if (this.body == this.legs) g += (int)(g * 0.25f);
-      if (this.body == this.legs && this.legs == this.head) g *= 2;
     }
+
+    // These bonuses are applied once, on the total.
+    if (this.body == this.legs) g += (int)(g * 0.25f);
+    if (this.body == this.legs && this.legs == this.head) g *= 2;
 
     return g;
   }
