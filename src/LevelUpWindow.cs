@@ -95,7 +95,7 @@ public class LevelUpWindow : MonoBehaviour {
 		this.levelUpCost =  _.gameModel.itemlevel.getCostNeeded(rarity, currentLevel+1);
 		this.cardsNeededForNextLevel =  _.gameModel.itemlevel.getCardsNeeded(rarity, currentLevel+1);
 		this.levelUpBonusText.text = getLevelUpText();
-		this.washBonusText.text = _.lockit.Get("level_bar_clean_up_bonus", _.language, 100);
+		this.washBonusText.text = _.lockit.Get("level_bar_clean_up_bonus", _.language, _.gameModel.itemlevel.getGPBonus(rarity, currentLevel));
 
 		card = this.GetComponentInChildren<CardContentContainer>();
 		card.setUpCard(CardContentContainer.State.LevelUpWindow, sharedItemId, rarity, numberOfCards, cardsNeededForNextLevel, currentLevel, this.category, pet);
@@ -294,7 +294,6 @@ public class LevelUpWindow : MonoBehaviour {
 			// the max-level message.
 			int nextLevelCost = _.gameModel.itemlevel.getCardsNeeded(rarity, currentLevel+2);
 
-			_.audioManager.playAudio("Button_regular",false,1f);
 			// Both buttons stay disabled until the reply arrives, so a second tap cannot send the
 			// request twice. The level-up button is enabled again when the first bar finishes.
 			levelUpButton.SetDisabled(true);
@@ -314,10 +313,10 @@ public class LevelUpWindow : MonoBehaviour {
 					numberOfCards, 0, cardsNeededForNextLevel,
 					speedOfAnimation, onAnimationOver: () =>
 						{
+							setButtonsMode(LevelUpWindow.ButtonsMode.OnlyLevelUp);
 							setUpForHigherLevel(numberOfCards - cardsNeededForNextLevel);
 							card.levelUpBar.levelCounter.text = _.lockit.Get("level_bar_level", _.language , currentLevel + 1);
 							levelUpButton.SetDisabled(false);
-							setButtonsMode(LevelUpWindow.ButtonsMode.OnlyLevelUp);
 						}
 					);
 				LevelUpBar.BarAnimation bar2Animation = (nextLevelCost > 0) ?
