@@ -41,6 +41,10 @@ public class AnimateClothes : MonoBehaviour
             if(currentTime>=timeSpan)
             {
                 animate = false;
+                for(int i = 0; i < toAnimate.Length; i++)
+                {
+                    toAnimate[i].SetFloat(paramName, endValue);
+                }
                 Destroy(this);
                 // The callback still runs this frame because Destroy only takes effect at the end
                 // of the frame; onFinish must not be null.
@@ -50,8 +54,7 @@ public class AnimateClothes : MonoBehaviour
             {
                 for(int i = 0; i < toAnimate.Length; i++)
                 {
-                    // The last value set is the one from the frame before currentTime reached
-                    // timeSpan, so endValue itself is never written here.
+                    // endValue itself is written once currentTime reaches timeSpan, above.
                     toAnimate[i].SetFloat(paramName, Mathf.Lerp(startValue, endValue, currentTime / timeSpan));
                 }
 

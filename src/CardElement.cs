@@ -88,7 +88,7 @@ using Chui;
                 badgesList[i].gameObject.SetActive(true);
                 badgesList[i].Set(BadgesItemContainer.getBadgeTexture(data.badgesList[i].name), @_.lockit.Get("badge_" + data.badgesList[i].name,@_.language));
 			}
-            else
+            else if (badgesList[i] != null)
             {
                 badgesList[i].Set(null, string.Empty);
             }

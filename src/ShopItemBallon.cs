@@ -227,7 +227,7 @@ public class ShopItemBallon : MonoBehaviour
             shopItem.Show();
         }
         FadeIcon(true);
-        lotteryButton.SetActive(true);
+        lotteryButton.SetActive(currentCategory != Closet.ClosetCategories.Pet);
 
     }
 

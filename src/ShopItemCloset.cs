@@ -158,7 +158,7 @@ public class ShopItemCloset : MonoBehaviour
     {
 
         @_.tweener.AddToSimultaneousList(new Tweener.VisivilityTween(icon.gameObject, 0, 1));
-        priceText.gameObject.SetActive(true);
+        priceText.gameObject.SetActive(currentState == State.CanBuy || currentState == State.CantBuy);
     }
 
     public void DeactivateTexts()

@@ -126,7 +126,7 @@ public class UpgradeShopValues {
 			// Only levels 0 to 3 are listed, four entries per upgrade kind.
 			for(int i = 0; i < 4; ++i)
 			{
-				int cost = @_.gameModel.prices.getPriceOfUpgrade(@_.player.Level,upgrade,i);
+				int cost = getCostOfItem(upgrade, i);
 				UpgradePriceItem item = new UpgradePriceItem(cost, animalId, upgrade, i);
 				list.Add(item);
 			}
