@@ -86,8 +86,8 @@ public class Closet : MonoBehaviour
 
   /// <summary>
   /// In contest mode the model is fetched once and cached in _bcClothesModel, so changes stay on
-  /// that one instance until ChangeState clears it. In the other modes, a pet with no saved clothes
-  /// gets a new empty model on every read, so edits to it are not kept.
+  /// that one instance until SetPet swaps it or ChangeState clears it. In the other modes, a pet
+  /// with no saved clothes gets a new empty model on every read, so edits to it are not kept.
   /// </summary>
   public ClothesModel clothesModel
   {
@@ -709,7 +709,7 @@ public class Closet : MonoBehaviour
         this.SetUpCard(this.getSkinId(dataToSelect.petName));
 
       }
-      else
+      else if (cardContainer != null)
       {
         cardContainer.SetClearCard(this.getCurrentPetName());
       }
@@ -822,6 +822,7 @@ public class Closet : MonoBehaviour
     {
       // Throws if petName has no clothes entry, because the dictionary is indexed directly.
       Debug.LogError(petName + " " + _.player.playerData.clothes[petName].skin);
+      this._bcClothesModel = _.player.playerData.clothes[petName];
       this.clothesModel.skin = getSkinId(petName);
       this.InitPet(petName);
     }
@@ -942,7 +943,7 @@ public class Closet : MonoBehaviour
         this.SetUpCard(getSkinId(this.getCurrentPetName()));
 
       }
-      else
+      else if (cardContainer != null)
       {
         cardContainer.SetClearCard(this.getCurrentPetName());
       }
@@ -1204,7 +1205,7 @@ public class Closet : MonoBehaviour
   {
     var joinWindow = _.windowManager.OpenWindow(_.WindowsCatalogue.joinBeautyContestWindow).GetComponent<JoinBeautyContestWindow>();
     this.gui.SetActive(false);
-    // The joined result builds a Contestant that is never stored, so petsInBc is left as it was.
+    // The joined result adds a Contestant to petsInBc, so the pet is no longer treated as free.
     joinWindow.Init(this.currentPetName, this.clothesModel, res =>
     {
       if (res.joined)
@@ -1213,6 +1214,7 @@ public class Closet : MonoBehaviour
         c.contestId = res.contestId;
         c.timeLeft = res.secondsLeft;
         c.pet = this.currentPetName;
+        this.petsInBc.pets.Add(c);
       }
     }, this.onBeautyContestClick(returnFromSuccess), () =>
     {
@@ -1311,6 +1313,7 @@ public class Closet : MonoBehaviour
          Texture2D tex = new Texture2D(width, height, TextureFormat.RGB24, false);
          tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
          var bytes = tex.EncodeToJPG();
+         Destroy(tex);
          var image = Convert.ToBase64String(bytes);
          RenderTexture.active = null;
          var contest = _.gameModel.beautycontest.GetContestByModelId(this.currentBCModelId);

@@ -186,6 +186,7 @@ public class ClosetTests
 		Assert.False(card.levelUpButton.gameObject.activeSelf);
 		Assert.Equal("[icon:coin] 10", card.washUpButton.text);
 		game.Tap(card.washUpButton);
+		game.Tap(card.washUpButton); // a second tap before the reply sends nothing
 		Assert.True(game.RunUntil(() => game.Window(c => c.levelUpPopup) == null));
 		Assert.Equal(new List<object> { 24L }, game.Calls("WashUpItem").Single());
 		Assert.False(_.player.canItemBeWashed(24));
@@ -245,6 +246,7 @@ public class ClosetTests
 		var bottom = closet.shopBottom.GetComponent<ShopBottomCloset>();
 		Assert.True(bottom.ballon.upgradeButton.gameObject.activeSelf);
 		game.Tap(bottom.chooser.categoryButtons[5]);
+		game.Tap(bottom.chooser.categoryButtons[5]); // a second tap before the unlock unlocks nothing more
 		Assert.True(game.RunUntil(() => game.Sent("UnlockPet")));
 		Assert.Equal(new List<object> { "dog" }, game.Calls("UnlockPet").Single());
 		Assert.True(game.RunUntil(() => _.petInstance != null && _.petInstance.GetComponent<PetInfo>().petName == "dog" && _.player.Pet == "dog"));
@@ -404,6 +406,7 @@ public class ClosetTests
 		Assert.Equal("dog", _.petInstance.GetComponent<PetInfo>().petName);
 		shop = OpenUpgradeShop(game, chooser);
 		Assert.Equal(UpgradeItem.UpgradeState.BoughtAndEquipped, RowStates(shop, head)[1]);
+		Assert.Equal(UpgradeItem.UpgradeState.Inacitve, RowStates(shop, head)[2]); // a hat the dog never had
 		game.Tap(Upgrade(shop, head, 1).transform.parent);
 		Assert.True(game.RunUntil(() => game.Sent("SaveHistoricClothes")));
 		Assert.Equal(new List<object> { "dog", 1L, 0L, 0L, 0L, 0L }, game.Calls("SaveHistoricClothes").Single());
