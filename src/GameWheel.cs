@@ -63,6 +63,7 @@ public class GameWheel : MonoBehaviour {
             // The coroutine runs on _.instance rather than this object.
             _.instance.StartCoroutine(Spin());
         } else {
+            spin.GetComponent<AnchoredWidget>().isColliderEnabled = true;
             openPopupIfNoEnergy();
         }
     }
@@ -103,7 +104,7 @@ public class GameWheel : MonoBehaviour {
             },
             delegate {
                 // On failure the wheel plays a random ending and resets to zero degrees. The spin
-                // button is re-enabled only when the error popup is closed.
+                // button, the pet button and the spin state come back when the error popup is closed.
                 PetWheelAnimation(false);
 
                 Animator animator = wheel.GetComponentInChildren<Animator>();
@@ -125,6 +126,9 @@ public class GameWheel : MonoBehaviour {
                     _.windowManager.CloseWindow(popup.gameObject);
                     _.EnableTouch();
                     spin.GetComponent<AnchoredWidget>().isColliderEnabled = true;
+                    miniGame.GetComponent<MiniGameWindow>().EnablePetButton(true);
+                    miniGame.GetComponent<MiniGameWindow>().OnSpinEnd();
+                    _isWheeling = false;
                 });
 
 
@@ -144,6 +148,13 @@ public class GameWheel : MonoBehaviour {
         while (!hasResponse) {
             wheel.transform.Rotate(0, 0, Time.deltaTime * wheelComponent.rotationSpeed);
             yield return null;
+        }
+
+        // A failed request leaves no response: its error callback has ended the spin, but the loop
+        // sound may have started after it, during the start clip.
+        if (response == null) {
+            _.audioManager.CancelTrackWithIdOrName(loopTrackId, "kolo_loop");
+            yield break;
         }
 
         // An action that is missing from actions reaches the throw at the end. Nothing after the

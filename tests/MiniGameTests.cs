@@ -85,6 +85,16 @@ public class MiniGameTests
 		Assert.True(game.RunUntil(() => mini.food.label.text == "70%", 120), "food shows " + mini.food.label.text);
 		Assert.Equal("18/20", mini.energyLabel.text);
 		Assert.Equal(2, game.Calls("SpinWheel").Count);
+
+		// Out of energy, a tap while the menu is out hides it and offers the gift shop; the button still answers after.
+		OnServer(game, p => p.Energy = 0);
+		_.UpdatePlayerData(Fetch(game));
+		mini.menu.ShowOrHide();
+		for (int time = 1; time <= 2; time++) {
+			game.Tap(mini.spinButton);
+			_.windowManager.CloseWindow(game.WaitFor<GiftShop>(c => c.giftShop).gameObject);
+			Assert.True(game.RunUntil(() => game.Window(c => c.giftShop) == null, 30));
+		}
 		NoErrors(game);
 	}
 
@@ -117,12 +127,19 @@ public class MiniGameTests
 		using var game = new GameHost();
 		var mini = game.PlayPastTutorial();
 		OnServer(game, p => p.Energy = 0); // the server refuses the spin that the game still allows
+		mini.wheel.wheel.GetComponentInChildren<Wheel>().startClip.length = 1; // the refusal comes while the wheel starts
 
 		game.Tap(mini.spinButton);
 		var modal = game.WaitFor<ModalPopup>(c => c.modalPopup);
 		Assert.Equal("Something went wrong. Try again.", modal.content.GetComponent<Chui.TextContent>().text);
 		Assert.True(game.Sent("SpinWheel"));
-		// No NoErrors here: after the error callback the spin coroutine reads the missing reply (GameWheel.cs:151) and stops.
+		game.Frames(45);
+		game.Tap(modal.actionButton);
+		Assert.True(game.RunUntil(() => game.Window(c => c.modalPopup) == null, 30));
+		Assert.False(mini.wheel.IsWheeling); // the spin is over
+		Assert.False(mini.petButton.isDisabled); // and the ranking button answers again
+		Assert.DoesNotContain(Engine.AllObjects, g => g.name == "kolo_loop"); // the wheel's loop sound stopped
+		NoErrors(game);
 	}
 
 	[Fact]
