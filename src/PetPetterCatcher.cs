@@ -44,10 +44,12 @@ public class PetPetterCatcher : MonoBehaviour {
         playWasSend = true;
         _.endpoints.PetThePet(delegate(PeThePetReposnse petterResponse)
         {
-            MiniGameWindow mini = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.miniGameWindow).GetComponent<MiniGameWindow>();
+            GameObject miniGameWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.miniGameWindow);
             // The queued target is the server's play meter value plus the reported gain; the last
-            // argument is the animation time, 2.5s for a swipe and 8s for a tap.
-            mini.enqueuePlay(_.player.Play, petterResponse.playerData.meters["play"].value + petterResponse.playDiffrence, 0f, time);
+            // argument is the animation time, 2.5s for a swipe and 8s for a tap. A window closed
+            // meanwhile has no meter to move, but the player data is still kept.
+            if (miniGameWindow != null)
+                miniGameWindow.GetComponent<MiniGameWindow>().enqueuePlay(_.player.Play, petterResponse.playerData.meters["play"].value + petterResponse.playDiffrence, 0f, time);
             _.player.playerData = petterResponse.playerData;
         }, how);
     }

@@ -202,6 +202,12 @@ public class MiniGameTests
 		Assert.Equal("swipe", game.Calls("PetThePet")[1][0]);
 		Assert.True(game.RunUntil(() => mini.play.label.text == "93%", 300), "play shows " + mini.play.label.text); // the model's stroke_fun
 		Assert.Equal(93, game.Server.Current.Play);
+
+		game.Frames(90); // the stroke's animation ends
+		OnServer(game, p => p.Coins = 777);
+		game.Tap(catcher);
+		_.windowManager.CloseWindow(mini.gameObject); // the player leaves before the reply comes
+		Assert.True(game.RunUntil(() => game.Calls("PetThePet").Count == 3 && _.player.SoftCurrency == 777), "the reply's player data was not kept");
 		NoErrors(game);
 	}
 
