@@ -47,8 +47,8 @@ public class PartyWindow : MonoBehaviour {
 	/// of fetching one.
 	/// </summary>
 	public void Init(int friendId, float cashMoney) {
-		// Must come first because the Invoke delays below read countdownTime from the created
-		// mini-game.
+		// Must come first because the Invoke delays in CreateInstance read countdownTime from the
+		// created mini-game.
 		CreateMinigame();
 		rewardForParty = cashMoney;
 		if(friendId >= 0) {
@@ -60,10 +60,6 @@ public class PartyWindow : MonoBehaviour {
 		else {
 			CreateInstance(friendId);
 		}
-		// Music starts when the chicken dance of the first pet starts (same 3.15 s plus
-		// countdown), keeping sound and dance in step.
-		Invoke("PlayPartyMusic", 3.15f + countdownTime);
-		Invoke("PlayBallonLand", .35f);
 	}
 
 	void CreateMinigame() {
@@ -177,6 +173,10 @@ public class PartyWindow : MonoBehaviour {
 		if(startWithAnimation) {
 			setUpAllAnimations();
 		}
+		// Music starts when the chicken dance of the first pet starts (same 3.15 s plus
+		// countdown), keeping sound and dance in step however long a friend's pets take to come.
+		Invoke("PlayPartyMusic", 3.15f + countdownTime);
+		Invoke("PlayBallonLand", .35f);
 		islandContainer.transform.localPosition = islandContainerPosition;
 		islandContainer.transform.eulerAngles = islandContainerRotation;
 	}

@@ -116,11 +116,18 @@ public class SocialTests
 		Assert.Equal(new[] { "Zoe" }, selector.playerToParty.Select(r => r.nameText.text));
 		Assert.Equal("12", selector.playerToParty[0].starsText.text);
 		game.Tap(selector.playerToParty[0].sendForPartyButton);
+		lock (game.Server.Sync) game.Frames(150); // the friend's pet takes five seconds to come
 
 		var party = game.WaitFor<PartyWindow>(c => c.partyWindow);
 		Assert.True(game.RunUntil(() => party.partyFriend?.name == "Zoe"));
 		Assert.Equal(new List<object> { 100L }, game.Calls("GetFriend").Single());
 		Assert.Null(game.Window(c => c.playerPartySelector));
+		// The party music fades in as the pets start their dance, not before.
+		var music = _.audioManager.musicManager.audioSource;
+		var dancer = party.pet.transform.GetChild(0).GetComponent<Animator>();
+		Assert.True(game.RunUntil(() => dancer.GetBool("Chicken"), 600));
+		Assert.NotEqual("pet_party_new_v1", music.clip?.name);
+		Assert.True(game.RunUntil(() => music.clip?.name == "pet_party_new_v1", 30));
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 
