@@ -895,8 +895,7 @@ public class MiniGameWindow : MonoBehaviour
             }
         };
 
-        // This tests start, not end, unlike enqueueFood, which tests end.
-        if (start >= 100f)
+        if (end >= 100f)
         {
             @_.audioManager.playAudio("Hapiness_max", false, 1f);
         }
@@ -1192,10 +1191,9 @@ public class MiniGameWindow : MonoBehaviour
             {
                 softCurrencyTime.text = _.player.ClothesDestruction.ToString();
             }
-        }
 
-        // This runs even when playerData is null, and in that case the access throws.
-        UpdateGiftTime(_.player.playerData.timedGift);
+            UpdateGiftTime(_.player.playerData.timedGift);
+        }
     }
 
     public void AnimateTransitionToParty(int playerId, float money)
