@@ -64,6 +64,7 @@ public class PetTextContent : Chui.TextContent {
 				if (_outlineColor != value){
 					change = true;
 					_outlineColor = value;
+					Destroy(materialCatche);
 					materialCatche = null;
 				} else{
 					change = false;
@@ -79,9 +80,8 @@ public class PetTextContent : Chui.TextContent {
 				return _shaderName;
 			}
 			set{
-				// The constructor sets the cache marker to "none" after assigning an empty name,
-				// so the first real assignment here counts as a change.
-				if (_shaderName != _shaderNameCache){
+				// A name other than the current one counts as a change.
+				if (_shaderName != value){
 					change = true;
 					_shaderName = _shaderNameCache = value;
 					materialCatche = null;
@@ -92,8 +92,8 @@ public class PetTextContent : Chui.TextContent {
 		}
 
 		/// <summary>
-		/// Only the current cached copy is destroyed; copies dropped earlier by a colour or shader
-		/// change are not destroyed here.
+		/// Only the current cached copy is destroyed; a colour change destroys the copy it drops,
+		/// copies dropped earlier by a shader change are not destroyed here.
 		/// </summary>
 		public void Clear(){
 			Destroy(materialCatche);
@@ -191,9 +191,11 @@ public class PetTextContent : Chui.TextContent {
 			}
 			return;
 		}
+		Material[] materials = meshRenderer.materials;
 		for (int i = 0; i < material.Length && i < submeshesData.Count; i++) {
-			meshRenderer.materials[i] = material[i];
+			materials[i] = material[i];
 		}
+		meshRenderer.materials = materials;
 	}
 
 	/// <summary>
