@@ -168,7 +168,7 @@ public class PetInfo : MonoBehaviour {
 
 	/// <summary>
 	/// Clears the old children, then bakes every part into one mesh, with each part's transform in
-	/// world space and each distinct material used once.
+	/// world space, one submesh per part and the part's material on it.
 	/// </summary>
 	public void UpdateThingy(GameObject thingy, GameObject[] parts) {
 		foreach(Transform child in thingy.transform) 
@@ -182,11 +182,9 @@ public class PetInfo : MonoBehaviour {
 			combine [i].mesh = meshFilter.sharedMesh;
 			combine [i].transform = meshFilter.transform.localToWorldMatrix;
 
-			// A shared material is added only the first time it is seen, so the renderer's
-			// material array has no duplicates.
-			if (material.IndexOf (parts [i].GetComponent<MeshRenderer> ().sharedMaterial) == -1) {
-				material.Add (parts [i].GetComponent<MeshRenderer> ().sharedMaterial);	
-			}
+			// One material per part, in part order, so the renderer's materials line up with the
+			// submeshes.
+			material.Add (parts [i].GetComponent<MeshRenderer> ().sharedMaterial);	
 		}
 
 		if (thingy.GetComponent<MeshFilter> () == null)
@@ -196,9 +194,10 @@ public class PetInfo : MonoBehaviour {
 			thingy.AddComponent<MeshRenderer> ();
 
 		// A new Mesh is assigned before combining so the combine does not write into a mesh held
-		// by another object.
+		// by another object; the one baked before is destroyed.
+		Destroy (thingy.GetComponent<MeshFilter> ().mesh);
 		thingy.GetComponent<MeshFilter> ().mesh = new Mesh ();
-		thingy.GetComponent<MeshFilter> ().mesh.CombineMeshes (combine);
+		thingy.GetComponent<MeshFilter> ().mesh.CombineMeshes (combine, false);
 
 		thingy.GetComponent<MeshRenderer> ().materials = material.ToArray ();
 
