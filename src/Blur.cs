@@ -18,11 +18,12 @@ public class Blur{
 
 	/// <summary>
 	/// Returns a new RenderTexture owned by the caller, who must release it; the unblurred source
-	/// texture is not released here.
+	/// texture is released here.
 	/// </summary>
 	public RenderTexture MakeBlur(GameObject[] cameras){
 		var source = GetTextureFromCameras(cameras);
 		var blurredScreen = BlurScreen(source);
+		Object.Destroy(source);
 		return blurredScreen;
 	}
 	/// <summary>
