@@ -43,10 +43,12 @@ public class MusicManager : MonoBehaviour {
 			isSwitching = true;
 			up = true;
 		} else {
-			// Something playing: fade out first; Update swaps in toChange at zero volume.
+			// Something playing: fade out first, from the current volume; Update swaps in toChange
+			// at zero volume.
 			toChange = track;
 			isSwitching = true;
 			up = false;
+			lerpProgress = 1f - audioSource.volume;
 		}
 	}
 
