@@ -265,15 +265,15 @@ public class PartyWindow : MonoBehaviour {
 
 		float nrot;
 		float rot = float.TryParse(rotT.text, out nrot) ? nrot : firstPet.transform.eulerAngles.y;
-		// TryParse leaves nrot at 0 on failure, so an unparsable field is rewritten as "0".
-		rotT.text = "" + nrot;
+		// An unparsable field is rewritten with the value kept.
+		rotT.text = "" + rot;
 
 		float nxDiff;
 		float xDiff = float.TryParse(xDiffT.text, out nxDiff) ? nxDiff : firstPet.transform.localPosition.x;
 
 		float nCamZPos;
 		float camZPos = float.TryParse(camZT.text, out nCamZPos) ? nCamZPos : pet.transform.parent.localPosition.z;
-		camZT.text = "" + nCamZPos;
+		camZT.text = "" + camZPos;
 
 		if(firstPet != null) {
 			firstPet.transform.eulerAngles = rotation.getWithY(rot);
