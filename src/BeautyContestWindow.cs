@@ -152,11 +152,12 @@ public class BeautyContestWindow : MonoBehaviour
     }
 
     /// <summary>
-    /// Next is relabelled "done" on the last pair so the following click submits the scores.
+    /// Next stays disabled until a vote; it is relabelled "done" on the last pair so the following
+    /// click submits the scores.
     /// </summary>
     void SetNextButton()
     {
-        next.GetComponent<Button>().SetEnabled(true);
+        next.GetComponent<Button>().SetEnabled(false);
         if(currentPair + 1 >= bc.pairs.Count)
         {
             next.GetComponent<Button>().Text = "done";
@@ -254,6 +255,7 @@ public class BeautyContestWindow : MonoBehaviour
         }
         else
         {
+            next.GetComponent<Button>().SetEnabled(false);
             // The reward shown is computed locally from the player's level, not taken from the
             // server response.
             @_.endpoints.JudgeBeautyContest(scores, pd => {

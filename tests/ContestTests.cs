@@ -46,6 +46,9 @@ public class ContestTests
 		Assert.Equal("Vote 1/3", bc.countText.text);
 		Assert.Contains(bc.name1.text, fakes);
 		Assert.Contains(bc.name2.text, fakes);
+		// Next does nothing before the pair's vote.
+		game.Tap(bc.next);
+		Assert.Equal("Vote 1/3", bc.countText.text);
 
 		// One vote per pair: the second tap on pair one is not counted.
 		game.Tap(bc.button3);
