@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using Chui;
 
@@ -18,7 +19,7 @@ public class ChoosePetWindow : MonoBehaviour
     private TransformCopy cameraTransform;
     private string playerName;
 
-    private void Start()
+    private IEnumerator Start()
     {
         cameraTransform = new TransformCopy(_.perspectiveCamera.transform);
 
@@ -61,7 +62,8 @@ public class ChoosePetWindow : MonoBehaviour
         ChooseNamePopup popup = _.windowManager.OpenWindow(_.WindowsCatalogue.chooseNamePopup).GetComponent<ChooseNamePopup>();
         gameObject.name = popup.label.text;
         // Replaces the popup's own accept handler, so here the name is only stored and the popup
-        // closed.
+        // closed; set a frame later, once the popup's Start has set its own.
+        yield return null;
         popup.acceptButton.OnClicked.Set(delegate(Chui.TouchInfo ti)
         {
             playerName = popup.label.text;

@@ -306,8 +306,8 @@ public class ClosetTests
 		game.Tap(choose.chooseButton);
 		Assert.True(game.RunUntil(() => game.Window(c => c.choosePetWindow) == null));
 		game.WaitFor<MiniGameWindow>(c => c.miniGameWindow);
-		Assert.Equal(new List<object> { "Mia" }, game.Calls("ChooseName").Single());
-		Assert.Equal("dog", (string)game.Calls("ChoosePet").Single()[1]);
+		Assert.False(game.Sent("ChooseName"));
+		Assert.Equal(new List<object> { "Mia", "dog" }, game.Calls("ChoosePet").Single());
 		Assert.Equal(("dog", "Mia"), (game.Server.Current.Pet, game.Server.Current.Name));
 		Assert.Empty(game.Exceptions);
 	}
