@@ -130,8 +130,8 @@ public class ProfileHeader : MonoBehaviour
 	private void SetFriendsValues(string value)
 	{
 		this.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>().Init(this.statsItemTextures[1], value);
-		// The friends tile stays clickable even in placeholder state; OpenFriendsList returns
-		// early then since profileInformation is null and it throws.
+		// The friends tile stays clickable even in placeholder state; OpenFriendsList does nothing
+		// then, as profileInformation is still null.
 		this.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>().SetButtonAction(new System.Action(this.OpenFriendsList));
 	}
 	private void SetRankingValues(string value)
@@ -154,7 +154,7 @@ public class ProfileHeader : MonoBehaviour
 	{
 		// Only the viewer's own profile opens the friends list; the profile closes first so the
 		// list replaces it.
-		if ((int)this.profileInformation.playerData.id == (int)_.player.playerData.id)
+		if (null != this.profileInformation && (int)this.profileInformation.playerData.id == (int)_.player.playerData.id)
 		{
 			this.CloseMe();
 			FriendsList component = _.windowManager.OpenWindow(_.WindowsCatalogue.friendsList).GetComponent<FriendsList>();

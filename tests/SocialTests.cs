@@ -318,6 +318,8 @@ public class SocialTests
 		var list = OpenFriendsList(game, profile);
 		Assert.Equal(new[] { "Zoe", "Ben", "Nick", "Jimmy" }, Rows<FriendListElement>(list.masterScroll).Select(r => r.nameText.text));
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[1]);
+		// Before the profile's informations arrive its friends tile does nothing.
+		game.Tap(game.Window(c => c.userProfile).GetComponent<UserProfile>().profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Ben"));
 		Assert.Equal(new List<object> { 101L }, game.Calls("GetProfileInformations").Last());
 		// A fake pet's row opens its profile too; a like given there is kept and listed.
