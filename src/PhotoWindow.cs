@@ -54,9 +54,8 @@ public class PhotoWindow : MonoBehaviour
 		{
 			return;
 		}
-		// Sorts newest first by subtracting parsed timestamps; the long difference is cast to int,
-		// so gaps larger than int range can wrap and flip the order.
-		this.data.comments.Sort((ProfileInformationResponse.Comment bob, ProfileInformationResponse.Comment alice) => (int)(long.Parse(alice.timestamp) - long.Parse(bob.timestamp)));
+		// Sorts newest first by the parsed timestamps.
+		this.data.comments.Sort((ProfileInformationResponse.Comment bob, ProfileInformationResponse.Comment alice) => long.Parse(alice.timestamp).CompareTo(long.Parse(bob.timestamp)));
 		PetPackLayout petPackLayout = this.commentsContainer.GetComponent<PetPackLayout>();
 		foreach (ProfileInformationResponse.Comment current in this.data.comments)
 		{
@@ -212,10 +211,17 @@ public class PhotoWindow : MonoBehaviour
 		ProfileInformationResponse.Comment comment = new ProfileInformationResponse.Comment(playerId, commentText, timestamp);
 		if (this.data != null)
 		{
-			// Find returns null if the creation is not in creationHistory, and AddComment then
-			// throws.
+			// A creation that is not in the last loaded profile's creationHistory (another profile
+			// opened since, e.g. from the likers list) takes the comment in its own list.
 			ProfileInformationResponse.CreationData data = UserProfile.profileData.creationHistory.Find((ProfileInformationResponse.CreationData creationData) => creationData.id == this.data.id);
-			data.AddComment(comment);
+			if (data != null)
+			{
+				data.AddComment(comment);
+			}
+			else
+			{
+				this.data.comments.Add(comment);
+			}
 			// The counter reads this.data, so it updates only if data and the profile history
 			// entry share the comment count.
 			this.commentCounter.text = this.data.commentCounter.ToString();

@@ -275,6 +275,21 @@ public class SocialTests
 		Assert.True(game.RunUntil(() => comments.All(c => c.nameText.text != "")));
 		Assert.Equal(new[] { "Cute!", "Thanks!", "Nice hat" }, comments.Select(c => c.commentText.text));
 		Assert.Equal(new[] { "Amy", "Zoe", "Ben" }, comments.Select(c => c.nameText.text));
+
+		// A liker's profile, opened from the photo's likers list and left again, leaves the photo taking comments.
+		game.Tap(window.likeslistShower);
+		likers = game.WaitFor<LikeList>(c => c.likersList);
+		Assert.True(game.RunUntil(() => likers.counter.text != ""));
+		game.Tap(Rows<LikeListElement>(likers.masterScroll)[0]);
+		var liker = game.WaitFor<UserProfile>(c => c.userProfile);
+		Assert.True(game.RunUntil(() => liker.profileHeader.playerName.text != "-"));
+		game.Tap(liker.profileHeader.backButton);
+		game.Tap(likers.closeButton);
+		game.Tap(window.sendCommentClickableArea);
+		input = game.WaitFor<CommentInput>(c => c.commentInput);
+		input.input.Text = "Again!";
+		game.Tap(input.sendButton);
+		Assert.Equal("4", window.commentCounter.text);
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 
