@@ -21,7 +21,7 @@ public class InvitePopup : MonoBehaviour {
 		inviteFacebook.OnClicked.Set(ti =>
 			{
 				// Closes first in both branches, so a connect popup or invite result is not shown
-				// under this one.
+				// under this one; the connect popup runs the close action when it closes.
 				_.windowManager.CloseWindow(gameObject);
 				if (_.fb.IsLoggedIn)
                 {
@@ -33,7 +33,7 @@ public class InvitePopup : MonoBehaviour {
 				else
 				{
 					FbConnectPopup fbPopup = _.windowManager.OpenWindow(_.WindowsCatalogue.fbConnectPopup).GetComponent<FbConnectPopup>();
-					fbPopup.Init(null);
+					fbPopup.Init(closeAction);
 				}
 				return true;
 			});
@@ -128,9 +128,8 @@ public class InvitePopup : MonoBehaviour {
 						infoPopup.quitButton.OnClicked.Set(ti =>
 							{
 								_.windowManager.CloseWindow(infoPopup.gameObject);
-                                // Closing the success popup counts as failure, but onEnd still
-                                // runs.
-                                if (onFailure != null) onFailure();
+                                // Closing the success popup counts as success too.
+                                if (onSuccess != null) onSuccess();
 								if (onEnd != null) onEnd();
 								return true;
 							});

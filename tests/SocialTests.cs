@@ -353,6 +353,13 @@ public class SocialTests
 		game.Tap(OpenFriendsList(game, again).inviteFriends);
 		game.WaitFor<FbInviteFriendsPopup>(c => c.fbInviteFriendsPopup);
 		Assert.Equal(1, PlayerPrefs.GetInt("facebookPopupShownCounter", 0));
+
+		// The invite popup's Facebook button offers the connect popup too, whose cancel runs the popup's close action.
+		bool closed = false;
+		_.windowManager.OpenWindow(_.WindowsCatalogue.invitePopup).GetComponent<InvitePopup>().AddActionOnClose(() => closed = true);
+		game.Tap(game.WaitFor<InvitePopup>(c => c.invitePopup).inviteFacebook);
+		game.Tap(game.WaitFor<FbConnectPopup>(c => c.fbConnectPopup).cancelButton);
+		Assert.True(closed);
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 
