@@ -11,6 +11,8 @@ public class SinglePhotoElement : MonoBehaviour
 
     private BestPhotoElement.Data data;
     private PhotoWindow connectedPhotoWindow;
+    private GameObject throbber;
+    private Texture2D photo;
 
     /// <summary>
     /// Counters are filled from data immediately, but the photo loads only in OnEnable, so Init
@@ -42,18 +44,26 @@ public class SinglePhotoElement : MonoBehaviour
         }
     }
 
+    // Disabling stops the load; its throbber goes with it, and the next OnEnable loads again.
+    void OnDisable()
+    {
+        Destroy(throbber);
+    }
+
     private IEnumerator LoadImage(string url)
     {
-        GameObject throbber = createLoadingThrobber();
+        throbber = createLoadingThrobber();
         // The throbber stays parented to the photo until the download finishes; a failed download
         // still reaches Destroy and then loads into the blank texture.
         WWW www = new WWW(url);
         yield return www;
         Destroy(throbber);
-        // A fresh 398x517 texture is made for every load; LoadImageIntoTexture then resizes it to
-        // the downloaded image.
-        creationPhoto.GetComponent<Renderer>().material.SetTexture("_Diffuse", new Texture2D(398, 517));
+        // One 398x517 texture, made at the first load, takes every load; LoadImageIntoTexture then
+        // resizes it to the downloaded image.
+        if (photo == null) photo = new Texture2D(398, 517);
+        creationPhoto.GetComponent<Renderer>().material.SetTexture("_Diffuse", photo);
         www.LoadImageIntoTexture(creationPhoto.GetComponent<Renderer>().material.GetTexture("_Diffuse") as Texture2D);
+        www.Dispose();
         creationPhoto.material = creationPhoto.GetComponent<Renderer>().material;
         // A photo window opened before the download finished shows the placeholder texture, so it
         // is updated here.

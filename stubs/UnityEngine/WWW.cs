@@ -89,5 +89,7 @@ namespace UnityEngine
             }
         }
         public void LoadImageIntoTexture(Texture2D tex) { if (tex != null) tex.LoadImage(bytes); }
+        /// <summary>Lets go of the downloaded data.</summary>
+        public void Dispose() { data = null; }
     }
 }
