@@ -100,7 +100,7 @@ public class BestPhotoElement : ProfileElement
 		// Ascending by timestamp, e.g. 100 comes before 250. The string stored in Data is parsed
 		// back to long.
 		listOfCreations.Sort( 	delegate(Data bob, Data alice) {
-			return (int)(long.Parse(bob.timestamp) - long.Parse(alice.timestamp));
+			return long.Parse(bob.timestamp).CompareTo(long.Parse(alice.timestamp));
 		}
 							);
 
