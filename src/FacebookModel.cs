@@ -79,8 +79,12 @@ public class InvitableFriendResponse {
 			return new InvitableFriend(obj);
 		}));
 
-		// Assigns the property to itself, so paging stays null after this constructor.
-		paging = paging;
+		// Paging stays null when the response has none.
+		if (response.ContainsKey("paging"))
+		{
+			Dictionary<string, object> cursors = (Dictionary<string, object>)((Dictionary<string, object>)response["paging"])["cursors"];
+			paging = new Paging(new Cursors(cursors["before"].ToString(), cursors["after"].ToString()));
+		}
 	}
 
 	public List<InvitableFriend> data { get; set; }
