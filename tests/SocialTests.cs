@@ -282,6 +282,21 @@ public class SocialTests
 		Assert.True(game.RunUntil(() => comments.All(c => c.nameText.text != "")));
 		Assert.Equal(new[] { "Cute!", "Thanks!", "Nice hat" }, comments.Select(c => c.commentText.text));
 		Assert.Equal(new[] { "Amy", "Zoe", "Ben" }, comments.Select(c => c.nameText.text));
+
+		// A liker's profile, opened from the photo's likers list and left again, leaves the photo taking comments.
+		game.Tap(window.likeslistShower);
+		likers = game.WaitFor<LikeList>(c => c.likersList);
+		Assert.True(game.RunUntil(() => likers.counter.text != ""));
+		game.Tap(Rows<LikeListElement>(likers.masterScroll)[0]);
+		var liker = game.WaitFor<UserProfile>(c => c.userProfile);
+		Assert.True(game.RunUntil(() => liker.profileHeader.playerName.text != "-"));
+		game.Tap(liker.profileHeader.backButton);
+		game.Tap(likers.closeButton);
+		game.Tap(window.sendCommentClickableArea);
+		input = game.WaitFor<CommentInput>(c => c.commentInput);
+		input.input.Text = "Again!";
+		game.Tap(input.sendButton);
+		Assert.Equal("4", window.commentCounter.text);
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 
@@ -325,6 +340,8 @@ public class SocialTests
 		var list = OpenFriendsList(game, profile);
 		Assert.Equal(new[] { "Zoe", "Ben", "Nick", "Jimmy" }, Rows<FriendListElement>(list.masterScroll).Select(r => r.nameText.text));
 		game.Tap(Rows<FriendListElement>(list.masterScroll)[1]);
+		// Before the profile's informations arrive its friends tile does nothing.
+		game.Tap(game.Window(c => c.userProfile).GetComponent<UserProfile>().profileHeader.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>());
 		Assert.True(game.RunUntil(() => game.Window(c => c.userProfile)?.GetComponent<UserProfile>().profileHeader.playerName.text == "Ben"));
 		Assert.Equal(new List<object> { 101L }, game.Calls("GetProfileInformations").Last());
 		// A fake pet's row opens its profile too; a like given there is kept and listed.
@@ -343,6 +360,13 @@ public class SocialTests
 		game.Tap(OpenFriendsList(game, again).inviteFriends);
 		game.WaitFor<FbInviteFriendsPopup>(c => c.fbInviteFriendsPopup);
 		Assert.Equal(1, PlayerPrefs.GetInt("facebookPopupShownCounter", 0));
+
+		// The invite popup's Facebook button offers the connect popup too, whose cancel runs the popup's close action.
+		bool closed = false;
+		_.windowManager.OpenWindow(_.WindowsCatalogue.invitePopup).GetComponent<InvitePopup>().AddActionOnClose(() => closed = true);
+		game.Tap(game.WaitFor<InvitePopup>(c => c.invitePopup).inviteFacebook);
+		game.Tap(game.WaitFor<FbConnectPopup>(c => c.fbConnectPopup).cancelButton);
+		Assert.True(closed);
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 
