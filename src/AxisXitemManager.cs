@@ -81,7 +81,7 @@ public class AxisXitemManager : DynamicItemManager {
 		
 		// These must be computed after layout because they depend on the outermost item positions.
 		distanceToCreateItemAtLeft = getLeftX() - getNextLeftPosition().position;
-		distanceToCreateItemAtRight =  getRightX() - getNextRightPosition().position;
+		distanceToCreateItemAtRight =  getNextRightPosition().position - getRightX();
 
 	}
 
@@ -203,14 +203,14 @@ public class AxisXitemManager : DynamicItemManager {
 
 		bool hasDoneAction = false;
 		if (distanceToCreateItemAtLeft > sizeOfItem) 
-			hasDoneAction = RemoveAtBottom();
+			hasDoneAction |= RemoveAtBottom();
 		if (distanceToCreateItemAtRight > sizeOfItem) 
-			hasDoneAction = RemoveAtTop();
+			hasDoneAction |= RemoveAtTop();
 
 		if (distanceToCreateItemAtLeft < 0f) 
-			hasDoneAction = CreateAtLeft();	
+			hasDoneAction |= CreateAtLeft();	
 		if (distanceToCreateItemAtRight < 0f) 
-			hasDoneAction = CreateAtRight();
+			hasDoneAction |= CreateAtRight();
 
 
 		RemoveItems(hasDoneAction);

@@ -130,13 +130,16 @@ public class ClosetTests
 	{
 		using var game = new GameHost();
 		Set(game, "newSharedItems", new[] { "24" });
-		var closet = OpenShop(game, 500, 24, 60, 9);
+		var closet = OpenShop(game, 500, 24, 60, 9, 25, 37, 61, 65, 73);
 		var tile = Tile(closet, 24);
 		Assert.True(tile.newBadge.activeSelf);
 		game.Tap(tile);
 		Assert.False(tile.newBadge.activeSelf);
 		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Island]);
 		game.Tap(Tile(closet, 9));
+		// Five clothes are more than the scroll shows: it opens at their end, four tiles wide.
+		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Clothes]);
+		Assert.Equal(4, closet.masterScroll.manager.managedItems.Count);
 		// The pets: the locked dog is shown dark, then the cat is chosen again.
 		game.Tap(closet.categoryHolder.categoryButtons[(int)Closet.ClosetCategories.Pet]);
 		Assert.Equal(new[] { "bunny:False", "dog:False", "cat:True" }, closet.masterScroll.manager.managedItems.Select(d => (ItemScrollData)d.currentData).Where(d => d.petName != "doge").Select(d => d.petName + ":" + d.iconActive));
