@@ -393,7 +393,7 @@ public class AxisYItemManager : DynamicItemManager
             if (totalDistanceDragged.y + movement >= 0)
                 return movement;
             else
-                return totalDistanceDragged.y;
+                return -totalDistanceDragged.y;
         }
         else
             return 0;

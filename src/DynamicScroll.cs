@@ -142,9 +142,9 @@ public class DynamicScroll : Content
 
             float lerpValue = Tween.EaseOutQuint(currentTime / time);
             float changeValue = 0;
-            // Guards against NaN, which comes from 0/0 when time is zero after
+            // Guards against NaN and infinity, which come from dividing by a zero time after
             // setAutoScrollValues(0, 0).
-            if (!float.IsNaN(lerpValue))
+            if (!float.IsNaN(lerpValue) && !float.IsInfinity(lerpValue))
                 changeValue = lerpValue - lastLerpValue;
             // The same value goes to X and Y; the Y manager reads only Y.
             manager.InformManagedItems(new Vector3(changeValue * howFarToAutoScroll, changeValue * howFarToAutoScroll, 0), false);

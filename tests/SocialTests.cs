@@ -393,6 +393,18 @@ public class SocialTests
 		Assert.Equal(new[] { "500", "177", "160", "156" }, rows.Select(r => r.scoreText.text));
 		Assert.True(rows[2].meHighlight.activeSelf);
 		Assert.False(rows[0].meHighlight.activeSelf);
+
+		// The player drags the list up a little, lets go, then drags it down further than that: it stops where it started.
+		var at = rows[0].transform.position;
+		foreach (var dy in new[] { 1.2f, -2f }) {
+			var from = rows[0].transform.position;
+			Chui.Touch.Begin(rows[0].gameObject, from);
+			for (int i = 1; i <= 3; i++) { Chui.Touch.Move(null, from + new Vector3(0, dy * i / 3, 0)); game.Frames(1); }
+			game.Frames(10);
+			Chui.Touch.End(null, from + new Vector3(0, dy, 0));
+		}
+		game.Frames(10);
+		Assert.Equal(at.y, rows[0].transform.position.y, 2);
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));
 	}
 
