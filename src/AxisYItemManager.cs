@@ -208,8 +208,8 @@ public class AxisYItemManager : DynamicItemManager
 
     #region Dynamic Create Remove
     /// <summary>
-    /// Runs again after each change, so one big drag can add or remove several rows. Only the last
-    /// action's result decides whether it repeats.
+    /// Runs again after each change, so one big drag can add or remove several rows. It repeats
+    /// while any action of a pass succeeds.
     /// </summary>
     public void RemoveItems(bool actionDone)
     {
@@ -229,18 +229,18 @@ public class AxisYItemManager : DynamicItemManager
         // More than one row of slack means a row has moved fully past that edge and goes back to
         // the pool.
         if (distanceToCreateItemAtBottom > sizeOfItem)
-            didPerform = RemoveAtBottom();
+            didPerform |= RemoveAtBottom();
 
         if (distanceToCreateItemAtTop > sizeOfItem)
-            didPerform = RemoveAtTop();
+            didPerform |= RemoveAtTop();
 
         // Negative slack means a gap has opened at that edge, so a row is filled in if data exists
         // for the next index.
         if (distanceToCreateItemAtBottom < 0)
-            didPerform = CreateAtBottom();
+            didPerform |= CreateAtBottom();
 
         if (distanceToCreateItemAtTop < 0)
-            didPerform = CreateAtTop();
+            didPerform |= CreateAtTop();
         
         RemoveItems(didPerform);
     }
