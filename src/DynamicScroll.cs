@@ -242,13 +242,13 @@ public class DynamicScroll : Content
             if (slider.transform.localPosition.y < 0)
             {
                 sliderWidget.SetLocalPosition(local.getWithY(-sliderAreaSize * 0.5f));
-                lastDragSliderPosition = Vector3.zero;
+                lastDragSliderPosition = dl.touchInfo.position;
             }
 
             else
             {
                 sliderWidget.SetLocalPosition(local.getWithY(sliderAreaSize * 0.5f));
-                lastDragSliderPosition = Vector3.zero;
+                lastDragSliderPosition = dl.touchInfo.position;
             }
         }
 
