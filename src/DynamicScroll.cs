@@ -348,9 +348,9 @@ public class DynamicScroll : Content
         dt = Time.time - lastDragTime;
         lastDragTime = Time.time;
 
-        // Caps each step at half a row in the positive direction only.
-        dragYDistance = Mathf.Min(directedChangeY, sizeOfItem * 0.5f);
-        dragXDistance = Mathf.Min(directedChangeX, sizeOfItem * 0.5f);
+        // Caps each step at half a row in either direction.
+        dragYDistance = Mathf.Clamp(directedChangeY, -sizeOfItem * 0.5f, sizeOfItem * 0.5f);
+        dragXDistance = Mathf.Clamp(directedChangeX, -sizeOfItem * 0.5f, sizeOfItem * 0.5f);
 
         lastDragPosition = dl.touchInfo.position;
 
