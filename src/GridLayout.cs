@@ -53,7 +53,7 @@ public class GridLayout : MonoBehaviour
 		numOfColumns = Mathf.CeilToInt((sizeOfParent.x * xMargin) / sizeOfCell.x);
 		numOfRows    = Mathf.CeilToInt((float)items.Length / (float)numOfColumns);
 
-		widget.Width  = numOfColumns * sizeOfCell.y + numOfColumns;
+		widget.Width  = numOfColumns * sizeOfCell.x + numOfColumns;
 		widget.Height = numOfRows    * sizeOfCell.y;
 		size          = new Vector3(widget.Width, widget.Height);
 
