@@ -49,7 +49,7 @@ public static class Vector3Extensions
     {
         return new Vector2(v.x, v.y);
     }
-    public static Vector2 toVector4(this Vector3 v, float defValue = 0)
+    public static Vector4 toVector4(this Vector3 v, float defValue = 0)
     {
         return new Vector4(v.x, v.y, v.z, defValue);
     }
