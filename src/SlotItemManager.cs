@@ -106,6 +106,7 @@ public class SlotItemManager : DynamicItemManager
     private void RemoveContainer(Container toRemove)
     {
         containers.Remove(toRemove);
+        managedItems.RemoveAll(item => item.transform.parent == toRemove.transform);
         Destroy(toRemove.gameObject);
     }
 
