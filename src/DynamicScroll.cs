@@ -142,9 +142,9 @@ public class DynamicScroll : Content
 
             float lerpValue = Tween.EaseOutQuint(currentTime / time);
             float changeValue = 0;
-            // Guards against NaN, which comes from 0/0 when time is zero after
+            // Guards against NaN and infinity, which come from dividing by a zero time after
             // setAutoScrollValues(0, 0).
-            if (!float.IsNaN(lerpValue))
+            if (!float.IsNaN(lerpValue) && !float.IsInfinity(lerpValue))
                 changeValue = lerpValue - lastLerpValue;
             // The same value goes to X and Y; the Y manager reads only Y.
             manager.InformManagedItems(new Vector3(changeValue * howFarToAutoScroll, changeValue * howFarToAutoScroll, 0), false);
@@ -242,13 +242,13 @@ public class DynamicScroll : Content
             if (slider.transform.localPosition.y < 0)
             {
                 sliderWidget.SetLocalPosition(local.getWithY(-sliderAreaSize * 0.5f));
-                lastDragSliderPosition = Vector3.zero;
+                lastDragSliderPosition = dl.touchInfo.position;
             }
 
             else
             {
                 sliderWidget.SetLocalPosition(local.getWithY(sliderAreaSize * 0.5f));
-                lastDragSliderPosition = Vector3.zero;
+                lastDragSliderPosition = dl.touchInfo.position;
             }
         }
 
@@ -348,9 +348,9 @@ public class DynamicScroll : Content
         dt = Time.time - lastDragTime;
         lastDragTime = Time.time;
 
-        // Caps each step at half a row in the positive direction only.
-        dragYDistance = Mathf.Min(directedChangeY, sizeOfItem * 0.5f);
-        dragXDistance = Mathf.Min(directedChangeX, sizeOfItem * 0.5f);
+        // Caps each step at half a row in either direction.
+        dragYDistance = Mathf.Clamp(directedChangeY, -sizeOfItem * 0.5f, sizeOfItem * 0.5f);
+        dragXDistance = Mathf.Clamp(directedChangeX, -sizeOfItem * 0.5f, sizeOfItem * 0.5f);
 
         lastDragPosition = dl.touchInfo.position;
 
