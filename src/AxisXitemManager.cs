@@ -203,9 +203,9 @@ public class AxisXitemManager : DynamicItemManager {
 
 		bool hasDoneAction = false;
 		if (distanceToCreateItemAtLeft > sizeOfItem) 
-			hasDoneAction |= RemoveAtBottom();
+			hasDoneAction |= RemoveAtLeft();
 		if (distanceToCreateItemAtRight > sizeOfItem) 
-			hasDoneAction |= RemoveAtTop();
+			hasDoneAction |= RemoveAtRight();
 
 		if (distanceToCreateItemAtLeft < 0f) 
 			hasDoneAction |= CreateAtLeft();	
@@ -216,7 +216,7 @@ public class AxisXitemManager : DynamicItemManager {
 		RemoveItems(hasDoneAction);
 	}
 
-	private bool RemoveAtBottom () {
+	private bool RemoveAtLeft () {
 		PositionInfo next = getNextLeftPosition();
 		next.index = getGoodIndex(next.index);
 
@@ -229,7 +229,7 @@ public class AxisXitemManager : DynamicItemManager {
 		return true;
 	}
 
-	private bool RemoveAtTop () {
+	private bool RemoveAtRight () {
 		PositionInfo next = getNextRightPosition();
 		next.index = getGoodIndex(next.index);
 
