@@ -67,16 +67,16 @@ public class AxisXitemManager : DynamicItemManager {
 		// width 600 and item 180 gives ceil(3.33) = 4 items, at x = 210, 30, -150 and -330.
 		for (int i = 0; i < howManyCreate(); i++) {
 
-			DynamicItem go = CreateItem(i, initialData[i]);
+			DynamicItem item = CreateItem(i, initialData[i]);
 			if (managedItems.Count >= 1) {
-				SetLocalPositionX(go, managedItems[managedItems.Count - 1].getLocalX() - sizeOfItem);
+				SetLocalPositionX(item, managedItems[managedItems.Count - 1].getLocalX() - sizeOfItem);
 			} else {
-				SetLocalPositionX(go, getRightX() - sizeOfItem * 0.5f);
+				SetLocalPositionX(item, getRightX() - sizeOfItem * 0.5f);
 			}
-			go.GetComponent<AnchoredWidget>().Revalidate();
-			go.SetContentActive(true);
-			setItemScale(go);
-			managedItems.Add(go);
+			item.GetComponent<AnchoredWidget>().Revalidate();
+			item.SetContentActive(true);
+			setItemScale(item);
+			managedItems.Add(item);
 		}
 		
 		// These must be computed after layout because they depend on the outermost item positions.
