@@ -20,18 +20,18 @@ public class AxisYItemManager : DynamicItemManager
     {
         // Both clamps are computed before either is used, so each sees the same row layout from
         // before this move.
-        float addPosition = CanIMoveUp(movement.y);
-        float firstPosition = CanIMoveDown(movement.y);
+        float moveUp = CanIMoveUp(movement.y);
+        float moveDown = CanIMoveDown(movement.y);
 
         // Negative movement uses the upward clamp and positive movement the downward clamp; a
         // clamp of zero means that end has been reached.
         if (movement.y < 0)
-            movement.y = addPosition;
+            movement.y = moveUp;
         else
-            movement.y = firstPosition;
+            movement.y = moveDown;
 
         // Rows are moved and the counters changed only when some movement is allowed at an end.
-        if ((addPosition < 0 || firstPosition > 0) )
+        if (moveUp < 0 || moveDown > 0)
         {
             totalDistanceDragged += movement;
 
@@ -75,9 +75,9 @@ public class AxisYItemManager : DynamicItemManager
 
         // initialData is indexed directly, which works because howManyCreate never exceeds the
         // data count.
-        for (int index2 = 0; index2 < howManyCreate(); index2++)
+        for (int i = 0; i < howManyCreate(); i++)
         {
-            DynamicItem item = CreateItem(index2, initialData[index2]);
+            DynamicItem item = CreateItem(i, initialData[i]);
             // Each row sits one sizeOfItem below the previous one. The first row's centre is half
             // a row under the top, for example 300 when the top is 600 and rows are 600 high.
             if (managedItems.Count >= 1)
