@@ -288,8 +288,6 @@ public class AxisXitemManager : DynamicItemManager {
 	public void MoveItem(DynamicItem item, Vector3 change){
 		
 		AddToLocalPositionX(item,change.x);		
-		bool constainTop = Utilities.ConstainTop(this.bounds, item.bounds);
-		bool constainBottom = Utilities.ConstainBottom(this.bounds, item.bounds);
 
 		setItemScale(item);
 		if(visibilityCheck(item))

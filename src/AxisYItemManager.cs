@@ -222,8 +222,6 @@ public class AxisYItemManager : DynamicItemManager
 
         });
 
-        List<bool> removedItems = new List<bool>();
-
         bool didPerform = false;
 
         // More than one row of slack means a row has moved fully past that edge and goes back to
@@ -325,9 +323,6 @@ public class AxisYItemManager : DynamicItemManager
     {
         AddToLocalPositionY(item, change.y);
         
-        bool inTopBounds = Utilities.ConstainTop(bounds, item.bounds);
-        bool inBottomBounds = Utilities.ConstainBottom(bounds, item.bounds);
-
         if (visibilityCheck(item))
             HandleItemInsideBounds(item);
         else

@@ -225,7 +225,6 @@ public class DynamicScroll : Content
 
         dragYDistance = change;
 
-        Vector3 tmp = slider.GetComponent<AnchoredWidget>().transform.position;
         Vector3 local = slider.transform.localPosition;
 
         if (slider.transform.localPosition.y + change >= -sliderAreaSize * 0.5f
@@ -390,8 +389,6 @@ public class DynamicScroll : Content
         float dt = Time.time - lastDragTime;
         dragEvents.Add(new DragEvent() { distance = directedChangeX + directedChangeY, dt = dt });
         float vel = GetVelocity(0.3f);
-        float timeDraged = Time.time - (timeDragStarted * timeImportAutoScroll);
-        float avgVelocity = (dragYDistanceSum / (timeDraged));
         // A non-zero endDragMovement means the list is past an end, so it springs back instead of
         // keeping momentum.
         if (manager.endDragMovement() != 0)
