@@ -166,10 +166,10 @@ public class DynamicItemManager : MonoBehaviour
     /// </summary>
     public int GetIndexOfData(DynamicScrollData data)
     {
-        foreach (KeyValuePair<int, DynamicScrollData> datadata in indexToData)
+        foreach (KeyValuePair<int, DynamicScrollData> entry in indexToData)
         {
-            if (data.equals(datadata.Value))
-                return datadata.Key;
+            if (data.equals(entry.Value))
+                return entry.Key;
         }
 
         return -1;

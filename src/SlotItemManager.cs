@@ -93,12 +93,12 @@ public class SlotItemManager : DynamicItemManager
 
     private GameObject[] containersToGameObjectArray()
     {
-        var temp = new List<GameObject>();
+        var gameObjects = new List<GameObject>();
         for (int i = 0; i < containers.Count; i++)
         {
-            temp.Add(containers[i].gameObject);
+            gameObjects.Add(containers[i].gameObject);
         }
-        return temp.ToArray();
+        return gameObjects.ToArray();
     }
 
 
@@ -158,15 +158,15 @@ public class SlotItemManager : DynamicItemManager
         Container packOfItems = generateNewContainer(containerIndex);
         for (int i = 0; i < howManyCreate(); i++)
         {
-            DynamicScrollData temp = getDataForContainer(containerIndex, i);
+            DynamicScrollData data = getDataForContainer(containerIndex, i);
             // Slots past the end of the data are left empty, so the last pack may be partly
             // filled.
-            if (temp == null)
+            if (data == null)
             {
                 continue;
             }
 
-            DynamicItem itemToSet = CreateItem(i, temp);
+            DynamicItem itemToSet = CreateItem(i, data);
             itemToSet.transform.parent = packOfItems.transform;
             itemToSet.GetComponent<AnchoredWidget>().SetLocalPosition(getPositionInPack(i));
             itemToSet.GetComponent<AnchoredWidget>().Revalidate();
@@ -234,8 +234,8 @@ public class SlotItemManager : DynamicItemManager
     {
         // When the length is not an exact multiple of the pack size, it is padded by one so the
         // last partial pack still passes the check below.
-        int tempLenght = itemsData.Length % howManyCreate() == 0 ? itemsData.Length: itemsData.Length + 1;
-        return GetNextRightIndexContainer() * howManyCreate() < tempLenght;
+        int paddedLength = itemsData.Length % howManyCreate() == 0 ? itemsData.Length: itemsData.Length + 1;
+        return GetNextRightIndexContainer() * howManyCreate() < paddedLength;
     }
 
     public bool CanGoLeft()
@@ -260,13 +260,13 @@ public class SlotItemManager : DynamicItemManager
             // the next right index is 0 and the next left index is -2.
             return new Container(null, -1);
         }
-        int tempIndexMax = Int32.MinValue;
+        int maxIndex = Int32.MinValue;
         int indexInList = -1;
         for (int i = 0; i < containers.Count; i++)
         {
-            if (containers[i].index > tempIndexMax)
+            if (containers[i].index > maxIndex)
             {
-                tempIndexMax = containers[i].index;
+                maxIndex = containers[i].index;
                 indexInList = i;
             }
         }
@@ -280,13 +280,13 @@ public class SlotItemManager : DynamicItemManager
         {
             return new Container(null, -1);
         }
-        int tempIndexMin = Int32.MaxValue;
+        int minIndex = Int32.MaxValue;
         int indexInList = -1;
         for (int i = 0; i < containers.Count; i++)
         {
-            if (containers[i].index < tempIndexMin)
+            if (containers[i].index < minIndex)
             {
-                tempIndexMin = containers[i].index;
+                minIndex = containers[i].index;
                 indexInList = i;
             }
         }
