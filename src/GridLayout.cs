@@ -51,7 +51,7 @@ public class GridLayout : MonoBehaviour
 	{
 		// With 810 usable and 300-wide cells this gives CeilToInt(2.7) = 3 columns.
 		numOfColumns = Mathf.CeilToInt((sizeOfParent.x * xMargin) / sizeOfCell.x);
-		numOfRows    = Mathf.CeilToInt((float)items.Length / (float)numOfColumns);
+		numOfRows    = Mathf.CeilToInt((float)items.Length / numOfColumns);
 
 		widget.Width  = numOfColumns * sizeOfCell.x + numOfColumns;
 		widget.Height = numOfRows    * sizeOfCell.y;

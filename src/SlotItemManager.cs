@@ -121,7 +121,7 @@ public class SlotItemManager : DynamicItemManager
 
     Container generateNewContainer(int index)
     {
-        GameObject container = GameObject.Instantiate(disposableContainer) as GameObject;
+        GameObject container = GameObject.Instantiate(disposableContainer);
         container.transform.parent = this.transform;
         container.transform.localScale = Vector3.one;
         container.GetComponent<AnchoredWidget>().SetLocalPosition(Vector3.zero);
