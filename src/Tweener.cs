@@ -193,7 +193,7 @@ public class Tweener : MonoBehaviour
     {
         private float startAlpha;
         private float endAlpha;
-        private Material icon;
+        private Material material;
         private float currentTime;
         private bool haveEnded; 
         /// <summary>
@@ -203,7 +203,7 @@ public class Tweener : MonoBehaviour
         {
             this.startAlpha = startAlpha;
             this.endAlpha = endAlpha;
-            this.icon = icon.GetComponent<Renderer>().material;
+            this.material = icon.GetComponent<Renderer>().material;
             currentTime = 0;
         }
 
@@ -218,13 +218,13 @@ public class Tweener : MonoBehaviour
             {
                 haveEnded = true;
                 // Sets the end alpha exactly so the fade never stops just short of it.
-                icon.color = new Color(icon.color.r, icon.color.g, icon.color.b, endAlpha);
+                material.color = new Color(material.color.r, material.color.g, material.color.b, endAlpha);
             }
             else
             {
 
                 float x = Tween.EaseInOutCubic(currentTime / 0.5f);
-                icon.color = icon.color.getWithAlpha(Mathf.Lerp(startAlpha, endAlpha, x));
+                material.color = material.color.getWithAlpha(Mathf.Lerp(startAlpha, endAlpha, x));
             }
             
         }
