@@ -62,10 +62,10 @@ public class GridLayout : MonoBehaviour
 	
 	public void SetItemsPosition()
 	{
-		for(int a = 0; a < items.Length; a++)
+		for(int i = 0; i < items.Length; i++)
 		{
-			items[a].transform.parent = transform;
-			positionSetter(items[a], new Vector3(GetXPosition(a), GetYPosition(a), -20));
+			items[i].transform.parent = transform;
+			positionSetter(items[i], new Vector3(GetXPosition(i), GetYPosition(i), -20));
 		}
 	}
 

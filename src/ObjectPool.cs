@@ -27,9 +27,9 @@ public class ObjectPool
 	public GameObject Pop ()
 	{
 		if (pool.Count > 0) {
-			var temp = pool [0];
+			var first = pool [0];
 			pool.RemoveAt (0);
-			return temp;
+			return first;
 		}
 		return createObject ();
 	}

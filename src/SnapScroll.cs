@@ -158,15 +158,15 @@ public class SnapScroll : Content {
         timePassed += timeDelta;
         // Linear motion over 0.18 s, and the last frame sets the exact target so rounding cannot
         // leave a gap.
-        float tempProgress = timePassed/timeOfSwap;
-        if (tempProgress >= 1f)
+        float progress = timePassed/timeOfSwap;
+        if (progress >= 1f)
         {
             content.gameObject.GetComponent<AnchoredWidget>().SetWorldPosition(targetPosition);
             moveToTarget = false;
         }
         else 
         {
-            content.gameObject.transform.GetComponent<AnchoredWidget>().SetWorldPosition((Vector3.Lerp(startPosition, targetPosition, tempProgress)));
+            content.gameObject.transform.GetComponent<AnchoredWidget>().SetWorldPosition(Vector3.Lerp(startPosition, targetPosition, progress));
         }
     }
 }
