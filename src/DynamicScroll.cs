@@ -157,10 +157,10 @@ public class DynamicScroll : Content
     }
 
     // animation
-    public void setAutoScrollValues(float speed, float distance)
+    public void setAutoScrollValues(float duration, float distance)
     {
         howFarToAutoScroll = distance;
-        time = speed;
+        time = duration;
         currentTime = 0;
         lastLerpValue = 0;
         automove = true;
