@@ -223,8 +223,8 @@ public class Tweener : MonoBehaviour
             else
             {
 
-                float x = Tween.EaseInOutCubic(currentTime / 0.5f);
-                material.color = material.color.getWithAlpha(Mathf.Lerp(startAlpha, endAlpha, x));
+                float eased = Tween.EaseInOutCubic(currentTime / 0.5f);
+                material.color = material.color.getWithAlpha(Mathf.Lerp(startAlpha, endAlpha, eased));
             }
             
         }
