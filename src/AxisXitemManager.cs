@@ -67,16 +67,16 @@ public class AxisXitemManager : DynamicItemManager {
 		// width 600 and item 180 gives ceil(3.33) = 4 items, at x = 210, 30, -150 and -330.
 		for (int i = 0; i < howManyCreate(); i++) {
 
-			DynamicItem go = CreateItem(i, initialData[i]);
+			DynamicItem item = CreateItem(i, initialData[i]);
 			if (managedItems.Count >= 1) {
-				SetLocalPositionX(go, managedItems[managedItems.Count - 1].getLocalX() - sizeOfItem);
+				SetLocalPositionX(item, managedItems[managedItems.Count - 1].getLocalX() - sizeOfItem);
 			} else {
-				SetLocalPositionX(go, getRightX() - sizeOfItem * 0.5f);
+				SetLocalPositionX(item, getRightX() - sizeOfItem * 0.5f);
 			}
-			go.GetComponent<AnchoredWidget>().Revalidate();
-			go.SetContentActive(true);
-			setItemScale(go);
-			managedItems.Add(go);
+			item.GetComponent<AnchoredWidget>().Revalidate();
+			item.SetContentActive(true);
+			setItemScale(item);
+			managedItems.Add(item);
 		}
 		
 		// These must be computed after layout because they depend on the outermost item positions.
@@ -203,9 +203,9 @@ public class AxisXitemManager : DynamicItemManager {
 
 		bool hasDoneAction = false;
 		if (distanceToCreateItemAtLeft > sizeOfItem) 
-			hasDoneAction |= RemoveAtBottom();
+			hasDoneAction |= RemoveAtLeft();
 		if (distanceToCreateItemAtRight > sizeOfItem) 
-			hasDoneAction |= RemoveAtTop();
+			hasDoneAction |= RemoveAtRight();
 
 		if (distanceToCreateItemAtLeft < 0f) 
 			hasDoneAction |= CreateAtLeft();	
@@ -216,7 +216,7 @@ public class AxisXitemManager : DynamicItemManager {
 		RemoveItems(hasDoneAction);
 	}
 
-	private bool RemoveAtBottom () {
+	private bool RemoveAtLeft () {
 		PositionInfo next = getNextLeftPosition();
 		next.index = getGoodIndex(next.index);
 
@@ -229,7 +229,7 @@ public class AxisXitemManager : DynamicItemManager {
 		return true;
 	}
 
-	private bool RemoveAtTop () {
+	private bool RemoveAtRight () {
 		PositionInfo next = getNextRightPosition();
 		next.index = getGoodIndex(next.index);
 
@@ -288,8 +288,6 @@ public class AxisXitemManager : DynamicItemManager {
 	public void MoveItem(DynamicItem item, Vector3 change){
 		
 		AddToLocalPositionX(item,change.x);		
-		bool constainTop = Utilities.ConstainTop(this.bounds, item.bounds);
-		bool constainBottom = Utilities.ConstainBottom(this.bounds, item.bounds);
 
 		setItemScale(item);
 		if(visibilityCheck(item))

@@ -51,7 +51,7 @@ public class GridLayout : MonoBehaviour
 	{
 		// With 810 usable and 300-wide cells this gives CeilToInt(2.7) = 3 columns.
 		numOfColumns = Mathf.CeilToInt((sizeOfParent.x * xMargin) / sizeOfCell.x);
-		numOfRows    = Mathf.CeilToInt((float)items.Length / (float)numOfColumns);
+		numOfRows    = Mathf.CeilToInt((float)items.Length / numOfColumns);
 
 		widget.Width  = numOfColumns * sizeOfCell.x + numOfColumns;
 		widget.Height = numOfRows    * sizeOfCell.y;
@@ -62,10 +62,10 @@ public class GridLayout : MonoBehaviour
 	
 	public void SetItemsPosition()
 	{
-		for(int a = 0; a < items.Length; a++)
+		for(int i = 0; i < items.Length; i++)
 		{
-			items[a].transform.parent = transform;
-			positionSetter(items[a], new Vector3(GetXPosition(a), GetYPosition(a), -20));
+			items[i].transform.parent = transform;
+			positionSetter(items[i], new Vector3(GetXPosition(i), GetYPosition(i), -20));
 		}
 	}
 
