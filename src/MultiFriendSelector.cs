@@ -145,7 +145,7 @@ public class MultiFriendSelector : MonoBehaviour {
 
 	bool initialized = false;
 
-	List<InvitableFriend> testTestTest()
+	List<InvitableFriend> CreateRandomFriends()
 	{
 		List<InvitableFriend> response = new List<InvitableFriend>();
 
@@ -156,18 +156,18 @@ public class MultiFriendSelector : MonoBehaviour {
 		return response;
 	}
 
-	FacebookFriendData[] ConvertDataToData(List<InvitableFriend> friendList)
+	FacebookFriendData[] ToFriendsData(List<InvitableFriend> friendList)
 	{
 		// A null list yields an empty array; every friend starts selected, matching the "select
 		// all" box set in Start.
-		FacebookFriendData[] friendsWithVarysOption = new FacebookFriendData[friendList != null? friendList.Count : 0];
+		FacebookFriendData[] friendsData = new FacebookFriendData[friendList != null? friendList.Count : 0];
 
-		for(int i = 0; i < friendsWithVarysOption.Length; i++)
+		for(int i = 0; i < friendsData.Length; i++)
 		{
-			friendsWithVarysOption[i] = new FacebookFriendData(friendList[i], true, this);
+			friendsData[i] = new FacebookFriendData(friendList[i], true, this);
 		}
 
-		return friendsWithVarysOption;
+		return friendsData;
 	}
 
 	public void Init()
@@ -180,7 +180,7 @@ public class MultiFriendSelector : MonoBehaviour {
 			});
 		}else {
 			// When not logged in, 5000 random friends are used instead of a Facebook request.
-			ProcessFacebookResponse(testTestTest());
+			ProcessFacebookResponse(CreateRandomFriends());
 		}
 	}
 
@@ -200,17 +200,17 @@ public class MultiFriendSelector : MonoBehaviour {
 				response.RemoveAll((InvitableFriend friend) => { return value.friends.Contains(friend.name); } );
 			}
 
-			allFriends = ConvertDataToData(response);
+			allFriends = ToFriendsData(response);
 
 			if(masterScroll != null)
 			{
 				currentyShownFriends = allFriends;
 				InitScrollWithData(allFriends);
 			}
-			int value2 = 0;
+			int invitedCount = 0;
 			if(value.friends != null)
 			{
-				value2 = value.friends.Count;
+				invitedCount = value.friends.Count;
 				invitedFriends = value.friends;
 			}
 			else
@@ -220,7 +220,7 @@ public class MultiFriendSelector : MonoBehaviour {
 			invitedFriends = value.friends;
 
 			// Progress total counts both the remaining and the already invited friends.
-			SetProgressValues(allFriends.Length + value2, value2);
+			SetProgressValues(allFriends.Length + invitedCount, invitedCount);
 			InitSearchBar();
 
 			inviteButton.GetComponent<PetButton>().OnClicked.Set((Chui.TouchInfo ti) => {
@@ -253,11 +253,11 @@ public class MultiFriendSelector : MonoBehaviour {
 
 				invitedFriends.AddRange(names);
 
-				foreach (FacebookFriendData a in allFriends) {
+				foreach (FacebookFriendData friend in allFriends) {
 					// Invited friends are dropped by name, so remaining friends who share a name
 					// with one are dropped as well.
-					if(!invitedFriends.Contains(a.name)) {
-						newData.Add(a);
+					if(!invitedFriends.Contains(friend.name)) {
+						newData.Add(friend);
 					}
 				}
 
