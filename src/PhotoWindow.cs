@@ -57,9 +57,9 @@ public class PhotoWindow : MonoBehaviour
 		// Sorts newest first by the parsed timestamps.
 		this.data.comments.Sort((ProfileInformationResponse.Comment bob, ProfileInformationResponse.Comment alice) => long.Parse(alice.timestamp).CompareTo(long.Parse(bob.timestamp)));
 		PetPackLayout petPackLayout = this.commentsContainer.GetComponent<PetPackLayout>();
-		foreach (ProfileInformationResponse.Comment current in this.data.comments)
+		foreach (ProfileInformationResponse.Comment comment in this.data.comments)
 		{
-			GameObject item = this.CreateAndAttachComment(current.player, current.comment, current.timestamp);
+			GameObject item = this.CreateAndAttachComment(comment.player, comment.comment, comment.timestamp);
 			petPackLayout.AddItemToLayout(item, false);
 		}
 		petPackLayout.Revalidate();
@@ -76,26 +76,26 @@ public class PhotoWindow : MonoBehaviour
 		{
 			_.endpoints.GetMultipleBasicInfo(this.data.getCommentatorsIds(), delegate(FriendsResponse response)
 			{
-				PetPackLayout component = this.commentsContainer.GetComponent<PetPackLayout>();
+				PetPackLayout layout = this.commentsContainer.GetComponent<PetPackLayout>();
 				// Starts at index 1, so the item at slot 0 of the layout gets no player;
 				// response.friends[i - 1] assumes the response lists commentators in the same
 				// order as the sorted comments.
-				for (int i = 1; i < component.itemsToPack.Count; i++)
+				for (int i = 1; i < layout.itemsToPack.Count; i++)
 				{
-					component.itemsToPack[i].GetComponent<CommentScrollElement>().SetPlayer(response.friends[i - 1]);
+					layout.itemsToPack[i].GetComponent<CommentScrollElement>().SetPlayer(response.friends[i - 1]);
 				}
 			});
 		}
 	}
 	private GameObject CreateAndAttachComment(string playerId, string commentText, string timestamp)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(this.commentPrefab) as GameObject;
-		gameObject.transform.position = Vector3.zero;
-		gameObject.GetComponent<CommentScrollElement>().Init(playerId, commentText, timestamp, string.Empty);
-		gameObject.transform.parent = this.commentsContainer.transform;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.name = "Com" + timestamp;
-		return gameObject;
+		GameObject commentObject = UnityEngine.Object.Instantiate(this.commentPrefab) as GameObject;
+		commentObject.transform.position = Vector3.zero;
+		commentObject.GetComponent<CommentScrollElement>().Init(playerId, commentText, timestamp, string.Empty);
+		commentObject.transform.parent = this.commentsContainer.transform;
+		commentObject.transform.localScale = Vector3.one;
+		commentObject.name = "Com" + timestamp;
+		return commentObject;
 	}
 	private void InitButtons()
 	{
@@ -154,8 +154,8 @@ public class PhotoWindow : MonoBehaviour
 	}
 	private void OpenCommentInput()
 	{
-		CommentInput component = _.windowManager.OpenWindow(_.WindowsCatalogue.commentInput).GetComponent<CommentInput>();
-		component.Init(this.data.id);
+		CommentInput commentInput = _.windowManager.OpenWindow(_.WindowsCatalogue.commentInput).GetComponent<CommentInput>();
+		commentInput.Init(this.data.id);
 	}
 	/// <summary>
 	/// Photo active moves the container back by its top offset; comments active moves it up by a
@@ -203,20 +203,20 @@ public class PhotoWindow : MonoBehaviour
 	}
 	public void InformAboutComment(string playerId, string commentText, string timestamp)
 	{
-		GameObject gameObject = this.CreateAndAttachComment(playerId, commentText, timestamp);
-		gameObject.GetComponent<CommentScrollElement>().SetPlayer(new Friend(_.player.id, _.player.playerData.name, _.player.playerData.stars.ToString(), "me"));
+		GameObject commentObject = this.CreateAndAttachComment(playerId, commentText, timestamp);
+		commentObject.GetComponent<CommentScrollElement>().SetPlayer(new Friend(_.player.id, _.player.playerData.name, _.player.playerData.stars.ToString(), "me"));
 		// Inserting at index 1 puts the new comment first among the comments, matching the
 		// newest-first order and leaving slot 0 untouched.
-		this.commentsContainer.GetComponent<PetPackLayout>().InsertItemToLayout(gameObject, 1, true);
+		this.commentsContainer.GetComponent<PetPackLayout>().InsertItemToLayout(commentObject, 1, true);
 		ProfileInformationResponse.Comment comment = new ProfileInformationResponse.Comment(playerId, commentText, timestamp);
 		if (this.data != null)
 		{
 			// A creation that is not in the last loaded profile's creationHistory (another profile
 			// opened since, e.g. from the likers list) takes the comment in its own list.
-			ProfileInformationResponse.CreationData data = UserProfile.profileData.creationHistory.Find((ProfileInformationResponse.CreationData creationData) => creationData.id == this.data.id);
-			if (data != null)
+			ProfileInformationResponse.CreationData profileCreation = UserProfile.profileData.creationHistory.Find((ProfileInformationResponse.CreationData creationData) => creationData.id == this.data.id);
+			if (profileCreation != null)
 			{
-				data.AddComment(comment);
+				profileCreation.AddComment(comment);
 			}
 			else
 			{
