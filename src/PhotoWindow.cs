@@ -39,7 +39,7 @@ public class PhotoWindow : MonoBehaviour
 		this.commentCounter.text = this.data.commentCounter.ToString();
 		// Compares ids as int, parsing the photo's playerId string; a non-numeric playerId throws
 		// here.
-		this.isItMine = ((int)_.player.id == int.Parse(this.data.playerId));
+		this.isItMine = (_.player.id == int.Parse(this.data.playerId));
 		// Like button shows only when the viewer has not liked yet and the photo is not their own.
 		this.likeButtonButton.gameObject.SetActive(!this.data.likers.Contains(_.player.id.ToString()) && !this.isItMine);
 		this.CreateCommentsItems();
@@ -67,7 +67,7 @@ public class PhotoWindow : MonoBehaviour
 	}
 	void OpenLikersList()
 	{
-		_.windowManager.OpenWindow(_.WindowsCatalogue.likersList).GetComponent<LikeList>().Init(this.data.id, true, (int)_.player.id);
+		_.windowManager.OpenWindow(_.WindowsCatalogue.likersList).GetComponent<LikeList>().Init(this.data.id, true, _.player.id);
 	}
 
 	private void AskForCommentators()
@@ -89,7 +89,7 @@ public class PhotoWindow : MonoBehaviour
 	}
 	private GameObject CreateAndAttachComment(string playerId, string commentText, string timestamp)
 	{
-		GameObject commentObject = UnityEngine.Object.Instantiate(this.commentPrefab) as GameObject;
+		GameObject commentObject = UnityEngine.Object.Instantiate(this.commentPrefab);
 		commentObject.transform.position = Vector3.zero;
 		commentObject.GetComponent<CommentScrollElement>().Init(playerId, commentText, timestamp, string.Empty);
 		commentObject.transform.parent = this.commentsContainer.transform;

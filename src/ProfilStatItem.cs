@@ -31,8 +31,8 @@ public class ProfilStatItem : MonoBehaviour
 		{
 			return;
 		}
-		float width = (float)texture.width;
-		float height = (float)texture.height;
+		float width = texture.width;
+		float height = texture.height;
 		// For a 64 by 32 texture the aspect is 2.
 		float fixedAspect = width / height;
 		this.icon.GetComponent<Chui.AnchoredWidget>().fixedAspect = fixedAspect;

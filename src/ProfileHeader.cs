@@ -104,7 +104,7 @@ public class ProfileHeader : MonoBehaviour
 		{
 			// Own profile loads the picture through the login; others need an fbId, otherwise the
 			// avatar is left as is.
-			if ((int)this.profileInformation.playerData.id == (int)_.player.id)
+			if (this.profileInformation.playerData.id == _.player.id)
 			{
 				_.fb.LoadMyPicture(delegate(Texture texture)
 				{
@@ -121,7 +121,7 @@ public class ProfileHeader : MonoBehaviour
 	{
 		// Uses the id given to Init, not the one from the response; false marks a profile list
 		// rather than a creation.
-		_.windowManager.OpenWindow(_.WindowsCatalogue.likersList).GetComponent<LikeList>().Init(this.playerId.ToString(), false, (int)_.player.id);
+		_.windowManager.OpenWindow(_.WindowsCatalogue.likersList).GetComponent<LikeList>().Init(this.playerId.ToString(), false, _.player.id);
 	}
 	private void SetPetsValues(string value)
 	{
@@ -132,7 +132,7 @@ public class ProfileHeader : MonoBehaviour
 		this.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>().Init(this.statsItemTextures[1], value);
 		// The friends tile stays clickable even in placeholder state; OpenFriendsList does nothing
 		// then, as profileInformation is still null.
-		this.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>().SetButtonAction(new System.Action(this.OpenFriendsList));
+		this.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>().SetButtonAction(this.OpenFriendsList);
 	}
 	private void SetRankingValues(string value)
 	{
@@ -154,7 +154,7 @@ public class ProfileHeader : MonoBehaviour
 	{
 		// Only the viewer's own profile opens the friends list; the profile closes first so the
 		// list replaces it.
-		if (null != this.profileInformation && (int)this.profileInformation.playerData.id == (int)_.player.playerData.id)
+		if (null != this.profileInformation && this.profileInformation.playerData.id == _.player.playerData.id)
 		{
 			this.CloseMe();
 			FriendsList component = _.windowManager.OpenWindow(_.WindowsCatalogue.friendsList).GetComponent<FriendsList>();
