@@ -22,9 +22,9 @@ public class ProfilStatItem : MonoBehaviour
 	}
 	private void setTexture(Texture texture)
 	{
-		Renderer component = this.icon.GetComponent<Renderer>();
-		component.material.mainTexture = texture;
-		this.icon.material = component.material;
+		Renderer iconRenderer = this.icon.GetComponent<Renderer>();
+		iconRenderer.material.mainTexture = texture;
+		this.icon.material = iconRenderer.material;
 		// The material keeps a null texture, but aspect stays unchanged since width over height
 		// needs a texture.
 		if (null == texture)

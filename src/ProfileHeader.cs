@@ -43,8 +43,7 @@ public class ProfileHeader : MonoBehaviour
 			_.endpoints.LikeProfile(this.playerData.id.ToString());
 			this.likeButton.SetActive(false);
 			// Counts the new like on top of the server list; with no list yet it shows 1.
-			string text = (null == this.profileInformation.profileLikes) ? "1" : (this.profileInformation.profileLikes.Count + 1).ToString();
-			this.petLikesCounter.text = text;
+			this.petLikesCounter.text = (null == this.profileInformation.profileLikes) ? "1" : (this.profileInformation.profileLikes.Count + 1).ToString();
 			return true;
 		});
 		Chui.Util.GetEventHandlers(this.openLikeListButton).onClicked.Set(delegate(Chui.TouchInfo d)
@@ -83,8 +82,7 @@ public class ProfileHeader : MonoBehaviour
 		this.playerName.text = profileInformationResponse.name;
 		this.playerScoreText.text = string.Format("[icon:paw] {0}", profileInformationResponse.paws);
 		this.SetAvatar();
-		string text = (null == profileInformationResponse.profileLikes) ? "0" : profileInformationResponse.profileLikes.Count.ToString();
-		this.petLikesCounter.text = text;
+		this.petLikesCounter.text = (null == profileInformationResponse.profileLikes) ? "0" : profileInformationResponse.profileLikes.Count.ToString();
 		// playerData reads profileInformation, so this must follow the assignment at the top.
 		this.SetPetsValues(this.playerData.getAllPetsEver().Count.ToString());
 		this.SetItemsValues(this.playerData.sharedItems.Count.ToString());
@@ -157,10 +155,10 @@ public class ProfileHeader : MonoBehaviour
 		if (null != this.profileInformation && this.profileInformation.playerData.id == _.player.playerData.id)
 		{
 			this.CloseMe();
-			FriendsList component = _.windowManager.OpenWindow(_.WindowsCatalogue.friendsList).GetComponent<FriendsList>();
-			if (null != component)
+			FriendsList friendsList = _.windowManager.OpenWindow(_.WindowsCatalogue.friendsList).GetComponent<FriendsList>();
+			if (null != friendsList)
 			{
-				component.Init(this.profileInformation.playerData.id);
+				friendsList.Init(this.profileInformation.playerData.id);
 			}
 		}
 	}
