@@ -29,8 +29,7 @@ public class JoinBeautyContestWindow : MonoBehaviour
             return true;
         });
 		
-        var s = scrollPanel.GetComponent<Chui.Scroll>();
-        var dl = scrollPanel.GetComponent<Chui.DragListener>();
+        var panelScroll = scrollPanel.GetComponent<Chui.Scroll>();
 		
 		@_.endpoints.GetBeautyContestTopic((topicResponse) =>
 		{
@@ -72,9 +71,9 @@ public class JoinBeautyContestWindow : MonoBehaviour
                 }
                 
                 var widgets = contest.GetComponentsInChildren<AnchoredWidget>();
-                foreach(AnchoredWidget aw in widgets)
+                foreach(AnchoredWidget widget in widgets)
                 {
-                    aw.Revalidate();
+                    widget.Revalidate();
 				}
             }
 
@@ -89,7 +88,7 @@ public class JoinBeautyContestWindow : MonoBehaviour
             }
 
             var contentWidget = content.GetComponent<AnchoredWidget>();
-            contentWidget.Height = Mathf.Max(height, s.GetComponent<AnchoredWidget>().Height);
+            contentWidget.Height = Mathf.Max(height, panelScroll.GetComponent<AnchoredWidget>().Height);
             contentWidget.Revalidate();
 
             // Added inside the response callback, so the info button does nothing until topics
@@ -139,9 +138,9 @@ public class JoinBeautyContestWindow : MonoBehaviour
 			}
 			else
 			{
-				var modalPopupPrefab = @_.windowManager.OpenWindow(@_.WindowsCatalogue.modalPopup);
-				var modlPopup = modalPopupPrefab.GetComponent<ModalPopup>();
-				modlPopup.Init(@_.lockit.Get("join_bc_requirements_not_met", @_.language), null);
+				var modalPopupWindow = @_.windowManager.OpenWindow(@_.WindowsCatalogue.modalPopup);
+				var modalPopup = modalPopupWindow.GetComponent<ModalPopup>();
+				modalPopup.Init(@_.lockit.Get("join_bc_requirements_not_met", @_.language), null);
 				} 
 				return true;
 			});
