@@ -118,26 +118,26 @@ public class BeautyContestWindow : MonoBehaviour
 
     void ScaleIn(GameObject g)
     {
-        var sts = g.GetComponents<ScaleTween>();
-        foreach(ScaleTween st in sts)
+        var tweens = g.GetComponents<ScaleTween>();
+        foreach(ScaleTween tween in tweens)
         {
-            if (st.id == "in")
+            if (tween.id == "in")
             {
-                st.enabled = true;
-                st.Reset();
+                tween.enabled = true;
+                tween.Reset();
             }
         }
     }
 
     void ScaleOut(GameObject g)
     {
-        var sts = g.GetComponents<ScaleTween>();
-        foreach (ScaleTween st in sts)
+        var tweens = g.GetComponents<ScaleTween>();
+        foreach (ScaleTween tween in tweens)
         {
-            if (st.id == "out")
+            if (tween.id == "out")
             {
-                st.enabled = true;
-                st.Reset();
+                tween.enabled = true;
+                tween.Reset();
             }
         }
     }
@@ -172,15 +172,15 @@ public class BeautyContestWindow : MonoBehaviour
         var pet2 = bc.pairs[currentPair].pet2;
         zoom1.SetClickListener(delegate(TouchInfo d)
         {
-            var go = @_.windowManager.OpenWindow(@_.WindowsCatalogue.visitFriendWindow);
-            var vfw = go.GetComponent<VisitFriendWindow>();
-            vfw.Init(pet1.id, pet1.name, pet1.pet.pet, pet1.pet.clothes, false);
+            var window = @_.windowManager.OpenWindow(@_.WindowsCatalogue.visitFriendWindow);
+            var visitWindow = window.GetComponent<VisitFriendWindow>();
+            visitWindow.Init(pet1.id, pet1.name, pet1.pet.pet, pet1.pet.clothes, false);
         });
         zoom2.SetClickListener(delegate (TouchInfo d)
         {
-            var go = @_.windowManager.OpenWindow(@_.WindowsCatalogue.visitFriendWindow);
-            var vfw = go.GetComponent<VisitFriendWindow>();
-            vfw.Init(pet2.id, pet2.name, pet2.pet.pet, pet2.pet.clothes, false);
+            var window = @_.windowManager.OpenWindow(@_.WindowsCatalogue.visitFriendWindow);
+            var visitWindow = window.GetComponent<VisitFriendWindow>();
+            visitWindow.Init(pet2.id, pet2.name, pet2.pet.pet, pet2.pet.clothes, false);
         });
     }
 
@@ -258,8 +258,8 @@ public class BeautyContestWindow : MonoBehaviour
             next.GetComponent<Button>().SetEnabled(false);
             // The reward shown is computed locally from the player's level, not taken from the
             // server response.
-            @_.endpoints.JudgeBeautyContest(scores, pd => {
-                @_.UpdatePlayerData(pd, true);
+            @_.endpoints.JudgeBeautyContest(scores, playerData => {
+                @_.UpdatePlayerData(playerData, true);
                 @_.windowManager.cloudTransition.MakeSimpleCloudTransitions(() =>
                 {
                     @_.windowManager.CloseWindow(gameObject);
@@ -279,14 +279,14 @@ public class BeautyContestWindow : MonoBehaviour
                         {
                             @_.audioManager.playTrack("pet_ingame_music_final");
                             @_.windowManager.CloseWindow(rewardPopup.gameObject);
-                            var go = @_.windowManager.OpenWindow(@_.WindowsCatalogue.closetWindow);
-                            var closet = go.GetComponent<Closet>();
+                            var closetWindow = @_.windowManager.OpenWindow(@_.WindowsCatalogue.closetWindow);
+                            var closet = closetWindow.GetComponent<Closet>();
                             closet.InitWithMyPets(null);
                             @_.windowManager.CloseWindow(@_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow));
                         });
                     });
                 });
-            });;
+            });
         }
     }
 
