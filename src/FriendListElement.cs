@@ -49,8 +49,8 @@ public class FriendListElement : MonoBehaviour {
 
     private void OpenUserProfile() {
 
-        var up = _.windowManager.OpenWindow(_.WindowsCatalogue.userProfile).GetComponent<UserProfile>();
-        up.Init(this.friendData.playerId, string.Empty, CommentScrollElement.Type.ProfileLike);
+        var profile = _.windowManager.OpenWindow(_.WindowsCatalogue.userProfile).GetComponent<UserProfile>();
+        profile.Init(this.friendData.playerId, string.Empty, CommentScrollElement.Type.ProfileLike);
         // Called after opening the profile window, so the blend layer is placed for the newly
         // opened window.
         _.windowManager.RepositionBlende();
@@ -125,9 +125,9 @@ public class FriendListElement : MonoBehaviour {
 
         public override void setOnGameObject(GameObject toSet)
         {
-            FriendListElement ul = toSet.GetComponent<FriendListElement>();
-            if (ul != null) {
-                ul.Init(this);
+            FriendListElement element = toSet.GetComponent<FriendListElement>();
+            if (element != null) {
+                element.Init(this);
             }
         }
 

@@ -61,20 +61,20 @@ public class FriendsList : MonoBehaviour {
     }
     private void OpenUserProfile() {
       
-        var up = _.windowManager.OpenWindow(_.WindowsCatalogue.userProfile).GetComponent<UserProfile>();
-        up.Init(openedBy, string.Empty, CommentScrollElement.Type.ProfileLike);
+        var profile = _.windowManager.OpenWindow(_.WindowsCatalogue.userProfile).GetComponent<UserProfile>();
+        profile.Init(openedBy, string.Empty, CommentScrollElement.Type.ProfileLike);
     }
     FriendListElement.Data[] processFriendsResponse(List<Friend> friends) {
-        var fileredFriends = new List<FriendListElement.Data>();
+        var friendsData = new List<FriendListElement.Data>();
         foreach (var friend in friends) {
-            fileredFriends.Add(new FriendListElement.Data(friend));
+            friendsData.Add(new FriendListElement.Data(friend));
         }
         // Descending by paws; for example 40 and 15 give 15 - 40 = -25, so the friend with 40
         // comes first.
-        fileredFriends.Sort((bob, alice) => {
+        friendsData.Sort((bob, alice) => {
             return alice.pawsCount - bob.pawsCount;
         });
-        return fileredFriends.ToArray();
+        return friendsData.ToArray();
     }
 
     void OpenInviter() {

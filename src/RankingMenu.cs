@@ -50,12 +50,12 @@ public class RankingMenu : MonoBehaviour
         }
         if (!meListed)
         {
-            PlayerData pd = _.player.playerData;
+            PlayerData playerData = _.player.playerData;
             players.Add(new RankingPlayer
             {
-                id = pd.id.ToString(),
-                name = pd.name,
-                points = pd.stars.ToString(),
+                id = playerData.id.ToString(),
+                name = playerData.name,
+                points = playerData.stars.ToString(),
                 facebookId = _.fb.IsLoggedIn ? "me" : null,
                 pet = _.player.Pet,
                 clothes = _.player.CurrentClothes

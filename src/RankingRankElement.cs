@@ -25,10 +25,10 @@ public class RankingRankElement : ProfileElement
 
         public override void setOnGameObject(GameObject toSet)
         {
-            OldRankElement rankE = toSet.GetComponent<OldRankElement>();
-            if (rankE != null)
+            OldRankElement rankElement = toSet.GetComponent<OldRankElement>();
+            if (rankElement != null)
             {
-                rankE.Init(points, rank, date);
+                rankElement.Init(points, rank, date);
             }
         }
 
