@@ -75,17 +75,17 @@ public class BestPhotoElement : ProfileElement
 	/// Finds the photo with id.
 	/// </summary>
 	/// <returns>The photo with identifier.</returns>
-	/// <param name="creationData">Creation data.</param>
-	public SinglePhotoElement findPhotoWithId(string creationData)
+	/// <param name="creationId">Creation identifier.</param>
+	public SinglePhotoElement findPhotoWithId(string creationId)
 	{
 		// Returns the first item with that creation id, or null; every managed item is expected to
 		// hold a SinglePhotoElement.
 		foreach(DynamicItem item in slotsManager.itemManager.managedItems)
 		{
-			SinglePhotoElement spe = item.GetComponentInChildren<SinglePhotoElement>();
-			if(spe.GetCreationId() == creationData)
+			SinglePhotoElement photoElement = item.GetComponentInChildren<SinglePhotoElement>();
+			if(photoElement.GetCreationId() == creationId)
 			{
-				return spe;
+				return photoElement;
 			}
 		}
 
@@ -204,11 +204,11 @@ public class BestPhotoElement : ProfileElement
 
 		public override void setOnGameObject (GameObject toSet)
 		{
-			SinglePhotoElement Sphoto;
+			SinglePhotoElement photoElement;
 			// Objects without a SinglePhotoElement are left untouched.
-			if((Sphoto = toSet.GetComponent<SinglePhotoElement>()) != null)
+			if((photoElement = toSet.GetComponent<SinglePhotoElement>()) != null)
 			{
-				Sphoto.Init(this);
+				photoElement.Init(this);
 			}
 		}
 
