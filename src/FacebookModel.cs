@@ -73,9 +73,9 @@ public class InvitableFriendResponse {
 	{
 		// MiniJSON returns null for unparsable text, which then fails on the indexer.
 		Dictionary<string, object> response = (Dictionary<string, object>)MiniJSON.Json.Deserialize(rawData);
-		List<object> charms = (List<object>)response["data"];
+		List<object> friendObjects = (List<object>)response["data"];
 		//convert all members from the array to InvitibleFriend objects
-		data = charms.ConvertAll<InvitableFriend>((obj => {
+		data = friendObjects.ConvertAll<InvitableFriend>((obj => {
 			return new InvitableFriend(obj);
 		}));
 

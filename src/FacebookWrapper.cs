@@ -85,16 +85,16 @@ public class FacebookWrapper
     public void ConnectAccount(Action callback) {
         Login((LoginResult res) => {
             if (res.isLoggedIn && res.arePermissionsGranted) {
-                _.endpoints.ConnectAccount(AccessToken, (ConnectAccountResponse car) => {
-                    if (car.reload) {
+                _.endpoints.ConnectAccount(AccessToken, (ConnectAccountResponse response) => {
+                    if (response.reload) {
                         _.windowManager.CloseAllWindows();
                         _.windowManager.cloudTransition.ShowClouds();
                         _.initializer.FacebookLogin();
                         return;
                     }
                     _.SetAccountType(AccountType.FACEBOOK);
-                    _.cookies = new Cookies(car.authId);
-                    _.UpdatePlayerData(car.playerData);
+                    _.cookies = new Cookies(response.authId);
+                    _.UpdatePlayerData(response.playerData);
                     if (callback != null) callback();
                 });
             }
