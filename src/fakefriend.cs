@@ -12,10 +12,10 @@ public class fakefriend
     {
     }
 
-    public fakefriend(string name, int starts, string pet, ClothesModel clothes)
+    public fakefriend(string name, int stars, string pet, ClothesModel clothes)
     {
         this.name = name;
-        stars = starts;
+        this.stars = stars;
         this.pet = pet;
         // Stores a clone so later edits to the caller's clothes do not change this friend.
         this.clothes = clothes.Clone();
