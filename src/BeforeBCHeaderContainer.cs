@@ -41,16 +41,16 @@ public class BeforeBCHeaderContainer : MonoBehaviour
     /// </summary>
     public void Init(int modelId)
     {
-        BeautyContestModel.Contest bc = _.gameModel.beautycontest.GetContestByModelId(modelId);
+        BeautyContestModel.Contest contest = _.gameModel.beautycontest.GetContestByModelId(modelId);
         nameToRequierment = new Dictionary<string, GameObject>();
-        bcTitle.text = _.lockit.Get(bc.topic);
+        bcTitle.text = _.lockit.Get(contest.topic);
 
         //set requierments
-        fillReqList(bc.getRequirements());
+        fillReqList(contest.getRequirements());
 
         // Hide every widget first so slots left over from a contest with more requirements do not
         // stay visible.
-        Array.ForEach(requirements, (gmObj) => { gmObj.SetActive(false); });
+        Array.ForEach(requirements, (requirement) => { requirement.SetActive(false); });
 
         int i = 0;
         foreach (var req in reqList)
@@ -138,9 +138,9 @@ public class BeforeBCHeaderContainer : MonoBehaviour
         //update values
         Array.ForEach(requirements, (req) =>
            {
-               var r = req.GetComponentInChildren<BCRequierment>(true);
-               if (r != null)
-                   r.clearValues();
+               var requirement = req.GetComponentInChildren<BCRequierment>(true);
+               if (requirement != null)
+                   requirement.clearValues();
                else
                    Debug.LogError("bc req");
            });
@@ -197,12 +197,12 @@ public class BeforeBCHeaderContainer : MonoBehaviour
     void openBCContestList()
     {
 
-        JoinBeautyContestWindow joinBCW = _.windowManager.OpenWindow(_.WindowsCatalogue.joinBeautyContestWindow).GetComponent<JoinBeautyContestWindow>();
+        JoinBeautyContestWindow joinWindow = _.windowManager.OpenWindow(_.WindowsCatalogue.joinBeautyContestWindow).GetComponent<JoinBeautyContestWindow>();
         Closet closet = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.closetWindow).GetComponent<Closet>();
         // The closet GUI is hidden while the contest list is open and shown again on both the pick
         // and close callbacks.
         closet.SetGUI(false);
-        joinBCW.Init(closet.getCurrentPetName(), _.player.playerData.getClothesOfPet(closet.getCurrentPetName()), (res) =>
+        joinWindow.Init(closet.getCurrentPetName(), _.player.playerData.getClothesOfPet(closet.getCurrentPetName()), (res) =>
         {
             if (res.joined)
             {

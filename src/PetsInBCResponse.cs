@@ -28,9 +28,9 @@ public class PetsInBCResponse
 	public List<string> GetPetsNames()
 	{
 		var retVal = new List<string>();
-		foreach(var c in pets)
+		foreach(var contestant in pets)
 		{
-			retVal.Add(c.pet);
+			retVal.Add(contestant.pet);
 		}
 		return retVal;
 	}
@@ -41,10 +41,10 @@ public class PetsInBCResponse
 	public int GetLowestTime()
 	{
 		var retVal = int.MaxValue;
-		foreach(var c in pets)
+		foreach(var contestant in pets)
 		{
-			if(c.timeLeft < retVal)
-				retVal = c.timeLeft;
+			if(contestant.timeLeft < retVal)
+				retVal = contestant.timeLeft;
 		}
 		return retVal;
 	}
@@ -53,10 +53,10 @@ public class PetsInBCResponse
 	/// </summary>
 	public Contestant GetContest(string name)
 	{
-		foreach(var c in pets)
+		foreach(var contestant in pets)
 		{
-			if(c.pet == name)
-				return c;
+			if(contestant.pet == name)
+				return contestant;
 		}
 		return null;
 	}
