@@ -8,12 +8,12 @@ public class InviteOtherWaysPopup : MonoBehaviour {
 	void Start () {
 		quitButton.OnClicked.Set(ti =>
 			{
-				// The invite button logs a stat and opens the platform's invite flow.
 				_.windowManager.CloseWindow(this);
 				return true;
 			});
 		inviteButton.OnClicked.Set(ti =>
 			{
+				// The invite button logs a stat and opens the platform's invite flow.
 				 _.endpoints.SendStat("inviteOtherFbConnectPopup");
 				_.Android.SendInvite();
 				return true;
