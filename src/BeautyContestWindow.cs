@@ -300,13 +300,13 @@ public class BeautyContestWindow : MonoBehaviour
 
     void InitPet(BeautyContestResponse.Contestant contestant, GameObject pet, GameObject islandBase, GameObject island, int layer)
     {
-        GameObject prefab = GameObject.Instantiate(@_.pets.getPrefab(contestant.pet.pet));
-        prefab.transform.SetParent(pet.transform, false);
-        PetInfo petInfo = prefab.GetComponent<PetInfo>();
+        GameObject petObject = GameObject.Instantiate(@_.pets.getPrefab(contestant.pet.pet));
+        petObject.transform.SetParent(pet.transform, false);
+        PetInfo petInfo = petObject.GetComponent<PetInfo>();
 
-        GameObject prefabIslandBase = GameObject.Instantiate(petInfo.ClothesDescription.islandBasePrefab);
-        prefabIslandBase.transform.SetParent(islandBase.transform, false);
-        prefabIslandBase.transform.localPosition = Vector3.zero;
+        GameObject islandBaseObject = GameObject.Instantiate(petInfo.ClothesDescription.islandBasePrefab);
+        islandBaseObject.transform.SetParent(islandBase.transform, false);
+        islandBaseObject.transform.localPosition = Vector3.zero;
 
         UpdateClothes(petInfo, contestant.pet.clothes, island, islandBase);
 
