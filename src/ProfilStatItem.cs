@@ -22,17 +22,17 @@ public class ProfilStatItem : MonoBehaviour
 	}
 	private void setTexture(Texture texture)
 	{
-		Renderer component = this.icon.GetComponent<Renderer>();
-		component.material.mainTexture = texture;
-		this.icon.material = component.material;
+		Renderer iconRenderer = this.icon.GetComponent<Renderer>();
+		iconRenderer.material.mainTexture = texture;
+		this.icon.material = iconRenderer.material;
 		// The material keeps a null texture, but aspect stays unchanged since width over height
 		// needs a texture.
 		if (null == texture)
 		{
 			return;
 		}
-		float width = (float)texture.width;
-		float height = (float)texture.height;
+		float width = texture.width;
+		float height = texture.height;
 		// For a 64 by 32 texture the aspect is 2.
 		float fixedAspect = width / height;
 		this.icon.GetComponent<Chui.AnchoredWidget>().fixedAspect = fixedAspect;

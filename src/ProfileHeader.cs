@@ -43,8 +43,7 @@ public class ProfileHeader : MonoBehaviour
 			_.endpoints.LikeProfile(this.playerData.id.ToString());
 			this.likeButton.SetActive(false);
 			// Counts the new like on top of the server list; with no list yet it shows 1.
-			string text = (null == this.profileInformation.profileLikes) ? "1" : (this.profileInformation.profileLikes.Count + 1).ToString();
-			this.petLikesCounter.text = text;
+			this.petLikesCounter.text = (null == this.profileInformation.profileLikes) ? "1" : (this.profileInformation.profileLikes.Count + 1).ToString();
 			return true;
 		});
 		Chui.Util.GetEventHandlers(this.openLikeListButton).onClicked.Set(delegate(Chui.TouchInfo d)
@@ -83,8 +82,7 @@ public class ProfileHeader : MonoBehaviour
 		this.playerName.text = profileInformationResponse.name;
 		this.playerScoreText.text = string.Format("[icon:paw] {0}", profileInformationResponse.paws);
 		this.SetAvatar();
-		string text = (null == profileInformationResponse.profileLikes) ? "0" : profileInformationResponse.profileLikes.Count.ToString();
-		this.petLikesCounter.text = text;
+		this.petLikesCounter.text = (null == profileInformationResponse.profileLikes) ? "0" : profileInformationResponse.profileLikes.Count.ToString();
 		// playerData reads profileInformation, so this must follow the assignment at the top.
 		this.SetPetsValues(this.playerData.getAllPetsEver().Count.ToString());
 		this.SetItemsValues(this.playerData.sharedItems.Count.ToString());
@@ -104,7 +102,7 @@ public class ProfileHeader : MonoBehaviour
 		{
 			// Own profile loads the picture through the login; others need an fbId, otherwise the
 			// avatar is left as is.
-			if ((int)this.profileInformation.playerData.id == (int)_.player.id)
+			if (this.profileInformation.playerData.id == _.player.id)
 			{
 				_.fb.LoadMyPicture(delegate(Texture texture)
 				{
@@ -121,7 +119,7 @@ public class ProfileHeader : MonoBehaviour
 	{
 		// Uses the id given to Init, not the one from the response; false marks a profile list
 		// rather than a creation.
-		_.windowManager.OpenWindow(_.WindowsCatalogue.likersList).GetComponent<LikeList>().Init(this.playerId.ToString(), false, (int)_.player.id);
+		_.windowManager.OpenWindow(_.WindowsCatalogue.likersList).GetComponent<LikeList>().Init(this.playerId.ToString(), false, _.player.id);
 	}
 	private void SetPetsValues(string value)
 	{
@@ -132,7 +130,7 @@ public class ProfileHeader : MonoBehaviour
 		this.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>().Init(this.statsItemTextures[1], value);
 		// The friends tile stays clickable even in placeholder state; OpenFriendsList does nothing
 		// then, as profileInformation is still null.
-		this.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>().SetButtonAction(new System.Action(this.OpenFriendsList));
+		this.statsItemsInjectors[1].GetComponentInChildren<ProfilStatItem>().SetButtonAction(this.OpenFriendsList);
 	}
 	private void SetRankingValues(string value)
 	{
@@ -154,13 +152,13 @@ public class ProfileHeader : MonoBehaviour
 	{
 		// Only the viewer's own profile opens the friends list; the profile closes first so the
 		// list replaces it.
-		if (null != this.profileInformation && (int)this.profileInformation.playerData.id == (int)_.player.playerData.id)
+		if (null != this.profileInformation && this.profileInformation.playerData.id == _.player.playerData.id)
 		{
 			this.CloseMe();
-			FriendsList component = _.windowManager.OpenWindow(_.WindowsCatalogue.friendsList).GetComponent<FriendsList>();
-			if (null != component)
+			FriendsList friendsList = _.windowManager.OpenWindow(_.WindowsCatalogue.friendsList).GetComponent<FriendsList>();
+			if (null != friendsList)
 			{
-				component.Init(this.profileInformation.playerData.id);
+				friendsList.Init(this.profileInformation.playerData.id);
 			}
 		}
 	}
