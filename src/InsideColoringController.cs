@@ -59,7 +59,7 @@ public class InsideColoringController : MonoBehaviour
             Destroy(particlesFxUpInstance);
 
         }
-        particlesFxUpInstance = Instantiate(particlesFxUp) as GameObject;
+        particlesFxUpInstance = Instantiate(particlesFxUp);
         particlesFxUpInstance.transform.SetParent(transform);
         particlesFxUpInstance.transform.localPosition = Vector3.zero;
         particlesFxUpInstance.AddComponent<DestroyMe>().Init(1f);

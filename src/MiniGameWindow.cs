@@ -347,7 +347,7 @@ public class MiniGameWindow : MonoBehaviour
         @_.player.playerData = pd;
 
         @_.petPrefab = @_.pets.getPrefab(@_.player.playerData.pet);
-        GameObject petInstanceTemp = (GameObject)GameObject.Instantiate(@_.petPrefab);
+        GameObject petInstanceTemp = GameObject.Instantiate(@_.petPrefab);
         @_.petInstance = petInstanceTemp;
         petInstanceTemp.transform.SetParent(petIslandContainer.pet.transform, false);
         petInstanceTemp.transform.localRotation = @_.petPrefab.transform.rotation;
@@ -806,7 +806,7 @@ public class MiniGameWindow : MonoBehaviour
 
     void ShowTrail(Spline spline, System.Action callback = null)
     {
-        GameObject trailEffect = (GameObject) GameObject.Instantiate(spline.trailPrefab);
+        GameObject trailEffect = GameObject.Instantiate(spline.trailPrefab);
         trailEffect.transform.SetParent(splines.transform, false);
 
         BezierController bc = trailEffect.GetComponent<BezierController>();

@@ -63,7 +63,7 @@ public class PartyWindow : MonoBehaviour {
 	}
 
 	void CreateMinigame() {
-		minigameInstance = Instantiate(minigameToCreate) as GameObject;
+		minigameInstance = Instantiate(minigameToCreate);
 		minigameInstance.transform.parent = transform;
 		minigameInstance.transform.localScale = Vector3.one;
 		minigameInstance.GetComponent<MusicMiniGame>().InitMinigame((musicGameScore) => EndParty(musicGameScore));
@@ -228,7 +228,7 @@ public class PartyWindow : MonoBehaviour {
 
 	GameObject createPet(string petName, ClothesModel clothes) {
 		GameObject originPetObject = @_.pets.getPrefab(petName);
-		GameObject petIns = Instantiate(originPetObject) as GameObject;
+		GameObject petIns = Instantiate(originPetObject);
 		petIns.transform.SetParent(pet.transform, false);
 
 		petIns.transform.localRotation = originPetObject.transform.rotation;

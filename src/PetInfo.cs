@@ -219,7 +219,7 @@ public class PetInfo : MonoBehaviour {
 
 		if (prefab != null) 
 		{
-			GameObject instance = (GameObject)Instantiate(prefab);
+			GameObject instance = Instantiate(prefab);
 			instance.transform.SetParent(thingy.transform, false);
 			instance.layer = LayerMask.NameToLayer("MiniGame");
 			return instance;
@@ -305,7 +305,7 @@ public class PetInfo : MonoBehaviour {
 	private Material[] ChangeClothesShader(Texture dissolveTexture, float startValue, 
 		UpgradeShop.PetUpgrades partToAnimate) {
 		PetSkinnedMeshContainer container = clothes.GetComponent<PetSkinnedMeshContainer> ();
-		SkinnedMeshRenderer renderer = ((Behaviour)container.GetPartCoppier (partToAnimate))
+		SkinnedMeshRenderer renderer = container.GetPartCoppier (partToAnimate)
 			.GetComponent<SkinnedMeshRenderer> ();
 
 		changeMaterialToclothesDissolve (renderer.materials, dissolveTexture, startValue);
@@ -590,7 +590,7 @@ public class PetInfo : MonoBehaviour {
 		// A shared island carries its own base, so the pet's base prefab is added only for the
 		// pet's own islands.
 		if (!sharedIsland) {
-			islandBaseInstance = (GameObject)Instantiate (ClothesDescription.islandBasePrefab);
+			islandBaseInstance = Instantiate (ClothesDescription.islandBasePrefab);
 			islandBaseInstance.transform.SetParent (islandBase.transform, false);
 			islandBaseInstance.transform.localPosition = Vector3.zero;
 
@@ -598,7 +598,7 @@ public class PetInfo : MonoBehaviour {
 		}
 
 		if (item != null) {
-			islandInstance = (GameObject)Instantiate (item);
+			islandInstance = Instantiate (item);
 			islandInstance.transform.SetParent (island.transform, false);
 			islandInstance.transform.localPosition = Vector3.zero;
 

@@ -21,7 +21,7 @@ public class UnlockPetTutorial : MonoBehaviour {
 	public void ShowHand() {
 		// Only one hand exists at a time; calling this again keeps the existing one.
 		if(handInstance == null) {
-			handInstance = Instantiate(hand) as GameObject;
+			handInstance = Instantiate(hand);
 		}
 	}
 
