@@ -236,10 +236,9 @@ public class MiniGameTutorial : MonoBehaviour
         
         if (!_.assetBundle.IsLoaded)
         {
-            GameObject abp = null;
             _.windowManager.cloudTransition.ShowClouds();
             _.BlockTouch();
-            abp = _.windowManager.OpenWindow(_.WindowsCatalogue.assetBundlePopup);
+            GameObject abp = _.windowManager.OpenWindow(_.WindowsCatalogue.assetBundlePopup);
             abp.GetComponent<AssetBundlePopup>().Init(new List<AssetBundleLoader>() {
                 _.assetBundle.content
             });

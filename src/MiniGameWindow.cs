@@ -535,7 +535,7 @@ public class MiniGameWindow : MonoBehaviour
     {
         @_.audioManager.playAudio("Button_regular", false, 1f);
         
-        GameObject window = @_.windowManager.OpenWindow(@_.WindowsCatalogue.giftShop);
+        @_.windowManager.OpenWindow(@_.WindowsCatalogue.giftShop);
     }
 
     private void UpdateGiftsButton(PlayerData.TimedGift tg)
@@ -760,8 +760,6 @@ public class MiniGameWindow : MonoBehaviour
 
         if (pi != null)
         {
-            List<GameObject> clothes = new List<GameObject>();
-
             pi.SetClothes(-1, -1, -1);
 
             pi.SetMiniGameIsland(-1);
@@ -1346,7 +1344,7 @@ public class MiniGameWindow : MonoBehaviour
         @_.windowManager.cloudTransition.EnableTouchInput(false);
 
         // Touch stays blocked for 1.25 seconds before the happy animation.
-        yield return new WaitForSeconds(1 * 1.25f);
+        yield return new WaitForSeconds(1.25f);
 
         @_.windowManager.cloudTransition.EnableTouchInput(true);
 

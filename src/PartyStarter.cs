@@ -22,11 +22,11 @@ public class PartyStarter
         };
         if (@_.fb.IsLoggedIn)
         {
-            @_.endpoints.GetPartyFriendsFacebook(@_.fb.AccessToken, (c) => callback(c));
+            @_.endpoints.GetPartyFriendsFacebook(@_.fb.AccessToken, callback);
         }
         else
         {
-            @_.endpoints.GetPartyFriends((c) => callback(c));
+            @_.endpoints.GetPartyFriends(callback);
         }
     }
 

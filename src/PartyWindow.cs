@@ -66,7 +66,7 @@ public class PartyWindow : MonoBehaviour {
 		minigameInstance = Instantiate(minigameToCreate);
 		minigameInstance.transform.parent = transform;
 		minigameInstance.transform.localScale = Vector3.one;
-		minigameInstance.GetComponent<MusicMiniGame>().InitMinigame((musicGameScore) => EndParty(musicGameScore));
+		minigameInstance.GetComponent<MusicMiniGame>().InitMinigame(EndParty);
 	}
 
 	public void EndParty(float musicGameScore) {

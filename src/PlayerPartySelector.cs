@@ -51,7 +51,6 @@ public class PlayerPartySelector : MonoBehaviour
 
 			@_.audioManager.playTrack ("", 1);
 			@_.BlockTouch ();
-			var current = @_.player.SoftCurrency;
 			@_.windowManager.GetOpenedWindow (@_.WindowsCatalogue.miniGameWindow).GetComponent<MiniGameWindow> ().AnimateTransitionToParty (selectedPlayerId, moneyToShow);
 
 		}
