@@ -91,7 +91,7 @@ public class MiniGameWindow : MonoBehaviour
 
             float realValue = value / 100f;
 
-            float proc = @_.gameModel.GetAnimationBoredProc();
+            float boredProc = @_.gameModel.GetAnimationBoredProc();
 
             // A meter value from 0 to 100 maps to a rotation from 245 to 0 degrees. For example,
             // 50 gives realValue 0.5 and a rotation of 122.5 degrees.
@@ -102,9 +102,9 @@ public class MiniGameWindow : MonoBehaviour
             ChangeIconTexture(realValue);
 
             // Two different thresholds apply here. The colour and ramp switch uses the shared
-            // bored threshold from the game model, held in the local proc that shadows the field.
+            // bored threshold from the game model, held in boredProc.
             // The mask below uses this.proc, the serialized field, which defaults to 0.55.
-            if (realValue <= proc)
+            if (realValue <= boredProc)
             {
                 progress.GetComponent<Renderer>().material.SetColor("_Color", lowColor);
                 progress.GetComponent<Renderer>().material.SetTexture("_GradientRamp", lowMask);
@@ -190,11 +190,11 @@ public class MiniGameWindow : MonoBehaviour
             // When none is found, null is returned and the lookup is repeated on the next access.
             if (_menu == null)
             {
-                MenuMenu[] temp = menuHolder.GetComponentsInChildren<MenuMenu>(true);
+                MenuMenu[] menus = menuHolder.GetComponentsInChildren<MenuMenu>(true);
 
-                if (temp.Length > 0)
+                if (menus.Length > 0)
                 {
-                    _menu = temp[0];
+                    _menu = menus[0];
                     return _menu;
                 }
                 else
@@ -347,10 +347,10 @@ public class MiniGameWindow : MonoBehaviour
         @_.player.playerData = pd;
 
         @_.petPrefab = @_.pets.getPrefab(@_.player.playerData.pet);
-        GameObject petInstanceTemp = GameObject.Instantiate(@_.petPrefab);
-        @_.petInstance = petInstanceTemp;
-        petInstanceTemp.transform.SetParent(petIslandContainer.pet.transform, false);
-        petInstanceTemp.transform.localRotation = @_.petPrefab.transform.rotation;
+        GameObject pet = GameObject.Instantiate(@_.petPrefab);
+        @_.petInstance = pet;
+        pet.transform.SetParent(petIslandContainer.pet.transform, false);
+        pet.transform.localRotation = @_.petPrefab.transform.rotation;
 
         ShowClothes();
         
@@ -410,7 +410,7 @@ public class MiniGameWindow : MonoBehaviour
             return true;
         });
 
-        if (petInstanceTemp.GetComponent<PetInfo>() != null)
+        if (pet.GetComponent<PetInfo>() != null)
         {
                 customize.SetEnabled(true);
                 customize.SetClickListener((ti) => {
@@ -647,7 +647,7 @@ public class MiniGameWindow : MonoBehaviour
             shopButton.isDisabled = true;
 
 
-            @_.endpoints.GetPlayerData((PlayerData cb) => {
+            @_.endpoints.GetPlayerData((PlayerData pd) => {
 
                 @_.audioManager.playAudio("Button_Shop_appears", false, 1f);
 
@@ -687,9 +687,9 @@ public class MiniGameWindow : MonoBehaviour
     {
         @_.BlockTouch();
 
-        @_.endpoints.GetPlayerData((PlayerData cb) => {
+        @_.endpoints.GetPlayerData((PlayerData pd) => {
 
-            _.UpdatePlayerData(cb);
+            _.UpdatePlayerData(pd);
 
             @_.audioManager.playTrack("pet_ingame_music_final", 1f);
 
@@ -719,17 +719,17 @@ public class MiniGameWindow : MonoBehaviour
             this.menu.RefreshNotifications();
         }
 
-        int val = UpgradeShopValues.Instance.getNumberOfItemsAvaibleToBuy();
+        int availableCount = UpgradeShopValues.Instance.getNumberOfItemsAvaibleToBuy();
 
         if (@_.player.canUnlockNextPet())
         {
             // An unlockable next pet counts as one more available shop item in the badge.
-            val++;
+            availableCount++;
         }
         
-        if (val > 0)
+        if (availableCount > 0)
         {
-            shopNotifications.text = val.ToString();
+            shopNotifications.text = availableCount.ToString();
             shopNotifications.transform.parent.gameObject.SetActive(true);
         }
         else
@@ -1064,13 +1064,13 @@ public class MiniGameWindow : MonoBehaviour
 
     public void takeEnergy()
     {
-        float v = @_.player.Energy;
+        float oldEnergy = @_.player.Energy;
 
         // The old energy is captured first so the bar can tween from it down to the new value. For
         // example, energy 5 with spin cost 1 tweens from 5 to 4.
         @_.player.Energy -= @_.gameModel.spin_cost;
 
-        enqueueEnergy(v, @_.player.Energy, 0.0f, 0.5f);
+        enqueueEnergy(oldEnergy, @_.player.Energy, 0.0f, 0.5f);
     }
 
     public void updatePlayerData(PlayerData playerData, bool showTrails = true)
@@ -1310,11 +1310,11 @@ public class MiniGameWindow : MonoBehaviour
         // system can actually die.
         while (!finished)
         {
-            bool p1 = confettiLoop.GetComponent<ParticleSystem>().IsAlive();
-            bool p2 = confettiLeft.GetComponent<ParticleSystem>().IsAlive();
-            bool p3 = confettiRight.GetComponent<ParticleSystem>().IsAlive();
+            bool loopAlive = confettiLoop.GetComponent<ParticleSystem>().IsAlive();
+            bool leftAlive = confettiLeft.GetComponent<ParticleSystem>().IsAlive();
+            bool rightAlive = confettiRight.GetComponent<ParticleSystem>().IsAlive();
 
-            finished = !(p1 || p2 || p3);
+            finished = !(loopAlive || leftAlive || rightAlive);
             yield return new WaitForSeconds(1f);
         }
 
