@@ -136,8 +136,8 @@ public class GameWheel : MonoBehaviour {
 
         Wheel wheelComponent = wheel.GetComponentInChildren<Wheel>();
 
-        Animator animator2 = wheel.GetComponentInChildren<Animator>();
-        animator2.SetTrigger("Start");
+        Animator wheelAnimator = wheel.GetComponentInChildren<Animator>();
+        wheelAnimator.SetTrigger("Start");
 
         yield return new WaitForSeconds(wheelComponent.startClip.length);
 
@@ -171,20 +171,20 @@ public class GameWheel : MonoBehaviour {
             var start = wheel.transform.localEulerAngles.z;
             var end = angle;
             // The wheel only turns in the negative direction, so the target is pulled below the
-            // start angle. For example, start 30 and angle 90 become end -270 and road -300.
+            // start angle. For example, start 30 and angle 90 become end -270 and distance -300.
             if (end > start)
                 end -= 360f;
-            var road = end - start;
-            // Road is zero or negative, so time only comes out positive if rotationSpeed is
+            var distance = end - start;
+            // Distance is zero or negative, so time only comes out positive if rotationSpeed is
             // negative too. In that case the stopping pass keeps the same speed as the free spin.
-            time = road / wheelComponent.rotationSpeed;
+            time = distance / wheelComponent.rotationSpeed;
 
             while (deltaTime < time) {
                 // The step is clamped to time, so the last frame sets the wheel exactly on end and
                 // does not overshoot it.
                 deltaTime = Mathf.Min(time, deltaTime + Time.deltaTime);
                 float p = deltaTime / time;
-                wheel.transform.localEulerAngles = new Vector3(0, 0, start + p * road);
+                wheel.transform.localEulerAngles = new Vector3(0, 0, start + p * distance);
                 yield return null;
             }
 
@@ -193,7 +193,7 @@ public class GameWheel : MonoBehaviour {
             Wheel.EndAnimation ending = wheelComponent.drawRandomEnding();
             _.audioManager.CancelTrackWithIdOrName(loopTrackId, "kolo_loop");
 
-            animator2.SetTrigger(ending.trigger);
+            wheelAnimator.SetTrigger(ending.trigger);
 
 			// The wheel particles stop partway through the ending clip, at a point set by
 			// particleEndClipOffset. The two waits add up to the full clip length.
@@ -324,15 +324,15 @@ public class GameWheel : MonoBehaviour {
         }
     }
 
-    private void PlayEndMovingSound(string response) {
+    private void PlayEndMovingSound(string action) {
 
-        if (response == "sc4")
+        if (action == "sc4")
             _.audioManager.playAudio("Reward_Money_big_signature_mono");
 
-        else if (response == "party")
+        else if (action == "party")
             _.audioManager.playAudio("Reward_Play_signature_mono");
 
-        else if (response == "food")
+        else if (action == "food")
             _.audioManager.playAudio("Reward_Food_signature_mono");
     }
 

@@ -30,12 +30,12 @@ public class Wheel : MonoBehaviour
 
         var position = UnityEngine.Random.value * sum;
 
-        float tmp = 0f;
+        float cumulative = 0f;
         foreach (var ending in endings)
         {
-            tmp += ending.weight;
+            cumulative += ending.weight;
 
-            if (tmp > position)
+            if (cumulative > position)
             {
                 return ending;
             }
