@@ -98,7 +98,7 @@ public class MusicMiniGame : MonoBehaviour
     {
         public float smaller;
         public float bigger;
-        public FloatPair(float r, float l) { smaller = r; bigger = l; }
+        public FloatPair(float smaller, float bigger) { this.smaller = smaller; this.bigger = bigger; }
         /// <summary>
         /// Both bounds are exclusive, so a value exactly on an edge is outside.
         /// </summary>
@@ -118,12 +118,12 @@ public class MusicMiniGame : MonoBehaviour
         perfectComboText = CreateText(perfectComboTextPrefab);
     }
 
-    private GameObject CreateText(GameObject toInstatinate)
+    private GameObject CreateText(GameObject prefab)
     {
-        var toReturn = Instantiate(toInstatinate);
-        toReturn.transform.parent = this.transform;
-        toReturn.transform.localScale = Vector3.one;
-        return toReturn;
+        var text = Instantiate(prefab);
+        text.transform.parent = this.transform;
+        text.transform.localScale = Vector3.one;
+        return text;
     }
 
     /// <summary>
@@ -302,19 +302,19 @@ public class MusicMiniGame : MonoBehaviour
         public bool Do(float deltaTime)
         {
             currentTime += deltaTime;
-            bool returntoReturn = false;
+            bool finished = false;
             if (currentTime < duration)
             {
-                returntoReturn = false;
+                finished = false;
                 var progress = currentTime / duration;
                 movingObject.transform.localPosition = (lane.GetPointAt(progress) * 0.2f).getWithX(0);
             }
             else
             {
-                returntoReturn = ended = true;
+                finished = ended = true;
                 movingObject.transform.localPosition = lane.GetPointAt(0);
             }
-            return returntoReturn;
+            return finished;
         }
     }
 
@@ -346,12 +346,12 @@ public class MusicMiniGame : MonoBehaviour
 
     private void UpdateTime()
     {
-        // d is the time remaining as a fraction from 1 to 0, e.g. 15 of 30 seconds gone gives 0.5
+        // timeLeft is the time remaining as a fraction from 1 to 0, e.g. 15 of 30 seconds gone gives 0.5
         // and half a turn of the hand.
-        var d = Mathf.Clamp((1 - timeRunning / tracksInfo.totalTime), 0, 1);
-        clockHand.transform.eulerAngles = Vector3.Lerp(maxRotation, Vector3.zero, d);   
+        var timeLeft = Mathf.Clamp((1 - timeRunning / tracksInfo.totalTime), 0, 1);
+        clockHand.transform.eulerAngles = Vector3.Lerp(maxRotation, Vector3.zero, timeLeft);   
         timeRunning += Time.deltaTime;
-        timeProgress.SetProgress(d);
+        timeProgress.SetProgress(timeLeft);
     }
 
     private float timeRunning;

@@ -27,24 +27,24 @@ public class MusicObjectGenerator : MonoBehaviour {
     }
 
     public GameObject GetObjectForLane(int laneIndex, GameObject lane) {
-        var getted = dotsObjectPools[laneIndex].Pop();
-        getted.SetActive(true);
-        getted.transform.parent = lane.transform;
-        getted.transform.localScale = Vector3.one;
-        return getted;
+        var dot = dotsObjectPools[laneIndex].Pop();
+        dot.SetActive(true);
+        dot.transform.parent = lane.transform;
+        dot.transform.localScale = Vector3.one;
+        return dot;
     }
 
     public GameObject GetParticlesForBubble(int laneIndex, Vector3 position) {
-        var getted = particlesObjectPools[laneIndex].Pop();
-        getted.SetActive(true);
-        getted.GetComponent<ParticleSystem>().Clear();
+        var particles = particlesObjectPools[laneIndex].Pop();
+        particles.SetActive(true);
+        particles.GetComponent<ParticleSystem>().Clear();
         // A fresh PushMe returns the particles to this lane's pool after 0.6 seconds and then
         // removes itself.
-        getted.AddComponent<PushMe>().Init(particlesObjectPools[laneIndex], 0.6f);
-        getted.transform.position = position;
+        particles.AddComponent<PushMe>().Init(particlesObjectPools[laneIndex], 0.6f);
+        particles.transform.position = position;
         // Detached from its parent so the burst stays where the bubble was popped.
-        getted.transform.parent = null;
-        return getted;
+        particles.transform.parent = null;
+        return particles;
     }
 
     public void Push(int laneIndex, GameObject toPush) {
