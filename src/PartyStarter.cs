@@ -10,9 +10,9 @@ public class PartyStarter
     public void getAndFilterFriends(Action onFinish)
     {
         playersToShow = new List<PartyFriend>();
-        Action<PartyFriendsResponse> callback = (cb) =>
+        Action<PartyFriendsResponse> callback = (response) =>
         {
-            playersToShow = cb.friends;
+            playersToShow = response.friends;
             // Keeps at most the first 5 friends from the response.
             if (playersToShow.Count > 5)
             {

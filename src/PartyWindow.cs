@@ -52,8 +52,8 @@ public class PartyWindow : MonoBehaviour {
 		CreateMinigame();
 		rewardForParty = cashMoney;
 		if(friendId >= 0) {
-			@_.endpoints.GetFriend(friendId, (cb) => {
-				partyFriend = cb.playerData;
+			@_.endpoints.GetFriend(friendId, (response) => {
+				partyFriend = response.playerData;
 				CreateInstance(friendId);
 			});
 		}
@@ -85,7 +85,7 @@ public class PartyWindow : MonoBehaviour {
 
 		// partyFriend must be set before the party ends; for a real friend it is assigned in the
 		// GetFriend callback.
-		@_.endpoints.PartyHard(partyFriend.id, roundedScore, (cb) => {
+		@_.endpoints.PartyHard(partyFriend.id, roundedScore, (playerData) => {
 			@_.EnableTouch();
 			RewardModalPopup windowPopup = @_.windowManager.OpenWindow(@_.WindowsCatalogue.RewardModalPopup).GetComponent<RewardModalPopup>();
 			@_.EnableTouch();

@@ -68,8 +68,8 @@ public class PlayerPartySelector : MonoBehaviour
 	}
 
 	private void OpenPartyWindow() {
-		var PartyModal = @_.windowManager.OpenWindow (@_.WindowsCatalogue.partyWindow);
-		PartyModal.GetComponent<PartyWindow> ().Init (GetSelected (), moneyToShow);
+		var partyWindow = @_.windowManager.OpenWindow (@_.WindowsCatalogue.partyWindow);
+		partyWindow.GetComponent<PartyWindow> ().Init (GetSelected (), moneyToShow);
 	}
 
 	/// <summary>
@@ -89,9 +89,9 @@ public class PlayerPartySelector : MonoBehaviour
 			playersToShow.Add(TutorialRespones.GetPartyFriend ());
 		}
 		for (int i = 0; i < playersToShow.Count; i++) {
-			var party = GameObject.Instantiate(rowPrefab);
+			var row = GameObject.Instantiate(rowPrefab);
 
-			playerToParty.Add (party.GetComponent<PlayerPartyInfo>());
+			playerToParty.Add (row.GetComponent<PlayerPartyInfo>());
 			playerToParty [i].Initialize (playersToShow [i]);
 
 			playerToParty [i].transform.SetParent (container.transform);
