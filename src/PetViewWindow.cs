@@ -15,17 +15,15 @@ public class PetViewWindow : MonoBehaviour {
 
 
     public void Init(string petName, ClothesModel clothesModel){
-        GameObject p = Instantiate(_.pets.getPrefab(petName));
-        p.transform.SetParent(pet.transform, false);
-        p.transform.localRotation = _.petPrefab.transform.rotation;
-        petInfo = p.GetComponent<PetInfo>();
+        GameObject petInstance = Instantiate(_.pets.getPrefab(petName));
+        petInstance.transform.SetParent(pet.transform, false);
+        petInstance.transform.localRotation = _.petPrefab.transform.rotation;
+        petInfo = petInstance.GetComponent<PetInfo>();
 
 
-        // The local islandBase shadows the field; the field is the parent holder, the local is the
-        // new instance.
-        GameObject islandBase = Instantiate(petInfo.clothesDescription.islandBasePrefab);
-        islandBase.transform.SetParent(this.islandBase.transform, false);
-        islandBase.transform.localPosition = Vector3.zero;
+        GameObject islandBaseInstance = Instantiate(petInfo.clothesDescription.islandBasePrefab);
+        islandBaseInstance.transform.SetParent(islandBase.transform, false);
+        islandBaseInstance.transform.localPosition = Vector3.zero;
 
 
         UpdateClothes(clothesModel);

@@ -26,14 +26,14 @@ public class VisitFriendWindow : MonoBehaviour
     /// </summary>
     public void Init(int id, string name, string petName, ClothesModel clothesModel, bool isFriend)
     {
-        GameObject prefab = GameObject.Instantiate(@_.pets.getPrefab(petName));
-        prefab.transform.SetParent(pet.transform, false);
-        prefab.transform.localRotation = @_.petPrefab.transform.rotation;
-        petInfo = prefab.GetComponent<PetInfo>();
+        GameObject petInstance = GameObject.Instantiate(@_.pets.getPrefab(petName));
+        petInstance.transform.SetParent(pet.transform, false);
+        petInstance.transform.localRotation = @_.petPrefab.transform.rotation;
+        petInfo = petInstance.GetComponent<PetInfo>();
 
-        GameObject prefabIslandBase = GameObject.Instantiate(petInfo.ClothesDescription.islandBasePrefab);
-        prefabIslandBase.transform.SetParent(islandBase.transform, false);
-        prefabIslandBase.transform.localPosition = Vector3.zero;
+        GameObject islandBaseInstance = GameObject.Instantiate(petInfo.ClothesDescription.islandBasePrefab);
+        islandBaseInstance.transform.SetParent(islandBase.transform, false);
+        islandBaseInstance.transform.localPosition = Vector3.zero;
 
         UpdateClothes(clothesModel);
 
