@@ -176,7 +176,7 @@ public class PetInfo : MonoBehaviour {
 
 		CombineInstance[] combine = new CombineInstance[parts.Length];
 
-		List<Material> material = new List<Material> ();
+		List<Material> materials = new List<Material> ();
 		for (int i = 0; i < parts.Length; i++) {
 			MeshFilter meshFilter = parts[i].GetComponent<MeshFilter> ();
 			combine [i].mesh = meshFilter.sharedMesh;
@@ -184,7 +184,7 @@ public class PetInfo : MonoBehaviour {
 
 			// One material per part, in part order, so the renderer's materials line up with the
 			// submeshes.
-			material.Add (parts [i].GetComponent<MeshRenderer> ().sharedMaterial);	
+			materials.Add (parts [i].GetComponent<MeshRenderer> ().sharedMaterial);	
 		}
 
 		if (thingy.GetComponent<MeshFilter> () == null)
@@ -199,7 +199,7 @@ public class PetInfo : MonoBehaviour {
 		thingy.GetComponent<MeshFilter> ().mesh = new Mesh ();
 		thingy.GetComponent<MeshFilter> ().mesh.CombineMeshes (combine, false);
 
-		thingy.GetComponent<MeshRenderer> ().materials = material.ToArray ();
+		thingy.GetComponent<MeshRenderer> ().materials = materials.ToArray ();
 
 	}
 
@@ -293,10 +293,10 @@ public class PetInfo : MonoBehaviour {
 	/// </summary>
 	private void changeMaterialToclothesDissolve(Material[] toChange, Texture dissolveTexture, float value = 0) {
 		for (int i = 0; i < toChange.Length; i++) {
-			Texture temp = toChange [i].mainTexture;
+			Texture mainTexture = toChange [i].mainTexture;
 			toChange [i].shader = Shader.Find ("Pets/ClothesDissolve");
 
-			toChange [i].SetTexture ("_Diffuse", temp);
+			toChange [i].SetTexture ("_Diffuse", mainTexture);
 			toChange [i].SetTexture ("_CutMask", dissolveTexture);
 			toChange [i].SetFloat ("_Dissolve", value);
 		}
