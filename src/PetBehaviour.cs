@@ -12,7 +12,7 @@ public class PetBehaviour : MonoBehaviour {
 
 	Animator animator = null;
 
-	float time = 0;
+	float sadTimer = 0;
 
 	float swipeThreshold = 1f, minSwipeDist = 1f;
 
@@ -22,11 +22,11 @@ public class PetBehaviour : MonoBehaviour {
 
 	float timeLeftForIdle = 999.0f;
 
-	int counter = 0;
+	int sadTriggerCount = 0;
 
 	void Start () {
 		// The first sad trigger fires 7 seconds after the pet turns sad.
-		time = 7;
+		sadTimer = 7;
 		Util.GetEventHandlers(gameObject).onTouchBegan.Add((Chui.TouchInfo ti) => {
 			isSwiping = true;
 			swipeTime = Time.time;
@@ -71,22 +71,22 @@ public class PetBehaviour : MonoBehaviour {
 					sadLabel.gameObject.SetActive(true);
 				}
 				
-				time -= Time.deltaTime;
+				sadTimer -= Time.deltaTime;
 				
-				if(time <= 0) {
+				if(sadTimer <= 0) {
 
-					string value;
+					string trigger;
 
 					// Sequence of sad triggers: first "Hungry" (next in 20s), then "Bored", then a
 					// random choice among the current needs. The later delays are minutes, e.g. a
 					// range of 2..5 gives 120..300 seconds.
-					if (counter == 0) {
-						time = 20f;
-						value = "Hungry";
+					if (sadTriggerCount == 0) {
+						sadTimer = 20f;
+						trigger = "Hungry";
 					}else{
-						time = UnityEngine.Random.Range(_.gameModel.settings.global_settings.play_animation.min, _.gameModel.settings.global_settings.play_animation.max) * 60f;
-						if(counter == 1) {
-							value = "Bored";
+						sadTimer = UnityEngine.Random.Range(_.gameModel.settings.global_settings.play_animation.min, _.gameModel.settings.global_settings.play_animation.max) * 60f;
+						if(sadTriggerCount == 1) {
+							trigger = "Bored";
 						}else{
 							// The list is never empty here, because the enclosing check guarantees
 							// at least one need is below its threshold.
@@ -98,17 +98,17 @@ public class PetBehaviour : MonoBehaviour {
 								list.Add("Hungry");
 							}
 						
-							value = list[UnityEngine.Random.Range(0, list.Count) ];
+							trigger = list[UnityEngine.Random.Range(0, list.Count) ];
 						}
 					}
-					counter++;
-					_.petInstance.GetComponent<Animator>().SetTrigger(value);
+					sadTriggerCount++;
+					_.petInstance.GetComponent<Animator>().SetTrigger(trigger);
 				}
 
 			} else {
 				// With the timer reset, the first sad trigger comes on the first frame of the next
-				// sad spell; counter is not reset.
-				time = 0f;
+				// sad spell; sadTriggerCount is not reset.
+				sadTimer = 0f;
 				
 				if(sadTime) {
 					sadTime.gameObject.SetActive(false);
@@ -123,7 +123,7 @@ public class PetBehaviour : MonoBehaviour {
 			}
 			
 			if(sadTime != null) {
-				sadTime.text = Utilities.mmss(time);
+				sadTime.text = Utilities.mmss(sadTimer);
 			}	
 		}
 	}
