@@ -204,12 +204,12 @@ public class MiniGameTutorial : MonoBehaviour
                 _.UpdatePlayerData(playerData);
             }
             );
-            GameObject bc = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.RewardModalPopup);
+            GameObject rewardPopup = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.RewardModalPopup);
             // With a reward popup open, the finish window waits for its claim button; without one
             // it opens now.
-            if (bc != null)
+            if (rewardPopup != null)
             {
-                bc.GetComponent<RewardModalPopup>().claimButton.OnClicked.Add(
+                rewardPopup.GetComponent<RewardModalPopup>().claimButton.OnClicked.Add(
                     (TouchInfo ti) =>
                     {
                         _.ChangeStep(TutorialEnum.ClaimReward);

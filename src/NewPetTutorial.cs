@@ -16,9 +16,9 @@ public class NewPetTutorial : MonoBehaviour {
 	void Start () {
 			// The flag is set before the popup is shown, so the popup appears at most once even if
 			// it is never dismissed.
-			int padShown = PlayerPrefs.GetInt("UnlockPopupShowed", 0);
+			int popupShown = PlayerPrefs.GetInt("UnlockPopupShowed", 0);
 
-			if (padShown == 0) {
+			if (popupShown == 0) {
 				PlayerPrefs.SetInt("UnlockPopupShowed", 1);
 				var tw = _.windowManager.OpenWindow (_.WindowsCatalogue.tutorialWindow2).GetComponent<TutorialWindow> ();
 				tw.Init (_.lockit.Get ("tutorial_newpet_header", _.language), _.lockit.Get ("tutorial_newpet_body", _.language), _.lockit.Get ("ok_button", _.language));
