@@ -203,17 +203,17 @@ public class PetTextContent : Chui.TextContent {
 	/// submeshes are next prepared.
 	/// </summary>
 	public void ChangeMaterialShader(string orginalShader, Shader shader) {
-		foreach (var i in changesToMaterials){
-			if (i.Key.shader.name.ToLower() == orginalShader.ToLower()){
-				i.Value.shaderName = shader.name;
+		foreach (var pair in changesToMaterials){
+			if (pair.Key.shader.name.ToLower() == orginalShader.ToLower()){
+				pair.Value.shaderName = shader.name;
 			}
 		}
 	}
 
 	public void ChangeMaterialShaderToMask() {
-		foreach (var i in changesToMaterials){
-			if (i.Key.shader.name.ToLower() == standartTextShader.ToLower()){
-				i.Value.shaderName = standartMaskShaderName;
+		foreach (var pair in changesToMaterials){
+			if (pair.Key.shader.name.ToLower() == standartTextShader.ToLower()){
+				pair.Value.shaderName = standartMaskShaderName;
 			}
 		}
 	}
@@ -224,9 +224,9 @@ public class PetTextContent : Chui.TextContent {
 	/// </summary>
 	public void ChangeMaterialColor(int index, string colorName, Color color) {
 		if (colorName == "_OutlineColor")
-		foreach (var i in changesToMaterials){			
-			if (i.Key.shader.name.ToLower().Contains("colored outline")){
-				i.Value.outlineColor = color;
+		foreach (var pair in changesToMaterials){			
+			if (pair.Key.shader.name.ToLower().Contains("colored outline")){
+				pair.Value.outlineColor = color;
 			}
 		}			
 	}
@@ -291,16 +291,16 @@ public class PetTextContent : Chui.TextContent {
  	/// input is returned unchanged.
  	/// </summary>
  	string formatNumber(string number) {
-		var retVal = 1;
+		int parsed;
 
-		if (!int.TryParse(number, out retVal))
+		if (!int.TryParse(number, out parsed))
 			return number;
 
 		var nfi = new NumberFormatInfo();
 		nfi.CurrencyGroupSeparator = " ";
 		nfi.CurrencySymbol = string.Empty;
 
-		var result = retVal.ToString("C", nfi);
+		var result = parsed.ToString("C", nfi);
 		return result.Substring(0, result.Length - 3);
 	}
 	protected override void BuildGeometry() {
@@ -331,22 +331,22 @@ public class PetTextContent : Chui.TextContent {
 				sd.indices[sd.currentIndex++] = v + 0;				
 				
 				uvs[v] = new Vector2(glyph.uv.xMin, glyph.uv.yMin);
-				var optionalLine = getColorOfVertex (glyph.geom.yMax, lineHeight);
-				colors[v] = optionalLine;
+				var edgeColor = getColorOfVertex (glyph.geom.yMax, lineHeight);
+				colors[v] = edgeColor;
 				vertices[v++] = new Vector3(li.x + glyph.geom.xMin*li.scale, li.y + glyph.geom.yMax*li.scale, 0f);
 				
 				uvs[v] = new Vector2(glyph.uv.xMax, glyph.uv.yMin);
-				colors[v] = optionalLine;
+				colors[v] = edgeColor;
 				vertices[v++] = new Vector3(li.x + glyph.geom.xMax*li.scale, li.y + glyph.geom.yMax*li.scale, 0f);
 				
 				uvs[v] = new Vector2(glyph.uv.xMax, glyph.uv.yMax);
-				optionalLine =  getColorOfVertex(glyph.geom.yMin, lineHeight);
-				colors[v] = optionalLine;
+				edgeColor =  getColorOfVertex(glyph.geom.yMin, lineHeight);
+				colors[v] = edgeColor;
 				// The bottom edge is shifted by fontInfo.skew, which slants the glyph.
 				vertices[v++] = new Vector3(li.x + (glyph.geom.xMax + fontInfo.skew)*li.scale, li.y + glyph.geom.yMin*li.scale, 0f);
 				
 				uvs[v] = new Vector2 (glyph.uv.xMin, glyph.uv.yMax);
-				colors[v] = optionalLine;
+				colors[v] = edgeColor;
 				vertices[v++] = new Vector3(li.x + (glyph.geom.xMin + fontInfo.skew)*li.scale, li.y + glyph.geom.yMin*li.scale, 0f);
 			}
 		}
