@@ -212,11 +212,11 @@ public class TutorialRespones
     /// </summary>
     public static PlayerData.Gift GetTutorialGiftContent()
     {
-        PlayerData.Gift sampledata = new PlayerData.Gift("timed_gift", 350, 0);
-        sampledata.AddCardsToGiif("92", 1);
-        sampledata.AddCardsToGiif("24", 1);
+        PlayerData.Gift gift = new PlayerData.Gift("timed_gift", 350, 0);
+        gift.AddCardsToGiif("92", 1);
+        gift.AddCardsToGiif("24", 1);
 
-        return sampledata;
+        return gift;
 
     }
 
@@ -230,18 +230,18 @@ public class TutorialRespones
 
     public static BeautyContestResponse GenerateBeautyContestResponse()
     {
-        BeautyContestResponse responses = new BeautyContestResponse();
-        responses.contestId = 6;
-        responses.modelId = 3;
-        responses.topic = "party_contest";
-        responses.pairs = new List<BeautyContestResponse.ContestPair>();
+        BeautyContestResponse response = new BeautyContestResponse();
+        response.contestId = 6;
+        response.modelId = 3;
+        response.topic = "party_contest";
+        response.pairs = new List<BeautyContestResponse.ContestPair>();
         // Pairs neighbouring pets, giving three pairs: 0 with 1, 2 with 3 and 4 with 5.
         for (int index = 0; index < 6; index = index + 2)
         {
-            responses.pairs.Add(new BeautyContestResponse.ContestPair(GetPetForBc(index), GetPetForBc(index +1 )));
+            response.pairs.Add(new BeautyContestResponse.ContestPair(GetPetForBc(index), GetPetForBc(index +1 )));
         }
 
-        return responses;
+        return response;
     }
 
     public static PartyFriend GetPartyFriend()
