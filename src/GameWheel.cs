@@ -374,9 +374,9 @@ public class GameWheel : MonoBehaviour {
     void enableWheelParticles(bool enable) {
 
         // This assumes createdWheelFx already exists. Spin creates it before the first call.
-        var particles = createdWheelFx.GetComponentsInChildren<ParticleSystem>();
-        foreach (ParticleSystem particle in particles) {
-            particle.enableEmission = enable;
+        var fxParticles = createdWheelFx.GetComponentsInChildren<ParticleSystem>();
+        foreach (ParticleSystem fxParticle in fxParticles) {
+            fxParticle.enableEmission = enable;
         }
     }
 

@@ -123,16 +123,16 @@ public class PatternGenerator
     }
 
     public List<SpawnInformation> Example1() {
-        List<SpawnInformation> allPatterns = new List<SpawnInformation>();
-        allPatterns.Add(new SpawnInformation(0, 0.5f));
-        allPatterns.Add(new SpawnInformation(1, 0.5f));
-        allPatterns.Add(new SpawnInformation(0, 1.0f));
-        allPatterns.Add(new SpawnInformation(1, 1.5f));
-        allPatterns.Add(new SpawnInformation(2, 2.0f));
-        allPatterns.Add(new SpawnInformation(3, 2.0f));
-        allPatterns.Add(new SpawnInformation(1, 2.5f));
-        allPatterns.Add(new SpawnInformation(0, 3f));
-        return allPatterns;
+        List<SpawnInformation> patterns = new List<SpawnInformation>();
+        patterns.Add(new SpawnInformation(0, 0.5f));
+        patterns.Add(new SpawnInformation(1, 0.5f));
+        patterns.Add(new SpawnInformation(0, 1.0f));
+        patterns.Add(new SpawnInformation(1, 1.5f));
+        patterns.Add(new SpawnInformation(2, 2.0f));
+        patterns.Add(new SpawnInformation(3, 2.0f));
+        patterns.Add(new SpawnInformation(1, 2.5f));
+        patterns.Add(new SpawnInformation(0, 3f));
+        return patterns;
     }
 
     public List<SpawnInformation> Example2() {
