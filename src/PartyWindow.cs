@@ -52,8 +52,8 @@ public class PartyWindow : MonoBehaviour {
 		CreateMinigame();
 		rewardForParty = cashMoney;
 		if(friendId >= 0) {
-			@_.endpoints.GetFriend(friendId, (cb) => {
-				partyFriend = cb.playerData;
+			@_.endpoints.GetFriend(friendId, (response) => {
+				partyFriend = response.playerData;
 				CreateInstance(friendId);
 			});
 		}
@@ -63,10 +63,10 @@ public class PartyWindow : MonoBehaviour {
 	}
 
 	void CreateMinigame() {
-		minigameInstance = Instantiate(minigameToCreate) as GameObject;
+		minigameInstance = Instantiate(minigameToCreate);
 		minigameInstance.transform.parent = transform;
 		minigameInstance.transform.localScale = Vector3.one;
-		minigameInstance.GetComponent<MusicMiniGame>().InitMinigame((musicGameScore) => EndParty(musicGameScore));
+		minigameInstance.GetComponent<MusicMiniGame>().InitMinigame(EndParty);
 	}
 
 	public void EndParty(float musicGameScore) {
@@ -85,7 +85,7 @@ public class PartyWindow : MonoBehaviour {
 
 		// partyFriend must be set before the party ends; for a real friend it is assigned in the
 		// GetFriend callback.
-		@_.endpoints.PartyHard(partyFriend.id, roundedScore, (cb) => {
+		@_.endpoints.PartyHard(partyFriend.id, roundedScore, (playerData) => {
 			@_.EnableTouch();
 			RewardModalPopup windowPopup = @_.windowManager.OpenWindow(@_.WindowsCatalogue.RewardModalPopup).GetComponent<RewardModalPopup>();
 			@_.EnableTouch();
@@ -228,7 +228,7 @@ public class PartyWindow : MonoBehaviour {
 
 	GameObject createPet(string petName, ClothesModel clothes) {
 		GameObject originPetObject = @_.pets.getPrefab(petName);
-		GameObject petIns = Instantiate(originPetObject) as GameObject;
+		GameObject petIns = Instantiate(originPetObject);
 		petIns.transform.SetParent(pet.transform, false);
 
 		petIns.transform.localRotation = originPetObject.transform.rotation;

@@ -176,7 +176,7 @@ public class PetInfo : MonoBehaviour {
 
 		CombineInstance[] combine = new CombineInstance[parts.Length];
 
-		List<Material> material = new List<Material> ();
+		List<Material> materials = new List<Material> ();
 		for (int i = 0; i < parts.Length; i++) {
 			MeshFilter meshFilter = parts[i].GetComponent<MeshFilter> ();
 			combine [i].mesh = meshFilter.sharedMesh;
@@ -184,7 +184,7 @@ public class PetInfo : MonoBehaviour {
 
 			// One material per part, in part order, so the renderer's materials line up with the
 			// submeshes.
-			material.Add (parts [i].GetComponent<MeshRenderer> ().sharedMaterial);	
+			materials.Add (parts [i].GetComponent<MeshRenderer> ().sharedMaterial);	
 		}
 
 		if (thingy.GetComponent<MeshFilter> () == null)
@@ -199,7 +199,7 @@ public class PetInfo : MonoBehaviour {
 		thingy.GetComponent<MeshFilter> ().mesh = new Mesh ();
 		thingy.GetComponent<MeshFilter> ().mesh.CombineMeshes (combine, false);
 
-		thingy.GetComponent<MeshRenderer> ().materials = material.ToArray ();
+		thingy.GetComponent<MeshRenderer> ().materials = materials.ToArray ();
 
 	}
 
@@ -219,7 +219,7 @@ public class PetInfo : MonoBehaviour {
 
 		if (prefab != null) 
 		{
-			GameObject instance = (GameObject)Instantiate(prefab);
+			GameObject instance = Instantiate(prefab);
 			instance.transform.SetParent(thingy.transform, false);
 			instance.layer = LayerMask.NameToLayer("MiniGame");
 			return instance;
@@ -293,10 +293,10 @@ public class PetInfo : MonoBehaviour {
 	/// </summary>
 	private void changeMaterialToclothesDissolve(Material[] toChange, Texture dissolveTexture, float value = 0) {
 		for (int i = 0; i < toChange.Length; i++) {
-			Texture temp = toChange [i].mainTexture;
+			Texture mainTexture = toChange [i].mainTexture;
 			toChange [i].shader = Shader.Find ("Pets/ClothesDissolve");
 
-			toChange [i].SetTexture ("_Diffuse", temp);
+			toChange [i].SetTexture ("_Diffuse", mainTexture);
 			toChange [i].SetTexture ("_CutMask", dissolveTexture);
 			toChange [i].SetFloat ("_Dissolve", value);
 		}
@@ -305,7 +305,7 @@ public class PetInfo : MonoBehaviour {
 	private Material[] ChangeClothesShader(Texture dissolveTexture, float startValue, 
 		UpgradeShop.PetUpgrades partToAnimate) {
 		PetSkinnedMeshContainer container = clothes.GetComponent<PetSkinnedMeshContainer> ();
-		SkinnedMeshRenderer renderer = ((Behaviour)container.GetPartCoppier (partToAnimate))
+		SkinnedMeshRenderer renderer = container.GetPartCoppier (partToAnimate)
 			.GetComponent<SkinnedMeshRenderer> ();
 
 		changeMaterialToclothesDissolve (renderer.materials, dissolveTexture, startValue);
@@ -590,7 +590,7 @@ public class PetInfo : MonoBehaviour {
 		// A shared island carries its own base, so the pet's base prefab is added only for the
 		// pet's own islands.
 		if (!sharedIsland) {
-			islandBaseInstance = (GameObject)Instantiate (ClothesDescription.islandBasePrefab);
+			islandBaseInstance = Instantiate (ClothesDescription.islandBasePrefab);
 			islandBaseInstance.transform.SetParent (islandBase.transform, false);
 			islandBaseInstance.transform.localPosition = Vector3.zero;
 
@@ -598,7 +598,7 @@ public class PetInfo : MonoBehaviour {
 		}
 
 		if (item != null) {
-			islandInstance = (GameObject)Instantiate (item);
+			islandInstance = Instantiate (item);
 			islandInstance.transform.SetParent (island.transform, false);
 			islandInstance.transform.localPosition = Vector3.zero;
 
