@@ -15,10 +15,10 @@ public class Lockit
 			return "parsing error";
 		
 		// "none" means use the saved player language, falling back to "en" when none is stored.
-		string key = lang.Equals ("none") ? PlayerPrefs.GetString ("language", "en") : lang;
+		string language = lang.Equals ("none") ? PlayerPrefs.GetString ("language", "en") : lang;
 		
 		if (entries.ContainsKey(entry))
-			return entries [entry].Get (key, entry, parameters);
+			return entries [entry].Get (language, entry, parameters);
 		
 		return "(missing_entry: " + entry + ")";
 	}
