@@ -26,16 +26,16 @@ public class animalModel
 		if (level == 5) {
 			return price_lvl_5.getByType(pathOfUpgrade);
 		}
-		animal_upgradeModel animal = animals_upgrades.Find(x => x.getType() == pathOfUpgrade && x.lvl == level); 
+		animal_upgradeModel upgrade = animals_upgrades.Find(x => x.getType() == pathOfUpgrade && x.lvl == level); 
       
         // Missing entries fall back to 500 * 4^level: level 2 costs 500 * 16 = 8000. The int
         // result overflows from level 12 upward.
-        if (animal == null)
+        if (upgrade == null)
         {
             return 500 * (int)Mathf.Pow(4f, (float)level);
         }
 
-        return animal.price_sc;
+        return upgrade.price_sc;
     }
 }
 
