@@ -32,7 +32,7 @@ public class animalModel
         // result overflows from level 12 upward.
         if (upgrade == null)
         {
-            return 500 * (int)Mathf.Pow(4f, (float)level);
+            return 500 * (int)Mathf.Pow(4f, level);
         }
 
         return upgrade.price_sc;
