@@ -45,28 +45,28 @@ public class PricesModel {
     /// </summary>
     public int getPriceOfUpgrade(int ownedPets, UpgradeShop.PetUpgrades pathOfUpgrade, int level){
 
-		foreach (PetOrder petLevel in pet_order) {
-			if(petLevel.animal_order == ownedPets){
+		foreach (PetOrder petOrder in pet_order) {
+			if(petOrder.animal_order == ownedPets){
 				
-				foreach(Level items in petLevel.pet_level){
-					if(items.item_level == level){
+				foreach(Level levelPrices in petOrder.pet_level){
+					if(levelPrices.item_level == level){
 						if(pathOfUpgrade == UpgradeShop.PetUpgrades.Body){
-							return items.body;
+							return levelPrices.body;
 						}
 						
 						if(pathOfUpgrade == UpgradeShop.PetUpgrades.Head){
-							return items.head;
+							return levelPrices.head;
 						}
 						if(pathOfUpgrade == UpgradeShop.PetUpgrades.Island){
-							return items.island;
+							return levelPrices.island;
 						}
 						
 						if(pathOfUpgrade == UpgradeShop.PetUpgrades.Legs){
-							return items.legs;
+							return levelPrices.legs;
 						}
 						
 						if(pathOfUpgrade == UpgradeShop.PetUpgrades.Thingy){
-							return items.thingy;
+							return levelPrices.thingy;
 						}
 					}
 				}
