@@ -89,8 +89,8 @@ public class CheatMenu : MonoBehaviour {
 
 		// Each item gets a 180 by 180 cell; positions are applied through AnchoredWidget so the
 		// widget layout keeps them.
-		itemsGrid.SetUpArray(SetUpItems(),(GameObject arg) => new Vector2(180,180),
-                                       (GameObject arg1, Vector3 arg2) => {arg1.GetComponent<Chui.AnchoredWidget>().SetLocalPosition(arg2);},
+		itemsGrid.SetUpArray(SetUpItems(),(GameObject item) => new Vector2(180,180),
+                                       (GameObject item, Vector3 position) => {item.GetComponent<Chui.AnchoredWidget>().SetLocalPosition(position);},
                                        new Vector2(0.5f,0.5f),
                                        0.3f);
 
