@@ -107,12 +107,12 @@ public class Initializer
 		_.windowManager.cloudTransition.HideClouds ();
 		_.windowManager.DisposeThrobberAndEnableInput ();
 		GameObject modalPopup = _.windowManager.OpenWindow (_.WindowsCatalogue.fbModalPopup);
-		var comp = modalPopup.GetComponent<FBModalPopup> ();
-		comp.content.text = text;
+		var popup = modalPopup.GetComponent<FBModalPopup> ();
+		popup.content.text = text;
 
 		// Returning true from the click handler appears to mark the click as handled. The popup
 		// stays open when the retried login fails.
-		comp.connect.OnClicked.Set ((ti) => {
+		popup.connect.OnClicked.Set ((ti) => {
 			_.fb.Login ((FacebookWrapper.LoginResult res) => {
 				if (res.isLoggedIn && res.arePermissionsGranted) {
 					this.FacebookLogin (callback);
@@ -122,7 +122,7 @@ public class Initializer
 			return true;
 		});
 
-		comp.noFacebook.OnClicked.Set ((ti) => {
+		popup.noFacebook.OnClicked.Set ((ti) => {
 			this.DeviceLogin (callback);
 			_.windowManager.CloseWindow (modalPopup);
 			return true;
@@ -246,7 +246,7 @@ public class Initializer
 			_.assetBundle.Init (_.bundles);
 
 			_.BlockTouch ();
-			GameObject abp = null;
+			GameObject bundlePopup = null;
 
 			// Players who finished the tutorial wait for every bundle, with a progress popup only
 			// when some bundle is not cached. Others start loading in the background and enter at
@@ -254,13 +254,13 @@ public class Initializer
 			if (_.player.TutorialFinished) {
 				List<AssetBundleLoader> loaders = _.assetBundle.GetNotCachedBundles ();
 				if (loaders.Count > 0) {
-					abp = _.windowManager.OpenWindow (_.WindowsCatalogue.assetBundlePopup);
-					abp.GetComponent<AssetBundlePopup> ().Init (loaders);
-					Utilities.MoveBeforeClouds (abp);
+					bundlePopup = _.windowManager.OpenWindow (_.WindowsCatalogue.assetBundlePopup);
+					bundlePopup.GetComponent<AssetBundlePopup> ().Init (loaders);
+					Utilities.MoveBeforeClouds (bundlePopup);
 
 					// Pets are preloaded only after the bundles have finished loading.
 					yield return _.assetBundle.LoadAllBundles ();
-					_.windowManager.CloseWindow (abp);
+					_.windowManager.CloseWindow (bundlePopup);
 				} else {
 					yield return _.assetBundle.LoadAllBundles ();
 				}
@@ -274,9 +274,9 @@ public class Initializer
 		// Runs on every path, so clouds and touch are always restored before the mini-game opens.
 		_.windowManager.cloudTransition.HideClouds ();
 		_.EnableTouch ();
-		MiniGameWindow mgw = _.windowManager.OpenWindow (_.WindowsCatalogue.miniGameWindow).GetComponent<MiniGameWindow> ();
-		mgw.Init (pd);
-		mgw.DestroyThorberOnEnter ();
+		MiniGameWindow miniGameWindow = _.windowManager.OpenWindow (_.WindowsCatalogue.miniGameWindow).GetComponent<MiniGameWindow> ();
+		miniGameWindow.Init (pd);
+		miniGameWindow.DestroyThorberOnEnter ();
 
 		if (pd.hasUnreadMessages ()) {
 			_.windowManager.OpenWindow (_.WindowsCatalogue.notificationsWindow);
