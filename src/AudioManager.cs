@@ -94,8 +94,7 @@ public class AudioManager : MonoBehaviour {
 			return;
 		}
 
-		CreateWithWait createMethod = CreateAudioWithWait;
-		StartCoroutine(createMethod(time, clip, afterCreate, looping));
+		StartCoroutine(CreateAudioWithWait(time, clip, afterCreate, looping));
 	}
 
 	// #####################################
@@ -113,8 +112,7 @@ public class AudioManager : MonoBehaviour {
 		if(clip == null || time < 0){
 			return;
 		}
-		CreateWithWait createMethod = CreateAudioWithWait;
-		StartCoroutine(createMethod(time, clip, afterCreate, looping));
+		StartCoroutine(CreateAudioWithWait(time, clip, afterCreate, looping));
 	}
 
 	// #####################################
