@@ -67,9 +67,8 @@ public class PlayerData
 	/// <param name="pet">Pet Id</param>
 	public int[] clothesIdsForBC(string pet)
 	{
-		int[] list = new int[0];
 		if (!clothes.ContainsKey (pet))
-			return list;
+			return new int[0];
 		// Same order as clothesToArray but without island.
 		return new int[]{clothes[pet].head,clothes[pet].body,clothes[pet].legs,clothes[pet].thingy};
 	}
