@@ -407,9 +407,9 @@ public class _ : MonoBehaviour {
 			giftShop.GetComponent<GiftShop>().UpdatePlayerData(playerData);
 		}
 
-		GameObject gameObj = windowManager.GetOpenedWindow(WindowsCatalogue.miniGameWindow);
-		if(gameObj){
-			gameObj.GetComponent<MiniGameWindow>().updatePlayerData(playerData, showTrails);
+		GameObject miniGame = windowManager.GetOpenedWindow(WindowsCatalogue.miniGameWindow);
+		if(miniGame){
+			miniGame.GetComponent<MiniGameWindow>().updatePlayerData(playerData, showTrails);
 		} else {
 			player.playerData = playerData;
 		}
