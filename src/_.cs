@@ -452,7 +452,7 @@ public class _ : MonoBehaviour {
         windowManager.cloudTransition.DestroyThrobber();
         windowManager.DisposeThrobberAndEnableInput();
         modal.Init(lockit.Get("old_api"), delegate {
-			Application.OpenURL(@AppLink);
+			Application.OpenURL(AppLink);
 		});
 	}
 
