@@ -38,13 +38,13 @@ public class Player
 		public void InitWithItems(Dictionary<string, int> items )
 		{
 
-			foreach(KeyValuePair<string,int>  key in items)
+			foreach(KeyValuePair<string,int>  entry in items)
 			{
 				// Keys must be numeric strings; a non-numeric key makes int.Parse throw.
-				int itemUniqeID = int.Parse(key.Key);
+				int itemUniqeID = int.Parse(entry.Key);
 				// Negative ids and items with no cards left are skipped, so only owned items
 				// count.
-				if(itemUniqeID < 0 || key.Value <= 0)
+				if(itemUniqeID < 0 || entry.Value <= 0)
 				{
 					continue;
 				}else
@@ -82,9 +82,9 @@ public class Player
 			foreach(UpgradeShop.PetUpgrades val in System.Enum.GetValues(typeof(UpgradeShop.PetUpgrades) ))
 			{
 
-				int valuere = 0;
-				fullStats[val].TryGetValue(valueName,out valuere);
-				if(valuere > 0)
+				int count = 0;
+				fullStats[val].TryGetValue(valueName,out count);
+				if(count > 0)
 				{
 					// Counts clothing types holding the value, not items, e.g. two head items and
 					// one legs item with the same badge give 2.
@@ -399,10 +399,10 @@ public class Player
 		
 		
 		//Caclculating the items
-		foreach(KeyValuePair<string,int>  key in playerData.sharedItems)
+		foreach(KeyValuePair<string,int>  entry in playerData.sharedItems)
 		{
-			int itemUniqeID = int.Parse(key.Key);
-			if(itemUniqeID < 0|| key.Value <=0 )
+			int itemUniqeID = int.Parse(entry.Key);
+			if(itemUniqeID < 0|| entry.Value <=0 )
 			{
 				continue;
 			}else
