@@ -106,7 +106,6 @@ public class GiftsModel
 	public Texture GetGiftTexture(string id)
 	{
 		// Loads from a Resources folder by icon name; a missing asset gives a null texture.
-		Texture tex = Resources.Load<Texture>(string.Format("UI/GiftShop/materials/{0}", GetGiftIcon(id)));
-		return tex;
+		return Resources.Load<Texture>(string.Format("UI/GiftShop/materials/{0}", GetGiftIcon(id)));
 	}
 }
