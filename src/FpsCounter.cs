@@ -6,7 +6,7 @@ public class FpsCounter : MonoBehaviour
 	public Chui.TextContent label;
 
 	private int frameCount = 0;
-	private float dt = 0.0f;
+	private float elapsed = 0.0f;
 
 	void Start()
 	{
@@ -16,14 +16,14 @@ public class FpsCounter : MonoBehaviour
 	void Update()
 	{
 		frameCount++;
-		dt += Time.deltaTime;
+		elapsed += Time.deltaTime;
 		// Averaging over at least one second gives a steady reading; 90 frames in 1.5 s shows
 		// "60.0 fps".
-		if ( dt >= 1.0f )
+		if ( elapsed >= 1.0f )
 		{
-			label.text = (frameCount/dt).ToString("F1")+" fps";
+			label.text = (frameCount/elapsed).ToString("F1")+" fps";
 			frameCount = 0;
-			dt = 0.0f;
+			elapsed = 0.0f;
 		}
 	}
 }
