@@ -66,16 +66,16 @@ public class ContentModel {
 
 	public List<animalModel> getAnimalSequence(){
 		// Sorts the shared list in place and returns it, not a copy.
-		animals.Sort((elephant,tiger)=>elephant.animal_order.CompareTo(tiger.animal_order));
+		animals.Sort((first,second)=>first.animal_order.CompareTo(second.animal_order));
 		return animals;
 	}
 	public List<string> getAnimalNameSequence(){
-		animals.Sort((elephant,tiger)=>elephant.animal_order.CompareTo(tiger.animal_order));
-		return animals.ConvertAll(elephant=>elephant.animal_id);
+		animals.Sort((first,second)=>first.animal_order.CompareTo(second.animal_order));
+		return animals.ConvertAll(animal=>animal.animal_id);
 	}
 
 	public string getAnimalIdInSequence(int indexNumber){
-		animals.Sort((elephant,tiger)=>elephant.animal_order.CompareTo(tiger.animal_order));
+		animals.Sort((first,second)=>first.animal_order.CompareTo(second.animal_order));
 		// An out-of-range index falls back to the first pet by order rather than throwing; an
 		// empty list still throws.
 		if (indexNumber >= 0 && indexNumber < animals.Count){
