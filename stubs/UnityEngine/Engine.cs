@@ -21,10 +21,11 @@ namespace UnityEngine
 
         class InvokeEntry { public MonoBehaviour mb; public string name; public float time; }
 
-        /// <summary>The last exception thrown by game code run by the engine (messages, coroutines, invokes).</summary>
+        /// <summary>Animators a trigger moves into a state on the next frame, with that state.</summary>
         internal static readonly List<KeyValuePair<Animator, string>> pendingStates = new List<KeyValuePair<Animator, string>>();
         /// <summary>Animators playing a state's clip, with the time it ends.</summary>
         internal static readonly List<KeyValuePair<Animator, float>> clipEnds = new List<KeyValuePair<Animator, float>>();
+        /// <summary>Every exception thrown by game code run by the engine (messages, coroutines, invokes).</summary>
         public static event Action<Exception> OnException;
         /// <summary>Every Debug.Log* message with its type.</summary>
         public static event Action<string, LogType> OnLog;
