@@ -10,10 +10,10 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0>
     {
         [NonSerialized] List<UnityAction<T0>> calls;
-        List<UnityAction<T0>> C { get { return calls ?? (calls = new List<UnityAction<T0>>()); } }
-        public void AddListener(UnityAction<T0> call) { C.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { C.Remove(call); }
-        public void RemoveAllListeners() { C.Clear(); }
-        public void Invoke(T0 arg0) { foreach (var c in C.ToArray()) c(arg0); }
+        List<UnityAction<T0>> Calls { get { return calls ?? (calls = new List<UnityAction<T0>>()); } }
+        public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { Calls.Remove(call); }
+        public void RemoveAllListeners() { Calls.Clear(); }
+        public void Invoke(T0 arg0) { foreach (var c in Calls.ToArray()) c(arg0); }
     }
 }

@@ -32,7 +32,7 @@ namespace UnityEngine
         }
         static string FilePath { get { return Path.Combine(Folder, "playerprefs.json"); } }
 
-        static Store S
+        static Store Loaded
         {
             get
             {
@@ -47,16 +47,16 @@ namespace UnityEngine
         }
         static void Write() { File.WriteAllText(loadedFrom, JsonSerializer.Serialize(store)); }
 
-        public static void SetInt(string key, int value) { lock (sync) { var s = S; Remove(s, key); s.ints[key] = value; Write(); } }
-        public static void SetFloat(string key, float value) { lock (sync) { var s = S; Remove(s, key); s.floats[key] = value; Write(); } }
-        public static void SetString(string key, string value) { lock (sync) { var s = S; Remove(s, key); s.strings[key] = value ?? ""; Write(); } }
-        public static int GetInt(string key, int defaultValue = 0) { lock (sync) return S.ints.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { lock (sync) return S.floats.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { lock (sync) return S.strings.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static bool HasKey(string key) { lock (sync) { var s = S; return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key); } }
-        public static void DeleteKey(string key) { lock (sync) { Remove(S, key); Write(); } }
-        public static void DeleteAll() { lock (sync) { var s = S; s.ints.Clear(); s.floats.Clear(); s.strings.Clear(); Write(); } }
-        public static void Save() { lock (sync) { var s = S; Write(); } }
+        public static void SetInt(string key, int value) { lock (sync) { var s = Loaded; Remove(s, key); s.ints[key] = value; Write(); } }
+        public static void SetFloat(string key, float value) { lock (sync) { var s = Loaded; Remove(s, key); s.floats[key] = value; Write(); } }
+        public static void SetString(string key, string value) { lock (sync) { var s = Loaded; Remove(s, key); s.strings[key] = value ?? ""; Write(); } }
+        public static int GetInt(string key, int defaultValue = 0) { lock (sync) return Loaded.ints.TryGetValue(key, out var v) ? v : defaultValue; }
+        public static float GetFloat(string key, float defaultValue = 0f) { lock (sync) return Loaded.floats.TryGetValue(key, out var v) ? v : defaultValue; }
+        public static string GetString(string key, string defaultValue = "") { lock (sync) return Loaded.strings.TryGetValue(key, out var v) ? v : defaultValue; }
+        public static bool HasKey(string key) { lock (sync) { var s = Loaded; return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key); } }
+        public static void DeleteKey(string key) { lock (sync) { Remove(Loaded, key); Write(); } }
+        public static void DeleteAll() { lock (sync) { var s = Loaded; s.ints.Clear(); s.floats.Clear(); s.strings.Clear(); Write(); } }
+        public static void Save() { lock (sync) { _ = Loaded; Write(); } }
         static void Remove(Store s, string key) { s.ints.Remove(key); s.floats.Remove(key); s.strings.Remove(key); }
     }
 }
