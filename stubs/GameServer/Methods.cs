@@ -184,7 +184,7 @@ namespace GameServer
                 else if (action == "play") { p.Play = Math.Min(100, p.Play + value); }
                 else if (action == "energy") { energy = value; p.Energy += value; }
                 else if (action == "bc") contestants = Contest(p);
-                // The game adds foodDiffrence to the reply's food meter (GameWheel.cs:242), as the tutorial's replies
+                // The game adds foodDiffrence to the reply's food meter (GameWheel.Spin), as the tutorial's replies
                 // report food: the reply's meter is the one before the gain.
                 JsonObject data = p.Snapshot();
                 data["meters"]["food"]["value"] = p.Food - food;
@@ -201,7 +201,7 @@ namespace GameServer
             {
                 double gain = Math.Min(100, p.Play + Num(Global[Str(a, 0, "how") == "play" ? "play_fun" : "stroke_fun"])) - p.Play;
                 p.Play += gain;
-                // The game adds playDiffrence to the reply's play meter (PetPetterCatcher.cs:50): the meter before the gain.
+                // The game adds playDiffrence to the reply's play meter (PetPetterCatcher.AddPlay): the meter before the gain.
                 JsonObject data = p.Snapshot();
                 data["meters"]["play"]["value"] = p.Play - gain;
                 return new JsonObject { ["playerData"] = data, ["playDiffrence"] = gain };
@@ -550,7 +550,7 @@ namespace GameServer
         IEnumerable<JsonObject> Contests => Model["beautycontest"]["contest_content"].AsArray().OfType<JsonObject>();
         IEnumerable<JsonObject> Packages => Settings["packages"].AsArray().OfType<JsonObject>();
         IEnumerable<JsonObject> FakePets => (Model["fakepets"] as JsonArray ?? new JsonArray()).OfType<JsonObject>();
-        // A fake pet's id, from -2 down: -1 is the game's "no friend picked" (PlayerPartySelector.cs:45).
+        // A fake pet's id, from -2 down: -1 is the game's "no friend picked" (PlayerPartySelector.SendForParty).
         static int FakeId(int index) => -(index + 2);
         static int ItemId(JsonObject item) => (int)Num(item["unique_id"]);
 
