@@ -86,8 +86,8 @@ namespace GameServer
             Add("SaveClothes", (p, a) =>
             {
                 JsonObject c = OwnedClothes(p, Str(a, 0, "pet"));
-                if (a.Count >= 7)
-                    for (int i = 0; i < 6; i++) c[Parts[i]] = Int(a, i + 1, Parts[i]);
+                if (a.Count > Parts.Length)
+                    for (int i = 0; i < Parts.Length; i++) c[Parts[i]] = Int(a, i + 1, Parts[i]);
                 else
                 {
                     JsonObject given = Arg(a, 1, "clothes") as JsonObject ?? throw new RpcError(InvalidParams, "clothes is not an object");
