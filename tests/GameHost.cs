@@ -18,13 +18,13 @@ public sealed class GameHost : IDisposable
 	public readonly string PrefsDir;
 	public readonly List<Exception> Exceptions = new List<Exception>();
 
-	public GameHost(string prefsDir = null, int serverApiVersion = 24)
+	public GameHost(string prefsDir = null, int? serverApiVersion = null)
 	{
 		ResetStatics();
 		PrefsDir = prefsDir ?? Directory.CreateTempSubdirectory("prefs").FullName;
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", PrefsDir);
 		Engine.OnException += Exceptions.Add;
-		Server = new Server(serverApiVersion);
+		Server = new Server(serverApiVersion ?? _.apiVersion);
 		Server.Start(0);
 		GameScene.Build(Server.Url);
 	}

@@ -100,7 +100,7 @@ public class SessionTests
 	{
 		using var http = new System.Net.Http.HttpClient();
 		string login = "{\"id\":1,\"method\":\"Login\",\"params\":[\"" + deviceId + "\",\"en\"]}";
-		http.PostAsync(game.Server.Url + "/game/index/apiVersion/24", new System.Net.Http.StringContent(login)).Result.EnsureSuccessStatusCode();
+		http.PostAsync(game.Server.Url + "/game/index/apiVersion/" + game.Server.ApiVersion, new System.Net.Http.StringContent(login)).Result.EnsureSuccessStatusCode();
 		return game.Server.FindPlayer(deviceId);
 	}
 
