@@ -248,8 +248,8 @@ public class ClosetTests
 		var closet = OpenMaxedShop(game);
 		var bottom = closet.shopBottom.GetComponent<ShopBottomCloset>();
 		Assert.True(bottom.ballon.upgradeButton.gameObject.activeSelf);
-		game.Tap(bottom.chooser.categoryButtons[5]);
-		game.Tap(bottom.chooser.categoryButtons[5]); // a second tap before the unlock unlocks nothing more
+		game.Tap(bottom.chooser.categoryButtons[(int)Closet.ClosetCategories.Pet]);
+		game.Tap(bottom.chooser.categoryButtons[(int)Closet.ClosetCategories.Pet]); // a second tap before the unlock unlocks nothing more
 		Assert.True(game.RunUntil(() => game.Sent("UnlockPet")));
 		Assert.Equal(new List<object> { "dog" }, game.Calls("UnlockPet").Single());
 		Assert.True(game.RunUntil(() => _.petInstance != null && _.petInstance.GetComponent<PetInfo>().petName == "dog" && _.player.Pet == "dog"));
