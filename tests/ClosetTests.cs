@@ -205,7 +205,7 @@ public class ClosetTests
 		Assert.Empty(game.Exceptions);
 	}
 
-	static float Black(string pet) { return _.petInstance.GetComponent<PetMaterialsContainer>().materials[0].bodyMat.GetFloat("_Black"); }
+	static float ShownPetBlack() { return _.petInstance.GetComponent<PetMaterialsContainer>().materials[0].bodyMat.GetFloat("_Black"); }
 
 	[Fact]
 	public void MyPetsListsOwnedAndLockedPetsTheLockedDarkBehindACurtain()
@@ -221,12 +221,12 @@ public class ClosetTests
 		Assert.Equal(new[] { "bunny:False", "dog:True", "cat:True" }, closet.masterScroll.manager.managedItems.Select(d => (ItemScrollData)d.currentData).Where(d => d.petName != "doge").Select(d => d.petName + ":" + d.iconActive));
 		game.Tap(Tile(closet, 0, "bunny"));
 		Assert.True(game.RunUntil(() => _.petInstance.GetComponent<PetInfo>().petName == "bunny"));
-		Assert.Equal(1f, Black("bunny"));
+		Assert.Equal(1f, ShownPetBlack());
 		var curtain = UnityEngine.Object.FindObjectOfType<CurtainScirpt>();
 		Assert.True(curtain != null && curtain.gameObject.activeInHierarchy);
 		game.Tap(Tile(closet, 0, "dog"));
 		Assert.True(game.RunUntil(() => _.petInstance.GetComponent<PetInfo>().petName == "dog"));
-		Assert.Equal(0f, Black("dog"));
+		Assert.Equal(0f, ShownPetBlack());
 		Assert.False(curtain.gameObject.activeInHierarchy);
 		Assert.Empty(game.Exceptions);
 	}
