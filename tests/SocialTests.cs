@@ -62,7 +62,6 @@ public class SocialTests
 		}
 	}
 
-	/// <summary>Opens a player's profile as a friends-list or likers-list row does.</summary>
 	/// <summary>The player opens the ranking with the main screen's pet button and taps that player's row.</summary>
 	static UserProfile OpenProfile(GameHost game, int playerId)
 	{
