@@ -91,23 +91,23 @@ namespace UnityEngine
             var png = new MemoryStream();
             png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
             var ihdr = new byte[13];
-            BE(ihdr, 0, w); BE(ihdr, 4, h); ihdr[8] = 8; ihdr[9] = 6;
+            PutBigEndian(ihdr, 0, w); PutBigEndian(ihdr, 4, h); ihdr[8] = 8; ihdr[9] = 6;
             Chunk(png, "IHDR", ihdr);
             Chunk(png, "IDAT", z.ToArray());
             Chunk(png, "IEND", new byte[0]);
             return png.ToArray();
         }
-        static void BE(byte[] b, int o, int v) { b[o] = (byte)(v >> 24); b[o + 1] = (byte)(v >> 16); b[o + 2] = (byte)(v >> 8); b[o + 3] = (byte)v; }
+        static void PutBigEndian(byte[] b, int o, int v) { b[o] = (byte)(v >> 24); b[o + 1] = (byte)(v >> 16); b[o + 2] = (byte)(v >> 8); b[o + 3] = (byte)v; }
         static void Chunk(Stream s, string type, byte[] data)
         {
-            var len = new byte[4]; BE(len, 0, data.Length); s.Write(len);
+            var len = new byte[4]; PutBigEndian(len, 0, data.Length); s.Write(len);
             var td = new byte[4 + data.Length];
             for (int i = 0; i < 4; i++) td[i] = (byte)type[i];
             Array.Copy(data, 0, td, 4, data.Length);
             s.Write(td);
             uint c = 0xFFFFFFFF;
             foreach (var b in td) { c ^= b; for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1; }
-            var crc = new byte[4]; BE(crc, 0, (int)~c); s.Write(crc);
+            var crc = new byte[4]; PutBigEndian(crc, 0, (int)~c); s.Write(crc);
         }
         internal override Object CloneAsset()
         {
