@@ -142,33 +142,33 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        [SerializeField] List<Keyframe> k = new List<Keyframe>(); // serialized, as Unity keeps a curve's keys in a copy
+        [SerializeField] List<Keyframe> keyframes = new List<Keyframe>(); // serialized, as Unity keeps a curve's keys in a copy
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public Keyframe[] keys { get { return k.ToArray(); } set { k = (value ?? new Keyframe[0]).OrderBy(x => x.time).ToList(); } }
-        public int length { get { return k.Count; } }
+        public Keyframe[] keys { get { return keyframes.ToArray(); } set { keyframes = (value ?? new Keyframe[0]).OrderBy(x => x.time).ToList(); } }
+        public int length { get { return keyframes.Count; } }
         public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
         public int AddKey(Keyframe key)
         {
-            if (k.Any(x => x.time == key.time)) return -1;
-            k.Add(key);
-            k = k.OrderBy(x => x.time).ToList();
-            return k.IndexOf(key);
+            if (keyframes.Any(x => x.time == key.time)) return -1;
+            keyframes.Add(key);
+            keyframes = keyframes.OrderBy(x => x.time).ToList();
+            return keyframes.IndexOf(key);
         }
         /// <summary>Linear between keys, clamped to the first and last; 0 with no keys.</summary>
         public float Evaluate(float time)
         {
-            if (k.Count == 0) return 0f;
-            if (time <= k[0].time) return k[0].value;
-            if (time >= k[k.Count - 1].time) return k[k.Count - 1].value;
-            for (int i = 1; i < k.Count; i++)
-                if (time <= k[i].time)
+            if (keyframes.Count == 0) return 0f;
+            if (time <= keyframes[0].time) return keyframes[0].value;
+            if (time >= keyframes[keyframes.Count - 1].time) return keyframes[keyframes.Count - 1].value;
+            for (int i = 1; i < keyframes.Count; i++)
+                if (time <= keyframes[i].time)
                 {
-                    var a = k[i - 1]; var b = k[i];
+                    var a = keyframes[i - 1]; var b = keyframes[i];
                     var span = b.time - a.time;
                     return span <= 0 ? b.value : a.value + (b.value - a.value) * (time - a.time) / span;
                 }
-            return k[k.Count - 1].value;
+            return keyframes[keyframes.Count - 1].value;
         }
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) { return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd)); }
     }
