@@ -183,7 +183,7 @@ public class ContestTests
 		Assert.True(game.RunUntil(() => _.petInstance != null && _.petInstance.transform.parent == chooser.pet.transform, 300)); // the pets have arrived
 		game.Tap(chooser.rightArrow);
 		game.Tap(chooser.shopButton);
-		var shop = game.WaitFor<UpgradeShop>(c => c.upgradeShopWindow);
+		game.WaitFor<UpgradeShop>(c => c.upgradeShopWindow);
 		game.Tap(chooser.ranking);
 		game.WaitFor<RankingMenu>(c => c.rankingMenu);
 		Assert.Empty(game.Exceptions.Select(e => e.ToString()));

@@ -94,7 +94,7 @@ public class SocialTests
 		return list;
 	}
 
-	static List<SinglePhotoElement> Photos(UserProfile profile, GameObject section) =>
+	static List<SinglePhotoElement> Photos(GameObject section) =>
 		section.GetComponent<Chui.Injector>().Instance.GetComponentsInChildren<SinglePhotoElement>().ToList();
 
 	[Fact]
@@ -192,7 +192,7 @@ public class SocialTests
 	{
 		using var game = new GameHost();
 		var zoe = AddPlayer(game, 100, "Zoe", 12);
-		var ben = AddPlayer(game, 101, "Ben", 3);
+		AddPlayer(game, 101, "Ben", 3);
 		lock (game.Server.Sync) {
 			zoe.ProfileLikers.Add((101, DateTime.UtcNow));
 			zoe.Data["sharedItems"]["24"] = 2;
@@ -212,8 +212,8 @@ public class SocialTests
 		// Stats: pets, friends (the other two players and the model's six pets), rank, items, contests.
 		Assert.Equal(new[] { "1", "8", "0", "2", "2" }, header.statsItemsInjectors.Select(s => s.GetComponentInChildren<ProfilStatItem>().valueText.text));
 		// New photos oldest first; each shows its likes.
-		Assert.Equal(new[] { "[icon:hearth] 0", "[icon:hearth] 1" }, Photos(profile, profile.newPhotosElement).Select(p => p.likesCounter.text));
-		Assert.Equal(2, Photos(profile, profile.bestPhotosElement).Count);
+		Assert.Equal(new[] { "[icon:hearth] 0", "[icon:hearth] 1" }, Photos(profile.newPhotosElement).Select(p => p.likesCounter.text));
+		Assert.Equal(2, Photos(profile.bestPhotosElement).Count);
 		Assert.Equal(2, profile.bestItemsElement.GetComponent<Chui.Injector>().Instance.GetComponentsInChildren<CardElement>().Length);
 		Assert.Equal("No ranking yet", profile.rankingElement.GetComponent<Chui.Injector>().GetInstanceComponent<RankingRankElement>().blankText.text);
 
@@ -239,7 +239,7 @@ public class SocialTests
 		photo.Comments.Add((100, "Thanks!", now - 100));
 		game.PlayPastTutorial(d => d["name"] = "Amy");
 		var profile = OpenProfile(game, 100);
-		game.Tap(Photos(profile, profile.newPhotosElement).Single());
+		game.Tap(Photos(profile.newPhotosElement).Single());
 
 		var window = game.WaitFor<PhotoWindow>(c => c.photoDetails);
 		Assert.Equal("1", window.likesCounter.text);
@@ -275,7 +275,7 @@ public class SocialTests
 		// The server kept the comment: the reopened profile's photo shows it first, with its writer's name.
 		_.windowManager.CloseAllWindowsButNotMe("MiniGameWindow");
 		profile = OpenProfile(game, 100);
-		game.Tap(Photos(profile, profile.newPhotosElement).Single());
+		game.Tap(Photos(profile.newPhotosElement).Single());
 		window = game.WaitFor<PhotoWindow>(c => c.photoDetails);
 		comments = window.commentsContainer.GetComponent<PetPackLayout>().itemsToPack.Skip(1).Select(r => r.GetComponent<CommentScrollElement>()).ToList();
 		Assert.True(game.RunUntil(() => comments.All(c => c.nameText.text != "")));

@@ -101,7 +101,7 @@ public class TutorialTests
 		var chooser = game.WaitFor<PetChooserWindow>(c => c.petChooserWindow);
 		// The owned pet comes first (its unlock button hidden); the next one is the pet to unlock.
 		Assert.True(game.RunUntil(() => !chooser.unlockButton.activeInHierarchy, 300));
-		var tutorial = chooser.GetComponents<UnlockPetTutorial>().Single();
+		Assert.Single(chooser.GetComponents<UnlockPetTutorial>());
 		game.Tap(chooser.rightArrow);
 		game.Frames(1);
 		Assert.Single(Hands(h => h.topRight));
