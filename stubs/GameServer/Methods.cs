@@ -388,7 +388,7 @@ namespace GameServer
                 var ids = (Arg(a, 0, "playerIds") as JsonArray ?? new JsonArray()).Select(n => (int)Num(n)).ToList();
                 var all = Friends(null).ToList();
                 // In the order asked (the game pairs them with its comments by position).
-                return new JsonObject { ["friends"] = new JsonArray(ids.Select(id => all.FirstOrDefault(f => (int)Num(f["id"]) == id)).Where(f => f != null).Select(f => (JsonNode)f.DeepClone()).ToArray()) };
+                return new JsonObject { ["friends"] = new JsonArray(ids.Select(id => all.FirstOrDefault(f => (int)Num(f["id"]) == id)).Where(f => f != null).Select(f => f.DeepClone()).ToArray()) };
             });
             Add("GetFriend", (p, a) =>
             {
