@@ -11,7 +11,7 @@ public partial class ClothesModel
   public int CalculateGlamourValue(PlayerLevelModel player, string petName)
   {
     var shared = SharedItemsCollection.Instance;
-    int g = 0;
+    int total = 0;
     int[] relevant = new int[] { this.body, this.head, this.legs, this.thingy, this.island };
     for (var i = 0; i < relevant.Length; i++)
     {
@@ -26,14 +26,14 @@ public partial class ClothesModel
       var glamour = level.glamour;
       var topItem = shared.getItemByUniqueID(itemID);
       if (topItem != null && topItem.petRequired == petName) glamour /= 2;
-      g += glamour;
+      total += glamour;
     }
 
     // These bonuses are applied once, on the total.
-    if (this.body == this.legs) g += (int)(g * 0.25f);
-    if (this.body == this.legs && this.legs == this.head) g *= 2;
+    if (this.body == this.legs) total += (int)(total * 0.25f);
+    if (this.body == this.legs && this.legs == this.head) total *= 2;
 
-    return g;
+    return total;
   }
 
 }
