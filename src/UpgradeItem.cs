@@ -57,7 +57,7 @@ public class UpgradeItem : MonoBehaviour {
 	private ClothesModel overridenModel;
 	string overridenPet;
 
-	private bool isDisabled;
+	private bool isEnabled;
 
 	public Button button {
 		get {
@@ -156,9 +156,8 @@ public class UpgradeItem : MonoBehaviour {
 		// ones, so calling this again on the same item makes one click run the flow more than
 		// once.
 		Chui.Util.GetEventHandlers( transform.parent.gameObject ).onClicked.Add(ti => {
-			// isDisabled actually holds the value passed to enableButton, so true means clicks are
-			// accepted; a false value plays the refusal sound and stops here.
-			if (!isDisabled) {
+			// A disabled item plays the refusal sound and stops here.
+			if (!isEnabled) {
 				@_.audioManager.playAudio("Button_can_not_touch_or_buy");
 				return true;
 			}
@@ -191,7 +190,7 @@ public class UpgradeItem : MonoBehaviour {
 	}
 
 	public void enableButton( bool value ) {
-		isDisabled = value;
+		isEnabled = value;
 	}
 
 	public void setValueLabel( int value ) {
