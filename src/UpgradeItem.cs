@@ -271,11 +271,11 @@ public class UpgradeItem : MonoBehaviour {
 		puffInstance = UnityEngine.Object.Instantiate( puffEffect ) as UnityEngine.GameObject;
 		puffInstance.transform.position = getPuffPosition();
 		puffInstance.AddComponent<DestroyMe>().Init(2f);
-		GameObject MG = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
+		GameObject miniGameWindow = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
 
-		if(MG!=null)
+		if(miniGameWindow!=null)
 		{
-			MG.GetComponent<MiniGameWindow>().AnimatePetAfterPurchase();
+			miniGameWindow.GetComponent<MiniGameWindow>().AnimatePetAfterPurchase();
 		}
 	}
 
@@ -305,9 +305,9 @@ public class UpgradeItem : MonoBehaviour {
 	private void tryToBuyUpgrade( UpgradeShop.PetUpgrades upgradePath, int value, int priceOfItem, System.Action onBuy, System.Action onChange ) {
 		// A destroyed item at this level is restored through the server instead of being bought
 		// again, and the purchase path is skipped.
-		MiniClothesModel upgradedItem = ( @_.player.playerData.getDestroyedItem( value, upgradePath ) );
-		if ( upgradedItem != null ) {
-			@_.endpoints.RecoverDestroyedItems( upgradedItem.l, upgradedItem.i, (cb) => {
+		MiniClothesModel destroyedItem = ( @_.player.playerData.getDestroyedItem( value, upgradePath ) );
+		if ( destroyedItem != null ) {
+			@_.endpoints.RecoverDestroyedItems( destroyedItem.l, destroyedItem.i, (cb) => {
 
 				@_.UpdatePlayerData(cb);
 				onChange();
@@ -335,12 +335,12 @@ public class UpgradeItem : MonoBehaviour {
 			if ( upgradeLevel > prevPathNumber && @_.player.SoftCurrency >= priceOfItem ) {
 				updateClothes(backupValue);
 				@_.player.SetUpgradePath( upgradePath, backupValue );
-				GameObject go = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
-				if(go!=null)
+				GameObject miniGameWindow = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
+				if(miniGameWindow!=null)
 				{
 					// The mini-game gets the old and new balances before the deduction below, so
 					// it can animate the drop, e.g. 500 with price 120 gives 500 to 380.
-					go.GetComponent<MiniGameWindow>().enqueueSoftCurrency(@_.player.SoftCurrency, @_.player.playerData.SoftCurrency - priceOfItem, 0f, 0.5f);
+					miniGameWindow.GetComponent<MiniGameWindow>().enqueueSoftCurrency(@_.player.SoftCurrency, @_.player.playerData.SoftCurrency - priceOfItem, 0f, 0.5f);
 
 				}
 				@_.player.playerData.SoftCurrency -= priceOfItem;

@@ -189,11 +189,11 @@ public class UpgradeRow : MonoBehaviour {
 
 		// Values above 4 mean the part holds the shared item, checked on the player's clothes for
 		// the current pet and on the given model otherwise.
-		bool haveIteemInUpgrade = ( @_.player.isCurrentPet( pet ) && @_.player.CurrentClothes.GetValue( partOfPet ) > 4 ) || // current pet has a share item
+		bool holdsShareItem = ( @_.player.isCurrentPet( pet ) && @_.player.CurrentClothes.GetValue( partOfPet ) > 4 ) || // current pet has a share item
 										( !@_.player.isCurrentPet( pet ) && clothesModel.GetValue( partOfPet ) > 4 ); // or the historical pet has
 
 		// If is bought, set its clothes
-		if ( state == UpgradeItem.UpgradeState.ShareItemBought && haveIteemInUpgrade ) {
+		if ( state == UpgradeItem.UpgradeState.ShareItemBought && holdsShareItem ) {
 			shareItem.setIcon( UpgradesImageContainer.GetShareItemIcon( clothesModel.GetValue( partOfPet ) ) );
 			// Index 4 is one past the four regular slots, so setLabelsPosition puts the equipped
 			// label on the shared item.
@@ -287,12 +287,12 @@ public class UpgradeRow : MonoBehaviour {
 			}
 		}
 
-		bool itemAvailableToSore = @_.player.playerData.isThisClothDestroyed( itemLevel, upgradePath );
+		bool itemDestroyed = @_.player.playerData.isThisClothDestroyed( itemLevel, upgradePath );
 		// A destroyed item is never shown as owned or equipped, so it falls through to the
 		// purchase branch where it can be restored.
-		if ( getCurrentClothes( upgradePath ) == itemLevel && !itemAvailableToSore ) {
+		if ( getCurrentClothes( upgradePath ) == itemLevel && !itemDestroyed ) {
 			state = UpgradeItem.UpgradeState.BoughtAndEquipped;
-		} else if ( itemLevel <= @_.player.GetUpgradePath( upgradePath ) && !itemAvailableToSore ) {
+		} else if ( itemLevel <= @_.player.GetUpgradePath( upgradePath ) && !itemDestroyed ) {
 			state = UpgradeItem.UpgradeState.Bought;
 		} else if ( itemLevel == @_.player.GetUpgradePath( upgradePath ) + 1 || ( minLevelOfDestruction == itemLevel ) ) {
 			if ( getItemCost( itemLevel, upgradePath ) <= @_.player.SoftCurrency ) {
