@@ -139,15 +139,15 @@ using Chui;
         {
             this.shareItemId = shareItemId;
 
-            int levelPath = playerData.getLevelOfItem(shareItemId);
+            int itemLevel = playerData.getLevelOfItem(shareItemId);
 
             // getLevelOfItem is 0-based, so 0 shows as level 1. Cards needed use this shown level,
             // the GP bonus the 0-based value.
-            this.level = levelPath + 1;
+            this.level = itemLevel + 1;
             this.numberOfCardsOwned = playerData.getNumberOfAvaibleSharedItems(shareItemId).ownedCards;
             this.rarity = SharedItemsCollection.Instance.getitemRarity(shareItemId);
             this.numberOfCardNeeded = @_.gameModel.itemlevel.getCardsNeeded(rarity, level);
-            this.pointsCount = @_.gameModel.itemlevel.getGPBonus(rarity, levelPath);
+            this.pointsCount = @_.gameModel.itemlevel.getGPBonus(rarity, itemLevel);
             this.badgesList = SharedItemsCollection.Instance.getitemsBadgees(shareItemId);
         }
 

@@ -792,7 +792,7 @@ public class Closet : MonoBehaviour
     this.cardFrame.SetActive(true);
     this.currentCardId = value;
     var level = _.player.getLevelOfItem(value);
-    var shards = _.player.getNumberOfAvaibleSharedItems(value).ownedCards;
+    var ownedCards = _.player.getNumberOfAvaibleSharedItems(value).ownedCards;
     var rarity = SharedItemsCollection.Instance.getitemRarity(value);
     var cardNeeded = _.gameModel.itemlevel.getCardsNeeded(rarity: rarity, level: level + 1);
     // The card container is created lazily from its Injector the first time it is needed, then
@@ -808,7 +808,7 @@ public class Closet : MonoBehaviour
     if (cardContainer != null)
     {
       var state = CardContentContainer.State.Closet;
-      cardContainer.setUpCard(state, value, rarity, shards, cardNeeded, level, this.currentCategory, this.getCurrentPetName());
+      cardContainer.setUpCard(state, value, rarity, ownedCards, cardNeeded, level, this.currentCategory, this.getCurrentPetName());
       cardContainer.EnableLevelUpEffects(_.player.canItemBeLevelUp(value));
     }
 
@@ -933,9 +933,8 @@ public class Closet : MonoBehaviour
   {
     this.changeAlfaOfCategoryButtons(category);
     this.InitWithItems(this.GetItemsOfCategory(category));
-    // level holds the equipped item id for the category, not a level. Id 0 means nothing is
-    // equipped, so no card is shown.
-    var level = clothesModel.GetValue(categoryToUpgrade(category));
+    // Id 0 means nothing is equipped, so no card is shown.
+    var equippedItemId = clothesModel.GetValue(categoryToUpgrade(category));
     if (category == ClosetCategories.Pet)
     {
       if (_.player.playerData.clothes.ContainsKey(this.getCurrentPetName()))
@@ -948,9 +947,9 @@ public class Closet : MonoBehaviour
         cardContainer.SetClearCard(this.getCurrentPetName());
       }
     }
-    else if (level > 0 || category == ClosetCategories.Pet)
+    else if (equippedItemId > 0 || category == ClosetCategories.Pet)
     {
-      this.SetUpCard(level);
+      this.SetUpCard(equippedItemId);
     }
     this.SetSendButtonActions();
   }

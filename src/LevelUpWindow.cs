@@ -292,7 +292,7 @@ public class LevelUpWindow : MonoBehaviour {
 
 			// Cards needed for the level after the new one; zero or less makes the second bar show
 			// the max-level message.
-			int nextLevelCost = _.gameModel.itemlevel.getCardsNeeded(rarity, currentLevel+2);
+			int cardsNeededAfterNextLevel = _.gameModel.itemlevel.getCardsNeeded(rarity, currentLevel+2);
 
 			// Both buttons stay disabled until the reply arrives, so a second tap cannot send the
 			// request twice. The level-up button is enabled again when the first bar finishes.
@@ -319,8 +319,8 @@ public class LevelUpWindow : MonoBehaviour {
 							levelUpButton.SetDisabled(false);
 						}
 					);
-				LevelUpBar.BarAnimation bar2Animation = (nextLevelCost > 0) ?
-					new LevelUpBar.BarAnimation(0, numberOfCards - cardsNeededForNextLevel, nextLevelCost, speedOfAnimation) :
+				LevelUpBar.BarAnimation bar2Animation = (cardsNeededAfterNextLevel > 0) ?
+					new LevelUpBar.BarAnimation(0, numberOfCards - cardsNeededForNextLevel, cardsNeededAfterNextLevel, speedOfAnimation) :
 					new LevelUpBar.BarAnimation(0, 1, 1, speedOfAnimation, message: _.lockit.Get("max_level", _.language));
 				card.levelUpBar.Animate (bar1Animation, bar2Animation);
 			});
