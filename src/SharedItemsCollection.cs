@@ -12,7 +12,7 @@ public class SharedItemsCollection : MonoBehaviour
     private const string sharedItemPathIsland = "Island/";
 
     public GameObject testObject;
-    private int sillyIndex;
+    private int nextItemIndex;
 
     private static SharedItemsCollection _instance;
 
@@ -65,11 +65,11 @@ public class SharedItemsCollection : MonoBehaviour
                 materialName = name;
             }
             GameObject clothesPrefab = _.assetBundle.LoadAsset<GameObject>("clothes_x00_" + pet);
-            GameObject cloneOfcloth = clothesPrefab.transform.FindChild("body_x00_" + pet).gameObject;
+            GameObject body = clothesPrefab.transform.FindChild("body_x00_" + pet).gameObject;
             // This sets the material on the loaded asset itself, so every later use of that body
             // child shows the last material given.
-            cloneOfcloth.GetComponent<Renderer>().material = _.assetBundle.LoadAsset<Material>(materialName);
-            return cloneOfcloth;
+            body.GetComponent<Renderer>().material = _.assetBundle.LoadAsset<Material>(materialName);
+            return body;
         }
 
         private GameObject GetGameObjectForPet(int index, string pet)
@@ -283,23 +283,23 @@ public class SharedItemsCollection : MonoBehaviour
 
         public Texture getMainSkinTexture()
         {
-            Texture text = _.assetBundle.LoadAsset<Texture>(mainSkinTexture);
-            if (text == null)
+            Texture texture = _.assetBundle.LoadAsset<Texture>(mainSkinTexture);
+            if (texture == null)
             {
-                text = Resources.Load<Texture>(SharedItemsCollection.sharedISkinsTexturePath + mainSkinTexture);
+                texture = Resources.Load<Texture>(SharedItemsCollection.sharedISkinsTexturePath + mainSkinTexture);
             }
-            return text;
+            return texture;
         }
 
         public Texture getEyeSkinTexture()
         {
             // The eye texture shares the main texture's name, with "_eyes" added.
-            Texture text = _.assetBundle.LoadAsset<Texture>(mainSkinTexture + "_eyes");
-            if (text == null)
+            Texture texture = _.assetBundle.LoadAsset<Texture>(mainSkinTexture + "_eyes");
+            if (texture == null)
             {
-                text = Resources.Load<Texture>(SharedItemsCollection.sharedISkinsTexturePath + mainSkinTexture  + "_eyes");
+                texture = Resources.Load<Texture>(SharedItemsCollection.sharedISkinsTexturePath + mainSkinTexture  + "_eyes");
             }
-            return text;
+            return texture;
         }
     }
 
@@ -371,8 +371,8 @@ public class SharedItemsCollection : MonoBehaviour
     {
         // This steps through all items in turn, wrapping at the end. An empty list gives a modulo
         // by zero and throws.
-        GameObject prefab = allSharedItems[sillyIndex % allSharedItems.Count].getGameObject();
-        sillyIndex++;
+        GameObject prefab = allSharedItems[nextItemIndex % allSharedItems.Count].getGameObject();
+        nextItemIndex++;
         return prefab;
     }
 
@@ -445,8 +445,8 @@ public class SharedItemsCollection : MonoBehaviour
 
     public void setShareItemOnPet()
     {
-        SharedItem item = allSharedItems[sillyIndex % allSharedItems.Count];
-        sillyIndex++;
+        SharedItem item = allSharedItems[nextItemIndex % allSharedItems.Count];
+        nextItemIndex++;
 
         tryToSetItemOnPet(item.getGameObject(), item.getType(), _.petInstance.GetComponent<PetInfo>(), item.uniqueID, _.player.playerData.pet);
     }
