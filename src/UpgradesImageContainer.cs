@@ -42,70 +42,70 @@ public class UpgradesImageContainer : MonoBehaviour
     /// </summary>
     public static Texture GetItemFromAssetBundle(string pet, UpgradeShop.PetUpgrades upgradePath, int level)
     {
-        Texture e = null;
+        Texture texture = null;
 
-        if (e == null)
-            e = _.assetBundle.LoadAsset<Texture>(buildTextureName(pet, upgradePath, level), false);
+        if (texture == null)
+            texture = _.assetBundle.LoadAsset<Texture>(buildTextureName(pet, upgradePath, level), false);
 
-        if(e == null)
-            e = Resources.Load<Texture>(pathToShopIcons + buildTextureName(pet, upgradePath, level));
+        if(texture == null)
+            texture = Resources.Load<Texture>(pathToShopIcons + buildTextureName(pet, upgradePath, level));
 
-        return e;
+        return texture;
     }
 
     public static Texture GetShareItemIcon(int id)
     {
-        SharedItemsCollection.SharedItem temp = SharedItemsCollection.Instance.getItemByUniqueID(id);
-        if (temp == null) return null;
-        return GetShareItemIcon(temp.getType(), id);
+        SharedItemsCollection.SharedItem item = SharedItemsCollection.Instance.getItemByUniqueID(id);
+        if (item == null) return null;
+        return GetShareItemIcon(item.getType(), id);
     }
 
     public static Texture GetShareItemIcon(UpgradeShop.PetUpgrades upgradePath, int id)
     {
-        SharedItemsCollection.SharedItem temp = SharedItemsCollection.Instance.getItemByUniqueID(id);
-        if (temp == null) return null;
+        SharedItemsCollection.SharedItem item = SharedItemsCollection.Instance.getItemByUniqueID(id);
+        if (item == null) return null;
         String name = SharedItemsCollection.Instance.getItemByUniqueID(id).iconName;
-        Texture t = null;
+        Texture texture = null;
         // Items with no icon name use their position in the category list. For example, the third
         // Legs item loads "legs_3_common". An id not in the list gives position 0.
         if(name == string.Empty)
         {
             int i = Array.FindIndex(SharedItemsCollection.Instance.getAllItemsByCategory(upgradePath), x=>x.uniqueID == id);
-            t = _.assetBundle.LoadAsset<Texture>(buildShareTextureName(upgradePath, i + 1), false);
-            if (t == null)
-                t = Resources.Load<Texture>(pathToShareIcons + buildShareTextureName(upgradePath, i + 1));
+            texture = _.assetBundle.LoadAsset<Texture>(buildShareTextureName(upgradePath, i + 1), false);
+            if (texture == null)
+                texture = Resources.Load<Texture>(pathToShareIcons + buildShareTextureName(upgradePath, i + 1));
         }
         else
         {
-            if (temp.type == UpgradeShop.PetUpgrades.Skin)
-                return GetSkinIcon(temp);
+            if (item.type == UpgradeShop.PetUpgrades.Skin)
+                return GetSkinIcon(item);
 
             // Names ending in "_shop" reuse the shop icon, with the suffix stripped, from the shop
             // icon folder.
             if (name.Contains("_shop"))
             {
-                t = _.assetBundle.LoadAsset<Texture>(name.Replace("_shop", string.Empty), false);
-                if (t == null)
-                    t = Resources.Load<Texture>(pathToShopIcons + name.Replace("_shop", string.Empty));
+                texture = _.assetBundle.LoadAsset<Texture>(name.Replace("_shop", string.Empty), false);
+                if (texture == null)
+                    texture = Resources.Load<Texture>(pathToShopIcons + name.Replace("_shop", string.Empty));
             }
             else
             {
-                t = _.assetBundle.LoadAsset<Texture>(name, false);
-                if (t == null)
-                    t = Resources.Load<Texture>(pathToShareIcons + name);
+                texture = _.assetBundle.LoadAsset<Texture>(name, false);
+                if (texture == null)
+                    texture = Resources.Load<Texture>(pathToShareIcons + name);
             }
         }
 
         // Any icon that fails to load falls back to a shared placeholder texture, so this only
         // returns null if that also fails. Skin icons skip this fallback.
-        if (t == null)
+        if (texture == null)
         {
-            t = _.assetBundle.LoadAsset<Texture>("losowanie", false);
-            if (t == null)
-                t = Resources.Load<Texture>("UI/Common/Materials/SharedIcons/losowanie");
+            texture = _.assetBundle.LoadAsset<Texture>("losowanie", false);
+            if (texture == null)
+                texture = Resources.Load<Texture>("UI/Common/Materials/SharedIcons/losowanie");
         }
 
-        return t;
+        return texture;
     }
 
     public static Texture GetSkinIcon(SharedItemsCollection.SharedItem item)
