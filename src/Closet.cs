@@ -168,10 +168,10 @@ public class Closet : MonoBehaviour
 
     joinBcButton.GetComponentInChildren<PetButton>().OnClicked.Set((d) =>
     {
-      var hided = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
-      if (hided != null)
+      var blendeWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
+      if (blendeWindow != null)
       {
-        var blende = hided.GetComponent<TutorialGui>();
+        var blende = blendeWindow.GetComponent<TutorialGui>();
         blende.Hide();
       }
       this.OpenBCSelection();
@@ -192,9 +192,9 @@ public class Closet : MonoBehaviour
       if (_.bcTutorialStep == SendPetTutorial.BcTutorial.ShowShop)
       {
         _.ChangeBcStep(SendPetTutorial.BcTutorial.ShowBcButton);
-        var hided = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
-        _.windowManager.MoveToFront(hided);
-        var blende = hided.GetComponent<TutorialGui>();
+        var blendeWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
+        _.windowManager.MoveToFront(blendeWindow);
+        var blende = blendeWindow.GetComponent<TutorialGui>();
         blende.Highlight(this.joinBcButton);
         blende.ShowHandRightPoint(this.joinBcButton.transform.GetChild(0).gameObject);
       }
@@ -240,8 +240,8 @@ public class Closet : MonoBehaviour
       // Closing the shop right after the tutorial purchase moves the tutorial on to the next step.
       if(!_.player.TutorialFinished && _.tutorialStep == MiniGameTutorial.TutorialEnum.ItemBought)
       {
-        var hided = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
-        _.windowManager.CloseWindow(hided);
+        var blendeWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
+        _.windowManager.CloseWindow(blendeWindow);
         _.ChangeStep(MiniGameTutorial.TutorialEnum.ShopClosed);
       }
       _.windowManager.CloseWindow(this.gameObject);
@@ -526,13 +526,13 @@ public class Closet : MonoBehaviour
   {
     if (this.petsInBc != null)
     {
-      var cp = _.player.playerData.getAllPetsEver();
-      if (this.petsInBc.pets.Find(contestant => contestant.pet == currentPet) != null || !cp.ContainsKey(currentPet))
+      var ownedPets = _.player.playerData.getAllPetsEver();
+      if (this.petsInBc.pets.Find(contestant => contestant.pet == currentPet) != null || !ownedPets.ContainsKey(currentPet))
       {
         List<string> candidates = new List<string>();
 
         var inBc = this.petsInBc.GetPetsNames();
-        foreach (KeyValuePair<string, PlayerData.PetChooserData> kvp in cp)
+        foreach (KeyValuePair<string, PlayerData.PetChooserData> kvp in ownedPets)
         {
           if (!currentPet.Equals(kvp.Key) && !inBc.Contains(kvp.Key)) candidates.Add(kvp.Key);
         }
@@ -768,8 +768,8 @@ public class Closet : MonoBehaviour
   {
     if (this.currentState != ClosetType.ClosetBeforeBc) return;
     var bcHeader = beforeBCHeader.GetComponent<BeforeBCHeaderContainer>();
-    var dic = this.clothesModel.getClothesStats();
-    bcHeader.updateReqList(dic);
+    var clothesStats = this.clothesModel.getClothesStats();
+    bcHeader.updateReqList(clothesStats);
   }
 
   public void InvokeOnItemSelection(int value)
@@ -1408,9 +1408,9 @@ public class Closet : MonoBehaviour
 
   private void ShowTrail(MiniGameWindow.Spline spline, Action callback = null)
   {
-    var emo = Instantiate(spline.trailPrefab);
-    emo.transform.SetParent(this.splines.transform, false);
-    BezierController bc = emo.GetComponent<BezierController>();
+    var trail = Instantiate(spline.trailPrefab);
+    trail.transform.SetParent(this.splines.transform, false);
+    BezierController bc = trail.GetComponent<BezierController>();
     if (bc == null) throw new Exception("Trail effects must have BezierController component");
     bc.bezierCurve = spline.curve;
     bc.Stop();
