@@ -113,8 +113,7 @@ public class Closet : MonoBehaviour
         }
         else
         {
-          ClothesModel clothesModel = new ClothesModel();
-          return clothesModel;
+          return new ClothesModel();
         }
       }
     }
@@ -257,13 +256,11 @@ public class Closet : MonoBehaviour
   {
     var item = this.masterScroll.manager.managedItems.Find(thing =>
     {
-      var selected = true;
-      return ((ItemScrollData)thing.currentData).selected == selected;
+      return ((ItemScrollData)thing.currentData).selected;
     });
 
     if (item == null) return null;
-    var component = item.GetComponentInChildren<ItemScrollElement>();
-    return component;
+    return item.GetComponentInChildren<ItemScrollElement>();
   }
 
   void SaveClothes(Action<PlayerData> onFinish)
@@ -807,8 +804,7 @@ public class Closet : MonoBehaviour
     }
     if (cardContainer != null)
     {
-      var state = CardContentContainer.State.Closet;
-      cardContainer.setUpCard(state, value, rarity, ownedCards, cardNeeded, level, this.currentCategory, this.getCurrentPetName());
+      cardContainer.setUpCard(CardContentContainer.State.Closet, value, rarity, ownedCards, cardNeeded, level, this.currentCategory, this.getCurrentPetName());
       cardContainer.EnableLevelUpEffects(_.player.canItemBeLevelUp(value));
     }
 
@@ -1249,7 +1245,6 @@ public class Closet : MonoBehaviour
   /// </summary>
   public void ChangeState(ClosetType toChange)
   {
-    var oldCardId = this.currentCardId;
     if (toChange == ClosetType.ClosetShop && currentState == ClosetType.ClosetBeforeBc)
     {
       this.DestroyPet();
@@ -1257,8 +1252,7 @@ public class Closet : MonoBehaviour
       _bcClothesModel = null;
       this.DestroyBackground();
       currentState = ClosetType.ClosetShop;
-      var cat = UpgradeShopValues.Instance.getCategoryWithPossibleUpgrade();
-      this.InitWithShop(null, category: cat);
+      this.InitWithShop(null, category: UpgradeShopValues.Instance.getCategoryWithPossibleUpgrade());
       this.categoryHolder.ActivateButton(ClosetCategories.Island);
       this.SetBottomsInitial();
     }
@@ -1348,8 +1342,7 @@ public class Closet : MonoBehaviour
               if (res.joined)
               {
                 var rewardPopup = _.windowManager.OpenWindow(_.WindowsCatalogue.RewardModalPopup).GetComponent<RewardModalPopup>();
-                var bm = RewardModalPopup.ButtonMode.OneButton;
-                rewardPopup.SetUp( new RewardInformation[] { new RewardInformation(contest.participation_reward, RewardType.SC) }, bm, () =>
+                rewardPopup.SetUp( new RewardInformation[] { new RewardInformation(contest.participation_reward, RewardType.SC) }, RewardModalPopup.ButtonMode.OneButton, () =>
                {
                  _.windowManager.CloseWindow(rewardPopup.gameObject);
                  _.UpdatePlayerData(res.playerData);
