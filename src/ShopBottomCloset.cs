@@ -15,7 +15,7 @@ public class ShopBottomCloset : MonoBehaviour
 	public void Init (Closet closet) 
     {
         ballon.Init(closet, closet.getCurrentPetName());
-        closet.onCategoryChange += (sender, categorName) => { ballon.ChangeCategory((Closet.CategoryName)categorName); };
+        closet.onCategoryChange += (sender, categoryName) => { ballon.ChangeCategory((Closet.CategoryName)categoryName); };
         chooser.Init(closet, ballon);
 	}
 

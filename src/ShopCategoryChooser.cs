@@ -173,30 +173,30 @@ public class ShopCategoryChooser : MonoBehaviour
 
     private void SetBackgroundFragments()
     {
-        int num = 0;
+        int fullCategories = 0;
         for (int i = 0; i < categoryButtons.Length - 1; i++)
         {
             var fullProgress = getCategoryProgress((Closet.ClosetCategories)i) == 5;
-            num += fullProgress ? 1 : 0;
+            fullCategories += fullProgress ? 1 : 0;
             if (fullProgress)
             {
                 // Ribbons are unlocked in earned order, not by category: the second full category
                 // lights sashes[1] whichever it is.
-                StartCoroutine(shashUnlock(num - 1));
+                StartCoroutine(shashUnlock(fullCategories - 1));
             }
         }
 
         // do the sound
-        if (num != 0)
-            StartCoroutine(playSashSound(num));
+        if (fullCategories != 0)
+            StartCoroutine(playSashSound(fullCategories));
 
         // Each call restarts from 0; Animate ignores a repeat of the same target, so an unchanged
         // count does not replay.
-        categoryButtons[5].Animate(0, num, 2.5f);
+        categoryButtons[5].Animate(0, fullCategories, 2.5f);
 
         // All five categories full turns the avatar into the unlock button; otherwise it only
         // opens the pet list.
-        if (num == 5)
+        if (fullCategories == 5)
         {
             SetMaximaziedPetButton();
         }

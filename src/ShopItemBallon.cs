@@ -132,9 +132,9 @@ public class ShopItemBallon : MonoBehaviour
             // again.
             if (@_.player.isSecondPetUnlockable() && gameObject.GetComponent<UnlockPetTutorial>() == null)
             {
-                var blinking= gameObject.AddComponent<UnlockPetTutorial>();
-                blinking.hand = tutorialHand;
-                blinking.unlockButton = upgradeButton.gameObject;
+                var unlockPetTutorial= gameObject.AddComponent<UnlockPetTutorial>();
+                unlockPetTutorial.hand = tutorialHand;
+                unlockPetTutorial.unlockButton = upgradeButton.gameObject;
             }
             upgradeButton.OnClicked.Set(delegate
             {
