@@ -45,9 +45,9 @@ public class HcCard : MonoBehaviour {
     /// </summary>
     void Callback()
     {
-        @_.endpoints.GrantHcGift(pd2 =>
+        @_.endpoints.GrantHcGift(playerData =>
         {
-            @_.UpdatePlayerData(pd2, false);
+            @_.UpdatePlayerData(playerData, false);
 
             GameObject openedWindow = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.giftWindow);
             openedWindow.GetComponent<GiftWindow>().OnClose();

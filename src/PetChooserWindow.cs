@@ -71,8 +71,8 @@ public class PetChooserWindow : MonoBehaviour {
 	}
 
 	void Initialize(PetsInBCResponse pets) {
-		@_.endpoints.CheckIfAbleToUnlockPet(b => {
-			@_.player.playerData.switchPets = b;
+		@_.endpoints.CheckIfAbleToUnlockPet(canUnlock => {
+			@_.player.playerData.switchPets = canUnlock;
 			Dictionary<string, PlayerData.PetChooserData> unlockedPets = @_.player.playerData.getAllPetsEver();
 			List<string> listedPets = @_.gameModel.content.getAnimalNameSequence();
 
@@ -136,13 +136,13 @@ public class PetChooserWindow : MonoBehaviour {
 	}
 
 
-	void GoToNext(bool dir) {
+	void GoToNext(bool forward) {
 		Destroy(instance);
 		@_.windowManager.CloseWindow(@_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.upgradeShopWindow));
 		@_.windowManager.CloseWindow(@_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.shareItemChooser));
 		// Wraps both ways: C# % keeps the sign, so -1 is mapped to the last index, e.g. with 4
 		// pets, 0 goes back to 3.
-		current = (current + (dir ? 1 : -1)) % petsToChange.Count;
+		current = (current + (forward ? 1 : -1)) % petsToChange.Count;
 		current = current < 0 ? petsToChange.Count - 1 : current;
 		CreateInstance();
 		isInContestWindow.SetActive(false);

@@ -45,12 +45,12 @@ public class ScCard : MonoBehaviour {
     /// </summary>
     void Callback()
     {
-        @_.endpoints.GrantScGift(pd2 =>
+        @_.endpoints.GrantScGift(playerData =>
         {
             this.gameObject.SetActive(true);
             // BUGFIX for Animator component set inactive within the Window containing ScCard
 
-            @_.UpdatePlayerData(pd2, false);
+            @_.UpdatePlayerData(playerData, false);
 
             GameObject openedWindow = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.giftWindow);
             openedWindow.GetComponent<GiftWindow>().OnClose();
