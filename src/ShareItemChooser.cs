@@ -43,11 +43,11 @@ public class ShareItemChooser : MonoBehaviour
 	/// "MenuMenu" returns to the mini-game with a faster close; anything else reopens the upgrade
 	/// shop for the pet.
 	/// </summary>
-	public void CloseMe(string obj = "")
+	public void CloseMe(string openedWindowName = "")
 	{
 		itemsGrid.gameObject.SetActive(false);
 
-		if(obj.Equals("MenuMenu"))
+		if(openedWindowName.Equals("MenuMenu"))
 		{
 			GetComponent<Animator>().SetFloat("speed", 2.5f);
 			_.windowManager.GetOpenedWindow(_.WindowsCatalogue.miniGameWindow).GetComponent<MiniGameWindow>().EnableShopButton(true);

@@ -93,12 +93,12 @@ public class UpgradeShop : MonoBehaviour
         }
     }
 
-    public void CloseMe(string obj = "")
+    public void CloseMe(string openedWindowName = "")
     {
 
         // Opening the menu closes the shop at 2.5x animation speed; the 0.25 s delay lets the
         // faster hide animation finish before the window is removed.
-        if (obj.Equals("MenuMenu"))
+        if (openedWindowName.Equals("MenuMenu"))
         {
 
             GetComponent<Animator>().SetFloat("speed", 2.5f);
@@ -106,11 +106,11 @@ public class UpgradeShop : MonoBehaviour
             GetComponent<Animator>().SetTrigger(isHidden?"hideHalf":"HideFull");
             Invoke("CloseWindow", 0.25f);
         }
-        else if(obj.Equals("AddSCWindow"))
+        else if(openedWindowName.Equals("AddSCWindow"))
         {
             return;
         }
-        else if (obj.Equals("ShareItemChooser"))
+        else if (openedWindowName.Equals("ShareItemChooser"))
         {
 
             GetComponent<Animator>().SetTrigger(isHidden?"hideHalf":"HideFull");
