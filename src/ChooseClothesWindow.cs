@@ -48,7 +48,7 @@ public class ChooseClothesWindow : MonoBehaviour
         currentThingy = _.player.CurrentClothes.thingy;
         currentIsland = _.player.CurrentClothes.island;
 
-        GameObject petInstance = (GameObject) UnityEngine.Object.Instantiate (_.petPrefab);
+        GameObject petInstance = UnityEngine.Object.Instantiate (_.petPrefab);
 		_.petInstance = petInstance;
         petInstance.transform.SetParent(pet.transform, false);
         petInstance.transform.localRotation = _.petPrefab.transform.rotation;
@@ -143,7 +143,7 @@ public class ChooseClothesWindow : MonoBehaviour
             clouds.transform.parent = this.transform;
         });
 
-        GameObject islandInstance = (GameObject )UnityEngine.Object.Instantiate(petInfo.ClothesDescription.islandBasePrefab);
+        GameObject islandInstance = UnityEngine.Object.Instantiate(petInfo.ClothesDescription.islandBasePrefab);
 		islandInstance.transform.SetParent(islandBase.transform, false);
         islandInstance.transform.localPosition = Vector3.zero;
 
@@ -172,7 +172,7 @@ public class ChooseClothesWindow : MonoBehaviour
         // Entries without an island leave the island slot empty.
         if (petInfo.ClothesDescription.desc[currentIsland].island != null)
         {
-            GameObject islandInstance = (GameObject)UnityEngine.Object.Instantiate(petInfo.ClothesDescription.desc[currentIsland].island);
+            GameObject islandInstance = UnityEngine.Object.Instantiate(petInfo.ClothesDescription.desc[currentIsland].island);
 			islandInstance.transform.SetParent(island.transform, false);
         }
     }

@@ -35,7 +35,7 @@ public class ChooseNamePopup : MonoBehaviour
             _.endpoints.ChooseName(label.text);
             _.windowManager.CloseWindow(gameObject);
             _.player.playerData.name = label.text;
-            GameObject miniGameWindow = (GameObject) _.windowManager.GetOpenedWindow(_.WindowsCatalogue.miniGameWindow);
+            GameObject miniGameWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.miniGameWindow);
 
             // The tutorial is told only if the mini game window is open and has a tutorial.
             if (miniGameWindow != null)

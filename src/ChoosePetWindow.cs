@@ -78,7 +78,7 @@ public class ChoosePetWindow : MonoBehaviour
     /// </summary>
     private void CreateInstance()
     {
-		instance = (GameObject) Instantiate(_.pets[current].prefab);
+		instance = Instantiate(_.pets[current].prefab);
 
         instance.transform.SetParent(pet.transform, false);
         instance.transform.localRotation = _.pets[current].prefab.transform.rotation;
@@ -91,7 +91,7 @@ public class ChoosePetWindow : MonoBehaviour
 
         if (_.pets[current].prefab.GetComponent<PetInfo>() != null)
         {
-            GameObject islandInstance = (GameObject) Instantiate (_.pets[current].prefab.GetComponent<PetInfo>().ClothesDescription.islandBasePrefab);
+            GameObject islandInstance = Instantiate (_.pets[current].prefab.GetComponent<PetInfo>().ClothesDescription.islandBasePrefab);
             islandInstance.transform.SetParent(islandBase.transform, false);
             islandInstance.transform.localPosition = Vector3.zero;
         }

@@ -117,7 +117,7 @@ public class GiftWindow : MonoBehaviour
 	private void SetPrefab(string prefabId)
 	{
 		GameObject prefab = Utilities.GetGiftPrefab(prefabId);
-		injectedGift = Instantiate(prefab) as GameObject;
+		injectedGift = Instantiate(prefab);
 		injectedGift.transform.SetParent(scaleContainer.transform, false);
 		instances.Add(injectedGift);
 	}

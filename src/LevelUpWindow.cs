@@ -51,8 +51,8 @@ public class LevelUpWindow : MonoBehaviour {
 		{
 			if ((_levelUpFX == null))
 			{
-				_levelUpFX = UnityEngine.Object.Instantiate(levelUpFxPrefab) as GameObject;
-				(_levelUpFX.AddComponent(typeof(DestroyMe)) as DestroyMe).Init(2.0f);
+				_levelUpFX = UnityEngine.Object.Instantiate(levelUpFxPrefab);
+				_levelUpFX.AddComponent<DestroyMe>().Init(2.0f);
 			}
 			return _levelUpFX;
 		}

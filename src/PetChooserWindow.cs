@@ -231,7 +231,7 @@ public class PetChooserWindow : MonoBehaviour {
 		// The curtain is loaded once and reused; later pets only change its look and visibility.
 		if(curtainInstance == null) {
 			GameObject curtain = @_.assetBundle.LoadAsset<GameObject>("kotara_prefab", false);
-			curtainInstance = Instantiate(curtain) as GameObject;
+			curtainInstance = Instantiate(curtain);
 		}
 		curtainInstance.SetActive(true);
 		curtainInstance.GetComponent<CurtainScirpt>().SetCurtainForPet(petName);
@@ -245,7 +245,7 @@ public class PetChooserWindow : MonoBehaviour {
 	
 	void CreateInstance() {
 		GameObject originPetObject = @_.pets.getPrefab(petsToChange[current].animalID);
-		instance = Instantiate(originPetObject) as GameObject;
+		instance = Instantiate(originPetObject);
 		instance.transform.SetParent(pet.transform, false);
 
 		instance.transform.localRotation = originPetObject.transform.rotation;

@@ -59,7 +59,7 @@ public class ShareItemLottery : MonoBehaviour
         if (_machineReal == null)
         {
             var machinePrefab = _.assetBundle.LoadAsset<GameObject>("machine_prefab");
-            _machineReal = Instantiate(machinePrefab) as GameObject;
+            _machineReal = Instantiate(machinePrefab);
             _machineReal.transform.SetParent(machineContainer.transform);
             // Only depth changes, pushing the machine to z = -1.41 in front of the container's
             // other children.

@@ -135,7 +135,7 @@ public class ShopCategoryChooser : MonoBehaviour
     {
         if (selectedCategoryFxInstance == null)
         {
-            selectedCategoryFxInstance = Instantiate(selectedCategoryFx) as GameObject;
+            selectedCategoryFxInstance = Instantiate(selectedCategoryFx);
             selectedCategoryFxInstance.transform.SetParent(transform);
         }
         // Categories without a button send the marker to x = 900, far off to the side.
@@ -267,7 +267,7 @@ public class ShopCategoryChooser : MonoBehaviour
 
             // A copy of the old pet stays on screen and slides away while the real closet slides
             // in from the side.
-            var petImageInstance = Instantiate(closet.petAndIslandContainer.gameObject) as GameObject;
+            var petImageInstance = Instantiate(closet.petAndIslandContainer.gameObject);
             petImageInstance.transform.parent = closet.transform.parent;
             petImageInstance.transform.localScale = Vector3.one;
 

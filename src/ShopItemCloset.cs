@@ -292,7 +292,7 @@ public class ShopItemCloset : MonoBehaviour
 
         pet.AnimateChangePart(currentPartOfPet, -1, dissolveTexture);
 
-        puffInstance = (GameObject)Instantiate(puffEffect);
+        puffInstance = Instantiate(puffEffect);
         puffInstance.transform.position = getPuffPosition();
         puffInstance.AddComponent<DestroyMe>().Init(2);
         logicParent.closet.AnimatePetAfterPurchase();

@@ -163,7 +163,7 @@ public class SoftCurrencyShop : MonoBehaviour
             // the settings list.
             if (package.realProduct != null)
 		    {
-                GameObject newPack = Instantiate(packPrefab) as GameObject;
+                GameObject newPack = Instantiate(packPrefab);
                 softPackItems.Add(newPack.GetComponent<ShopPackItem>());
                 softPackItems[softPackItems.Count - 1].Init(package, this, openingMethod);
                 newPack.transform.parent = softCurrencyContent.transform;
@@ -180,7 +180,7 @@ public class SoftCurrencyShop : MonoBehaviour
 
 		    if (package.realProduct != null)
 		    {
-		        GameObject newPack = Instantiate(packPrefab) as GameObject;
+		        GameObject newPack = Instantiate(packPrefab);
 		        softPackItems.Add(newPack.GetComponent<ShopPackItem>());
 
 		        softPackItems[softPackItems.Count - 1].Init(package, this, openingMethod);

@@ -268,7 +268,7 @@ public class UpgradeItem : MonoBehaviour {
 		PetInfo pet = @_.petInstance.GetComponent<PetInfo>();
 		pet.AnimateChangePart( partToUpgrade, -1, dissolveTexture );
 
-		puffInstance = UnityEngine.Object.Instantiate( puffEffect ) as UnityEngine.GameObject;
+		puffInstance = UnityEngine.Object.Instantiate( puffEffect );
 		puffInstance.transform.position = getPuffPosition();
 		puffInstance.AddComponent<DestroyMe>().Init(2f);
 		GameObject miniGameWindow = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
