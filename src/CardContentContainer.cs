@@ -144,7 +144,7 @@ public class CardContentContainer : MonoBehaviour
 		{
 			// Keeps the image at the texture's proportions, as CardElement does.
 			AnchoredWidget widget = itemImage.GetComponent<AnchoredWidget>();
-			widget.fixedAspect = (float)texture.width / (float)texture.height;
+			widget.fixedAspect = (float)texture.width / texture.height;
 			widget.Revalidate();
 		}
 	}

@@ -116,7 +116,7 @@ using Chui;
 		if (texture != null)
 		{
 			// A 256x128 texture gives 2.0; a null texture keeps the previous aspect.
-			float aspect = (float)texture.width / (float)texture.height;
+			float aspect = (float)texture.width / texture.height;
 			itemImage.GetComponent<AnchoredWidget>().fixedAspect = aspect;
 			itemImage.GetComponent<AnchoredWidget>().Revalidate();
 		}

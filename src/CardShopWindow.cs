@@ -20,7 +20,7 @@ public class CardShopWindow : MonoBehaviour {
         
         icon.material = material;
         // The aspect ratio comes from the texture so the icon is not stretched.
-        icon.GetComponent<Chui.AnchoredWidget>().fixedAspect = (float)material.mainTexture.width / (float)material.mainTexture.height;
+        icon.GetComponent<Chui.AnchoredWidget>().fixedAspect = (float)material.mainTexture.width / material.mainTexture.height;
         icon.GetComponent<Chui.AnchoredWidget>().Revalidate();
 
         string rarityLockitString = @_.gameModel.gifts.lockits[sharedItem.rarity];

@@ -46,7 +46,7 @@ public class ClothesCard : MonoBehaviour {
         this.matInstance.mainTexture = tex;
         this.icon.material = matInstance;
         // Keeps the icon at the texture's proportions; a 256 by 128 texture gives an aspect of 2.
-        this.icon.GetComponent<AnchoredWidget>().fixedAspect = (float)tex.width/(float)tex.height;
+        this.icon.GetComponent<AnchoredWidget>().fixedAspect = (float)tex.width/tex.height;
 
 		this.icon.GetComponent<AnchoredWidget>().Revalidate();
 

@@ -469,7 +469,7 @@ public class GiftWindow : MonoBehaviour
 		int[] faces = { 0, 2, 1, 2, 0, 3 };
 		// The quad fits a unit square and keeps the texture's aspect: a 200x100 texture gives
 		// ratio 0.5, so x spans -0.5..0.5 and y spans -0.25..0.25.
-		float ratio = (float)gift.texture.height / (float)gift.texture.width;
+		float ratio = (float)gift.texture.height / gift.texture.width;
 		Vector4 rect = Vector4.zero;
 		if (ratio < 1)
 		{

@@ -91,7 +91,7 @@ public class ShareItemRep : MonoBehaviour
 
 			// Keeps aspect ratio by shrinking the longer side: a 200x400 texture gives ratio 0.5,
 			// so width becomes half the height.
-			float imageScale = (float)texture.width / (float)texture.height;
+			float imageScale = (float)texture.width / texture.height;
 			
 			if(imageScale < 1)
 				itemIcon.GetComponent<AnchoredWidget>().Width = itemIcon.GetComponent<AnchoredWidget>().Height * imageScale;

@@ -359,7 +359,7 @@ public class ShopItemCloset : MonoBehaviour
         // With a null texture the previous aspect is kept.
         if (texture == null)
             return;
-        var aspect = (float)texture.width/ (float)texture.height;
+        var aspect = (float)texture.width/ texture.height;
         icon.GetComponent<Chui.AnchoredWidget>().fixedAspect = aspect;
         icon.GetComponent<Chui.AnchoredWidget>().Revalidate();
     }
