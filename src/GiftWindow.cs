@@ -89,7 +89,7 @@ public class GiftWindow : MonoBehaviour
 	/// The card currently shown, read later by LateCardInit and the card-arrival callback, so it
 	/// must stay set until the next card is ejected.
 	/// </summary>
-	private GiftWindow.Card gift;
+	private GiftWindow.Card shownCard;
 	private int currentCard;
 	private bool inited;
 	private Action callback;
@@ -359,9 +359,9 @@ public class GiftWindow : MonoBehaviour
 		var clickedCard = currentCard;
 		yield return new WaitForSeconds(0.66f);
 		levelUpBarInjector.transform.GetChild(0).gameObject.SetActive(true);
-		if (gift.id > 0)
+		if (shownCard.id > 0)
 		{
-			List<SharedItemsCollection.SharedItem.Badge> cardBadges = SharedItemsCollection.Instance.getitemsBadgees(gift.id);
+			List<SharedItemsCollection.SharedItem.Badge> cardBadges = SharedItemsCollection.Instance.getitemsBadgees(shownCard.id);
 			if (cardBadges != null)
 			{
 				// At most three badges are shown, matching the badge slots used.
@@ -391,9 +391,9 @@ public class GiftWindow : MonoBehaviour
 			SetTriggerInGift("Eject");
 			InitCard();
 			numberOfCards.text = (cards.Count - currentCard).ToString();
-			if (gift.id > 0)
+			if (shownCard.id > 0)
 			{
-				List<SharedItemsCollection.SharedItem.Badge> cardBadges = SharedItemsCollection.Instance.getitemsBadgees(gift.id);
+				List<SharedItemsCollection.SharedItem.Badge> cardBadges = SharedItemsCollection.Instance.getitemsBadgees(shownCard.id);
 				if (cardBadges != null)
 				{
 					for (int i = 0; i < Mathf.Min(cardBadges.Count, 3); i++)
@@ -455,21 +455,21 @@ public class GiftWindow : MonoBehaviour
 		card.GetComponent<BezierController>().bezierCurve = bezierCurve;
 		CardContainer container = card.GetComponent<CardContainer>();
 		// Moves the index on, so numberOfCards and the eject checks count this card as taken.
-		gift = cards[currentCard++];
-		string key = _.gameModel.gifts.lockits[gift.rarity];
+		shownCard = cards[currentCard++];
+		string key = _.gameModel.gifts.lockits[shownCard.rarity];
 		rarity.text = _.lockit.Get(key, _.language).ToUpper();
-		if (gift.type == "item")
+		if (shownCard.type == "item")
 		{
-			rarity.colorPrefab = _.gameModel.itemlevel.getFontStyleForRarity(gift.rarity);
+			rarity.colorPrefab = _.gameModel.itemlevel.getFontStyleForRarity(shownCard.rarity);
 			rarity.SetAll(false);
 			type.SetActive(true);
 		}
-		container.icon.GetComponent<Renderer>().material.mainTexture = gift.texture;
+		container.icon.GetComponent<Renderer>().material.mainTexture = shownCard.texture;
 		// Two triangles over the four vertices below, giving one quad.
 		int[] faces = { 0, 2, 1, 2, 0, 3 };
 		// The quad fits a unit square and keeps the texture's aspect: a 200x100 texture gives
 		// ratio 0.5, so x spans -0.5..0.5 and y spans -0.25..0.25.
-		float ratio = (float)gift.texture.height / gift.texture.width;
+		float ratio = (float)shownCard.texture.height / shownCard.texture.width;
 		Vector4 rect = Vector4.zero;
 		if (ratio < 1)
 		{
@@ -496,11 +496,11 @@ public class GiftWindow : MonoBehaviour
 		mesh.uv = uv;
 		mesh.triangles = faces;
 		container.icon.GetComponent<MeshFilter>().mesh = mesh;
-		container.label.text = "x" + gift.amount.ToString();
+		container.label.text = "x" + shownCard.amount.ToString();
 
 		card.GetComponent<BezierController>().Play(() =>
 		{
-			playCardSound(gift.rarity);
+			playCardSound(shownCard.rarity);
 			touchCollider.GetComponent<AnchoredWidget>().isColliderEnabled = true;
 			// The level bar moves for every item card, the first one too, and it uses the card
 			// just arrived.
@@ -509,8 +509,8 @@ public class GiftWindow : MonoBehaviour
 
 				Destroy(prevCard);
 			}
-			if (gift.type == "item")
-				AnimateLevelBar(gift);
+			if (shownCard.type == "item")
+				AnimateLevelBar(shownCard);
 			prevCard = card;
 		});
 	}
@@ -527,7 +527,7 @@ public class GiftWindow : MonoBehaviour
 		}
 	}
 
-	private void AnimateLevelBar(Card gift)
+	private void AnimateLevelBar(Card card)
 	{
 		levelUpBar = levelUpBarInjector.GetComponentInChildren<LevelUpBar>();
 		if (levelUpBar.GetComponent<Animator>() != null)
@@ -537,18 +537,18 @@ public class GiftWindow : MonoBehaviour
 		levelUpBar.Clear();
 		// The bar starts at the cards owned and fills to owned plus this card's amount, with
 		// needed cards for the next level as the maximum.
-		levelUpBar.Init(_.player.getNumberOfAvaibleSharedItems(gift.id).ownedCards,
-						gift.getCardsNeeded(),
-						gift.getItemLevel() + 1,
+		levelUpBar.Init(_.player.getNumberOfAvaibleSharedItems(card.id).ownedCards,
+						card.getCardsNeeded(),
+						card.getItemLevel() + 1,
 						true,
 						false,
 						0
 		);
 
 		levelUpBar.Animate(new LevelUpBar.BarAnimation(
-			_.player.getNumberOfAvaibleSharedItems(gift.id).ownedCards,
-			_.player.getNumberOfAvaibleSharedItems(gift.id).ownedCards + gift.amount,
-			gift.getCardsNeeded(),
+			_.player.getNumberOfAvaibleSharedItems(card.id).ownedCards,
+			_.player.getNumberOfAvaibleSharedItems(card.id).ownedCards + card.amount,
+			card.getCardsNeeded(),
 			2f
 			));
 	}
