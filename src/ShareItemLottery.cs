@@ -14,7 +14,7 @@ public class ShareItemLottery : MonoBehaviour
 
     public PrefabInjector machineInjector;
     UpgradeShop.PetUpgrades drawCategory;
-    int[] shareItemId;
+    int[] shareItemIds;
 
     /// <summary>
     /// Reading this property loads and parents the machine on first use, so Init can run before
@@ -33,14 +33,14 @@ public class ShareItemLottery : MonoBehaviour
     /// Builds the window inside the cloud transition, then passes the drawn category and item ids
     /// to Init.
     /// </summary>
-    public static void OpenLotteryWindow(UpgradeShop.PetUpgrades partToUpgrade, int[] itemId)
+    public static void OpenLotteryWindow(UpgradeShop.PetUpgrades partToUpgrade, int[] itemIds)
     {
         _.windowManager.cloudTransition.MakeSimpleCloudTransitions(() =>
         {
             _.EnableTouch();
             _.windowManager.OpenWindow(_.WindowsCatalogue.shareItemLottery)
                 .GetComponent<ShareItemLottery>()
-                .Init(partToUpgrade, itemId);
+                .Init(partToUpgrade, itemIds);
             //audio
             _.audioManager.playTrack("pet_lottery_ambient_music", 1f);
         });
@@ -75,11 +75,11 @@ public class ShareItemLottery : MonoBehaviour
     /// Adds, rather than sets, the first press handler, so each call to Init stacks another handler
     /// on openBallButton.
     /// </summary>
-    public void Init(UpgradeShop.PetUpgrades category, int[] itemId)
+    public void Init(UpgradeShop.PetUpgrades category, int[] itemIds)
     {
         machineReal.GetComponent<Animator>().SetBool("Wait", true);
         drawCategory = category;
-        shareItemId = itemId;
+        shareItemIds = itemIds;
         SetRandomBallActive();
         Util.GetEventHandlers(openBallButton).onClicked.Add(
             (TouchInfo ti) =>
@@ -104,10 +104,10 @@ public class ShareItemLottery : MonoBehaviour
         
         var modal = _.windowManager.OpenWindow(_.WindowsCatalogue.RewardModalPopup)
             .GetComponent<RewardModalPopup>();
-        // One reward entry per won item id, in the same order as shareItemId.
+        // One reward entry per won item id, in the same order as shareItemIds.
         System.Collections.Generic.List<RewardInformation> arrayOfInformation =
             new System.Collections.Generic.List<RewardInformation>();
-        foreach (int item in shareItemId)
+        foreach (int item in shareItemIds)
         {
             arrayOfInformation.Add(new RewardInformation(item, RewardType.ShareItem, 0));
         }
@@ -130,8 +130,8 @@ public class ShareItemLottery : MonoBehaviour
         _.windowManager.cloudTransition.MakeSimpleCloudTransitions(() =>
         {
             _.windowManager.CloseWindow(gameObject);
-            var shareItemShop = _.windowManager.OpenWindow(_.WindowsCatalogue.closetWindow).GetComponent<Closet>();
-            shareItemShop.InitWithShop(null, Closet.upgradeToCategory(drawCategory));
+            var closet = _.windowManager.OpenWindow(_.WindowsCatalogue.closetWindow).GetComponent<Closet>();
+            closet.InitWithShop(null, Closet.upgradeToCategory(drawCategory));
         });
 
     }
