@@ -984,10 +984,10 @@ public class Closet : MonoBehaviour
   {
     this.currentBCModelId = modelId;
     this.currentBCId = id;
-    BeautyContestModel.Contest c = _.gameModel.beautycontest.GetContestByModelId(modelId);
+    BeautyContestModel.Contest contest = _.gameModel.beautycontest.GetContestByModelId(modelId);
     this.DestroyBackground();
 
-    this.InitBackground(c.modelId);
+    this.InitBackground(contest.modelId);
     this.beforeBCHeader.GetComponent<BeforeBCHeaderContainer>().Init(modelId);
     this.SetPetOnPlatform();
   }
@@ -1205,11 +1205,11 @@ public class Closet : MonoBehaviour
     {
       if (res.joined)
       {
-        PetsInBCResponse.Contestant c = new PetsInBCResponse.Contestant();
-        c.contestId = res.contestId;
-        c.timeLeft = res.secondsLeft;
-        c.pet = this.currentPetName;
-        this.petsInBc.pets.Add(c);
+        PetsInBCResponse.Contestant contestant = new PetsInBCResponse.Contestant();
+        contestant.contestId = res.contestId;
+        contestant.timeLeft = res.secondsLeft;
+        contestant.pet = this.currentPetName;
+        this.petsInBc.pets.Add(contestant);
       }
     }, this.onBeautyContestClick(returnFromSuccess), () =>
     {

@@ -106,11 +106,11 @@ public class PetChooserWindow : MonoBehaviour {
 			@_.player.playerData.getClothesOfPet(petsToChange[current].animalID),
 			(res) => {
 				if(res.joined) {
-					var contest = new PetsInBCResponse.Contestant();
-					contest.contestId = res.contestId;
-					contest.timeLeft = res.secondsLeft;
-					contest.pet = petsToChange[index].animalID;
-					petsToChange[index].contestant = contest;
+					var contestant = new PetsInBCResponse.Contestant();
+					contestant.contestId = res.contestId;
+					contestant.timeLeft = res.secondsLeft;
+					contestant.pet = petsToChange[index].animalID;
+					petsToChange[index].contestant = contestant;
 					// The UI is updated only if the same pet is still on screen.
 					if(index == current) {
 						chooseButton.GetComponent<Button>().SetEnabled(false);
