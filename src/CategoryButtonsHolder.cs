@@ -84,15 +84,15 @@ public class CategoryButtonsHolder : MonoBehaviour
 
     public void ActivateButton(Closet.ClosetCategories category)
     {
-        var obj = categoryToObject[category];
+        var entry = categoryToObject[category];
         // Returns the container to the column it was given in Awake.
-        obj.buttonParent().SetParent(obj.left ? leftParent.transform : rightParent.transform);
+        entry.buttonParent().SetParent(entry.left ? leftParent.transform : rightParent.transform);
         RevalidateParents();
     }
 
     public void SetCategoriesNotficationsActive()
     {
-        List<Closet.ClosetCategories> catTempList = new List<Closet.ClosetCategories>();
+        List<Closet.ClosetCategories> markedCategories = new List<Closet.ClosetCategories>();
         GameObject closetWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.closetWindow);
         Closet closet = null;
 
@@ -106,17 +106,17 @@ public class CategoryButtonsHolder : MonoBehaviour
             if (cat != Closet.ClosetCategories.Pet)
             {
                 if (CheckForShareItemOfCategory(closet, cat))
-                    catTempList.Add(cat);
+                    markedCategories.Add(cat);
             }
             else
             {
                 if (CheckForShareItemOfCategory(closet, Closet.ClosetCategories.Skins) || 
                     (_.player.isCurrentPetMaxedOut() &&
                         !string.IsNullOrEmpty(_.gameModel.content.getNextPetID(_.player.Pet))))
-                    catTempList.Add(cat);
+                    markedCategories.Add(cat);
             }
         }
-        SetCategoryMarkers(catTempList.ToArray());
+        SetCategoryMarkers(markedCategories.ToArray());
     }
 
     /// <summary>

@@ -161,11 +161,11 @@ public class ShareItemChooser : MonoBehaviour
 		// If several items match, the last one wins; -1 means nothing is equipped and the label is
 		// hidden.
 		int itemIndex = -1;
-		for(int a = 0; a < logicItems.Length; ++a)
+		for(int i = 0; i < logicItems.Length; ++i)
 		{
-			if(_.player.isWearingThisItem(pet, logicItems[a].uniqueID))
+			if(_.player.isWearingThisItem(pet, logicItems[i].uniqueID))
 			{
-				itemIndex = a;
+				itemIndex = i;
 			}
 		}
 
@@ -225,8 +225,8 @@ public class ShareItemChooser : MonoBehaviour
 
 	public void UpdateState()
 	{
-		for(int a = 0; a < graphicRepItems.Length; ++a)
-			graphicRepItems[a].GetComponent<ShareItemRep>().SetNotificationNumber();
+		for(int i = 0; i < graphicRepItems.Length; ++i)
+			graphicRepItems[i].GetComponent<ShareItemRep>().SetNotificationNumber();
 		SetLabelPosition();
 	}
 
@@ -235,9 +235,9 @@ public class ShareItemChooser : MonoBehaviour
 		// One anchor per row: the first item of each row, index columns times row.
 		GameObject[] scrollItems = new GameObject[itemsGrid.numOfRows];
 
-		for(int a = 0; a < itemsGrid.numOfRows; a++)
+		for(int i = 0; i < itemsGrid.numOfRows; i++)
 		{
-			scrollItems[a] = graphicRepItems[itemsGrid.numOfColumns * a];
+			scrollItems[i] = graphicRepItems[itemsGrid.numOfColumns * i];
 		}
 
 		// Input on items is turned off while snapping and back on afterwards, so drags do not
