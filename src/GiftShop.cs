@@ -342,9 +342,9 @@ public class GiftShop : MonoBehaviour {
             Vector3 now = scroll.content.GetLocalPosition();
             // Moves a frame-rate scaled fraction of the remaining distance each frame and stops
             // within one unit, because the ease never lands exactly on the target.
-            Vector3 d = Vector3.Lerp(now, target, Time.deltaTime * 10);
-            scroll.SetLocalScrollPosition(d, true);
-            if ((d - target).magnitude <= 1)
+            Vector3 next = Vector3.Lerp(now, target, Time.deltaTime * 10);
+            scroll.SetLocalScrollPosition(next, true);
+            if ((next - target).magnitude <= 1)
             {
                 animate = false;
                 @_.EnableTouch();

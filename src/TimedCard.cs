@@ -42,15 +42,15 @@ public class TimedCard : MonoBehaviour {
                     }
 
 
-                    GameObject wnd = @_.windowManager.OpenWindow(@_.WindowsCatalogue.giftWindow);
-                    wnd.GetComponent<GiftWindow>().Init(@_.player.playerData.timedGift.gift,
+                    GameObject giftWindow = @_.windowManager.OpenWindow(@_.WindowsCatalogue.giftWindow);
+                    giftWindow.GetComponent<GiftWindow>().Init(@_.player.playerData.timedGift.gift,
                     () =>
                     {
                         @_.endpoints.GrantTimedGift(pd =>
                         {
                             @_.UpdatePlayerData(pd, false);
 
-                            wnd.GetComponent<GiftWindow>().OnClose();
+                            giftWindow.GetComponent<GiftWindow>().OnClose();
                         });
                     });
                 }
