@@ -29,12 +29,12 @@ public class CardShopWindow : MonoBehaviour {
         rarity.colorPrefab = @_.gameModel.itemlevel.getFontStyleForRarity( sharedItem.rarity );
 
         //badges
-        List<SharedItemsCollection.SharedItem.Badge> badgess = SharedItemsCollection.Instance.getitemsBadgees( sharedItem.unique_id );
-        if(badgess != null) {
+        List<SharedItemsCollection.SharedItem.Badge> itemBadges = SharedItemsCollection.Instance.getitemsBadgees( sharedItem.unique_id );
+        if(itemBadges != null) {
             // Only three badge slots exist, so any further badges are dropped.
-            for(int i = 0; i < Mathf.Min(badgess.Count,3);i++ ){
+            for(int i = 0; i < Mathf.Min(itemBadges.Count,3);i++ ){
                 badges[i].SetActive( true );
-                badges[i].GetComponent<BadgeItem>().Set( BadgesItemContainer.getBadgeTexture( badgess[i].name ), @_.lockit.Get("badge_" + badgess[i].name, @_.language) );
+                badges[i].GetComponent<BadgeItem>().Set( BadgesItemContainer.getBadgeTexture( itemBadges[i].name ), @_.lockit.Get("badge_" + itemBadges[i].name, @_.language) );
             }
         }
 

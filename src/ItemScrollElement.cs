@@ -256,8 +256,8 @@ public class ItemScrollElement : MonoBehaviour
         }
 
         // Aspect keeps the icon undistorted: a 256 x 128 texture gives 2.
-        var atlasAspect = (float)texture.width / texture.height;
-        itemImage.GetComponent<Chui.AnchoredWidget>().fixedAspect = atlasAspect;
+        var aspect = (float)texture.width / texture.height;
+        itemImage.GetComponent<Chui.AnchoredWidget>().fixedAspect = aspect;
 
         // to handle inactive tex in Closet
         if (!data.iconActive)

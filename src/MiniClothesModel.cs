@@ -13,8 +13,8 @@ public class MiniClothesModel
 	/// <summary>
 	/// Matches only when both the level and the slot parsed from i are equal.
 	/// </summary>
-	public bool isThisIt(int inteLevel, UpgradeShop.PetUpgrades upgrade){
-		return this.l == inteLevel && upgrade == PetUpgradesExtensions.fromString(upgrade, this.i);
+	public bool isThisIt(int level, UpgradeShop.PetUpgrades upgrade){
+		return this.l == level && upgrade == PetUpgradesExtensions.fromString(upgrade, this.i);
 	}
 
 	override public String ToString ()

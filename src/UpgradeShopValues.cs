@@ -97,12 +97,12 @@ public class UpgradeShopValues {
 
 	public class UpgradePriceItem
 	{
-		public UpgradePriceItem(int pr, string name, UpgradeShop.PetUpgrades up, int upLvl)
+		public UpgradePriceItem(int price, string nameOfPet, UpgradeShop.PetUpgrades petUpgrade, int upgradeLevel)
 		{
-			this.price = pr;
-			this.nameOfPet = name;
-			this.petUpgrade = up;
-			this.upgradeLevel = upLvl;
+			this.price = price;
+			this.nameOfPet = nameOfPet;
+			this.petUpgrade = petUpgrade;
+			this.upgradeLevel = upgradeLevel;
 		}
 
 		public int price{ get; private set;}
