@@ -45,15 +45,15 @@ public class CloudTransition : MonoBehaviour {
 	}
 
 
-	public void MakeCloudTransitions(float beforW, float middleW, float afterW, Action before, Action middle, Action after){
+	public void MakeCloudTransitions(float beforeWait, float middleWait, float afterWait, Action before, Action middle, Action after){
 
 		beforeAction = before;
 		middleAction = middle;
 		afterAction = after;
 
-		beforeWait = beforW;
-		middleWait = middleW;
-		afterWait = afterW;
+		this.beforeWait = beforeWait;
+		this.middleWait = middleWait;
+		this.afterWait = afterWait;
 		StartCoroutine("Transition");
 	}
 

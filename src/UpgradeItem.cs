@@ -148,10 +148,10 @@ public class UpgradeItem : MonoBehaviour {
 		isSharedItem = ( currentState.ToString().Contains( "Share" ) );
 	}
 
-	public void setButtonAction( UpgradeShop.PetUpgrades changingPart, int itemChoose ) {
+	public void setButtonAction( UpgradeShop.PetUpgrades changingPart, int level ) {
 		partToUpgrade = changingPart;
 
-		upgradeLevel = itemChoose;
+		upgradeLevel = level;
 		// Each call adds another click handler to the parent's list and never removes earlier
 		// ones, so calling this again on the same item makes one click run the flow more than
 		// once.
