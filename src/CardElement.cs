@@ -116,7 +116,7 @@ using Chui;
 		if (texture != null)
 		{
 			// A 256x128 texture gives 2.0; a null texture keeps the previous aspect.
-			float aspect = (float)texture.width / (float)texture.height;
+			float aspect = (float)texture.width / texture.height;
 			itemImage.GetComponent<AnchoredWidget>().fixedAspect = aspect;
 			itemImage.GetComponent<AnchoredWidget>().Revalidate();
 		}
@@ -139,15 +139,15 @@ using Chui;
         {
             this.shareItemId = shareItemId;
 
-            int levelPath = playerData.getLevelOfItem(shareItemId);
+            int itemLevel = playerData.getLevelOfItem(shareItemId);
 
             // getLevelOfItem is 0-based, so 0 shows as level 1. Cards needed use this shown level,
             // the GP bonus the 0-based value.
-            this.level = levelPath + 1;
+            this.level = itemLevel + 1;
             this.numberOfCardsOwned = playerData.getNumberOfAvaibleSharedItems(shareItemId).ownedCards;
             this.rarity = SharedItemsCollection.Instance.getitemRarity(shareItemId);
             this.numberOfCardNeeded = @_.gameModel.itemlevel.getCardsNeeded(rarity, level);
-            this.pointsCount = @_.gameModel.itemlevel.getGPBonus(rarity, levelPath);
+            this.pointsCount = @_.gameModel.itemlevel.getGPBonus(rarity, itemLevel);
             this.badgesList = SharedItemsCollection.Instance.getitemsBadgees(shareItemId);
         }
 

@@ -113,8 +113,7 @@ public class Closet : MonoBehaviour
         }
         else
         {
-          ClothesModel clothesModel = new ClothesModel();
-          return clothesModel;
+          return new ClothesModel();
         }
       }
     }
@@ -168,10 +167,10 @@ public class Closet : MonoBehaviour
 
     joinBcButton.GetComponentInChildren<PetButton>().OnClicked.Set((d) =>
     {
-      var hided = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
-      if (hided != null)
+      var blendeWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
+      if (blendeWindow != null)
       {
-        var blende = hided.GetComponent<TutorialGui>();
+        var blende = blendeWindow.GetComponent<TutorialGui>();
         blende.Hide();
       }
       this.OpenBCSelection();
@@ -192,9 +191,9 @@ public class Closet : MonoBehaviour
       if (_.bcTutorialStep == SendPetTutorial.BcTutorial.ShowShop)
       {
         _.ChangeBcStep(SendPetTutorial.BcTutorial.ShowBcButton);
-        var hided = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
-        _.windowManager.MoveToFront(hided);
-        var blende = hided.GetComponent<TutorialGui>();
+        var blendeWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
+        _.windowManager.MoveToFront(blendeWindow);
+        var blende = blendeWindow.GetComponent<TutorialGui>();
         blende.Highlight(this.joinBcButton);
         blende.ShowHandRightPoint(this.joinBcButton.transform.GetChild(0).gameObject);
       }
@@ -240,8 +239,8 @@ public class Closet : MonoBehaviour
       // Closing the shop right after the tutorial purchase moves the tutorial on to the next step.
       if(!_.player.TutorialFinished && _.tutorialStep == MiniGameTutorial.TutorialEnum.ItemBought)
       {
-        var hided = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
-        _.windowManager.CloseWindow(hided);
+        var blendeWindow = _.windowManager.GetOpenedWindow(_.WindowsCatalogue.blende);
+        _.windowManager.CloseWindow(blendeWindow);
         _.ChangeStep(MiniGameTutorial.TutorialEnum.ShopClosed);
       }
       _.windowManager.CloseWindow(this.gameObject);
@@ -257,13 +256,11 @@ public class Closet : MonoBehaviour
   {
     var item = this.masterScroll.manager.managedItems.Find(thing =>
     {
-      var selected = true;
-      return ((ItemScrollData)thing.currentData).selected == selected;
+      return ((ItemScrollData)thing.currentData).selected;
     });
 
     if (item == null) return null;
-    var component = item.GetComponentInChildren<ItemScrollElement>();
-    return component;
+    return item.GetComponentInChildren<ItemScrollElement>();
   }
 
   void SaveClothes(Action<PlayerData> onFinish)
@@ -526,13 +523,13 @@ public class Closet : MonoBehaviour
   {
     if (this.petsInBc != null)
     {
-      var cp = _.player.playerData.getAllPetsEver();
-      if (this.petsInBc.pets.Find(contestant => contestant.pet == currentPet) != null || !cp.ContainsKey(currentPet))
+      var ownedPets = _.player.playerData.getAllPetsEver();
+      if (this.petsInBc.pets.Find(contestant => contestant.pet == currentPet) != null || !ownedPets.ContainsKey(currentPet))
       {
         List<string> candidates = new List<string>();
 
         var inBc = this.petsInBc.GetPetsNames();
-        foreach (KeyValuePair<string, PlayerData.PetChooserData> kvp in cp)
+        foreach (KeyValuePair<string, PlayerData.PetChooserData> kvp in ownedPets)
         {
           if (!currentPet.Equals(kvp.Key) && !inBc.Contains(kvp.Key)) candidates.Add(kvp.Key);
         }
@@ -768,8 +765,8 @@ public class Closet : MonoBehaviour
   {
     if (this.currentState != ClosetType.ClosetBeforeBc) return;
     var bcHeader = beforeBCHeader.GetComponent<BeforeBCHeaderContainer>();
-    var dic = this.clothesModel.getClothesStats();
-    bcHeader.updateReqList(dic);
+    var clothesStats = this.clothesModel.getClothesStats();
+    bcHeader.updateReqList(clothesStats);
   }
 
   public void InvokeOnItemSelection(int value)
@@ -792,7 +789,7 @@ public class Closet : MonoBehaviour
     this.cardFrame.SetActive(true);
     this.currentCardId = value;
     var level = _.player.getLevelOfItem(value);
-    var shards = _.player.getNumberOfAvaibleSharedItems(value).ownedCards;
+    var ownedCards = _.player.getNumberOfAvaibleSharedItems(value).ownedCards;
     var rarity = SharedItemsCollection.Instance.getitemRarity(value);
     var cardNeeded = _.gameModel.itemlevel.getCardsNeeded(rarity: rarity, level: level + 1);
     // The card container is created lazily from its Injector the first time it is needed, then
@@ -807,8 +804,7 @@ public class Closet : MonoBehaviour
     }
     if (cardContainer != null)
     {
-      var state = CardContentContainer.State.Closet;
-      cardContainer.setUpCard(state, value, rarity, shards, cardNeeded, level, this.currentCategory, this.getCurrentPetName());
+      cardContainer.setUpCard(CardContentContainer.State.Closet, value, rarity, ownedCards, cardNeeded, level, this.currentCategory, this.getCurrentPetName());
       cardContainer.EnableLevelUpEffects(_.player.canItemBeLevelUp(value));
     }
 
@@ -933,9 +929,8 @@ public class Closet : MonoBehaviour
   {
     this.changeAlfaOfCategoryButtons(category);
     this.InitWithItems(this.GetItemsOfCategory(category));
-    // level holds the equipped item id for the category, not a level. Id 0 means nothing is
-    // equipped, so no card is shown.
-    var level = clothesModel.GetValue(categoryToUpgrade(category));
+    // Id 0 means nothing is equipped, so no card is shown.
+    var equippedItemId = clothesModel.GetValue(categoryToUpgrade(category));
     if (category == ClosetCategories.Pet)
     {
       if (_.player.playerData.clothes.ContainsKey(this.getCurrentPetName()))
@@ -948,9 +943,9 @@ public class Closet : MonoBehaviour
         cardContainer.SetClearCard(this.getCurrentPetName());
       }
     }
-    else if (level > 0 || category == ClosetCategories.Pet)
+    else if (equippedItemId > 0 || category == ClosetCategories.Pet)
     {
-      this.SetUpCard(level);
+      this.SetUpCard(equippedItemId);
     }
     this.SetSendButtonActions();
   }
@@ -989,10 +984,10 @@ public class Closet : MonoBehaviour
   {
     this.currentBCModelId = modelId;
     this.currentBCId = id;
-    BeautyContestModel.Contest c = _.gameModel.beautycontest.GetContestByModelId(modelId);
+    BeautyContestModel.Contest contest = _.gameModel.beautycontest.GetContestByModelId(modelId);
     this.DestroyBackground();
 
-    this.InitBackground(c.modelId);
+    this.InitBackground(contest.modelId);
     this.beforeBCHeader.GetComponent<BeforeBCHeaderContainer>().Init(modelId);
     this.SetPetOnPlatform();
   }
@@ -1210,11 +1205,11 @@ public class Closet : MonoBehaviour
     {
       if (res.joined)
       {
-        PetsInBCResponse.Contestant c = new PetsInBCResponse.Contestant();
-        c.contestId = res.contestId;
-        c.timeLeft = res.secondsLeft;
-        c.pet = this.currentPetName;
-        this.petsInBc.pets.Add(c);
+        PetsInBCResponse.Contestant contestant = new PetsInBCResponse.Contestant();
+        contestant.contestId = res.contestId;
+        contestant.timeLeft = res.secondsLeft;
+        contestant.pet = this.currentPetName;
+        this.petsInBc.pets.Add(contestant);
       }
     }, this.onBeautyContestClick(returnFromSuccess), () =>
     {
@@ -1250,7 +1245,6 @@ public class Closet : MonoBehaviour
   /// </summary>
   public void ChangeState(ClosetType toChange)
   {
-    var oldCardId = this.currentCardId;
     if (toChange == ClosetType.ClosetShop && currentState == ClosetType.ClosetBeforeBc)
     {
       this.DestroyPet();
@@ -1258,8 +1252,7 @@ public class Closet : MonoBehaviour
       _bcClothesModel = null;
       this.DestroyBackground();
       currentState = ClosetType.ClosetShop;
-      var cat = UpgradeShopValues.Instance.getCategoryWithPossibleUpgrade();
-      this.InitWithShop(null, category: cat);
+      this.InitWithShop(null, category: UpgradeShopValues.Instance.getCategoryWithPossibleUpgrade());
       this.categoryHolder.ActivateButton(ClosetCategories.Island);
       this.SetBottomsInitial();
     }
@@ -1349,8 +1342,7 @@ public class Closet : MonoBehaviour
               if (res.joined)
               {
                 var rewardPopup = _.windowManager.OpenWindow(_.WindowsCatalogue.RewardModalPopup).GetComponent<RewardModalPopup>();
-                var bm = RewardModalPopup.ButtonMode.OneButton;
-                rewardPopup.SetUp( new RewardInformation[] { new RewardInformation(contest.participation_reward, RewardType.SC) }, bm, () =>
+                rewardPopup.SetUp( new RewardInformation[] { new RewardInformation(contest.participation_reward, RewardType.SC) }, RewardModalPopup.ButtonMode.OneButton, () =>
                {
                  _.windowManager.CloseWindow(rewardPopup.gameObject);
                  _.UpdatePlayerData(res.playerData);
@@ -1409,9 +1401,9 @@ public class Closet : MonoBehaviour
 
   private void ShowTrail(MiniGameWindow.Spline spline, Action callback = null)
   {
-    var emo = Instantiate(spline.trailPrefab);
-    emo.transform.SetParent(this.splines.transform, false);
-    BezierController bc = emo.GetComponent<BezierController>();
+    var trail = Instantiate(spline.trailPrefab);
+    trail.transform.SetParent(this.splines.transform, false);
+    BezierController bc = trail.GetComponent<BezierController>();
     if (bc == null) throw new Exception("Trail effects must have BezierController component");
     bc.bezierCurve = spline.curve;
     bc.Stop();

@@ -71,8 +71,8 @@ public class PetChooserWindow : MonoBehaviour {
 	}
 
 	void Initialize(PetsInBCResponse pets) {
-		@_.endpoints.CheckIfAbleToUnlockPet(b => {
-			@_.player.playerData.switchPets = b;
+		@_.endpoints.CheckIfAbleToUnlockPet(canUnlock => {
+			@_.player.playerData.switchPets = canUnlock;
 			Dictionary<string, PlayerData.PetChooserData> unlockedPets = @_.player.playerData.getAllPetsEver();
 			List<string> listedPets = @_.gameModel.content.getAnimalNameSequence();
 
@@ -106,11 +106,11 @@ public class PetChooserWindow : MonoBehaviour {
 			@_.player.playerData.getClothesOfPet(petsToChange[current].animalID),
 			(res) => {
 				if(res.joined) {
-					var contest = new PetsInBCResponse.Contestant();
-					contest.contestId = res.contestId;
-					contest.timeLeft = res.secondsLeft;
-					contest.pet = petsToChange[index].animalID;
-					petsToChange[index].contestant = contest;
+					var contestant = new PetsInBCResponse.Contestant();
+					contestant.contestId = res.contestId;
+					contestant.timeLeft = res.secondsLeft;
+					contestant.pet = petsToChange[index].animalID;
+					petsToChange[index].contestant = contestant;
 					// The UI is updated only if the same pet is still on screen.
 					if(index == current) {
 						chooseButton.GetComponent<Button>().SetEnabled(false);
@@ -136,13 +136,13 @@ public class PetChooserWindow : MonoBehaviour {
 	}
 
 
-	void GoToNext(bool dir) {
+	void GoToNext(bool forward) {
 		Destroy(instance);
 		@_.windowManager.CloseWindow(@_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.upgradeShopWindow));
 		@_.windowManager.CloseWindow(@_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.shareItemChooser));
 		// Wraps both ways: C# % keeps the sign, so -1 is mapped to the last index, e.g. with 4
 		// pets, 0 goes back to 3.
-		current = (current + (dir ? 1 : -1)) % petsToChange.Count;
+		current = (current + (forward ? 1 : -1)) % petsToChange.Count;
 		current = current < 0 ? petsToChange.Count - 1 : current;
 		CreateInstance();
 		isInContestWindow.SetActive(false);
@@ -231,7 +231,7 @@ public class PetChooserWindow : MonoBehaviour {
 		// The curtain is loaded once and reused; later pets only change its look and visibility.
 		if(curtainInstance == null) {
 			GameObject curtain = @_.assetBundle.LoadAsset<GameObject>("kotara_prefab", false);
-			curtainInstance = Instantiate(curtain) as GameObject;
+			curtainInstance = Instantiate(curtain);
 		}
 		curtainInstance.SetActive(true);
 		curtainInstance.GetComponent<CurtainScirpt>().SetCurtainForPet(petName);
@@ -245,7 +245,7 @@ public class PetChooserWindow : MonoBehaviour {
 	
 	void CreateInstance() {
 		GameObject originPetObject = @_.pets.getPrefab(petsToChange[current].animalID);
-		instance = Instantiate(originPetObject) as GameObject;
+		instance = Instantiate(originPetObject);
 		instance.transform.SetParent(pet.transform, false);
 
 		instance.transform.localRotation = originPetObject.transform.rotation;

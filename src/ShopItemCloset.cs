@@ -292,7 +292,7 @@ public class ShopItemCloset : MonoBehaviour
 
         pet.AnimateChangePart(currentPartOfPet, -1, dissolveTexture);
 
-        puffInstance = (GameObject)Instantiate(puffEffect);
+        puffInstance = Instantiate(puffEffect);
         puffInstance.transform.position = getPuffPosition();
         puffInstance.AddComponent<DestroyMe>().Init(2);
         logicParent.closet.AnimatePetAfterPurchase();
@@ -359,7 +359,7 @@ public class ShopItemCloset : MonoBehaviour
         // With a null texture the previous aspect is kept.
         if (texture == null)
             return;
-        var aspect = (float)texture.width/ (float)texture.height;
+        var aspect = (float)texture.width/ texture.height;
         icon.GetComponent<Chui.AnchoredWidget>().fixedAspect = aspect;
         icon.GetComponent<Chui.AnchoredWidget>().Revalidate();
     }

@@ -57,7 +57,7 @@ public class UpgradeItem : MonoBehaviour {
 	private ClothesModel overridenModel;
 	string overridenPet;
 
-	private bool isDisabled;
+	private bool isEnabled;
 
 	public Button button {
 		get {
@@ -148,17 +148,16 @@ public class UpgradeItem : MonoBehaviour {
 		isSharedItem = ( currentState.ToString().Contains( "Share" ) );
 	}
 
-	public void setButtonAction( UpgradeShop.PetUpgrades changingPart, int itemChoose ) {
+	public void setButtonAction( UpgradeShop.PetUpgrades changingPart, int level ) {
 		partToUpgrade = changingPart;
 
-		upgradeLevel = itemChoose;
+		upgradeLevel = level;
 		// Each call adds another click handler to the parent's list and never removes earlier
 		// ones, so calling this again on the same item makes one click run the flow more than
 		// once.
 		Chui.Util.GetEventHandlers( transform.parent.gameObject ).onClicked.Add(ti => {
-			// isDisabled actually holds the value passed to enableButton, so true means clicks are
-			// accepted; a false value plays the refusal sound and stops here.
-			if (!isDisabled) {
+			// A disabled item plays the refusal sound and stops here.
+			if (!isEnabled) {
 				@_.audioManager.playAudio("Button_can_not_touch_or_buy");
 				return true;
 			}
@@ -191,7 +190,7 @@ public class UpgradeItem : MonoBehaviour {
 	}
 
 	public void enableButton( bool value ) {
-		isDisabled = value;
+		isEnabled = value;
 	}
 
 	public void setValueLabel( int value ) {
@@ -269,14 +268,14 @@ public class UpgradeItem : MonoBehaviour {
 		PetInfo pet = @_.petInstance.GetComponent<PetInfo>();
 		pet.AnimateChangePart( partToUpgrade, -1, dissolveTexture );
 
-		puffInstance = UnityEngine.Object.Instantiate( puffEffect ) as UnityEngine.GameObject;
+		puffInstance = UnityEngine.Object.Instantiate( puffEffect );
 		puffInstance.transform.position = getPuffPosition();
 		puffInstance.AddComponent<DestroyMe>().Init(2f);
-		GameObject MG = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
+		GameObject miniGameWindow = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
 
-		if(MG!=null)
+		if(miniGameWindow!=null)
 		{
-			MG.GetComponent<MiniGameWindow>().AnimatePetAfterPurchase();
+			miniGameWindow.GetComponent<MiniGameWindow>().AnimatePetAfterPurchase();
 		}
 	}
 
@@ -306,9 +305,9 @@ public class UpgradeItem : MonoBehaviour {
 	private void tryToBuyUpgrade( UpgradeShop.PetUpgrades upgradePath, int value, int priceOfItem, System.Action onBuy, System.Action onChange ) {
 		// A destroyed item at this level is restored through the server instead of being bought
 		// again, and the purchase path is skipped.
-		MiniClothesModel upgradedItem = ( @_.player.playerData.getDestroyedItem( value, upgradePath ) );
-		if ( upgradedItem != null ) {
-			@_.endpoints.RecoverDestroyedItems( upgradedItem.l, upgradedItem.i, (cb) => {
+		MiniClothesModel destroyedItem = ( @_.player.playerData.getDestroyedItem( value, upgradePath ) );
+		if ( destroyedItem != null ) {
+			@_.endpoints.RecoverDestroyedItems( destroyedItem.l, destroyedItem.i, (cb) => {
 
 				@_.UpdatePlayerData(cb);
 				onChange();
@@ -336,12 +335,12 @@ public class UpgradeItem : MonoBehaviour {
 			if ( upgradeLevel > prevPathNumber && @_.player.SoftCurrency >= priceOfItem ) {
 				updateClothes(backupValue);
 				@_.player.SetUpgradePath( upgradePath, backupValue );
-				GameObject go = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
-				if(go!=null)
+				GameObject miniGameWindow = @_.windowManager.GetOpenedWindow(@_.WindowsCatalogue.miniGameWindow);
+				if(miniGameWindow!=null)
 				{
 					// The mini-game gets the old and new balances before the deduction below, so
 					// it can animate the drop, e.g. 500 with price 120 gives 500 to 380.
-					go.GetComponent<MiniGameWindow>().enqueueSoftCurrency(@_.player.SoftCurrency, @_.player.playerData.SoftCurrency - priceOfItem, 0f, 0.5f);
+					miniGameWindow.GetComponent<MiniGameWindow>().enqueueSoftCurrency(@_.player.SoftCurrency, @_.player.playerData.SoftCurrency - priceOfItem, 0f, 0.5f);
 
 				}
 				@_.player.playerData.SoftCurrency -= priceOfItem;
